@@ -1,0 +1,6 @@
+namespace WebAlvetor.ABCpdf10.Internal
+{
+    internal sealed partial class CFFConstants
+    {
+    }
+}

@@ -1,0 +1,63 @@
+using System;
+
+namespace WebAlvetor.ABCpdf11.Internal.SVG
+{
+    #region BBoxConstructor
+    /// <summary>
+    /// BBoxConstructor is used to calculate bounding boxes, as SVGs have
+    /// thenselves no explicit BBox.
+    /// </summary>
+    internal class BBoxConstructor
+    {
+        protected double x1 = double.MaxValue;
+        protected double x2 = double.MinValue;
+        protected double y1 = double.MaxValue;
+        protected double y2 = double.MinValue;
+
+        protected bool mbEmpty = true;
+
+        public bool Empty { get { return mbEmpty; } }
+
+        public XRect BBox
+        {
+            get
+            {
+                XRect rect = new XRect();
+                rect.Left = Math.Min(x1, x2);
+                rect.Bottom = Math.Min(y1, y2);
+
+                rect.Width = Math.Abs(x1- x2);
+                rect.Height = Math.Abs(y1- y2);
+                    
+                return rect;
+            }
+        }
+
+        public BBoxConstructor() { }
+
+        public void AddPoint(double x, double y)
+        {
+            mbEmpty = false;
+            if (x < x1)
+                x1 = x;
+            if (y < y1)
+                y1 = y;
+            if (x > x2)
+                x2 = x;
+            if (y > y2)
+                y2 = y;
+        }
+        
+        public void AddRect(XRect rect)
+        {
+            if (rect != null)
+            {
+                AddPoint(rect.Left, rect.Bottom);
+                AddPoint(rect.Right, rect.Bottom);
+                AddPoint(rect.Left, rect.Top);
+                AddPoint(rect.Right, rect.Top);
+            }
+        }
+    }
+    #endregion
+}

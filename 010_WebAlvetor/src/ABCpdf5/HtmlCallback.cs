@@ -1,0 +1,9 @@
+namespace WebAlvetor.ABCpdf5
+{
+	/// <summary>
+	/// The delegate called during HTML rendering.
+	/// </summary>
+	[System.ComponentModel.Category("Settings")]
+	[System.ComponentModel.Description("The delegate called during HTML rendering.")]
+	public delegate void HtmlCallback(string stage, object page);
+}

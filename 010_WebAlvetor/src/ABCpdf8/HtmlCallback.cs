@@ -1,0 +1,10 @@
+using System.ComponentModel;
+
+namespace WebAlvetor.ABCpdf8 {
+	/// <summary>
+	/// The delegate called during HTML rendering.
+	/// </summary>
+	[Category("Settings")]
+	[Description("The delegate called during HTML rendering.")]
+	public delegate void HtmlCallback(string stage, object page);
+}

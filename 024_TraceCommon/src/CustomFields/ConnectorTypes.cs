@@ -1,0 +1,11 @@
+namespace Trace.Common.CustomFields
+{
+    /// <summary>
+    /// Only one connector type is defined.
+    /// </summary>
+    public enum ConnectorTypes
+    {
+        HL7Physician
+    }
+
+}

@@ -1,0 +1,12 @@
+namespace Trace.Integration.Lib.Api.Models
+{
+    /// <summary>
+    /// Holds no data.
+    /// </summary>
+    public class CustomField
+    {
+        public CustomField()
+        {
+        }
+    }
+}

@@ -1,0 +1,19 @@
+namespace Trace.VoiceOnDemand.Windows.Models
+{
+    public enum PatientIndexingType
+    {
+        New = 1,
+
+        Manual = 2,
+
+        PatientSystem = 3
+    }
+
+    public enum VoiceTransactionType
+    {
+        Phone = 1,
+        FaceToFace = 2
+    }
+
+    public enum SavedState { New = 1, AudioUploaded = 2, TransactionCreated = 3 }
+}

@@ -1,0 +1,12 @@
+namespace LandaRen.Core.Configuration.Models.Authentication
+{
+	/// <summary>
+	/// Numbering starts at 1, so 0 is not a defined member.
+	/// </summary>
+	public enum LdapAuthenticationType
+	{
+		SecureSSL = 1,
+		CleartextSSL = 2,
+		CleartextDefault = 3
+	}
+}
