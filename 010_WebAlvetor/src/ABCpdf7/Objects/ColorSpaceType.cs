@@ -10,6 +10,11 @@ namespace WebAlvetor.ABCpdf7.Objects{
 		None,
 
 		/// <summary>
+		/// No color space chosen: the default is used.
+		/// </summary>
+		NotSet = None,
+
+		/// <summary>
 		/// DeviceGray color space.
 		/// </summary>
 		DeviceGray,
