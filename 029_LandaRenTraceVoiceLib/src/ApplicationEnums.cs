@@ -29,13 +29,13 @@ namespace LandaRen.TraceVoice.Lib
     /// </summary>
     public enum StandardFieldEnum
     {
-        PatientLastName = 1,
-        PatientFirstName = 2,
-        AccountNumber = 3,
-        MedicalRecordNumber = 4,
+        LastName = 1,
+        FirstName = 2,
+        Account = 3,
+        MRN = 4,
         DateOfBirth = 5,
         Payer = 6,
-        PatientInsuranceID = 7,
+        Insurance = 7,
         AdmitDate = 8
         
     }
@@ -72,7 +72,12 @@ namespace LandaRen.TraceVoice.Lib
         CustomUrlIntegrationOn = 21,
         VolumeInitialized = 22,
         InternalMicrophoneName = 23,
-        AutomaticLogin = 24
+        AutomaticLogin = 24,
+        ShouldDisplayApplicationAsTopMost = 25,
+        RecordingSilenceDetectionThreshold = 26,
+        SilenceTimeoutThreshold = 27,
+        RecordingSourceName = 28,
+        RecordingSilenceDetectionSeconds = 29
        
     }
 
@@ -130,6 +135,24 @@ namespace LandaRen.TraceVoice.Lib
         // last selected location
         ServerID = 13,
 
+        // url of the voice web service, as the client and the settings program read and write it
+        WebServiceUrl = 14,
+
+        // values are those of ProxyEnum (1 = No Proxy, 2 = System Default Proxy, 3 = user defined proxy)
+        ProxyAvailability = 15,
+
+        // name of the user defined proxy server
+        ProxyName = 16,
+
+        // key that decrypts the patient data of EHR launch links
+        EpicURLProtocolKey = 17,
+
+        // data source setting, carried over from the Program Files settings of older installs
+        ApplicationDataSource = 18,
+
+        // metadata version entry, written empty with the defaults
+        MetadataManualVersion = 19,
+
     }
 
     /// <summary>
@@ -139,6 +162,6 @@ namespace LandaRen.TraceVoice.Lib
     {
         None = 1,
         Default = 2,
-        Custom = 3
+        UserDefined = 3
     }
 }

@@ -3,7 +3,6 @@ namespace LandaRen.Core.Alarms
     using System;
     using System.Collections.Generic;
     using LandaRen.Core.Alarms.DataAccess;
-    using LandaRen.Core.Alarms.DataAccess.AlarmsDataSetTableAdapters;
 
     /// <summary>
     /// Alarm definition as stored in the database, with static helpers that pass through to

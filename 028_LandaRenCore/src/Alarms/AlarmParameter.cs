@@ -3,7 +3,6 @@ namespace LandaRen.Core.Alarms
     using System;
     using System.Collections.Generic;
     using LandaRen.Core.Alarms.DataAccess;
-    using LandaRen.Core.Alarms.DataAccess.AlarmsDataSetTableAdapters;
 
     /// <summary>
     /// Name/value parameter attached to an alarm through AlarmGuid.

@@ -34,6 +34,7 @@ namespace LandaRen.Core.Configuration
         TraceOcrService = 37,
         DocumentIndexingService = 38,
         TraceApi = 39,
+        TraceCommon = 40,
 
         AllServices = 9999
     }

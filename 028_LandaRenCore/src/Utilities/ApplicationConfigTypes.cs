@@ -45,6 +45,11 @@ namespace LandaRen.Core.Utilities
 		/// </summary>
 		TvarUi = 50,
 		OrderRequestService = 51,
+		FAX = 52,
+		General = 53,
+		Patients = 54,
+		SystemHidden = 55,
+		TaskEmail = 56,
 		
 		/// <summary>
 		/// A sentinel set well above every real service value, to stand for all services at once.

@@ -134,7 +134,7 @@ namespace LandaRen.TraceVoice.Lib.ServiceObjects
     #region standard and custom fields
 
     /// <summary>
-    /// FieldID matches a StandardFieldEnum value, such as 4 for MedicalRecordNumber.
+    /// FieldID matches a StandardFieldEnum value, such as 4 for MRN.
     /// </summary>
     [SerializableAttribute()]
     public class StandardField

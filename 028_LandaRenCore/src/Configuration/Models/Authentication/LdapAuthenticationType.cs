@@ -7,6 +7,9 @@ namespace LandaRen.Core.Configuration.Models.Authentication
 	{
 		SecureSSL = 1,
 		CleartextSSL = 2,
-		CleartextDefault = 3
+		CleartextDefault = 3,
+		SslTls = 4,
+		Negotiate = 5,
+		None = 6
 	}
 }
