@@ -5,7 +5,6 @@ using System.Collections;
 using SysIO = System.IO;
 using System.Windows.Forms;
 using System.Globalization;
-using nsoftware.IPWorksSSH;
 
 namespace CertificateSelector {
 	/// <summary>
@@ -13,7 +12,7 @@ namespace CertificateSelector {
 	/// reports stores and certificates through FireStoreList and FireCertList. Those callbacks fill
 	/// storeNames and certificates, and the load methods empty both lists again.
 	/// </summary>
-	internal class CertificateSelectorForm : System.Windows.Forms.Form, ICertificateEvents {
+	public class CertificateSelectorForm : System.Windows.Forms.Form, ICertificateEvents {
 		protected CheckBox showPasswordCheckBox;
 		protected Button cancelButton;
 		protected Button okButton;
@@ -996,7 +995,7 @@ namespace CertificateSelector {
 			storeNames.Add(certStore);
 
 		}
-		protected CertificateItem GetSelectedCertificate() { return selectedCertificate; }
+		public CertificateItem GetSelectedCertificate() { return selectedCertificate; }
 		/// <summary>
 		/// Works in two passes. First it switches tabs and reloads the stores. Reloading picks
 		/// store 0 and auto-selects its first certificate, so the requested certificate is selected

@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography.X509Certificates;
+using Org.BouncyCastle.Pkcs;
+
+namespace CertificateSelector {
+	/// <summary>
+	/// Store access of CertificateSelectorForm. r() is the store type (0 user store, 1 machine store,
+	/// 2 PFX file), Y() the store (store name or file path as bytes) and Z() its password. S() opens
+	/// the store; wE() then reports its certificates to the sink, wY() and wa() report the store names.
+	/// </summary>
+	internal class CertificateManager {
+		/// <summary>
+		/// The stores have no enumeration API on this runtime, so the standard store names are listed.
+		/// </summary>
+		private static readonly string[] storeNames = { "My", "Root", "CA", "Trust", "Disallowed", "AddressBook", "TrustedPeople", "TrustedPublisher" };
+		private ICertificateEvents events;
+		private int storeType = 0;
+		private byte[] store = new byte[0];
+		private string password = "";
+		private List<KeyValuePair<X509Certificate2, bool>> certificates = new List<KeyValuePair<X509Certificate2, bool>>();
+		private CertificateItem selected = null;
+
+		public CertificateManager(object owner, object sink) {
+			events = (ICertificateEvents)sink;
+		}
+
+		public int r() { return storeType; }
+
+		public void r(int storeType) { this.storeType = storeType; }
+
+		public byte[] Y() { return store; }
+
+		public void Y(string password) { this.password = password; }
+
+		public string Z() { return password; }
+
+		/// <summary>
+		/// Opens the store; a PFX file with a wrong password throws.
+		/// </summary>
+		public void S(byte[] store) {
+			certificates = ReadStore(storeType, store, password);
+			this.store = store;
+		}
+
+		public void wY() { foreach (string name in storeNames) events.FireStoreList(name); }
+
+		public void wa() { foreach (string name in storeNames) events.FireStoreList(name); }
+
+		public void wE() {
+			foreach (KeyValuePair<X509Certificate2, bool> entry in certificates) {
+				X509Certificate2 cert = entry.Key;
+				events.FireCertList(cert.RawData, cert.Subject, cert.Issuer, cert.SerialNumber, entry.Value);
+			}
+		}
+
+		public void K(CertificateItem cert) { selected = cert; }
+
+		/// <summary>
+		/// The certificates of a store, each with whether its private key is at hand. PFX files are
+		/// read with BouncyCastle, which also reads the AES/PBKDF2 protection of current files.
+		/// </summary>
+		internal static List<KeyValuePair<X509Certificate2, bool>> ReadStore(int storeType, byte[] store, string password) {
+			List<KeyValuePair<X509Certificate2, bool>> found = new List<KeyValuePair<X509Certificate2, bool>>();
+			if (storeType == 2) {
+				Pkcs12Store pfx = new Pkcs12StoreBuilder().Build();
+				using (Stream file = File.OpenRead(Base64Helper.gq(store))) {
+					pfx.Load(file, password.ToCharArray());
+				}
+				foreach (string alias in pfx.Aliases) {
+					X509CertificateEntry entry = pfx.GetCertificate(alias);
+					if (entry != null) {
+						found.Add(new KeyValuePair<X509Certificate2, bool>(new X509Certificate2(entry.Certificate.GetEncoded()), pfx.IsKeyEntry(alias)));
+					}
+				}
+			}
+			else if (store.Length > 0) {
+				using (X509Store certStore = new X509Store(Base64Helper.gq(store), storeType == 1 ? StoreLocation.LocalMachine : StoreLocation.CurrentUser)) {
+					certStore.Open(OpenFlags.ReadOnly);
+					foreach (X509Certificate2 cert in certStore.Certificates) {
+						found.Add(new KeyValuePair<X509Certificate2, bool>(cert, cert.HasPrivateKey));
+					}
+				}
+			}
+			return found;
+		}
+	}
+}

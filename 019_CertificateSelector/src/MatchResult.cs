@@ -1,0 +1,30 @@
+using System.Text;
+using System.Text.RegularExpressions;
+
+namespace CertificateSelector {
+	/// <summary>
+	/// The matches of a PatternMatcher in one text. L() tells whether anything matched; A() gives the
+	/// text with every match replaced ($1 and the other substitutions apply, as in Regex.Replace).
+	/// </summary>
+	internal sealed class MatchResult {
+		private string text;
+		private MatchCollection matches;
+
+		public MatchResult(string text, MatchCollection matches) {
+			this.text = text;
+			this.matches = matches;
+		}
+
+		public bool L() { return matches.Count > 0; }
+
+		public string A(string replacement) {
+			StringBuilder result = new StringBuilder();
+			int last = 0;
+			foreach (Match match in matches) {
+				result.Append(text, last, match.Index - last).Append(match.Result(replacement));
+				last = match.Index + match.Length;
+			}
+			return result.Append(text, last, text.Length - last).ToString();
+		}
+	}
+}
