@@ -74,7 +74,7 @@ namespace CertificateSelector {
 					}
 				}
 			}
-			else if (store.Length > 0) {
+			else {
 				using (X509Store certStore = new X509Store(Base64Helper.gq(store), storeType == 1 ? StoreLocation.LocalMachine : StoreLocation.CurrentUser)) {
 					certStore.Open(OpenFlags.ReadOnly);
 					foreach (X509Certificate2 cert in certStore.Certificates) {
