@@ -189,16 +189,16 @@ namespace CIVProcessor
         /// <param name="sErr"></param>
         private void CloseApp(uint uExitCode, string sErr)
         {
-            // ExitProcess ends the process at once and never returns, so the code after each
-            // CloseApp call never runs; Form1_Load depends on this. Managed cleanup does not run
-            // either. Only 1 gives exit code 0; any other value gives 1.
+            // Environment.Exit ends the process and never returns, so the code after each
+            // CloseApp call never runs; Form1_Load depends on this. Only 1 gives exit code 0; any
+            // other value gives 1.
             MsgToLog("CloseApp(" + sErr + ")");
 
             // code = 1, if success
             if (uExitCode == 1)
-                ExitProcess(0);
+                Environment.Exit(0);
 
-            ExitProcess(1); 
+            Environment.Exit(1); 
         }
         /// <summary>
         /// Close application with specified exit code for C++ WinAPI library.

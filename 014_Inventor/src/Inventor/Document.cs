@@ -10,7 +10,6 @@ namespace Inventor {
     /// </summary>
     [Guid("70109AA1-63C1-11D2-B78B-0060B0EC020B")]
     [ComImport]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [DefaultMember("Type")]
     public interface Document {

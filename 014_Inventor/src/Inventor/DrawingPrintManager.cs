@@ -10,7 +10,6 @@ namespace Inventor {
     /// </summary>
     [Guid("55C72DAA-3307-43D6-89F0-CBF7DD348E4D")]
     [ComImport]
-    [TypeIdentifier]
     [DefaultMember("Type")]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface DrawingPrintManager {

@@ -11,7 +11,6 @@ namespace Inventor {
     /// DispId, so those numbers must match the application's type library.
     /// </summary>
     [Guid("70109AA0-63C1-11D2-B78B-0060B0EC020B")]
-    [TypeIdentifier]
     [ComImport]
     [DefaultMember("Type")]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
@@ -41,7 +40,6 @@ namespace Inventor {
 
     [Guid("70109AA2-63C1-11D2-B78B-0060B0EC020B")]
     [ComImport]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Documents : IEnumerable {
         [DispId(0)]

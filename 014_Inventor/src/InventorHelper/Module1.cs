@@ -56,7 +56,7 @@ namespace InventorHelper {
             MsgToLog("CloseApp(" + Conversions.ToString((int)rc) + ")");
             // Ends the process at once with rc as the exit code; code after a CloseApp call in
             // Main never runs.
-            ExitProcess((int)rc);
+            Environment.Exit((int)rc);
         }
 
         private static bool LoadCMD() {
@@ -182,11 +182,10 @@ namespace InventorHelper {
                 catch (Exception exception1) {
                     ProjectData.SetProjectError(exception1);
                     MsgToLog("ProcessInventorFile() - 4");
-                    Type inventorAppType = Type.GetTypeFromProgID("Inventor.Application");
                     MsgToLog("ProcessInventorFile() - 4-1");
                     // Reached only when no running instance is registered; this helper now owns
                     // the new process, and bSelfManager marks that it must quit it.
-                    app = ((Inventor.Application)(Activator.CreateInstance(inventorAppType)));
+                    app = ((Inventor.Application)(Interaction.CreateObject("Inventor.Application")));
                     MsgToLog("ProcessInventorFile() - 4-2");
 
                     bSelfManager = true;
