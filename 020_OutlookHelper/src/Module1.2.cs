@@ -14,8 +14,8 @@ namespace OutlookHelper
         {
             var _processor = new CMessageProcessor();
             {
-                // If loading fails, the helper is closed with a failure result. The action switch
-                // below still runs after that call.
+                // If loading fails, the helper is closed with a failure result; OLCloseHelperApp ends
+                // the process, so the action switch below runs only after a successful load.
                 if ((_processor.MSGHelperLoadCMD() == false))
                 {
                     _processor.OLCloseHelperApp(false);
