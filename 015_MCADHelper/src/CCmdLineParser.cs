@@ -9,7 +9,7 @@ namespace MCADHelper
     /// Reads the command line as "-name value" pairs. Names are case-sensitive Hashtable keys.
     /// Values are always returned as text and converted on request.
     /// </summary>
-    class CCmdLineParser
+    public class CCmdLineParser
     {
         public class CFeaturePair
         {

@@ -55,8 +55,7 @@ namespace MCADHelper
         [DllImport("kernel32", EntryPoint = "GetACP", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
         public static extern int GetACP();
 
-        [DllImport("kernel32", EntryPoint = "ExitProcess", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern void ExitProcess(long uExitCode);
+        public static void ExitProcess(long uExitCode) => Environment.Exit((int)uExitCode);
 
         public CCommon(string sHelperID)
             :base(sHelperID)
@@ -173,7 +172,7 @@ namespace MCADHelper
                     // collection then clears leftover runtime wrappers that could keep the server
                     // alive.
                     m_COMServerQuitFuncRef(m_SrvObject);
-                    Marshal.FinalReleaseComObject(m_SrvObject);
+                    if (Marshal.IsComObject(m_SrvObject)) Marshal.FinalReleaseComObject(m_SrvObject);
                     GC.Collect();
                     GC.WaitForPendingFinalizers();
                 }

@@ -34,15 +34,15 @@ namespace MCADHelper
         }
 
         /// <summary>
-        /// Returns the text before the last backslash. A path without one gives an empty string,
-        /// and forward slashes are not recognised.
+        /// Returns the text before the last backslash or slash. A path without one gives an empty
+        /// string.
         /// </summary>
         public string GetFileDirectory(ref string sSrcPath)
         {
             int nPos;
             string sResult;
 
-            nPos = sSrcPath.LastIndexOf(@"\");
+            nPos = sSrcPath.LastIndexOfAny(@"\/".ToCharArray());
             if (nPos < 0)
             {
                 sResult = "";
@@ -86,7 +86,7 @@ namespace MCADHelper
 
                     sFolder = GetFileDirectory(ref m_sLogFilePath);
 
-                    if (CreateFolder(ref sFolder))
+                    if (sFolder == "" || CreateFolder(ref sFolder))
                     {
                         try
                         {

@@ -183,8 +183,8 @@ namespace MCADHelper
                 // spools.
                 NewLateBinding.LateCall(oMathCad, null, "Quit", new Object[] { 2 }, null, null, null, true);
 
-                Marshal.ReleaseComObject(doc);
-                Marshal.ReleaseComObject(oMathCad);
+                if (Marshal.IsComObject(doc)) Marshal.ReleaseComObject(doc);
+                if (Marshal.IsComObject(oMathCad)) Marshal.ReleaseComObject(oMathCad);
 
                 // rc is replaced by the print result. The exported file is removed after printing
                 // whether or not it succeeded.
@@ -233,7 +233,7 @@ namespace MCADHelper
                 }
 
                 NewLateBinding.LateCall(doc, null, "Close", new Object[] { 2 }, null, null, null, true);
-                Marshal.ReleaseComObject(doc);
+                if (Marshal.IsComObject(doc)) Marshal.ReleaseComObject(doc);
                 rc = true;
             }
             catch (Exception e)
@@ -244,10 +244,10 @@ namespace MCADHelper
             try
             {
                 // oDoc holds the Worksheets collection and is released before Quit.
-                Marshal.ReleaseComObject(oDoc);
+                if (Marshal.IsComObject(oDoc)) Marshal.ReleaseComObject(oDoc);
 
                 NewLateBinding.LateCall(oMathCad, null, "Quit", new Object[] { 2 }, null, null, null, true);
-                Marshal.ReleaseComObject(oMathCad);
+                if (Marshal.IsComObject(oMathCad)) Marshal.ReleaseComObject(oMathCad);
             }
             catch (Exception e)
             {
