@@ -6,13 +6,6 @@ using Microsoft.VisualBasic.CompilerServices;
 
 namespace SEHelper
 {
-    public enum EPageOrientation
-    {
-        Portright = 0,
-        Landscape = 1,
-        PrinterDefault = -1
-    }
-
     public partial class CSolidEdgeProcessor : CCommon
     {
         
@@ -117,7 +110,7 @@ namespace SEHelper
 
                 try
                 {
-                    seApp = Activator.CreateInstance(Type.GetTypeFromProgID("SolidEdge.Application"));
+                    seApp = Interaction.CreateObject("SolidEdge.Application");
                     nNewInst = true;
                 }
                 catch (Exception ex2)
