@@ -249,14 +249,14 @@ namespace AcrobatHelper
          catch (System.Exception e)
          {
                ErrorMsgToLog("ProcessAcrobatFile(): '" + sFilePath + "' file loading failed! Exception message: '" + e.Message + "'.");
-               Marshal.FinalReleaseComObject(avdoc_obj);
+               if (Marshal.IsComObject(avdoc_obj)) Marshal.FinalReleaseComObject(avdoc_obj);
                ReleaseCOMServerObject();
                return(false);
          }
          
          // Every step after this is gated by bDocReady, so one failure skips the rest while still
          // reaching ReleaseCOMServerObject.
-         bDocReady = Marshal.IsComObject(avdoc_obj);
+         bDocReady = avdoc_obj != null;
          if(bDocReady)
          {
             SpannedMsgToLog("ProcessAcrobatFile(): Document is loaded: '" + sFilePath + "'.");
@@ -298,7 +298,7 @@ namespace AcrobatHelper
                    // The document is closed with true, which means without saving, before the
                    // object is released, so Acrobat does not keep the file open.
                    NewLateBinding.LateCall(avdoc_obj, null, "Close", new object[] {true}, null, null, null, true);
-                   Marshal.FinalReleaseComObject(avdoc_obj);
+                   if (Marshal.IsComObject(avdoc_obj)) Marshal.FinalReleaseComObject(avdoc_obj);
                    bDocReady = false;
             }
          }
@@ -316,7 +316,7 @@ namespace AcrobatHelper
             {
                    ErrorMsgToLog("ProcessAcrobatFile(): Attempt to get access to JavaScript automation failed! Exception message: '" + e.Message + "'.");
                    NewLateBinding.LateCall(avdoc_obj, null, "Close", new object[] {true}, null, null, null, true);
-                   Marshal.FinalReleaseComObject(avdoc_obj);
+                   if (Marshal.IsComObject(avdoc_obj)) Marshal.FinalReleaseComObject(avdoc_obj);
                    bDocReady = false;
             }
          }
@@ -363,7 +363,7 @@ namespace AcrobatHelper
                //IAVDoc.Close when you close a PDF document (by calling it's Close method) the PDDoc object is  freed as well.
 
                 NewLateBinding.LateCall(avdoc_obj, null, "Close", new object[] {true}, null, null, null, true);
-                Marshal.FinalReleaseComObject(avdoc_obj);
+                if (Marshal.IsComObject(avdoc_obj)) Marshal.FinalReleaseComObject(avdoc_obj);
                       
             }
             catch (System.Exception e)
@@ -798,10 +798,10 @@ namespace AcrobatHelper
                         }
 
                         SpannedMsgToLog(" PrintAcrobatFile(): print() succeed");
-                        // The page count is multiplied by the full copy count on every call. In
-                        // collate mode this method runs once per copy, so 3 copies of pages 2..5
-                        // add (5-2+1)*3 = 12 on each of the 3 calls, 36 in total.
-                        m_ProcessedPagesCounter += (nLastPage - nFirstPage + 1) * m_nCopiesToPrint;
+                        // In collate mode this method runs once per copy and prints one copy;
+                        // otherwise it prints all copies at once. 3 copies of pages 2..5 add
+                        // (5-2+1)*3 = 12 either way.
+                        m_ProcessedPagesCounter += (nLastPage - nFirstPage + 1) * (m_bCollatePrintedCopies ? 1 : m_nCopiesToPrint);
                         retVal = true;
                     }
                 }

@@ -393,7 +393,7 @@ namespace XLSHelper
             {
                 // If Open returned nothing usable, no action is taken and bRetVal stays false. The
                 // culture and COM server are still restored below.
-                if (Marshal.IsComObject(itfXLWB))
+                if (itfXLWB != null)
                 {
                     SpannedMsgToLog("ProcessExcelFile(): Document is loaded: '" + sCorrectedFile + "'.");
                     // Take action depend on requested action.
@@ -419,10 +419,10 @@ namespace XLSHelper
                     // Suppress save dialogs
                     NewLateBinding.LateSet(itfXLWB, null, "Saved", new object[] { true }, null, null);
                     NewLateBinding.LateCall(itfXLWB, null, "Close", new object[] { false }, null, null, null, true);
-                    Marshal.FinalReleaseComObject(itfXLWB);
+                    if (Marshal.IsComObject(itfXLWB)) Marshal.FinalReleaseComObject(itfXLWB);
                     //+++++++++++++++++++++++=
                     NewLateBinding.LateCall(itfWBs, null, "Close", new object[] { }, null, null, null, true);
-                    Marshal.FinalReleaseComObject(itfWBs);
+                    if (Marshal.IsComObject(itfWBs)) Marshal.FinalReleaseComObject(itfWBs);
                     // Call the garbage collector
 
                     GC.Collect();
@@ -430,7 +430,7 @@ namespace XLSHelper
                     // runtime callable wrappers let go before the COM server is released.
                     GC.WaitForPendingFinalizers();
 
-                } // end if Marshal.IsComObject(itfXLWB)
+                } // end if itfXLWB != null
             }
             catch (Exception ex)
             {
