@@ -4,6 +4,7 @@
 // document as PDF. Other export formats are not available here.
 using System;
 using System.IO;
+using System.Printing;
 using System.Runtime.InteropServices;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;

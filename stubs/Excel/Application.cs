@@ -7,6 +7,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Printing;
 using System.IO.Compression;
 using System.Linq;
 using System.Runtime.InteropServices;

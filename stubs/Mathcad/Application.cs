@@ -3,6 +3,7 @@
 // or compute worksheets).
 using System.Collections.Generic;
 using System.IO;
+using System.Printing;
 using System.Runtime.InteropServices;
 
 namespace Mathcad

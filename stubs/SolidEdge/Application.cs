@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Printing;
 using System.Runtime.InteropServices;
 
 namespace SolidEdge

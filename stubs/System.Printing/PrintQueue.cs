@@ -1,6 +1,5 @@
 // Stands in for System.Printing (the Windows print spooler API, absent from Mono): the print
-// servers and queues MCADHelper uses, where a job added to a queue is copied into the folder named
-// by the PRINTER_OUTPUT_FOLDER setting (environment), one sub-folder per queue.
+// servers and queues MCADHelper uses; a job added to a queue is copied to a job file (PrinterOutput).
 using System.IO;
 
 namespace System.Printing
@@ -59,18 +58,7 @@ namespace System.Printing
             if (!fastCopy && (content.Length < 4 || content[0] != 'P' || content[1] != 'K'))
                 throw new PrintJobException("'" + sDocumentPath + "' is not an XPS document.");
 
-            string sFolder = Environment.GetEnvironmentVariable("PRINTER_OUTPUT_FOLDER");
-            if (string.IsNullOrEmpty(sFolder))
-                sFolder = Path.Combine(Path.GetTempPath(), "printer-output");
-            sFolder = Path.Combine(sFolder, Name.Replace('\\', '_').Replace('/', '_'));
-            Directory.CreateDirectory(sFolder);
-
-            string sFile;
-            int n = 1;
-            do
-            {
-                sFile = Path.Combine(sFolder, Path.GetFileNameWithoutExtension(sJobName) + "-" + n++ + Path.GetExtension(sDocumentPath));
-            } while (File.Exists(sFile));
+            string sFile = PrinterOutput.NewJobFile(Name, sJobName, Path.GetExtension(sDocumentPath));
             File.WriteAllBytes(sFile, content);
             return new PrintSystemJobInfo(this, sJobName);
         }

@@ -1,9 +1,10 @@
-// Stands in for the Windows print spooler of the Mathcad programs: a printed job becomes a file
-// in the folder named by the PRINTER_OUTPUT_FOLDER setting (environment), one sub-folder per printer.
+// Stands in for the Windows print spooler: a printed job becomes a file in the folder named by
+// the PRINTER_OUTPUT_FOLDER setting (environment; the temp folder's "printer-output" without it),
+// one sub-folder per printer. Compiled into every stand-in that prints.
 using System;
 using System.IO;
 
-namespace Mathcad
+namespace System.Printing
 {
     internal static class PrinterOutput
     {
