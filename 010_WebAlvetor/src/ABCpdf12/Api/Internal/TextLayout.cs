@@ -178,9 +178,11 @@ namespace WebAlvetor.ABCpdf12.Internal
 			{
 				Line l = lines[i];
 				double x = area.X + (area.Width - l.Width) * hpos;
-				foreach (Piece p in l.Pieces)
+				int last = l.Pieces.FindLastIndex(p => !p.Space);
+				for (int j = 0; j <= last; j++)
 				{
-					if (!p.Space)
+					Piece p = l.Pieces[j];
+					if (!p.Space || p.Font.Underline)
 						gfx.DrawString(p.Text, p.Font, brush, x, y + l.Ascent, XStringFormats.Default);
 					x += p.Width;
 				}
