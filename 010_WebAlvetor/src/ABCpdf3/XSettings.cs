@@ -22,14 +22,14 @@ namespace WebAlvetor.ABCpdf3
 		/// </summary>
 		[Category("Settings"),Description("The current license for the software.")]
 		public static string License
-		{ get { return WebAlvetor.ABCpdf14.Internal.NSettings.License; } set { WebAlvetor.ABCpdf14.Internal.NSettings.License = value; } }
+		{ get { return NSettings.get_License(); } set { NSettings.put_License(value); } }
 
 		/// <summary>
 		/// Whether to log errors in the Application Event Log
 		/// </summary>
 		[Category("Settings"),Description("Whether to log errors in the Application Event Log.")]
 		public static bool LogErrors
-		{ get { return WebAlvetor.ABCpdf14.Internal.NSettings.LogErrors; } set { WebAlvetor.ABCpdf14.Internal.NSettings.LogErrors = value; } }
+		{ get { return NSettings.get_LogErrors(); } set { NSettings.put_LogErrors(value); } }
 
         /// <summary>
         /// The software version
@@ -43,7 +43,7 @@ namespace WebAlvetor.ABCpdf3
                 {
                     // Only EntryPointNotFoundException is caught here, so any other failure from
                     // the underlying version lookup still reaches the caller.
-                    return WebAlvetor.ABCpdf14.Internal.NSettings.Version;
+                    return NSettings.get_Version();
                 }
                 catch (EntryPointNotFoundException)
                 {
@@ -62,7 +62,7 @@ namespace WebAlvetor.ABCpdf3
         {
              // This forwards to NSettings with no local handling, so any exception it raises
              // reaches the caller.
-             WebAlvetor.ABCpdf14.Internal.NSettings.Register();
+             NSettings.Register();
         }
 	}
 }

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using WebAlvetor.Org.BouncyCastle.X509;
-using WebAlvetor.Org.BouncyCastle.Asn1.X509;
-using WebAlvetor.Org.BouncyCastle.Asn1;
-using WebAlvetor.Org.BouncyCastle.Math;
-using WebAlvetor.Org.BouncyCastle.Utilities.Encoders;
+using Org.BouncyCastle.X509;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Utilities.Encoders;
 
 namespace WebAlvetor.ABCpdf.Crypto.CMS
 {

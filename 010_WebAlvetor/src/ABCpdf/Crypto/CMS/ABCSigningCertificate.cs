@@ -2,7 +2,7 @@ using System;
 using System.Security.Cryptography.X509Certificates;
 using System.Security;
 using System.Security.Cryptography;
-using WebAlvetor.ABCpdf11.Internal;
+using WebAlvetor.ABCpdf6.Internal;
 
 namespace WebAlvetor.ABCpdf.Crypto.CMS
 {
