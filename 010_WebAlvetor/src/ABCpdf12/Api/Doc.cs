@@ -526,7 +526,6 @@ namespace WebAlvetor.ABCpdf12
 		{
 			if (mInfoIDs.Contains(id))
 				return mDoc.Info;
-			_ = mDoc.PageCount; // pages take their type on first use
 			return mDoc.Internals.GetObject(new PdfObjectID(id, 0));
 		}
 
@@ -543,7 +542,8 @@ namespace WebAlvetor.ABCpdf12
 
 		/// <summary>
 		/// Draws on the current page (added when there is none) in the Rect. The page is drawn on
-		/// unrotated, in the units of its media box. Returns the ID of the content that was added.
+		/// unrotated; XGraphics puts the PDF origin at its bottom left and counts y down from the
+		/// height of the media box. Returns the ID of the content that was added.
 		/// </summary>
 		internal int Draw(Action<XGraphics, PdfXRect> draw)
 		{
@@ -559,7 +559,7 @@ namespace WebAlvetor.ABCpdf12
 			{
 				PdfRectangle box = page.MediaBox;
 				using (XGraphics g = XGraphics.FromPdfPage(page, XGraphicsPdfPageOptions.Append))
-					draw(g, new PdfXRect(l - box.X1, box.Y2 - t, r - l, t - b));
+					draw(g, new PdfXRect(l, box.Height - t, r - l, t - b));
 			}
 			finally
 			{
@@ -677,7 +677,8 @@ namespace WebAlvetor.ABCpdf12
 			try
 			{
 				PdfDocument doc = PdfReader.Open(new MemoryStream(data), password, PdfDocumentOpenMode.Modify);
-				doc.SecurityHandler.SetEncryptionToNoneAndResetPasswords();
+				if (doc.SecuritySettings.IsEncrypted)
+					doc.SecurityHandler.SetEncryptionToNoneAndResetPasswords();
 				return doc;
 			}
 			catch (PdfReaderException ex) when (ex.Message.Contains("owner password"))
