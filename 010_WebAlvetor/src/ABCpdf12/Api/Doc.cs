@@ -31,6 +31,7 @@ namespace WebAlvetor.ABCpdf12
 		private readonly HashSet<int> mInfoIDs = new HashSet<int>();
 		private readonly Dictionary<string, string> mSettings = new Dictionary<string, string>();
 		private readonly Dictionary<int, HtmlChain> mChains = new Dictionary<int, HtmlChain>();
+		private byte[] mSnapshot;
 
 		private sealed class HtmlChain
 		{
@@ -150,6 +151,7 @@ namespace WebAlvetor.ABCpdf12
 		/// </summary>
 		public int AddPage()
 		{
+			Modified();
 			PdfPage page = mDoc.AddPage();
 			page.MediaBox = Box(mMediaBox);
 			if (mPageIndex < 0)
@@ -193,6 +195,7 @@ namespace WebAlvetor.ABCpdf12
 			PdfDocument doc = Open(data, options?.Password);
 			mDoc?.Dispose();
 			mDoc = doc;
+			mSnapshot = null;
 			mInfoIDs.Clear();
 			mChains.Clear();
 			mPageIndex = PageCount > 0 ? 0 : -1;
@@ -247,6 +250,7 @@ namespace WebAlvetor.ABCpdf12
 		{
 			mDoc?.Dispose();
 			mDoc = NewDocument();
+			mSnapshot = null;
 			mPageIndex = -1;
 			mInfoIDs.Clear();
 			mChains.Clear();
@@ -256,6 +260,7 @@ namespace WebAlvetor.ABCpdf12
 		{
 			mDoc?.Dispose();
 			mDoc = NewDocument();
+			mSnapshot = null;
 			mPageIndex = -1;
 		}
 
@@ -264,7 +269,9 @@ namespace WebAlvetor.ABCpdf12
 		/// </summary>
 		public void Append(Doc doc)
 		{
-			using (PdfDocument source = PdfReader.Open(new MemoryStream(doc.Snapshot()), PdfDocumentOpenMode.Import))
+			byte[] data = doc.Snapshot();
+			Modified();
+			using (PdfDocument source = PdfReader.Open(new MemoryStream(data), PdfDocumentOpenMode.Import))
 				foreach (PdfPage page in source.Pages)
 					mDoc.AddPage(page);
 			if (mPageIndex < 0 && PageCount > 0)
@@ -385,6 +392,7 @@ namespace WebAlvetor.ABCpdf12
 			string body = (text ?? "").Trim();
 			if (!body.StartsWith("<<") || !body.EndsWith(">>") || body.Substring(2, body.Length - 4).Trim().Length > 0)
 				throw PDFException.Create("Only an empty dictionary can be added");
+			Modified();
 			PdfDictionary dict = new PdfDictionary(mDoc);
 			mDoc.Internals.AddObject(dict);
 			return PdfInternals.GetObjectNumber(dict);
@@ -405,6 +413,7 @@ namespace WebAlvetor.ABCpdf12
 			}
 			string key, kind;
 			SplitType(type, out key, out kind);
+			Modified();
 			if (id == -1)
 			{
 				if (key != "/Info" || kind != "Ref")
@@ -480,7 +489,10 @@ namespace WebAlvetor.ABCpdf12
 		{
 			PdfPage page = CurrentPage;
 			if (page != null && page.Contents.Elements.Count > 1)
+			{
+				Modified();
 				page.Contents.CreateSingleContent();
+			}
 		}
 
 		#region Internal
@@ -498,6 +510,8 @@ namespace WebAlvetor.ABCpdf12
 		/// </summary>
 		internal byte[] Snapshot()
 		{
+			if (mSnapshot != null)
+				return mSnapshot;
 			byte[] data;
 			using (MemoryStream ms = new MemoryStream())
 			{
@@ -519,7 +533,16 @@ namespace WebAlvetor.ABCpdf12
 				mInfoIDs.Clear();
 				mInfoIDs.Add(PdfInternals.GetObjectNumber(mDoc.Info));
 			}
+			mSnapshot = data;
 			return data;
+		}
+
+		/// <summary>
+		/// Drops the saved copy that Snapshot keeps while the document is unchanged.
+		/// </summary>
+		internal void Modified()
+		{
+			mSnapshot = null;
 		}
 
 		internal PdfObject GetObject(int id)
@@ -547,7 +570,9 @@ namespace WebAlvetor.ABCpdf12
 		/// </summary>
 		internal int Draw(Action<XGraphics, PdfXRect> draw)
 		{
-			return DrawOnPage(EnsurePage(), mRect.mL, mRect.mB, mRect.mR, mRect.mT, draw);
+			PdfPage page = EnsurePage();
+			Modified();
+			return DrawOnPage(page, mRect.mL, mRect.mB, mRect.mR, mRect.mT, draw);
 		}
 
 		internal static int DrawOnPage(PdfPage page, double l, double b, double r, double t, Action<XGraphics, PdfXRect> draw)
@@ -645,14 +670,20 @@ namespace WebAlvetor.ABCpdf12
 		{
 			PdfPage page = CurrentPage;
 			if (page != null)
+			{
+				Modified();
 				page.MediaBox = Box(mMediaBox);
+			}
 		}
 
 		private void CropBoxChanged()
 		{
 			PdfPage page = CurrentPage;
 			if (page != null)
+			{
+				Modified();
 				page.CropBox = Box(mCropBox);
+			}
 		}
 
 		private static PdfRectangle Box(XRect rect)

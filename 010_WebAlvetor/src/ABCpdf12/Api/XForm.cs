@@ -39,7 +39,10 @@ namespace WebAlvetor.ABCpdf12
 			set
 			{
 				if (AcroForm != null)
+				{
+					mDoc.Modified();
 					AcroForm.Elements.SetBoolean("/NeedAppearances", value);
+				}
 			}
 		}
 
@@ -67,6 +70,7 @@ namespace WebAlvetor.ABCpdf12
 			PdfDictionary acro = AcroForm;
 			if (acro == null)
 				return;
+			mDoc.Modified();
 			List<PdfDictionary> widgets = new List<PdfDictionary>();
 			foreach (Field field in Fields())
 			{
@@ -154,6 +158,7 @@ namespace WebAlvetor.ABCpdf12
 		internal void SetValue(PdfDictionary field, string value)
 		{
 			value = value ?? "";
+			mDoc.Modified();
 			if (IsButton(field))
 			{
 				string state = "/" + (value.Length == 0 ? "Off" : value.TrimStart('/'));

@@ -39,13 +39,7 @@ namespace WebAlvetor.ABCpdf12
 
 		public Bitmap GetBitmap()
 		{
-			using (MemoryStream ms = new MemoryStream(Render()))
-			using (Image image = Image.FromStream(ms))
-			{
-				Bitmap bitmap = new Bitmap(image);
-				bitmap.SetResolution((float)DotsPerInch, (float)DotsPerInch);
-				return bitmap;
-			}
+			return Prepare().GetBitmap();
 		}
 
 		/// <summary>
@@ -54,15 +48,7 @@ namespace WebAlvetor.ABCpdf12
 		/// </summary>
 		public byte[] GetData(string name)
 		{
-			ImageFormat format = Format(name);
-			if (format.Equals(ImageFormat.Png))
-				return Render();
-			using (Bitmap bitmap = GetBitmap())
-			using (MemoryStream ms = new MemoryStream())
-			{
-				bitmap.Save(ms, format);
-				return ms.ToArray();
-			}
+			return Prepare().GetData(name);
 		}
 
 		public void Save(string path)
@@ -77,61 +63,110 @@ namespace WebAlvetor.ABCpdf12
 		}
 
 		/// <summary>
-		/// PNG of the Rect of the current page, with the page's rotation applied when AutoRotate.
+		/// Takes the document, the current page, its Rect and these settings, so that the image can
+		/// be made later, independent of changes to the Doc.
 		/// </summary>
-		internal byte[] Render()
+		internal Job Prepare()
 		{
 			PdfPage page = mDoc.CurrentPage;
 			if (page == null)
 				throw PDFException.Create("The document has no page to render");
 			int number = mDoc.PageNumber;
-			int rotate = ((page.Rotate % 360) + 360) % 360;
 			XRect box = mDoc.MediaBox, rect = mDoc.Rect;
+			Job job = new Job
+			{
+				Dpi = DotsPerInch,
+				Page = number,
+				Rotate = ((page.Rotate % 360) + 360) % 360,
+				AutoRotate = AutoRotate,
+				Gray = ColorSpace == ColorSpaceType.DeviceGray,
+				Mono = ColorSpace == ColorSpaceType.DeviceGray && BitsPerChannel == 1,
+				AntiAliasText = AntiAliasText,
+				AntiAliasImages = AntiAliasImages,
+			};
+
+			// pdftoppm renders the page turned by its /Rotate, so the Rect (counted from the top
+			// left of the unturned page) is turned with it.
+			double w = box.mR - box.mL, h = box.mT - box.mB;
+			double u0 = rect.mL - box.mL, u1 = rect.mR - box.mL, v0 = box.mT - rect.mT, v1 = box.mT - rect.mB;
+			double x0 = u0, x1 = u1, y0 = v0, y1 = v1;
+			if (job.Rotate == 90) { x0 = h - v1; x1 = h - v0; y0 = u0; y1 = u1; }
+			else if (job.Rotate == 180) { x0 = w - u1; x1 = w - u0; y0 = h - v1; y1 = h - v0; }
+			else if (job.Rotate == 270) { x0 = v0; x1 = v1; y0 = w - u1; y1 = w - u0; }
 			double scale = DotsPerInch / 72.0;
+			job.X = (int)Math.Round(x0 * scale);
+			job.Y = (int)Math.Round(y0 * scale);
+			job.W = (int)Math.Round((x1 - x0) * scale);
+			job.H = (int)Math.Round((y1 - y0) * scale);
+			job.Pdf = mDoc.Snapshot();
+			return job;
+		}
 
-			// The page is rendered unrotated, so that the Rect is cut from it as drawn.
-			if (rotate != 0)
-				page.Rotate = 0;
-			byte[] pdf;
-			try
-			{
-				pdf = mDoc.Snapshot();
-			}
-			finally
-			{
-				if (rotate != 0)
-					mDoc.CurrentPage.Rotate = rotate;
-			}
+		/// <summary>
+		/// One page image to make with pdftoppm.
+		/// </summary>
+		internal sealed class Job
+		{
+			public byte[] Pdf;
+			public int Page, Rotate, X, Y, W, H;
+			public double Dpi;
+			public bool AutoRotate, Gray, Mono, AntiAliasText, AntiAliasImages;
 
-			string dir = Tools.NewTempFolder();
-			try
+			public Bitmap GetBitmap()
 			{
-				string input = Path.Combine(dir, "page.pdf"), output = Path.Combine(dir, "page");
-				File.WriteAllBytes(input, pdf);
-				bool gray = ColorSpace == ColorSpaceType.DeviceGray;
-				string args = string.Format(CultureInfo.InvariantCulture,
-					"-png -singlefile -r {0} -f {1} -l {1} -x {2} -y {3} -W {4} -H {5} -aa {6} -aaVector {7}{8} ",
-					DotsPerInch, number,
-					(int)Math.Round((rect.mL - box.mL) * scale), (int)Math.Round((box.mT - rect.mT) * scale),
-					(int)Math.Round((rect.mR - rect.mL) * scale), (int)Math.Round((rect.mT - rect.mB) * scale),
-					AntiAliasText ? "yes" : "no", AntiAliasImages ? "yes" : "no",
-					gray ? (BitsPerChannel == 1 ? " -mono" : " -gray") : "");
-				Tools.Run("pdftoppm", "poppler-utils", args + Tools.Quote(input) + " " + Tools.Quote(output), output + ".png");
-				byte[] png = File.ReadAllBytes(output + ".png");
-				if (rotate == 0 || !AutoRotate)
-					return png;
-				using (MemoryStream ms = new MemoryStream(png))
-				using (Bitmap bitmap = new Bitmap(ms))
-				using (MemoryStream rotated = new MemoryStream())
+				using (MemoryStream ms = new MemoryStream(Png()))
+				using (Image image = Image.FromStream(ms))
 				{
-					bitmap.RotateFlip(rotate == 90 ? RotateFlipType.Rotate90FlipNone : rotate == 180 ? RotateFlipType.Rotate180FlipNone : RotateFlipType.Rotate270FlipNone);
-					bitmap.Save(rotated, ImageFormat.Png);
-					return rotated.ToArray();
+					Bitmap bitmap = new Bitmap(image);
+					bitmap.SetResolution((float)Dpi, (float)Dpi);
+					return bitmap;
 				}
 			}
-			finally
+
+			public byte[] GetData(string name)
 			{
-				Tools.DeleteFolder(dir);
+				ImageFormat format = Format(name);
+				if (format.Equals(ImageFormat.Png))
+					return Png();
+				using (Bitmap bitmap = GetBitmap())
+				using (MemoryStream ms = new MemoryStream())
+				{
+					bitmap.Save(ms, format);
+					return ms.ToArray();
+				}
+			}
+
+			/// <summary>
+			/// PNG of the Rect, turned back to the unrotated page unless AutoRotate.
+			/// </summary>
+			public byte[] Png()
+			{
+				string dir = Tools.NewTempFolder();
+				try
+				{
+					string input = Path.Combine(dir, "page.pdf"), output = Path.Combine(dir, "page");
+					File.WriteAllBytes(input, Pdf);
+					string args = string.Format(CultureInfo.InvariantCulture,
+						"-png -singlefile -r {0} -f {1} -l {1} -x {2} -y {3} -W {4} -H {5} -aa {6} -aaVector {7}{8} ",
+						Dpi, Page, X, Y, W, H, AntiAliasText ? "yes" : "no", AntiAliasImages ? "yes" : "no",
+						Mono ? " -mono" : Gray ? " -gray" : "");
+					Tools.Run("pdftoppm", "poppler-utils", args + Tools.Quote(input) + " " + Tools.Quote(output), output + ".png");
+					byte[] png = File.ReadAllBytes(output + ".png");
+					if (Rotate == 0 || AutoRotate)
+						return png;
+					using (MemoryStream ms = new MemoryStream(png))
+					using (Bitmap bitmap = new Bitmap(ms))
+					using (MemoryStream turned = new MemoryStream())
+					{
+						bitmap.RotateFlip(Rotate == 90 ? RotateFlipType.Rotate270FlipNone : Rotate == 180 ? RotateFlipType.Rotate180FlipNone : RotateFlipType.Rotate90FlipNone);
+						bitmap.Save(turned, ImageFormat.Png);
+						return turned.ToArray();
+					}
+				}
+				finally
+				{
+					Tools.DeleteFolder(dir);
+				}
 			}
 		}
 

@@ -41,7 +41,7 @@ namespace WebAlvetor.ABCpdf12.Operations
 				r.ColorSpace = ColorSpace;
 				r.AutoRotate = false;
 				doc.Rect.SetRect(doc.MediaBox);
-				png = r.Render();
+				png = r.Prepare().Png();
 			}
 			finally
 			{
@@ -50,6 +50,7 @@ namespace WebAlvetor.ABCpdf12.Operations
 				r.AutoRotate = autoRotate;
 			}
 
+			doc.Modified();
 			pdfPage = doc.CurrentPage;
 			pdfPage.Contents.Elements.Clear();
 			pdfPage.Resources.Elements.Clear();

@@ -3,15 +3,16 @@ using System;
 namespace WebAlvetor.ABCpdf12.Operations
 {
 	/// <summary>
-	/// Renders the current page of a document with its Rendering settings.
+	/// Renders the current page of a document with its Rendering settings as they are when the
+	/// operation is made; Save can run later, also on another thread.
 	/// </summary>
 	public class RenderOperation : IDisposable
 	{
-		private Doc mDoc;
+		private XRendering.Job mJob;
 
 		public RenderOperation(Doc doc)
 		{
-			mDoc = doc;
+			mJob = doc.Rendering.Prepare();
 		}
 
 		/// <summary>
@@ -19,14 +20,14 @@ namespace WebAlvetor.ABCpdf12.Operations
 		/// </summary>
 		public void Save(string path)
 		{
-			if (mDoc == null)
+			if (mJob == null)
 				throw new ObjectDisposedException(nameof(RenderOperation));
-			mDoc.Rendering.Save(path);
+			System.IO.File.WriteAllBytes(path, mJob.GetData(path));
 		}
 
 		public void Dispose()
 		{
-			mDoc = null;
+			mJob = null;
 		}
 	}
 }
