@@ -269,6 +269,8 @@ namespace WebAlvetor.ABCpdf12
 		/// </summary>
 		public void Append(Doc doc)
 		{
+			if (doc.PageCount == 0)
+				return;
 			byte[] data = doc.Snapshot();
 			Modified();
 			using (PdfDocument source = PdfReader.Open(new MemoryStream(data), PdfDocumentOpenMode.Import))
