@@ -775,10 +775,10 @@ namespace RenbeTra.SmartFieldPackEditor
                 string txt = "";
                 for(int i = 0;i < this.Count;i++)
                 {
-                    Field field = this.GetField(i);
+                    Field @field = this.GetField(i);
                     // Field texts are joined with nothing between them. Separators exist only as
                     // pixel gaps in the layout.
-                    txt += field.Text;
+                    txt += @field.Text;
                 }
                 return txt;
             }
@@ -879,10 +879,10 @@ namespace RenbeTra.SmartFieldPackEditor
             { 
                 this.mGroupSeparatorWidth = value;
                 // Update all Fields in this FieldPack.
-                foreach(Field field in this)
+                foreach(Field @field in this)
                 {
                     // Existing fields get the new width. Fields added later keep their own width.
-                    field.SeparatorWidth = mGroupSeparatorWidth;
+                    @field.SeparatorWidth = mGroupSeparatorWidth;
                 }
 
                 if (this.OwnerEditor != null)
