@@ -69,6 +69,7 @@ namespace RenbeTra.SmartFieldPackEditor.DateTimePack
         private bool m_showTodayButton;
         private bool m_showClearButton;
         private CustomDrawManager m_drawManager;
+        private Size m_cellSize;
         private HitTestInfo m_mouseClickArea = new HitTestInfo(HitArea.Nowhere, DateTime.MinValue);
 
         public event ValueChangingEventHandler ValueChanging;
@@ -291,15 +292,10 @@ namespace RenbeTra.SmartFieldPackEditor.DateTimePack
             return new DateTime(date.Year, date.Month, 1);
         }
 
+        /// <summary>Size of a day cell, measured by UpdateSize.</summary>
         private Size CellSize
         {
-            get
-            {
-                int width = TextRenderer.MeasureText("00", Font).Width;
-                foreach (string name in m_cultureInfo.DateTimeFormat.ShortestDayNames)
-                    width = Math.Max(width, TextRenderer.MeasureText(name, Font).Width);
-                return new Size(width + 6, Font.Height + 4);
-            }
+            get { return m_cellSize; }
         }
 
         private int BorderWidth
@@ -320,7 +316,11 @@ namespace RenbeTra.SmartFieldPackEditor.DateTimePack
         /// <summary>The calendar takes the size its font, culture and buttons need.</summary>
         private void UpdateSize()
         {
-            Size cell = CellSize;
+            int width = TextRenderer.MeasureText("00", Font).Width;
+            foreach (string name in m_cultureInfo.DateTimeFormat.ShortestDayNames)
+                width = Math.Max(width, TextRenderer.MeasureText(name, Font).Width);
+            m_cellSize = new Size(width + 6, Font.Height + 4);
+            Size cell = m_cellSize;
             int border = BorderWidth;
             Size = new Size(7 * cell.Width + 2 * border, TitleHeight + 7 * cell.Height + 2 + ButtonsHeight + 2 * border);
             Invalidate();

@@ -110,7 +110,7 @@ namespace RenbeTra.SmartFieldPackEditor.Duration
     /// </summary>
     public class TimeSpanPrecisionField : TimeSpanField
     {
-        public static readonly string FieldName = "Precision";
+        public static readonly string FieldName = "Fraction";
 
         private readonly bool m_fraction;
 

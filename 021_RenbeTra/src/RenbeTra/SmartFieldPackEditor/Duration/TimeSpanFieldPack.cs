@@ -135,7 +135,7 @@ namespace RenbeTra.SmartFieldPackEditor.Duration
 
             // Quoted text is tried first, so pattern letters inside quotes stay literal and do not
             // become editable fields.
-            Regex staticfieldSeparator = new Regex("('[^']*')|(:)|(D+)|(H+)|(h+)|(M+)|(m+)|(S+)|(s+)|(F+)|(f+)|(T+)|(t+)|(V+)|(v+)");
+            Regex staticfieldSeparator = new Regex("(\\\\.)|('[^']*')|(:)|(D+|d+|H+|h+|M+|m+|S+|s+|F+|f+|T+|t+|[Vv][0-9.]+)");
             MatchCollection matches = staticfieldSeparator.Matches(this.customFormat);
             string leadingString = "";
             int previousMatchEndIndex = 0;
