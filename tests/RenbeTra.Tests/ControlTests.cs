@@ -229,15 +229,25 @@ namespace RenbeTra.Tests
         }
 
         [Fact]
-        public void TheTimeSpanColumnShowsItsCellsInTheStyleFormat()
+        public void TheTimeSpanColumnShowsAndEditsItsCellsInTheStyleFormat()
         {
+            using (var form = new Form())
             using (var grid = new DataGridView())
             {
                 var column = new TimeSpanEditorColumn { MaxDuration = TimeSpan.FromHours(48) };
                 column.DefaultCellStyle.Format = "H:mm:ss";
                 grid.Columns.Add(column);
                 grid.Rows.Add(new TimeSpan(1, 2, 30, 15));
+                form.Controls.Add(grid);
+                form.Show();
                 Assert.Equal("26:30:15", grid.Rows[0].Cells[0].FormattedValue);
+
+                grid.CurrentCell = grid.Rows[0].Cells[0];
+                Assert.True(grid.BeginEdit(true));
+                var editor = (DataGridViewTimeSpanEditor)grid.EditingControl;
+                Type(editor, "30");
+                Assert.True(grid.EndEdit());
+                Assert.Equal(new TimeSpan(1, 6, 30, 15), grid.Rows[0].Cells[0].Value);
             }
         }
 

@@ -75,7 +75,10 @@ namespace RenbeTra.SmartFieldPackEditor.Duration
         /// <param name="dataGridViewCellStyle">Cell style, in this cell context, may be a row style or a default style. This argument is never null.</param>
         public override void InitializeEditingControl(int rowIndex, object initialFormattedValue, DataGridViewCellStyle dataGridViewCellStyle)
         {
-            base.InitializeEditingControl(rowIndex, initialFormattedValue, dataGridViewCellStyle);
+            // Mono's DataGridViewTextBoxCell puts its own text box in place of the editing control; there the
+            // grid has already added this cell's editor.
+            if (Type.GetType("Mono.Runtime") == null)
+                base.InitializeEditingControl(rowIndex, initialFormattedValue, dataGridViewCellStyle);
 
             DataGridViewTimeSpanEditor editingControl = (DataGridViewTimeSpanEditor)DataGridView.EditingControl;
 
