@@ -7,7 +7,6 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Trace.Clients.Tracker.Records.Models;
-using Trace.Common.Aldavo.Tracker;
 using LandaRen.Core;
 using LandaRen.Core.Utilities;
 using Trace.Clients.Helpers;

@@ -6,6 +6,7 @@ namespace Trace.Clients.Tracker.Users.Models {
     /// including lower-case rpt names. A renamed property stays at its default without error.
     /// </summary>
     [ExcludeFromCodeCoverage]
+    [System.Serializable]
     internal class PermissionsData {
         public string OutboundAlertFor { get; set; }
         public string InboundAlertFor { get; set; }
