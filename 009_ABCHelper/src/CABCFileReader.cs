@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.Globalization;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
-using WebAlvetor.ABCpdf10;
+using WebAlvetor.ABCpdf12;
+using WebAlvetor.ABCpdf8;
 using System.IO;
 using System.Text;
 using System.Net;
+using System.Configuration;
 using System.Threading;
 
 namespace ABCHelper
@@ -66,10 +68,10 @@ namespace ABCHelper
             byte[] byteArray = Encoding.UTF8.GetBytes(srcStr);
             // 3072 = TLS 1.2, which has no named value in .NET Framework 4.0
             ServicePointManager.SecurityProtocol |= (SecurityProtocolType)3072;
-            // Labelary takes the label size in inches, formatted with the invariant culture so the
-            // decimal separator is always '.', e.g. 100 x 150 mm becomes
-            // "3.93700787401575x5.90551181102362".
-            HttpWebRequest httpRequest = ((HttpWebRequest)HttpWebRequest.Create("https://api.labelary.com/v1/printers/" + zpl_dpmm.ToString() + "dpmm" + "/labels/" + wInch.ToString(CultureInfo.InvariantCulture) + "x" + hInch.ToString(CultureInfo.InvariantCulture) + "/"));
+            // The label service takes the label size in inches, formatted with the invariant culture
+            // so the decimal separator is always '.', e.g. 100 x 150 mm becomes
+            // "3.93700787401575x5.90551181102362". Its address is the LabelServiceUrl setting.
+            HttpWebRequest httpRequest = ((HttpWebRequest)HttpWebRequest.Create(ConfigurationManager.AppSettings["LabelServiceUrl"] + zpl_dpmm.ToString() + "dpmm" + "/labels/" + wInch.ToString(CultureInfo.InvariantCulture) + "x" + hInch.ToString(CultureInfo.InvariantCulture) + "/"));
             httpRequest.Method = "POST";
             httpRequest.Accept = "application/pdf";
             httpRequest.ContentType = "application/x-www-form-urlencoded";

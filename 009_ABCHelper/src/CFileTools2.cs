@@ -160,8 +160,8 @@ namespace ABCHelper
 
 
         /// <summary>
-        /// Returns everything after the last backslash, or the whole string if there is none.
-        /// Forward slashes are not treated as separators.
+        /// Returns everything after the last backslash or directory separator ('/' on Linux), or
+        /// the whole string if there is none.
         /// </summary>
         public static string GetFileNameExt(ref string sSrcPath)
         {
@@ -170,13 +170,13 @@ namespace ABCHelper
                 return null;
             }
 
-            return sSrcPath.Substring(sSrcPath.LastIndexOf("\\") + 1);
+            return sSrcPath.Substring(sSrcPath.LastIndexOfAny(new[] { '\\', Path.DirectorySeparatorChar }) + 1);
         }
 
 
         /// <summary>
-        /// Returns the text before the last backslash, or null if there is none, e.g. "C:\a\b.txt"
-        /// gives "C:\a".
+        /// Returns the text before the last backslash or directory separator, or null if there is
+        /// none, e.g. "C:\a\b.txt" gives "C:\a".
         /// </summary>
         public static string GetFileDirectory(ref string sSrcPath)
         {
@@ -187,7 +187,7 @@ namespace ABCHelper
 
             int nPos;
 
-            nPos = sSrcPath.LastIndexOf("\\");
+            nPos = sSrcPath.LastIndexOfAny(new[] { '\\', Path.DirectorySeparatorChar });
             if ( nPos < 0 )
             {
                 return null;
@@ -298,8 +298,10 @@ namespace ABCHelper
             int nNameLen = default;
 
             // Done before splitting so a forward slash in the name cannot be taken as a folder by
-            // Path.Combine; the caller's variable is changed too because it is passed by ref.
-            sSrcPath = sSrcPath.Replace("/", " ");  // it messes file path in CombinePath()
+            // Path.Combine; the caller's variable is changed too because it is passed by ref. Where
+            // '/' is the directory separator (Linux) it stays.
+            if ( Path.DirectorySeparatorChar != '/' )
+                sSrcPath = sSrcPath.Replace("/", " ");  // it messes file path in CombinePath()
 
             sDstDirectory = GetFileDirectory(ref sSrcPath);
             sFileExt = GetFileExt(ref sSrcPath);
@@ -580,7 +582,7 @@ namespace ABCHelper
 
         /// <summary>
         /// Appends matching file paths to srcFilesList, depth first. Only the part of sFindMask
-        /// after its last backslash is used as the pattern.
+        /// after its last backslash or directory separator is used as the pattern.
         /// </summary>
         public static void AppendDirToList(ref List<string> srcFilesList, string sDirPath, string sFindMask, bool bScanSubfolders)
         {

@@ -40,6 +40,14 @@ namespace ABCHelper
 
             if ( !Information.IsNothing(pageSettings) )
             {
+                // Mono reports an empty printable area; the paper less the hard margins is
+                // printable then.
+                RectangleF printableArea = pageSettings.PrintableArea;
+                if ( printableArea.IsEmpty )
+                {
+                    printableArea = new RectangleF(pageSettings.HardMarginX, pageSettings.HardMarginY, pageSettings.PaperSize.Width - 2 * pageSettings.HardMarginX, pageSettings.PaperSize.Height - 2 * pageSettings.HardMarginY);
+                }
+
                 if ( pageSettings.Landscape )
                 {
                     dWidth = pageSettings.PaperSize.Height;
@@ -48,18 +56,18 @@ namespace ABCHelper
                     // PrintableArea is reported in portrait orientation, so in landscape its
                     // Height runs along the page width. Example: 1100 wide, printable 1050, left
                     // 25 gives right 1100 - 1050 - 25 = 25.
-                    dHardMarginXRight = dWidth - pageSettings.PrintableArea.Height - dHardMarginXLeft;
+                    dHardMarginXRight = dWidth - printableArea.Height - dHardMarginXLeft;
                     dHardMarginYTop = pageSettings.HardMarginY;
-                    dHardMarginYBottom = dHeight - pageSettings.PrintableArea.Width - dHardMarginYTop;
+                    dHardMarginYBottom = dHeight - printableArea.Width - dHardMarginYTop;
                 }
                 else
                 {
                     dWidth = pageSettings.PaperSize.Width;
                     dHeight = pageSettings.PaperSize.Height;
                     dHardMarginXLeft = pageSettings.HardMarginX;
-                    dHardMarginXRight = dWidth - pageSettings.PrintableArea.Width - dHardMarginXLeft;
+                    dHardMarginXRight = dWidth - printableArea.Width - dHardMarginXLeft;
                     dHardMarginYTop = pageSettings.HardMarginY;
-                    dHardMarginYBottom = dHeight - pageSettings.PrintableArea.Height - dHardMarginYTop;
+                    dHardMarginYBottom = dHeight - printableArea.Height - dHardMarginYTop;
                 }
 
                 nResolutionX = pageSettings.PrinterResolution.X;

@@ -2,10 +2,10 @@ using System;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using System.Drawing.Printing;
-using WebAlvetor.ABCpdf10;
-using WebAlvetor.ABCpdf10.Objects;
-using WebAlvetor.ABCpdf10.Operations;
-using WebAlvetor.ABCpdf10.XRendering;
+using WebAlvetor.ABCpdf12;
+using WebAlvetor.ABCpdf12.Objects;
+using WebAlvetor.ABCpdf12.Operations;
+using WebAlvetor.ABCpdf7.Objects;
 using ABCHelper;
 
 namespace ABCHelper
@@ -17,7 +17,7 @@ namespace ABCHelper
 	public class CGDIRenderingWorker : CRenderingWorker
 	{
 		private string m_sLoadedFilePath;
-		private WebAlvetor.ABCpdf10.XRect m_CropBox;
+		private WebAlvetor.ABCpdf12.XRect m_CropBox;
 		private int m_ABCRotationInfo;
 		private RenderOperation m_RenderOperation;
 		private CRenderedPageData m_renderedPageData;
@@ -42,7 +42,7 @@ namespace ABCHelper
 			abcItem.m_abcDoc.PageNumber = m_nPageNum;
 			// Copies the crop box via its string form so later changes to the document's crop box
 			// do not alter this page's stored geometry.
-			m_CropBox = new WebAlvetor.ABCpdf10.XRect(abcItem.m_abcDoc.CropBox.ToString());
+			m_CropBox = new WebAlvetor.ABCpdf12.XRect(abcItem.m_abcDoc.CropBox.ToString());
 			m_ABCRotationInfo = CUtilites.GetPageRotation(ref abcItem.m_abcDoc);
 
 			// DPI follows the higher printer resolution; below 72 it is treated as unknown and 300

@@ -3,11 +3,11 @@ using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using System.Drawing.Printing;
 using System.Drawing;
-using WebAlvetor.ABCpdf10;
-using WebAlvetor.ABCpdf10.Objects;
-using WebAlvetor.ABCpdf10.Operations;
+using WebAlvetor.ABCpdf12;
+using WebAlvetor.ABCpdf12.Objects;
+using WebAlvetor.ABCpdf12.Operations;
+using WebAlvetor.ABCpdf7.Objects;
 using System.IO;
-using WebAlvetor.ABCpdf10.XRendering;
 
 namespace ABCHelper
 {
@@ -27,7 +27,7 @@ namespace ABCHelper
 
 		private CABCListItem m_abcItem;
 
-		private WebAlvetor.ABCpdf10.XRect m_CropBox;
+		private WebAlvetor.ABCpdf12.XRect m_CropBox;
 
 		private int m_ABCRotationInfo;
 
@@ -291,7 +291,7 @@ namespace ABCHelper
 			m_nPageNum = m_listOfPages.GetItem(m_listOfPages.m_nActualItemPos);
 
 			m_abcItem.m_abcDoc.PageNumber = m_nPageNum;
-			m_CropBox = new WebAlvetor.ABCpdf10.XRect(m_abcItem.m_abcDoc.CropBox.ToString());
+			m_CropBox = new WebAlvetor.ABCpdf12.XRect(m_abcItem.m_abcDoc.CropBox.ToString());
 			m_ABCRotationInfo = CUtilites.GetPageRotation(ref m_abcItem.m_abcDoc);
 
 			int nDPI = Conversions.ToInteger(CMath.Maximum(m_renderingPageSettings.nResolutionX, m_renderingPageSettings.nResolutionY));
