@@ -263,7 +263,7 @@ namespace ABCHelper
                     nTargetY = checked((int)Math.Round(outRect.Top + (outRect.Height - szeTxt.Height)));
                 }
 
-                g.DrawString(sMultilinedTextStamp, fnt, (Brush)pn.m_FontBrush, new PointF(nTargetX, nTargetY), sf);
+                CUtilites.DrawPrinterString(g, sMultilinedTextStamp, fnt, (Brush)pn.m_FontBrush, new PointF(nTargetX, nTargetY), sf);
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Drawing.Printing;
 using System.Globalization;
 using Microsoft.VisualBasic;
@@ -119,6 +120,26 @@ namespace ABCHelper
             pm.m_docRect = docRect;
             pm.m_pageRect = area;
             return pm;
+        }
+
+        /// <summary>
+        /// Draws text on a printer's Graphics. Mono's libgdiplus places printer text in points and
+        /// sizes its font as 96 dpi pixels, whatever the page unit; there the text is drawn through
+        /// a transform that puts it where, and as large as, the page unit says.
+        /// </summary>
+        public static void DrawPrinterString(Graphics g, string s, Font fnt, Brush brush, PointF pt, StringFormat sf)
+        {
+            if (Type.GetType("Mono.Runtime") == null)
+            {
+                g.DrawString(s, fnt, brush, pt, sf);
+                return;
+            }
+
+            GraphicsState state = g.Save();
+            g.TranslateTransform(pt.X, pt.Y);
+            g.ScaleTransform(0.75f, 0.75f);
+            g.DrawString(s, fnt, brush, new PointF(0f, 0f), sf);
+            g.Restore(state);
         }
 
         /// <summary>
