@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Linq;
 using Microsoft.VisualBasic;
 using WebAlvetor.ABCpdf12;
 
@@ -190,14 +191,15 @@ namespace ABCHelper
             string sMsg;
             PrintDocument pd = new PrintDocument();
             m_Data.m_hlpVars.m_sOldPrinterName = pd.PrinterSettings.PrinterName;
-            if (m_Data.m_cmdSet.m_sPrinterName.Length > 0)
-                pd.PrinterSettings.PrinterName = m_Data.m_cmdSet.m_sPrinterName;
-            if (!pd.PrinterSettings.IsValid)
+            // Mono fails on a printer name it does not know, so the name is looked up first.
+            string sPrinterName = m_Data.m_cmdSet.m_sPrinterName.Length > 0 ? m_Data.m_cmdSet.m_sPrinterName : pd.PrinterSettings.PrinterName;
+            if (!PrinterSettings.InstalledPrinters.Cast<string>().Contains(sPrinterName))
             {
-                sMsg = "PrintABCItem() failed: printer '" + pd.PrinterSettings.PrinterName + "' not found.";
+                sMsg = "PrintABCItem() failed: printer '" + sPrinterName + "' not found.";
                 m_Data.ErrorMsgToLog(ref sMsg);
                 return false;
             }
+            pd.PrinterSettings.PrinterName = sPrinterName;
             m_Data.m_hlpVars.m_PD = pd;
 
             CListOfPages listOfPages = new CListOfPages();
