@@ -6,6 +6,9 @@ namespace Utils {
         public enum Unit {
             MM = 0, CM, Inch, Pixel
             , Unknown = -1
+            ,
+            /// <summary> typographic point, 1/72 inch </summary>
+            pt = 4
         }
         /// <summary>
         /// A new instance measures in inches at 96 DPI until told otherwise.

@@ -109,6 +109,26 @@ namespace Utils {
                 this.inchX = inchX;
                 this.inchY = inchY;
             }
+
+            public PD Clone() { return new PD(format, name, inchX, inchY); }
+
+            /// <summary>
+            /// Reads a paper written as MakeString writes it ("A4", "Custom:8.5x11"); text that does
+            /// not parse gives format Unknown with sizes -1.
+            /// </summary>
+            public static PD FromIni(IniFile ini, string section, string name, string defaultValue) {
+                decimal width = -1, height = -1;
+                string text = ini.GetString(section, name, defaultValue);
+                Paper.Format format = Paper.ParseString(text, ref width, ref height);
+                return new PD(format, Paper.Format.Custom == format ? text : Paper.MakeString(format), width, height);
+            }
+        }
+
+        /// <summary>
+        /// A4 where the current region measures in metric units, Letter elsewhere.
+        /// </summary>
+        public static Paper.PD GetDefaultPaperForRegion() {
+            return GetPaperByFormat(System.Globalization.RegionInfo.CurrentRegion.IsMetric ? Paper.Format.A4 : Paper.Format.Letter);
         }
 
         /// <summary>
