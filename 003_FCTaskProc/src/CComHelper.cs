@@ -6,7 +6,8 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Security.Cryptography;
 using System.Security.Principal;
-using ITaskProc;
+using Utils;
+using static FCTaskProc.ITaskProc;
 using Microsoft.VisualBasic;
 using Microsoft.Win32;
 
@@ -15,7 +16,7 @@ namespace FCTaskProc
 {
     internal class CCOMHelper
     {
-        public delegate ERetCode FileProcessingFunc(ref object myDoc, ref CDataExchange dataExchange);
+        public delegate ERetcode FileProcessingFunc(ref object myDoc, ref CDataExchange dataExchange);
 
         public CCOMHelper()
         {

@@ -2,8 +2,6 @@ using System;
 using System.Data.Common;
 using System.IO;
 using System.Runtime.CompilerServices;
-using ACTcommon;
-using ITaskProc;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 

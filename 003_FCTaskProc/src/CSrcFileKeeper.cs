@@ -1,6 +1,6 @@
 using System;
 using ES_Tools;
-using ES_DatabaseTools;
+using Utils;
 using System.Data.OleDb;
 
 namespace FCTaskProc
@@ -35,11 +35,11 @@ namespace FCTaskProc
             // NOTE: since source file could not originally be locked for reading it can be created during this procedure
             // so that the references to the source should be changed after the calling
 
-            ERetCode eRC;
+            ERetcode eRC;
             eRC = PrepareSourceFile(ref sWrkFilePath);
-            // Any result other than rc_Ok, for example a missing file or a failed copy, aborts
+            // Any result other than OK, for example a missing file or a failed copy, aborts
             // construction, so no object exists to clean up afterwards.
-            if (eRC != ERetCode.rc_Ok)
+            if (eRC != ERetcode.OK)
                 throw new Exception("CSrcFileKeeper::PrepareSourceFile() failed! Error code: " + eRC.ToString());
 
             // Only when the source was unreadable does the path change; then the copy in the
@@ -68,13 +68,13 @@ namespace FCTaskProc
                 ES_Tools.CFileTools.RemoveFile(ref sTempSrcFile);
         }
 
-        private ERetCode PrepareSourceFile(ref string sFile)
+        private ERetcode PrepareSourceFile(ref string sFile)
         {
             // this function is a "bridge" between source file location (supplied by the user) and file operations
             // it stays here for future releases, other classes should call the similar functions as this one
 
             if (!CFileTools.IsFileExists(sFile))
-                return ERetCode.rc_FileNotFound;
+                return ERetcode.FileNotFound;
 
             if (!CFileTools.CanOpenFile(sFile, 1))
             {
@@ -98,7 +98,7 @@ namespace FCTaskProc
                     CLogging.ErrorMsgToLog(ref m_sLogFilePath, ref sMsg);
                     // The copy failed, so sFile keeps the original path and the constructor
                     // throws.
-                    return ERetCode.rc_WriteError;
+                    return ERetcode.WriteError;
                 }
 
                 // correct the source file path
@@ -107,7 +107,7 @@ namespace FCTaskProc
                 CLogging.WarningMsgToLog(ref m_sLogFilePath, ref sMsg);
             }
 
-            return ERetCode.rc_Ok;
+            return ERetcode.OK;
         }
     }
 }

@@ -1,7 +1,7 @@
 using System;
-using ABCpdf;
-using FCUtils;
-using ITaskProc;
+using ES_Tools;
+using Utils;
+using static FCTaskProc.ITaskProc;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using Object = System.Object;
@@ -44,10 +44,10 @@ namespace FCTaskProc
         }
         	
 		/// <summary>
-		/// Returns rc_Ok only after the output file is added to saOutFilesList; failures are logged
+		/// Returns OK only after the output file is added to saOutFilesList; failures are logged
 		/// and add nothing.
 		/// </summary>
-		public ERetCode ConvertFile(ref Convert_DataExchange dataExchange, CLoadingSettings ls)
+		public ERetcode ConvertFile(ref Convert_DataExchange dataExchange, CLoadingSettings ls)
 		{
             string sLogMsg = "CXMLHelper::ConvertFile() entry point";
             CLogging.SpannedMsgToLog(ref m_sLogFilePath, ref sLogMsg);
@@ -62,7 +62,7 @@ namespace FCTaskProc
 			// generated.
 			if (Information.IsNothing(sOutFileExt))
 			{
-				return(ERetCode.rc_UnsupportedFileType);
+				return(ERetcode.FileFormatNotSupported);
 			}
 			
 			// SaveSettings is read by late binding, so any settings type must expose
@@ -72,7 +72,7 @@ namespace FCTaskProc
 			string sOutFile = CCommon.GenerateFilePath(Conversions.ToString(NewLateBinding.LateGet(dataExchange.SaveSettings, null, "sOutFileNameTemplate", new Object[0], null, null, null)), _info, m_sLogFilePath);
 			
 			// Exact type comparison, not "is": a subclass of either settings type falls through to
-			// rc_UnsupportedFileType.
+			// FileFormatNotSupported.
 			Type saveSettingsType = dataExchange.SaveSettings.GetType();
 			
 			if(saveSettingsType == typeof(ITaskProc.CXMLSaveSettings))
@@ -82,13 +82,13 @@ namespace FCTaskProc
 					// The checked cast throws OverflowException for outputs over int.MaxValue
 					// bytes, after the file has already been written.
 					dataExchange.saOutFilesList.Add(new CFileData(sOutFile, checked((int) CFileTools.GetFileLength(sOutFile))));
-					return(ERetCode.rc_Ok);
+					return(ERetcode.OK);
 				}
 				else
 				{
 					sLogMsg = "Utils.XmlHelpers.ConvertToUtf16() failed: " + sErrMsg;
 					CLogging.ErrorMsgToLog(ref m_sLogFilePath, ref sLogMsg);
-					return(ERetCode.rc_FileConvertingFailed);
+					return(ERetcode.ConvertError);
 				}
 			}
 			else if(saveSettingsType == typeof(ITaskProc.CTEXTSaveSettings))
@@ -98,33 +98,33 @@ namespace FCTaskProc
                 if (Utils.XmlHelpers.ConvertToPlainText(dataExchange.sFile, sOutFile, out sErrMsg, System.Text.Encoding.Unicode))
 				{
 					dataExchange.saOutFilesList.Add(new CFileData(sOutFile, checked((int) CFileTools.GetFileLength(sOutFile))));
-					return(ERetCode.rc_Ok);
+					return(ERetcode.OK);
 				}
 				else
 				{
 					sLogMsg = "Utils.XmlHelpers.ConvertToPlainText() failed: " + sErrMsg;
 					CLogging.ErrorMsgToLog(ref m_sLogFilePath, ref sLogMsg);
-					return(ERetCode.rc_FileConvertingFailed);
+					return(ERetcode.ConvertError);
 				}
 			}
 			else
 			{
-				return(ERetCode.rc_UnsupportedFileType);
+				return(ERetcode.FileFormatNotSupported);
 			}
 		}
         
-        public ERetCode FillHelperInfo(Utils.AppsInfo appInfo, CHelperInfo dataExchange)
+        public ERetcode FillHelperInfo(Utils.AppsInfo appInfo, CHelperInfo dataExchange)
 		{
 			switch (dataExchange.procedureID)
 			{
-				case EProcID.ConvertFile:
+				case EProcID.PROC_ConvertFile:
 					// Must stay in step with the settings types handled in ConvertFile: XML in,
 					// Text or XML out.
-					dataExchange.srcFilesList = new System.Collections.Generic.List<EFileType>() {EFileType.Xml};
-					dataExchange.dstFilesList = new System.Collections.Generic.List<EFileType>() {EFileType.Text, EFileType.Xml};
-					return(ERetCode.rc_Ok);
+					dataExchange.srcFilesList = new System.Collections.Generic.List<FileType>() {FileType.FC_XML};
+					dataExchange.dstFilesList = new System.Collections.Generic.List<FileType>() {FileType.FC_TXT, FileType.FC_XML};
+					return(ERetcode.OK);
 				default:
-					return(ERetCode.rc_UnsupportedFeature);
+					return(ERetcode.UnsupportedFeature);
 			}
 		}
 	}
