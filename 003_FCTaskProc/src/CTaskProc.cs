@@ -198,39 +198,42 @@ namespace FCTaskProc
             string sRunLog = NewRunLog(def);
             ERetcode rc;
             Dictionary<string, string> data;
+            CSrcFileKeeper keeper;
             try
             {
-                using (new CSrcFileKeeper(ref sFile, sHelperLogFile, GetWorkFolder()))
-                {
-                    var args = new List<string>();
-                    string sCopies = ps.nCopies.ToString();
-                    string sGray = ps.nColorMode == EPrinterColorMode.COLOR_MODE_GRAY ? "1" : "0";
-                    string sRange = string.IsNullOrEmpty(ps.sPageRange) ? "all" : ps.sPageRange;
-                    switch (def.id)
-                    {
-                        case EHelperID.HID_Inventor:
-                            args.AddRange(new[] { "print", sFile, ps.sPrinterName, sCopies, sGray, sRunLog, "10" });
-                            break;
-                        case EHelperID.HID_InventorView:
-                            args.AddRange(new[] { "print", sFile, ps.sPrinterName, sCopies, sGray, sRange, sRunLog });
-                            break;
-                        case EHelperID.HID_Mathcad:
-                            // MCADHelper prints on the default printer and reads no verb.
-                            args.AddRange(new[] { "-log", sRunLog, "-src", sFile, "-copies", sCopies });
-                            break;
-                        default:
-                            args.AddRange(new[] { "-log", sRunLog, "-verb", "print", "-src", sFile, "-prn", ps.sPrinterName,
-                                "-copies", sCopies, "-collate", Bool(ps.nCollate == ECollationMode.eCollate) });
-                            AddPrintOptions(def.id, ps, sRange, args);
-                            break;
-                    }
-                    rc = RunHelper(def, args, sRunLog, out data);
-                }
+                keeper = new CSrcFileKeeper(ref sFile, sHelperLogFile, GetWorkFolder());
             }
             catch (Exception ex)
             {
                 Log("PrintFile(" + def.id + "): " + ex.Message, true);
+                de.bCanTryAnotherHelper = false;
                 return ERetcode.FileNotFound;
+            }
+            using (keeper)
+            {
+                var args = new List<string>();
+                string sCopies = ps.nCopies.ToString();
+                string sGray = ps.nColorMode == EPrinterColorMode.COLOR_MODE_GRAY ? "1" : "0";
+                string sRange = string.IsNullOrEmpty(ps.sPageRange) ? "all" : ps.sPageRange;
+                switch (def.id)
+                {
+                    case EHelperID.HID_Inventor:
+                        args.AddRange(new[] { "print", sFile, ps.sPrinterName, sCopies, sGray, sRunLog, "10" });
+                        break;
+                    case EHelperID.HID_InventorView:
+                        args.AddRange(new[] { "print", sFile, ps.sPrinterName, sCopies, sGray, sRange, sRunLog });
+                        break;
+                    case EHelperID.HID_Mathcad:
+                        // MCADHelper prints on the default printer and reads no verb.
+                        args.AddRange(new[] { "-log", sRunLog, "-src", sFile, "-copies", sCopies });
+                        break;
+                    default:
+                        args.AddRange(new[] { "-log", sRunLog, "-verb", "print", "-src", sFile, "-prn", ps.sPrinterName,
+                            "-copies", sCopies, "-collate", Bool(ps.nCollate == ECollationMode.eCollate) });
+                        AddPrintOptions(def.id, ps, sRange, args);
+                        break;
+                }
+                rc = RunHelper(def, args, sRunLog, out data);
             }
             if (rc != ERetcode.OK)
                 return rc == ERetcode.HelperFailed ? ERetcode.PrintError : rc;
@@ -360,21 +363,23 @@ namespace FCTaskProc
             string sRunLog = NewRunLog(def);
             ERetcode rc;
             Dictionary<string, string> data;
+            CSrcFileKeeper keeper;
             try
             {
-                using (new CSrcFileKeeper(ref sFile, sHelperLogFile, GetWorkFolder()))
-                {
-                    var args = new List<string> { "-log", sRunLog, "-verb", "convert", "-src", sFile };
-                    if (def.id != EHelperID.HID_SolidEdge)
-                        args.AddRange(new[] { "-outfmt", ss.dstFileType == FileType.FS_XPS ? "xps" : sExt });
-                    args.AddRange(new[] { "-outfile", sOutFile, "-overwrite", Bool(true) });
-                    rc = RunHelper(def, args, sRunLog, out data);
-                }
+                keeper = new CSrcFileKeeper(ref sFile, sHelperLogFile, GetWorkFolder());
             }
             catch (Exception ex)
             {
                 Log("ConvertFile(" + def.id + "): " + ex.Message, true);
                 return ERetcode.FileNotFound;
+            }
+            using (keeper)
+            {
+                var args = new List<string> { "-log", sRunLog, "-verb", "convert", "-src", sFile };
+                if (def.id != EHelperID.HID_SolidEdge)
+                    args.AddRange(new[] { "-outfmt", ss.dstFileType == FileType.FS_XPS ? "xps" : sExt });
+                args.AddRange(new[] { "-outfile", sOutFile, "-overwrite", Bool(true) });
+                rc = RunHelper(def, args, sRunLog, out data);
             }
             if (rc != ERetcode.OK)
                 return rc == ERetcode.HelperFailed ? ERetcode.ConvertError : rc;
@@ -474,15 +479,23 @@ namespace FCTaskProc
             }
             Log("RunHelper(): " + sExe + " " + sArgs, false);
             int nExitCode;
-            using (Process p = Process.Start(psi))
+            try
             {
-                if (!p.WaitForExit(nHelperTimeoutSec * 1000))
+                using (Process p = Process.Start(psi))
                 {
-                    try { p.Kill(); } catch (Exception) { }
-                    Log("RunHelper(): " + def.sExeName + " did not end in " + nHelperTimeoutSec + " s", true);
-                    return ERetcode.HelperTimeout;
+                    if (!p.WaitForExit(nHelperTimeoutSec * 1000))
+                    {
+                        try { p.Kill(); } catch (Exception) { }
+                        Log("RunHelper(): " + def.sExeName + " did not end in " + nHelperTimeoutSec + " s", true);
+                        return ERetcode.HelperTimeout;
+                    }
+                    nExitCode = p.ExitCode;
                 }
-                nExitCode = p.ExitCode;
+            }
+            catch (Exception ex)
+            {
+                Log("RunHelper(): " + def.sExeName + " did not start: " + ex.Message, true);
+                return ERetcode.HelperFailed;
             }
             if (File.Exists(sRunLog))
             {
