@@ -33,7 +33,8 @@ namespace FCTaskProc
         {
             public EHelperID id;
             public ECmdStyle style;
-            public string sPartFolder;
+            /// <summary> folders (from the root) whose build output holds the program, tried in order </summary>
+            public string[] saBuildFolders;
             public string sExeName;
             public AppId[] apps = new AppId[0];
             public FileType[] printTypes = new FileType[0];
@@ -48,41 +49,43 @@ namespace FCTaskProc
         /// </summary>
         static readonly List<CHelperDef> helpers = new List<CHelperDef>
         {
-            new CHelperDef { id = EHelperID.HID_AdobeReader, style = ECmdStyle.Named, sPartFolder = "011_AcrobatHelper", sExeName = "AcrobatHelper.exe",
+            new CHelperDef { id = EHelperID.HID_AdobeReader, style = ECmdStyle.Named, saBuildFolders = new[] { "011_AcrobatHelper" }, sExeName = "AcrobatHelper.exe",
                 apps = new[] { AppId.APP_Acrobat },
                 printTypes = new[] { FileType.FC_PDF },
                 convertSrcTypes = new[] { FileType.FC_PDF },
                 convertDstTypes = new[] { FileType.FC_PDF, FileType.FC_DOC, FileType.FC_DOCX, FileType.FC_RTF, FileType.FC_XLSX,
                     FileType.FC_TIF, FileType.FC_HTML, FileType.FC_JPG, FileType.FC_PNG },
                 features = new[] { EProcID.PROC_PolicyFeature_PrintAsRaster, EProcID.PROC_QueryPrinterCaps_SelectSrcTrayByPaperSize } },
-            new CHelperDef { id = EHelperID.HID_MsOffice, style = ECmdStyle.Named, sPartFolder = "013_XLSHelper", sExeName = "XLSHelper.exe",
+            new CHelperDef { id = EHelperID.HID_MsOffice, style = ECmdStyle.Named, saBuildFolders = new[] { "013_XLSHelper" }, sExeName = "XLSHelper.exe",
                 apps = new[] { AppId.APP_Excel },
                 printTypes = new[] { FileType.FC_XLS, FileType.FC_XLSX, FileType.FC_CSV },
                 convertSrcTypes = new[] { FileType.FC_XLS, FileType.FC_XLSX, FileType.FC_CSV },
                 convertDstTypes = new[] { FileType.FC_PDF, FileType.FS_XPS, FileType.FC_XLS, FileType.FC_XLSX },
                 features = new[] { EProcID.PROC_SinglePrintTask_PrintZoomLevel } },
-            new CHelperDef { id = EHelperID.HID_ABCpdf, style = ECmdStyle.Named, sPartFolder = "009_ABCHelper", sExeName = "ABCHelper.exe",
+            new CHelperDef { id = EHelperID.HID_ABCpdf, style = ECmdStyle.Named, saBuildFolders = new[] { "009_ABCHelper" }, sExeName = "ABCHelper.exe",
                 printTypes = new[] { FileType.FC_PDF, FileType.FC_TIF, FileType.FC_JPG, FileType.FC_PNG, FileType.FC_BMP, FileType.FC_GIF,
                     FileType.FC_HTML, FileType.FC_MHT, FileType.FC_TXT, FileType.FC_ZPL } },
-            new CHelperDef { id = EHelperID.HID_SolidEdge, style = ECmdStyle.Named, sPartFolder = "012_SEHelper", sExeName = "SEHelper.exe",
+            new CHelperDef { id = EHelperID.HID_SolidEdge, style = ECmdStyle.Named, saBuildFolders = new[] { "012_SEHelper" }, sExeName = "SEHelper.exe",
                 apps = new[] { AppId.APP_SolidEdge },
                 printTypes = new[] { FileType.FC_DFT },
                 convertSrcTypes = new[] { FileType.FC_DFT },
                 convertDstTypes = new[] { FileType.FC_PDF },
                 features = new[] { EProcID.PROC_QueryPrinterCaps_PrintInGrayscale } },
-            new CHelperDef { id = EHelperID.HID_Mathcad, style = ECmdStyle.Named, sPartFolder = "015_MCADHelper", sExeName = "MCADHelper.exe",
+            new CHelperDef { id = EHelperID.HID_Mathcad, style = ECmdStyle.Named, saBuildFolders = new[] { "015_MCADHelper" }, sExeName = "MCADHelper.exe",
                 apps = new[] { AppId.APP_Mathcad, AppId.APP_MathcadPrime },
                 printTypes = new[] { FileType.FC_XMCD, FileType.FC_MCDX } },
-            new CHelperDef { id = EHelperID.HID_Inventor, style = ECmdStyle.Positional, sPartFolder = "014_Inventor", sExeName = "InventorHelper.exe",
+            // InventorHelper runs where the Inventor program's assembly (Inventor.dll) sits beside it.
+            new CHelperDef { id = EHelperID.HID_Inventor, style = ECmdStyle.Positional, saBuildFolders = new[] { "stubs/Inventor", "014_Inventor" }, sExeName = "InventorHelper.exe",
                 apps = new[] { AppId.APP_Inventor },
                 printTypes = new[] { FileType.FC_IDW, FileType.FC_DWG, FileType.FC_IPT, FileType.FC_IAM },
                 features = new[] { EProcID.PROC_QueryPrinterCaps_PrintInGrayscale } },
-            new CHelperDef { id = EHelperID.HID_InventorView, style = ECmdStyle.Positional, sPartFolder = "018_CIVProcessor", sExeName = "CIVProcessor.exe",
+            new CHelperDef { id = EHelperID.HID_InventorView, style = ECmdStyle.Positional, saBuildFolders = new[] { "018_CIVProcessor" }, sExeName = "CIVProcessor.exe",
                 apps = new[] { AppId.APP_InventorApprentice },
                 printTypes = new[] { FileType.FC_IDW, FileType.FC_DWG },
                 features = new[] { EProcID.PROC_QueryPrinterCaps_PrintInGrayscale } },
-            new CHelperDef { id = EHelperID.HID_Outlook, style = ECmdStyle.Named, sPartFolder = "020_OutlookHelper", sExeName = "OutlookHelper.exe",
-                printTypes = new[] { FileType.FC_MSG } },
+            // OutlookHelper unpacks a message: its body as an HTML page, then its attachments.
+            new CHelperDef { id = EHelperID.HID_Outlook, style = ECmdStyle.Named, saBuildFolders = new[] { "020_OutlookHelper" }, sExeName = "OutlookHelper.exe",
+                convertSrcTypes = new[] { FileType.FC_MSG }, convertDstTypes = new[] { FileType.FC_HTML } },
             new CHelperDef { id = EHelperID.HID_XmlConverter, style = ECmdStyle.InProcess,
                 convertSrcTypes = new[] { FileType.FC_XML }, convertDstTypes = new[] { FileType.FC_TXT, FileType.FC_XML } },
         };
@@ -357,7 +360,8 @@ namespace FCTaskProc
             }
 
             string sExt = CCommon.GetFileExt(ss);
-            string sOutFile = CCommon.GenerateFilePath(ss.sOutFileNameTemplate,
+            // OutlookHelper names its files itself, in the out folder.
+            string sOutFile = def.id == EHelperID.HID_Outlook ? "" : CCommon.GenerateFilePath(ss.sOutFileNameTemplate,
                 new CPathGeneratorInfo(ss.bOverwriteExistingFile, dataExchange.sFile, sExt, 0, ss.sOutFolder ?? ""), sHelperLogFile);
             string sFile = dataExchange.sFile;
             string sRunLog = NewRunLog(def);
@@ -375,10 +379,15 @@ namespace FCTaskProc
             }
             using (keeper)
             {
-                var args = new List<string> { "-log", sRunLog, "-verb", "convert", "-src", sFile };
-                if (def.id != EHelperID.HID_SolidEdge)
-                    args.AddRange(new[] { "-outfmt", ss.dstFileType == FileType.FS_XPS ? "xps" : sExt });
-                args.AddRange(new[] { "-outfile", sOutFile, "-overwrite", Bool(true) });
+                var args = new List<string> { "-log", sRunLog, "-verb", def.id == EHelperID.HID_Outlook ? "unpack" : "convert", "-src", sFile };
+                if (def.id == EHelperID.HID_Outlook)
+                    args.AddRange(new[] { "-outfolder", ss.sOutFolder, "-overwrite", ss.bOverwriteExistingFile ? "1" : "0" });
+                else
+                {
+                    if (def.id != EHelperID.HID_SolidEdge)
+                        args.AddRange(new[] { "-outfmt", ss.dstFileType == FileType.FS_XPS ? "xps" : sExt });
+                    args.AddRange(new[] { "-outfile", sOutFile, "-overwrite", Bool(true) });
+                }
                 rc = RunHelper(def, args, sRunLog, out data);
             }
             if (rc != ERetcode.OK)
@@ -387,7 +396,7 @@ namespace FCTaskProc
             var outFiles = new List<string>();
             for (int i = 1; data.ContainsKey("f" + i); i++)
                 outFiles.Add(data["f" + i]);
-            if (outFiles.Count == 0 && File.Exists(sOutFile))
+            if (outFiles.Count == 0 && sOutFile != "" && File.Exists(sOutFile))
                 outFiles.Add(sOutFile);
             foreach (string f in outFiles.Where(File.Exists))
                 dataExchange.saOutFilesList.Add(new CFileData(f, checked((int)new FileInfo(f).Length)));
@@ -433,18 +442,20 @@ namespace FCTaskProc
                 string s = Path.Combine(sHelpersFolder, def.sExeName);
                 return File.Exists(s) ? s : null;
             }
-            string sOwnFolder = Path.GetDirectoryName(typeof(CTaskProc).Assembly.Location);
+            // CodeBase, not Location: a shadow copy of this assembly sits elsewhere.
+            string sOwnFolder = Path.GetDirectoryName(new Uri(typeof(CTaskProc).Assembly.CodeBase).LocalPath);
             string sBeside = Path.Combine(sOwnFolder, def.sExeName);
             if (File.Exists(sBeside))
                 return sBeside;
+            string sOwnConfig = new DirectoryInfo(sOwnFolder).Parent?.Name;
             for (DirectoryInfo dir = new DirectoryInfo(sOwnFolder); dir != null; dir = dir.Parent)
             {
-                string sBin = Path.Combine(dir.FullName, def.sPartFolder, "bin");
-                if (!Directory.Exists(sBin))
+                if (!Directory.Exists(Path.Combine(dir.FullName, def.saBuildFolders[0])))
                     continue;
-                string sOwnConfig = new DirectoryInfo(sOwnFolder).Parent?.Name;
-                return Directory.GetDirectories(sBin)
-                    .OrderBy(x => Path.GetFileName(x) == sOwnConfig ? 0 : 1)
+                return def.saBuildFolders
+                    .Select(x => Path.Combine(dir.FullName, x, "bin"))
+                    .Where(Directory.Exists)
+                    .SelectMany(x => Directory.GetDirectories(x).OrderBy(y => Path.GetFileName(y) == sOwnConfig ? 0 : 1))
                     .Select(x => Path.Combine(x, "net48", def.sExeName))
                     .FirstOrDefault(File.Exists);
             }

@@ -198,41 +198,77 @@ namespace TaskLauncher
         }
 
         /// <summary>
-        /// Number of files in an archive that pass the ExtractIncludeMask/ExtractExcludeMask of [Query].
+        /// Number of attachments (archive entries, message attachments) that pass the
+        /// ExtractIncludeMask/ExtractExcludeMask of [Query].
         /// </summary>
         internal int GetAttachmentsCount(string filepath, IniFile ini)
         {
-            using (ZipArchive zip = ZipFile.OpenRead(filepath))
-                return zip.Entries.Count(x => x.Name != "" &&
-                    Selected(x.Name, ini.GetStringList("Query", "ExtractIncludeMask"), ini.GetStringList("Query", "ExtractExcludeMask")));
+            string folder = Func.GetUniqueFolder(tempFolderPath, "cnt", true);
+            try
+            {
+                ERetcode rc;
+                return Extract(filepath, folder, ini.GetStringList("Query", "ExtractIncludeMask"), ini.GetStringList("Query", "ExtractExcludeMask"), out rc).Count;
+            }
+            finally
+            {
+                Func.DeleteFolder(folder);
+            }
         }
 
         /// <summary>
-        /// Extracts the files of an archive that pass the masks ("*.pdf"; no include mask takes all)
-        /// into a new folder under tempFolderPath, sorted by name or left in stored order. The caller
+        /// Extracts the attachments that pass the masks ("*.pdf"; no include mask takes all) into a
+        /// new folder under tempFolderPath, sorted by name or left in stored order. The caller
         /// deletes tempFolder. afterDocument tells whether they print after the document itself.
         /// </summary>
         internal ERetcode ExtractContentToTempFolder(string filepath, List<string> passwords, out string tempFolder, out List<Entry> entries,
             List<string> includeMask, List<string> excludeMask, SortAttachments sort, bool afterDocument)
         {
             tempFolder = Func.GetUniqueFolder(tempFolderPath, "att", true);
-            entries = new List<Entry>();
             log.Info($"TL.Extract \"{filepath}\" to \"{tempFolder}\" (printed {(afterDocument ? "after" : "before")} the document)\n");
-            using (ZipArchive zip = ZipFile.OpenRead(filepath))
-            {
-                int n = 0;
-                foreach (ZipArchiveEntry e in zip.Entries.Where(x => x.Name != "" && Selected(x.Name, includeMask, excludeMask)))
-                {
-                    string dir = LongPath.Combine(tempFolder, (n++).ToString());
-                    Directory.CreateDirectory(dir);
-                    string path = LongPath.Combine(dir, e.Name);
-                    e.ExtractToFile(path);
-                    entries.Add(new Entry { path = path });
-                }
-            }
+            ERetcode rc;
+            entries = Extract(filepath, tempFolder, includeMask, excludeMask, out rc).Select(x => new Entry { path = x }).ToList();
             if (sort == SortAttachments.cAlphabetic)
                 entries = entries.OrderBy(x => LongPath.GetFileName(x.path), StringComparer.OrdinalIgnoreCase).ToList();
-            return ERetcode.OK;
+            return rc;
+        }
+
+        /// <summary>
+        /// Archives are unpacked here, one sub-folder per entry; messages are unpacked by the Outlook
+        /// helper, whose first file is the message body and is left out.
+        /// </summary>
+        List<string> Extract(string filepath, string folder, List<string> includeMask, List<string> excludeMask, out ERetcode rc)
+        {
+            var files = new List<string>();
+            FileType type;
+            fileInfo.GetFileType(filepath, out type, false);
+            rc = ERetcode.OK;
+            if (type == FileType.FC_MSG)
+            {
+                var cde = new ITaskProc.Convert_DataExchange
+                {
+                    sFile = filepath,
+                    helperID = EHelperId.HID_Outlook,
+                    SaveSettings = new ITaskProc.CSaveSettings { dstFileType = FileType.FC_HTML, sOutFolder = folder }
+                };
+                rc = tpImpl.ConvertFile(ref cde);
+                files.AddRange(cde.saOutFilesList.Skip(1).Select(x => x.sFilePath));
+            }
+            else
+            {
+                using (ZipArchive zip = ZipFile.OpenRead(filepath))
+                {
+                    int n = 0;
+                    foreach (ZipArchiveEntry e in zip.Entries.Where(x => x.Name != ""))
+                    {
+                        string dir = LongPath.Combine(folder, (n++).ToString());
+                        Directory.CreateDirectory(dir);
+                        string path = LongPath.Combine(dir, e.Name);
+                        e.ExtractToFile(path);
+                        files.Add(path);
+                    }
+                }
+            }
+            return files.Where(x => Selected(LongPath.GetFileName(x), includeMask, excludeMask)).ToList();
         }
 
         static bool Selected(string name, List<string> includeMask, List<string> excludeMask)

@@ -46,7 +46,7 @@ namespace TaskProc.Tests
             Assert.Contains(FileType.FC_XMCD, Info(EHelperID.HID_Mathcad, EProcID.PROC_PrintFile, ERetcode.OK).srcFilesList);
             Assert.Contains(FileType.FC_IDW, Info(EHelperID.HID_Inventor, EProcID.PROC_PrintFile, ERetcode.OK).srcFilesList);
             Assert.Equal("FC_IDW,FC_DWG", string.Join(",", Info(EHelperID.HID_InventorView, EProcID.PROC_PrintFile, ERetcode.OK).srcFilesList));
-            Assert.Equal("FC_MSG", string.Join(",", Info(EHelperID.HID_Outlook, EProcID.PROC_PrintFile, ERetcode.OK).srcFilesList));
+            Assert.Equal("FC_HTML", string.Join(",", Info(EHelperID.HID_Outlook, EProcID.PROC_ConvertFile, ERetcode.OK).dstFilesList));
             Info(EHelperID.HID_XmlConverter, EProcID.PROC_PrintFile, ERetcode.UnsupportedFeature);
             Assert.Equal("FC_TXT,FC_XML", string.Join(",", Info(EHelperID.HID_XmlConverter, EProcID.PROC_ConvertFile, ERetcode.OK).dstFilesList));
             Info(EHelperID.HID_SumatraPdf, EProcID.PROC_PrintFile, ERetcode.HelperNotFound);
