@@ -17,13 +17,15 @@ namespace FCTaskProc
     /// Settings (appSettings of the host program, or the fields): FCTaskProc.HelpersFolder (folder
     /// of the helper programs; when empty they are looked for beside this assembly, then in the
     /// build output of their parts, &lt;part&gt;/bin/&lt;configuration&gt;/net48), FCTaskProc.WorkFolder
-    /// (temporary files, default the temp folder's FCTaskProc), FCTaskProc.HelperTimeoutSec (600).
+    /// (temporary files, default the temp folder's FCTaskProc), FCTaskProc.HelperTimeoutSec (600),
+    /// FCTaskProc.InventorCloseWaitSec (5: how long InventorHelper waits for Inventor to close).
     /// </summary>
     public class CTaskProc : ITaskProc
     {
         public string sHelpersFolder;
         public string sWorkFolder;
         public int nHelperTimeoutSec = 600;
+        public int nInventorCloseWaitSec = 5;
         /// <summary> the helpers' logs are gathered here; callers read and clear it </summary>
         public string sHelperLogFile;
 
@@ -102,6 +104,8 @@ namespace FCTaskProc
             int n;
             if (int.TryParse(ConfigurationManager.AppSettings["FCTaskProc.HelperTimeoutSec"], out n))
                 nHelperTimeoutSec = n;
+            if (int.TryParse(ConfigurationManager.AppSettings["FCTaskProc.InventorCloseWaitSec"], out n))
+                nInventorCloseWaitSec = n;
             sHelperLogFile = Path.Combine(sWorkFolder, "tphelpers.log.html");
         }
 
@@ -221,7 +225,7 @@ namespace FCTaskProc
                 switch (def.id)
                 {
                     case EHelperID.HID_Inventor:
-                        args.AddRange(new[] { "print", sFile, ps.sPrinterName, sCopies, sGray, sRunLog, "10" });
+                        args.AddRange(new[] { "print", sFile, ps.sPrinterName, sCopies, sGray, sRunLog, nInventorCloseWaitSec.ToString() });
                         break;
                     case EHelperID.HID_InventorView:
                         args.AddRange(new[] { "print", sFile, ps.sPrinterName, sCopies, sGray, sRange, sRunLog });
