@@ -29,12 +29,11 @@ namespace FCTaskProc
         /// <summary> the helpers' logs are gathered here; callers read and clear it </summary>
         public string sHelperLogFile;
 
-        enum ECmdStyle { Named, Positional, InProcess }
-
         class CHelperDef
         {
             public EHelperID id;
-            public ECmdStyle style;
+            /// <summary> runs in this process instead of as a program </summary>
+            public bool bInProcess;
             /// <summary> folders (from the root) whose build output holds the program, tried in order </summary>
             public string[] saBuildFolders;
             public string sExeName;
@@ -51,44 +50,44 @@ namespace FCTaskProc
         /// </summary>
         static readonly List<CHelperDef> helpers = new List<CHelperDef>
         {
-            new CHelperDef { id = EHelperID.HID_AdobeReader, style = ECmdStyle.Named, saBuildFolders = new[] { "011_AcrobatHelper" }, sExeName = "AcrobatHelper.exe",
+            new CHelperDef { id = EHelperID.HID_AdobeReader, saBuildFolders = new[] { "011_AcrobatHelper" }, sExeName = "AcrobatHelper.exe",
                 apps = new[] { AppId.APP_Acrobat },
                 printTypes = new[] { FileType.FC_PDF },
                 convertSrcTypes = new[] { FileType.FC_PDF },
                 convertDstTypes = new[] { FileType.FC_PDF, FileType.FC_DOC, FileType.FC_DOCX, FileType.FC_RTF, FileType.FC_XLSX,
                     FileType.FC_TIF, FileType.FC_HTML, FileType.FC_JPG, FileType.FC_PNG },
                 features = new[] { EProcID.PROC_PolicyFeature_PrintAsRaster, EProcID.PROC_QueryPrinterCaps_SelectSrcTrayByPaperSize } },
-            new CHelperDef { id = EHelperID.HID_MsOffice, style = ECmdStyle.Named, saBuildFolders = new[] { "013_XLSHelper" }, sExeName = "XLSHelper.exe",
+            new CHelperDef { id = EHelperID.HID_MsOffice, saBuildFolders = new[] { "013_XLSHelper" }, sExeName = "XLSHelper.exe",
                 apps = new[] { AppId.APP_Excel },
                 printTypes = new[] { FileType.FC_XLS, FileType.FC_XLSX, FileType.FC_CSV },
                 convertSrcTypes = new[] { FileType.FC_XLS, FileType.FC_XLSX, FileType.FC_CSV },
                 convertDstTypes = new[] { FileType.FC_PDF, FileType.FS_XPS, FileType.FC_XLS, FileType.FC_XLSX },
                 features = new[] { EProcID.PROC_SinglePrintTask_PrintZoomLevel } },
-            new CHelperDef { id = EHelperID.HID_ABCpdf, style = ECmdStyle.Named, saBuildFolders = new[] { "009_ABCHelper" }, sExeName = "ABCHelper.exe",
+            new CHelperDef { id = EHelperID.HID_ABCpdf, saBuildFolders = new[] { "009_ABCHelper" }, sExeName = "ABCHelper.exe",
                 printTypes = new[] { FileType.FC_PDF, FileType.FC_TIF, FileType.FC_JPG, FileType.FC_PNG, FileType.FC_BMP, FileType.FC_GIF,
                     FileType.FC_HTML, FileType.FC_MHT, FileType.FC_TXT, FileType.FC_ZPL } },
-            new CHelperDef { id = EHelperID.HID_SolidEdge, style = ECmdStyle.Named, saBuildFolders = new[] { "012_SEHelper" }, sExeName = "SEHelper.exe",
+            new CHelperDef { id = EHelperID.HID_SolidEdge, saBuildFolders = new[] { "012_SEHelper" }, sExeName = "SEHelper.exe",
                 apps = new[] { AppId.APP_SolidEdge },
                 printTypes = new[] { FileType.FC_DFT },
                 convertSrcTypes = new[] { FileType.FC_DFT },
                 convertDstTypes = new[] { FileType.FC_PDF },
                 features = new[] { EProcID.PROC_QueryPrinterCaps_PrintInGrayscale } },
-            new CHelperDef { id = EHelperID.HID_Mathcad, style = ECmdStyle.Named, saBuildFolders = new[] { "015_MCADHelper" }, sExeName = "MCADHelper.exe",
+            new CHelperDef { id = EHelperID.HID_Mathcad, saBuildFolders = new[] { "015_MCADHelper" }, sExeName = "MCADHelper.exe",
                 apps = new[] { AppId.APP_Mathcad, AppId.APP_MathcadPrime },
                 printTypes = new[] { FileType.FC_XMCD, FileType.FC_MCDX } },
             // InventorHelper runs where the Inventor program's assembly (Inventor.dll) sits beside it.
-            new CHelperDef { id = EHelperID.HID_Inventor, style = ECmdStyle.Positional, saBuildFolders = new[] { "stubs/Inventor", "014_Inventor" }, sExeName = "InventorHelper.exe",
+            new CHelperDef { id = EHelperID.HID_Inventor, saBuildFolders = new[] { "stubs/Inventor", "014_Inventor" }, sExeName = "InventorHelper.exe",
                 apps = new[] { AppId.APP_Inventor },
                 printTypes = new[] { FileType.FC_IDW, FileType.FC_DWG, FileType.FC_IPT, FileType.FC_IAM },
                 features = new[] { EProcID.PROC_QueryPrinterCaps_PrintInGrayscale } },
-            new CHelperDef { id = EHelperID.HID_InventorView, style = ECmdStyle.Positional, saBuildFolders = new[] { "018_CIVProcessor" }, sExeName = "CIVProcessor.exe",
+            new CHelperDef { id = EHelperID.HID_InventorView, saBuildFolders = new[] { "018_CIVProcessor" }, sExeName = "CIVProcessor.exe",
                 apps = new[] { AppId.APP_InventorApprentice },
                 printTypes = new[] { FileType.FC_IDW, FileType.FC_DWG },
                 features = new[] { EProcID.PROC_QueryPrinterCaps_PrintInGrayscale } },
             // OutlookHelper unpacks a message: its body as an HTML page, then its attachments.
-            new CHelperDef { id = EHelperID.HID_Outlook, style = ECmdStyle.Named, saBuildFolders = new[] { "020_OutlookHelper" }, sExeName = "OutlookHelper.exe",
+            new CHelperDef { id = EHelperID.HID_Outlook, saBuildFolders = new[] { "020_OutlookHelper" }, sExeName = "OutlookHelper.exe",
                 convertSrcTypes = new[] { FileType.FC_MSG }, convertDstTypes = new[] { FileType.FC_HTML } },
-            new CHelperDef { id = EHelperID.HID_XmlConverter, style = ECmdStyle.InProcess,
+            new CHelperDef { id = EHelperID.HID_XmlConverter, bInProcess = true,
                 convertSrcTypes = new[] { FileType.FC_XML }, convertDstTypes = new[] { FileType.FC_TXT, FileType.FC_XML } },
         };
 
@@ -124,13 +123,13 @@ namespace FCTaskProc
             info.dstFilesList = null;
             if (info.checkInstalledApps)
             {
-                if (def.style != ECmdStyle.InProcess && FindHelperExe(def) == null)
+                if (!def.bInProcess && FindHelperExe(def) == null)
                     return ERetcode.HelperNotFound;
                 // A helper needs one of its applications (Mathcad or Mathcad Prime, for instance).
                 if (def.apps.Length > 0 && !def.apps.Any(appsInfo.IsInstalled))
                     return ERetcode.AppNotInstalled;
             }
-            if (def.style == ECmdStyle.InProcess)
+            if (def.bInProcess)
             {
                 using (var xh = new CXMLHelper(GetWorkFolder(), sHelperLogFile))
                     return xh.FillHelperInfo(appsInfo, info);
@@ -357,7 +356,7 @@ namespace FCTaskProc
                 return ERetcode.FileFormatNotSupported;
             if (!string.IsNullOrEmpty(ss.sOutFolder))
                 Directory.CreateDirectory(ss.sOutFolder);
-            if (def.style == ECmdStyle.InProcess)
+            if (def.bInProcess)
             {
                 using (var xh = new CXMLHelper(GetWorkFolder(), sHelperLogFile))
                     return xh.ConvertFile(ref dataExchange, new CLoadingSettings { saPassword = dataExchange.saPassword });
