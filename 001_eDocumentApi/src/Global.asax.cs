@@ -76,7 +76,7 @@ public class WebApiApplication
 		LogInController.OidcIdPortenSetup();
 		// Must be set before EdocContext is first queried, so the seeding steps below run against
 		// a migrated schema.
-		Database.SetInitializer(new MigrateDatabaseToLatestVersion<EdocContext, Configuration>());
+		Database.SetInitializer(new MigrateDatabaseToLatestVersion<EdocContext, eDocument.Model.Migrations.Configuration>());
 
 		LogStartup(apiState.ConfigurationSettings);
 

@@ -8,7 +8,6 @@ using System.Web.Cors;
 using System.Web.Http;
 using System.Web.Http.Cors;
 using System.Web.Http.Dispatcher;
-using System.Web.Mvc;
 using System.Web.Routing;
 using Common.Logging;
 using eDocument.Api.Common;
@@ -103,9 +102,9 @@ namespace eDocument.Api
 
             // These routes are ignored so that handlers for .axd and the listed .ashx endpoints
             // are not taken over by routing.
-            RouteTable.Routes.IgnoreRoute("{resource}.axd/{*pathInfo}");
-            RouteTable.Routes.IgnoreRoute("minid/consumer.ashx");
-            RouteTable.Routes.IgnoreRoute("minid/slo.ashx");
+            RouteTable.Routes.Ignore("{resource}.axd/{*pathInfo}");
+            RouteTable.Routes.Ignore("minid/consumer.ashx");
+            RouteTable.Routes.Ignore("minid/slo.ashx");
 
             // Process-wide setting that affects every outgoing HTTP connection, not only this API.
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;

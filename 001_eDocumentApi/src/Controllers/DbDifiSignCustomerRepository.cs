@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using eDocument.Integration.DifiSignering.SignPoller;
+using ICustomerRepository = eDocument.Integration.DifiSignering.SignPoller.ICustomerRepository;
 using eDocument.Model;
 using eDocument.Server;
 using Common.Logging;

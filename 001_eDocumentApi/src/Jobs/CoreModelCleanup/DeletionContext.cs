@@ -17,11 +17,8 @@ using Quartz;
 using Category = eDocument.Model.Category;
 using Task = System.Threading.Tasks.Task;
 using eDocument.Core.Model;
-using eDocument.Server.Model.Responses;
-using eDocument.Server.Model.Requests;
 using eDocument.Server.BLL.AbstractionLayer;
 using System.IO.Abstractions;
-using eDocument.Core.Template;
 
 namespace eDocument.Api.Jobs.CoreModelCleanup
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Data.Entity;
 using Autofac;
-using Autofac.Integration.WebApi.Owin;
 using Common.Logging;
 using eDocument.Api.Common;
 using eDocument.Model;

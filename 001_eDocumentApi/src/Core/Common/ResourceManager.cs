@@ -1,0 +1,70 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Resources;
+using System.Xml.Linq;
+
+namespace eDocument.Api.Core.Common
+{
+    /// <summary>
+    /// The application's global resources of one name: App_GlobalResources/{name}.resx for the neutral culture and
+    /// {name}.{culture}.resx for the others.
+    /// </summary>
+    public class ResourceManager
+    {
+        public ResourceManager(string name)
+        {
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_GlobalResources");
+            if (!Directory.Exists(folder)) return;
+
+            var resources = new Dictionary<CultureInfo, ResourceSet>();
+            foreach (string file in Directory.GetFiles(folder, name + "*.resx"))
+            {
+                string cultureName = Path.GetFileNameWithoutExtension(file).Substring(name.Length);
+                if (cultureName.Length > 0 && cultureName[0] != '.') continue;
+                resources[CultureInfo.GetCultureInfo(cultureName.TrimStart('.'))] = new ResourceSet(new ResxReader(file));
+            }
+            if (resources.Count > 0) Resources = resources;
+        }
+
+        /// <summary>Null when there are no resources of this name.</summary>
+        public Dictionary<CultureInfo, ResourceSet> Resources { get; }
+
+        /// <summary>The text for the culture, else for its parent cultures, else null.</summary>
+        public string Get(string key, CultureInfo culture)
+        {
+            if (Resources == null) return null;
+            for (CultureInfo c = culture; c != null; c = c.Equals(CultureInfo.InvariantCulture) ? null : c.Parent)
+            {
+                if (Resources.TryGetValue(c, out ResourceSet set) && set.GetString(key) is string value) return value;
+            }
+            return null;
+        }
+
+        private sealed class ResxReader : IResourceReader
+        {
+            private readonly Hashtable _entries = new Hashtable();
+
+            public ResxReader(string file)
+            {
+                foreach (XElement data in XDocument.Load(file).Root.Elements("data").Where(d => d.Attribute("type") == null))
+                    _entries[(string)data.Attribute("name")] = (string)data.Element("value") ?? string.Empty;
+            }
+
+            public IDictionaryEnumerator GetEnumerator() => _entries.GetEnumerator();
+
+            IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+            public void Close()
+            {
+            }
+
+            public void Dispose()
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Web;
+
+namespace eDocument.Core.Web
+{
+    /// <summary>The cookie that carries the user's JWT token.</summary>
+    public static class JwtCookie
+    {
+        /// <summary>The token in the request's cookie of that name, or null.</summary>
+        public static string Get(HttpRequestMessage request, string cookieName)
+        {
+            return request.Headers.GetCookies(cookieName).FirstOrDefault()?[cookieName]?.Value;
+        }
+
+        /// <summary>Makes the browser drop the cookie: the same cookie, empty and expired.</summary>
+        public static void Remove(string cookieName, string domain, bool secure)
+        {
+            var cookie = new HttpCookie(cookieName, string.Empty)
+            {
+                Expires = DateTime.Now.AddDays(-1),
+                HttpOnly = true,
+                Secure = secure,
+                Path = "/"
+            };
+            if (!string.IsNullOrEmpty(domain)) cookie.Domain = domain;
+            HttpContext.Current.Response.Cookies.Add(cookie);
+        }
+    }
+}

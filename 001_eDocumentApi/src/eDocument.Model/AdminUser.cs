@@ -1,0 +1,32 @@
+using System;
+
+namespace eDocument.Model
+{
+    public class AdminUser
+    {
+        public Guid Id { get; set; }
+        public string Username { get; set; }
+        public string DisplayName { get; set; }
+        public string Email { get; set; }
+        public bool IsSuperAdmin { get; set; }
+    }
+
+    public class AdminUserOnCustomer
+    {
+        public Guid AdminUserId { get; set; }
+        public Guid CustomerId { get; set; }
+        /// <summary>Role names separated by ','; see <see cref="UserRoles"/>.</summary>
+        public string Roles { get; set; }
+    }
+
+    public class AdminUserOnFlowEndpoint
+    {
+        public Guid AdminUserId { get; set; }
+        public Guid FlowEndpointId { get; set; }
+    }
+
+    public static class UserRoles
+    {
+        public const string Super = "Super";
+    }
+}

@@ -1,0 +1,76 @@
+using System;
+
+namespace eDocument.Model
+{
+    public class Template
+    {
+        public Guid Id { get; set; }
+        public Guid CustomerId { get; set; }
+        public string FormId { get; set; }
+        public string Name { get; set; }
+        public DateTime CreatedOn { get; set; }
+        public Guid? CurrentVersionId { get; set; }
+        public Guid? CurrentlyEditedByAdminUserId { get; set; }
+        public bool IsLockedBySuperAdmin { get; set; }
+        public bool IsMaintainedInWebDesigner { get; set; }
+    }
+
+    public class TemplateNames
+    {
+        public Guid Id { get; set; }
+        public Guid TemplateId { get; set; }
+        public string CultureCode { get; set; }
+        public string Name { get; set; }
+    }
+
+    public class TemplateVersion
+    {
+        public Guid Id { get; set; }
+        public Guid TemplateId { get; set; }
+        public Guid? ParentVersionId { get; set; }
+        public double Version { get; set; }
+        public bool IsDraft { get; set; }
+        public string Comment { get; set; }
+        public DateTime CreatedOn { get; set; }
+        public Guid? CreatedByAdminUserId { get; set; }
+        public Guid? LastSavedByAdminUserId { get; set; }
+        public Guid? ActivatedByAdminUserId { get; set; }
+    }
+
+    public class TemplateCatalog
+    {
+        public Guid Id { get; set; }
+        public bool IsSharedWithSeveral { get; set; }
+    }
+
+    public class TemplateOnTemplateCatalog
+    {
+        public Guid TemplateCatalogId { get; set; }
+        public Guid TemplateId { get; set; }
+    }
+
+    public class Preview
+    {
+        public Guid Id { get; set; }
+    }
+
+    public class UserManual
+    {
+        public Guid Id { get; set; }
+    }
+
+    public class UserManualGroup
+    {
+        public Guid Id { get; set; }
+        public Guid UserManualId { get; set; }
+        public string Title { get; set; }
+        public int Sequence { get; set; }
+    }
+
+    public class UserManualSection
+    {
+        public Guid Id { get; set; }
+        public Guid GroupId { get; set; }
+        public int Sequence { get; set; }
+    }
+}
