@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using eDocument.Core.Web;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace eDocument.Tests
+{
+    public class SiteTests : IClassFixture<SiteFixture>
+    {
+        private readonly SiteFixture _site;
+        private readonly HttpClient _client;
+
+        public SiteTests(SiteFixture site)
+        {
+            _site = site;
+            _client = new HttpClient { BaseAddress = new Uri(site.Url), Timeout = TimeSpan.FromMinutes(2) };
+        }
+
+        [Fact]
+        public void Status_ReportsDatabaseAndAssemblies()
+        {
+            HttpResponseMessage response = _client.GetAsync("status").Result;
+            JObject status = JObject.Parse(response.Content.ReadAsStringAsync().Result);
+
+            // Without a reachable SQL Server the database check fails, and the status says so with 500.
+            Assert.Equal((string)status["db"] == "OK" ? HttpStatusCode.OK : HttpStatusCode.InternalServerError, response.StatusCode);
+            Assert.Contains(status["assemblies"]["eDocument"], a => ((string)a).StartsWith("eDocument.Api"));
+            Assert.Contains("no-cache", response.Headers.CacheControl?.ToString() ?? string.Join(",", response.Headers.GetValues("Cache-Control")));
+        }
+
+        [Fact]
+        public void WriteLog_WritesTheClientMessageToTheServerLog()
+        {
+            string message = "client failure " + Guid.NewGuid();
+            var body = new JObject { ["Logger"] = "client", ["Level"] = " error ", ["Message"] = message, ["ExceptionStacktrace"] = "at app.js:1" };
+
+            HttpResponseMessage response = _client.PostAsync("customer1/log/writelog", new StringContent(body.ToString(), Encoding.UTF8, "application/json")).Result;
+
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            string log = File.ReadAllText(_site.LogFile);
+            Assert.Contains(message + "\nStackTrace: at app.js:1", log);
+        }
+
+        [Fact]
+        public void ApiFilter_RefusesRequestsWithoutAValidTokenAndAcceptsTheIssuedOne()
+        {
+            var user = new ApiUser("12345678901");
+            string token = user.ToToken(DateTime.Now.AddMinutes(5), SiteFixture.JwtKey);
+            string foreignToken = user.ToToken(DateTime.Now.AddMinutes(5), "another-key-of-more-than-32-characters");
+
+            Assert.Equal(HttpStatusCode.Unauthorized, Get("test/signedin", null).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, Get("test/signedin", foreignToken).StatusCode);
+
+            HttpResponseMessage accepted = Get("test/signedin", token);
+            Assert.Equal(HttpStatusCode.OK, accepted.StatusCode);
+            Assert.Equal("\"" + user.IdHashed + "\"", accepted.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public void Preflight_IsAnsweredForTheConfiguredOriginOnly()
+        {
+            HttpResponseMessage allowed = Options(SiteFixture.AllowedOrigin);
+            HttpResponseMessage other = Options("http://127.0.0.1:9999");
+
+            Assert.Equal(HttpStatusCode.OK, allowed.StatusCode);
+            Assert.Equal(SiteFixture.AllowedOrigin, allowed.Headers.GetValues("Access-Control-Allow-Origin").Single());
+            Assert.Equal("true", allowed.Headers.GetValues("Access-Control-Allow-Credentials").Single());
+            Assert.Equal(HttpStatusCode.OK, other.StatusCode);
+            Assert.False(other.Headers.Contains("Access-Control-Allow-Origin"));
+        }
+
+        private HttpResponseMessage Get(string path, string token)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Get, path);
+            if (token != null) request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            return _client.SendAsync(request).Result;
+        }
+
+        private HttpResponseMessage Options(string origin)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Options, "status");
+            request.Headers.Add("Origin", origin);
+            request.Headers.Add("Access-Control-Request-Method", "POST");
+            return _client.SendAsync(request).Result;
+        }
+    }
+}
