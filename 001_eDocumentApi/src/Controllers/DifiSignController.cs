@@ -54,7 +54,7 @@ namespace eDocument.Api.Controllers
                         foreach (var info in signJobRow.XadesInfo)
                         {
                             var fileName = $"{signJobRow.InstanceId}_xades_{signJobRow.Id.ToString()}_{cnt++}";
-                            var filePath = $@"{_configurationSettings.BaseFolder}\AttachmentRepository\{fileName}";
+                            var filePath = $@"{_configurationSettings.BaseFolder}/AttachmentRepository/{fileName}";
                             _fileSystem.File.WriteAllText(filePath, info, Encoding.ASCII);
                         }                        
                     }
@@ -93,7 +93,7 @@ namespace eDocument.Api.Controllers
             try
             {
                 var jsonObj = JsonConvert.DeserializeObject<JsonObj>(json.ToString());
-                var filePathName = $@"{_configurationSettings.BaseFolder}\AttachmentRepository\{jsonObj.InstanceId}_{jsonObj.SignJobId}";
+                var filePathName = $@"{_configurationSettings.BaseFolder}/AttachmentRepository/{jsonObj.InstanceId}_{jsonObj.SignJobId}";
                 Log.Debug("Signerings PDF parh: " + filePathName);
                 using (var stream = _fileSystem.File.Create(filePathName))
                 {

@@ -229,7 +229,7 @@ namespace eDocument.Api.Controllers
                 }
 
                 await Request.Content.ReadAsMultipartAsync(provider).ConfigureAwait(false);
-                var filePath = _configurationSettings.AttachmentRepositoryFolder + @"\" + provider.GetFileName();
+                var filePath = _configurationSettings.AttachmentRepositoryFolder + "/" + provider.GetFileName();
                 return filePath;
             });
 

@@ -308,7 +308,7 @@ namespace eDocument.Api.Hubs
 
 		private void SaveModel(Guid id, ICoreModel model)
 		{
-			var path = _configurationSettings.BaseFolder + @"\CoreModel\" + id;
+			var path = _configurationSettings.BaseFolder + "/CoreModel/" + id;
 			var document = model.ExtractXml();
 			_fileSystem.File.WriteAllText(path, document.OuterXml);
 		}

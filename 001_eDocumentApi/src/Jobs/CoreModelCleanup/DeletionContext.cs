@@ -48,7 +48,7 @@ namespace eDocument.Api.Jobs.CoreModelCleanup
 			_fileSystem = fileSystem;
 			_attachmentsPath = _configurationSettings.AttachmentRepositoryFolder;
 
-			_deleteFolderPath = $"{_configurationSettings.CoreModelFolder}\\delete_{_instance.Id}";
+			_deleteFolderPath = $"{_configurationSettings.CoreModelFolder}/delete_{_instance.Id}";
 			if (_fileSystem.Directory.Exists(_deleteFolderPath))
 				throw new Exception("Temp folder already exists: " + _deleteFolderPath);
 
@@ -58,7 +58,7 @@ namespace eDocument.Api.Jobs.CoreModelCleanup
 		public void DeleteCoreModelFile()
 		{
 			_originalCoreModelPath = _configurationSettings.CoreModelFolder + _instance.Id.ToString();
-			_deletedCoreModelPath = $"{_deleteFolderPath}\\{_instance.Id}";
+			_deletedCoreModelPath = $"{_deleteFolderPath}/{_instance.Id}";
 
 			if (_fileSystem.File.Exists(_originalCoreModelPath))
 			{
@@ -94,7 +94,7 @@ namespace eDocument.Api.Jobs.CoreModelCleanup
 
 						var f = new FileInfo(attachment);
 						var oldFilePath = attachment;
-						var newFilePath = _deleteFolderPath + "\\" + f.Name;
+						var newFilePath = _deleteFolderPath + "/" + f.Name;
 
 						_fileSystem.File.Move(oldFilePath, newFilePath);
 					}
@@ -143,7 +143,7 @@ namespace eDocument.Api.Jobs.CoreModelCleanup
 
 					var f = new FileInfo(attachment);
 					var oldFilePath = attachment;
-					var newFilePath = _attachmentsPath + "\\" + f.Name;
+					var newFilePath = _attachmentsPath + "/" + f.Name;
 
 					_fileSystem.File.Move(oldFilePath, newFilePath);
 				}

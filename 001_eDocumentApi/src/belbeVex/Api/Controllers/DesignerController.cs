@@ -9,28 +9,28 @@ using System.Resources;
 using System.Text;
 using System.Web.Http;
 using Common.Logging;
-using belbeVex.Api.Common;
-using belbeVex.Api.Core.Handlers;
-using belbeVex.Api.Core.Handlers.Designer;
-using belbeVex.Api.Filters;
-using belbeVex.Core.Actions;
-using belbeVex.Core.Web;
-using belbeVex.Core.Web.Filters;
-using belbeVex.Core.Web.Token;
-using belbeVex.DOM;
-using belbeVex.Model;
-using belbeVex.Server;
-using belbeVex.Server.BLL.AbstractionLayer;
-using belbeVex.Server.Model;
-using belbeVex.Server.Model.Requests;
-using belbeVex.Server.Model.Requests.DesignerService;
-using belbeVex.Server.Model.Responses;
-using belbeVex.Server.Services;
-using belbeVex.Server.Services.DomainServices.DataLoginServices;
+using eDocument.Api.Common;
+using eDocument.Api.Core.Handlers;
+using eDocument.Api.Core.Handlers.Designer;
+using eDocument.Api.Filters;
+using eDocument.Core.Actions;
+using eDocument.Core.Web;
+using eDocument.Core.Web.Filters;
+using eDocument.Core.Web.Token;
+using eDocument.DOM;
+using eDocument.Model;
+using eDocument.Server;
+using eDocument.Server.BLL.AbstractionLayer;
+using eDocument.Server.Model;
+using eDocument.Server.Model.Requests;
+using eDocument.Server.Model.Requests.DesignerService;
+using eDocument.Server.Model.Responses;
+using eDocument.Server.Services;
+using eDocument.Server.Services.DomainServices.DataLoginServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-namespace belbeVex.Api.Controllers
+namespace eDocument.Api.Controllers
 {
     [ApiFilter]
     [TokenFilterConfig(true)]
@@ -170,7 +170,7 @@ namespace belbeVex.Api.Controllers
 
                 var versionItem = new VersionItem
                 {
-                    belbeVexTemplateVersionID = newVersionId
+                    eDocumentTemplateVersionID = newVersionId
                 };
 
                 CreateResxForConvertedForm(convertedForm, template, versionItem);
@@ -178,7 +178,7 @@ namespace belbeVex.Api.Controllers
 
                 return new Result<JObject>(HttpStatusCode.OK, new JObject(
                     new JProperty("isSuccess", true), 
-                    new JProperty("versionId", versionItem.belbeVexTemplateVersionID), 
+                    new JProperty("versionId", versionItem.eDocumentTemplateVersionID), 
                     new JProperty("versionNumber", 0)));
             }
         }
@@ -192,7 +192,7 @@ namespace belbeVex.Api.Controllers
             {
                 foreach (var cultureCode in availableCultures)
                 {
-                    var resourceFilePath = string.Format("{0}{1}#{2}_{3}.resx", _configurationSettings.ResourceFolder, template.Id, versionItem.belbeVexTemplateVersionID, cultureCode);
+                    var resourceFilePath = string.Format("{0}{1}#{2}_{3}.resx", _configurationSettings.ResourceFolder, template.Id, versionItem.eDocumentTemplateVersionID, cultureCode);
                     var cultureCodeResources = languageJson.SelectToken(cultureCode)?.ToObject<JToken>();
                     if (cultureCodeResources == null || !cultureCodeResources.HasValues)
                     {
@@ -250,7 +250,7 @@ namespace belbeVex.Api.Controllers
                 {
                     viewerItem.Add(new ViewerItem
                     {
-                        belbeVexViewerID = v.Id.ToString(),
+                        eDocumentViewerID = v.Id.ToString(),
                         name = v.Name
                     });
                 }
@@ -427,7 +427,7 @@ namespace belbeVex.Api.Controllers
 
                     var versionItem = new VersionItem
                     {
-                        belbeVexTemplateVersionID = newVersionId
+                        eDocumentTemplateVersionID = newVersionId
                     };
 
                     var response = JsonConvert.SerializeObject(versionItem);
@@ -486,7 +486,7 @@ namespace belbeVex.Api.Controllers
                     return Request.CreateResponse(HttpStatusCode.BadRequest, string.Format("Kan ikke hente template {0}.", templateId));
                 }
                 templateVersion.formid = template.FormId;
-                templateVersion.belbeVexTemplateID = templateId;
+                templateVersion.eDocumentTemplateID = templateId;
                 templateVersion.currentVersionId = template.CurrentVersionId;
                 templateVersion.templateVersionID = template.CurrentVersionId;
 
@@ -549,7 +549,7 @@ namespace belbeVex.Api.Controllers
 
                     var version = new VersionItem
                     {
-                        belbeVexTemplateVersionID = singleVersion.Id,
+                        eDocumentTemplateVersionID = singleVersion.Id,
                         version = (int)singleVersion.Version,
                         lastChanged = singleVersion.CreatedOn.ToString("dd.MM.yyyy"),
                         comment = singleVersion.Comment,
@@ -630,7 +630,7 @@ namespace belbeVex.Api.Controllers
                 {
                     var templateItem = new TemplateItem
                     {
-                        belbeVexTemplateID = parentVersionId.Value
+                        eDocumentTemplateID = parentVersionId.Value
                     };
                     var response = JsonConvert.SerializeObject(templateItem);
                     return Request.CreateResponse(response);
@@ -650,7 +650,7 @@ namespace belbeVex.Api.Controllers
             {
                 return errorResponse;
             }
-            var draft = string.Format("{0}\\{1}.json", _configurationSettings.TemplateVersionFolder, templateVersionId);
+            var draft = string.Format("{0}/{1}.json", _configurationSettings.TemplateVersionFolder, templateVersionId);
             if (_fileSystem.File.Exists(draft))
             {
                 var jsonString = _fileSystem.File.ReadAllText(draft);
@@ -672,7 +672,7 @@ namespace belbeVex.Api.Controllers
                 }
 
                 var parentVersionId = version.ParentVersionId;
-                draft = string.Format("{0}\\{1}.json", _configurationSettings.TemplateVersionFolder,
+                draft = string.Format("{0}/{1}.json", _configurationSettings.TemplateVersionFolder,
                     parentVersionId);
             }
             if (_fileSystem.File.Exists(draft))
@@ -1053,7 +1053,7 @@ namespace belbeVex.Api.Controllers
                 var result = new TemplateItem
                 {
                     formid = newFormid,
-                    belbeVexTemplateID = newTemplateId,
+                    eDocumentTemplateID = newTemplateId,
                     currentVersionId = newVersionId
                 };
 
@@ -1096,7 +1096,7 @@ namespace belbeVex.Api.Controllers
 
                 var categoriItem = new CategoryItem
                 {
-                    belbeVexTemplateCategoryID = selectCategory.Id.ToString(),
+                    eDocumentTemplateCategoryID = selectCategory.Id.ToString(),
                     name = category
                 };
 
@@ -1210,8 +1210,8 @@ namespace belbeVex.Api.Controllers
                 db.SaveChanges();
                 var result = new CreateTemplateItem
                 {
-                    belbeVexTemplateVersionID = newVersionId,
-                    belbeVexTemplateID = newId
+                    eDocumentTemplateVersionID = newVersionId,
+                    eDocumentTemplateID = newId
                 };
 
                 var defaultJson = new JObject
@@ -2012,7 +2012,7 @@ namespace belbeVex.Api.Controllers
 
                 var templateItem = new VersionItem
                 {
-                    belbeVexTemplateVersionID = templateVersion.Id,
+                    eDocumentTemplateVersionID = templateVersion.Id,
                     version = (int)templateVersion.Version
                 };
                 var result = JsonConvert.SerializeObject(templateItem);
@@ -2130,7 +2130,7 @@ namespace belbeVex.Api.Controllers
 
         private HttpResponseMessage SaveFile(JObject jsonForm, Guid templateVersionId)
         {
-            var path = string.Format("{0}\\{1}.json", _configurationSettings.TemplateVersionFolder, templateVersionId);
+            var path = string.Format("{0}/{1}.json", _configurationSettings.TemplateVersionFolder, templateVersionId);
            
             _fileSystem.File.WriteAllText(path, jsonForm.ToString(Formatting.Indented));
             return Request.CreateResponse(HttpStatusCode.OK);
@@ -2138,7 +2138,7 @@ namespace belbeVex.Api.Controllers
 
         private JObject GetJsonForVersion(Guid templateVersionId)
         {
-            var path = string.Format("{0}\\{1}.json", _configurationSettings.TemplateVersionFolder, templateVersionId);
+            var path = string.Format("{0}/{1}.json", _configurationSettings.TemplateVersionFolder, templateVersionId);
             if (!_fileSystem.File.Exists(path))
                 return null;
 
@@ -2173,7 +2173,7 @@ namespace belbeVex.Api.Controllers
         {
             if (exception.InnerException != null && exception.InnerException.InnerException != null)
             {
-                if (exception.InnerException.InnerException.Message.Contains("Cannot insert duplicate key row in object 'dbo.belbeVexTemplate' with unique index 'IX_ShortName'."))
+                if (exception.InnerException.InnerException.Message.Contains("Cannot insert duplicate key row in object 'dbo.eDocumentTemplate' with unique index 'IX_ShortName'."))
                 {
                     var result = new ExceptionItem();
                     var end = string.Empty;
@@ -2186,7 +2186,7 @@ namespace belbeVex.Api.Controllers
                     var message = JsonConvert.SerializeObject(result);
                     return Request.CreateResponse(HttpStatusCode.Conflict, message);
                 }
-                if (exception.InnerException.InnerException.Message.Contains("Cannot insert duplicate key in object 'dbo.belbeVexTemplateCategory"))
+                if (exception.InnerException.InnerException.Message.Contains("Cannot insert duplicate key in object 'dbo.eDocumentTemplateCategory"))
                 {
                     var result = new ExceptionItem
                     {
