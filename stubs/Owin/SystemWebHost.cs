@@ -43,7 +43,7 @@ namespace Microsoft.Owin.Host.SystemWeb
                     catch (Exception e)
                     {
                         _startupError = e is TargetInvocationException && e.InnerException != null ? e.InnerException : e;
-                        Console.Error.WriteLine("OWIN startup failed: " + _startupError.Message);
+                        Console.Error.WriteLine("OWIN startup failed: " + _startupError.GetType().FullName + ": " + _startupError.Message);
                     }
                 }
             }
