@@ -2,9 +2,7 @@
 // from the container, and a module that registers the job types of given assemblies.
 using System;
 using System.Collections.Concurrent;
-using System.Linq;
 using System.Reflection;
-using System.Threading.Tasks;
 using Autofac;
 using Quartz;
 using Quartz.Impl;

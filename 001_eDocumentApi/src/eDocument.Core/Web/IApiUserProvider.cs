@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Web.Http.Controllers;
 using eDocument.Api.Common;
 
