@@ -279,7 +279,11 @@ namespace FCTaskProc
                     args.AddRange(new[] { "-pageorient", sOrient, "-bw", Bool(ps.nColorMode == EPrinterColorMode.COLOR_MODE_GRAY) });
                     break;
                 case EHelperID.HID_ABCpdf:
-                    args.AddRange(new[] { "-prange", sRange });
+                    // ABCHelper prints every page: it reads no page range.
+                    args.AddRange(new[] { "-pageorient", sOrient,
+                        "-prnasimg", ps.bPrintAsImage ? (ps.nResolutionID > 0 ? ps.nResolutionID : 300).ToString() : "0",
+                        "-autorotate", Bool(ps.nAutoRotate == EAutoRotation.ENABLE_AUTO_ROTATE),
+                        "-center", Bool(ps.nHorAlign == EHAlign.ALIGN_HCENTER || ps.nVerAlign == EVAlign.ALIGN_VCENTER) });
                     break;
             }
         }
