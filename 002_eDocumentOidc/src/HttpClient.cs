@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Net.Http;
 using System.Threading.Tasks;
 
 namespace Client
@@ -12,6 +14,12 @@ namespace Client
         public static Task<string> GetStringAsync(string requestUri)
         {
             return Shared.GetStringAsync(requestUri);
+        }
+
+        /// <summary>Posts the fields as a form (application/x-www-form-urlencoded).</summary>
+        public static Task<HttpResponseMessage> PostFormAsync(string requestUri, IEnumerable<KeyValuePair<string, string>> fields)
+        {
+            return Shared.PostAsync(requestUri, new FormUrlEncodedContent(fields));
         }
     }
 }

@@ -39,5 +39,8 @@ namespace eDocument.Api.Common
 
         /// <summary>The shared key a trusted application sends for the customer and category, or null if none.</summary>
         string TrustedTokenAppKey(string customerUsername, string category);
+
+        /// <summary>The base address of the master licence API, which gives the licences of the customers' keys.</summary>
+        string LicenseMasterApiUrl { get; }
     }
 }

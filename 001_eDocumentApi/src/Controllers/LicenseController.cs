@@ -10,7 +10,6 @@ using eDocument.Api.Filters;
 using eDocument.Core.Private;
 using eDocument.Core.Web;
 using eDocument.Server;
-using eDocument.Server.Global.Logstream;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

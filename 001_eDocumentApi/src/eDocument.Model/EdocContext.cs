@@ -39,6 +39,7 @@ namespace eDocument.Model
         public DbSet<UserManualSection> UserManualSections { get; set; }
         public DbSet<VapourClient> VapourClients { get; set; }
         public DbSet<Viewer> Viewers { get; set; }
+        public DbSet<RefreshToken> RefreshTokens { get; set; }
 
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {

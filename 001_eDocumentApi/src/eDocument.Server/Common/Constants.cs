@@ -23,5 +23,6 @@ namespace eDocument.Server.Common
         public const string CONFIG_CASEIMAPCRONSCHEDULE = "eDocument.CaseImap.CronSchedule";
         /// <summary>Followed by ".{customerUsername}.{category}".</summary>
         public const string CONFIG_TRUSTEDTOKENAPPKEY = "eDocument.TrustedTokenAppKey";
+        public const string CONFIG_LICENSEMASTERAPIURL = "eDocument.LicenseMasterApiUrl";
     }
 }

@@ -55,6 +55,8 @@ namespace eDocument.Server.Common
             return Read($"{Constants.CONFIG_TRUSTEDTOKENAPPKEY}.{customerUsername}.{category}");
         }
 
+        public string LicenseMasterApiUrl => Read(Constants.CONFIG_LICENSEMASTERAPIURL);
+
         private string Folder(string name)
         {
             return Path.Combine(BaseFolder, name) + Path.DirectorySeparatorChar;

@@ -1,0 +1,13 @@
+namespace eDocument.Core.Web
+{
+    /// <summary>A message answered to the client as a JSON object ({"Message": ...}) rather than a bare value.</summary>
+    public class ag<T>
+    {
+        public ag(T message)
+        {
+            Message = message;
+        }
+
+        public T Message { get; }
+    }
+}
