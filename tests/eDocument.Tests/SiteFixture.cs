@@ -30,7 +30,12 @@ namespace eDocument.Tests
 
         private readonly SiteServer _server;
 
-        public SiteFixture()
+        public SiteFixture() : this(typeof(MockingStartup), null)
+        {
+        }
+
+        /// <summary>The site with another start class, and more configuration added to its web.config.</summary>
+        internal SiteFixture(Type startup, Action<XElement> configure)
         {
             Folder = Path.Combine(Path.GetTempPath(), "edoc-tests-" + Guid.NewGuid().ToString("N"));
             string bin = Directory.CreateDirectory(Path.Combine(Folder, "bin")).FullName;
@@ -39,7 +44,7 @@ namespace eDocument.Tests
 
             XDocument config = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "site", "web.config"));
             XElement appSettings = config.Root.Element("appSettings");
-            appSettings.Add(new XElement("add", new XAttribute("key", "owin:AppStartup"), new XAttribute("value", typeof(MockingStartup).AssemblyQualifiedName)));
+            appSettings.Add(new XElement("add", new XAttribute("key", "owin:AppStartup"), new XAttribute("value", startup.AssemblyQualifiedName)));
             appSettings.Add(new XElement("add", new XAttribute("key", Constants.CONFIG_BASEFOLDER), new XAttribute("value", Path.Combine(Folder, "data"))));
             appSettings.Elements("add").Single(e => (string)e.Attribute("key") == Constants.CONFIG_JWTTOKENKEY).SetAttributeValue("value", JwtKey);
             appSettings.Elements("add").Single(e => (string)e.Attribute("key") == Constants.CONFIG_CORSORIGINS).SetAttributeValue("value", AllowedOrigin);
@@ -49,6 +54,7 @@ namespace eDocument.Tests
             config.Root.Add(new XElement("system.diagnostics", new XElement("trace", new XAttribute("autoflush", "true"),
                 new XElement("listeners", new XElement("add", new XAttribute("name", "file"),
                     new XAttribute("type", "System.Diagnostics.TextWriterTraceListener"), new XAttribute("initializeData", LogFile))))));
+            configure?.Invoke(config.Root);
             config.Save(Path.Combine(Folder, "web.config"));
 
             var port = new TcpListener(IPAddress.Loopback, 0);
@@ -77,8 +83,15 @@ namespace eDocument.Tests
     {
         public static void Configuration(IAppBuilder app)
         {
+            Configuration(app, new DefaultDbFactory(), null);
+        }
+
+        /// <summary>The same start on another database, with more registrations made before the container is built.</summary>
+        public static void Configuration(IAppBuilder app, IDbFactory dbFactory, Action<ApiState> register)
+        {
             var assemblies = new[] { typeof(Startup).Assembly };
-            var apiState = new ApiState(new DefaultDbFactory(), new ServerConfigurationSettings(), new System.IO.Abstractions.FileSystem(), new eDocument.Api.Common.DefaultClock(), assemblies, true);
+            var apiState = new ApiState(dbFactory, new ServerConfigurationSettings(), new System.IO.Abstractions.FileSystem(), new eDocument.Api.Common.DefaultClock(), assemblies, true);
+            register?.Invoke(apiState);
             var recorder = new RecordingAppBuilder(app);
             Startup.ConfigurationInternal(recorder, apiState, true, assemblies);
             recorder.WebApi.Services.Replace(typeof(IAssembliesResolver), new AssemblyResolver(typeof(Startup).Assembly, typeof(MockingStartup).Assembly));
