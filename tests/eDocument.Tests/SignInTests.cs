@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Web;
+using eDocument.Core.Web;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -65,6 +66,22 @@ namespace eDocument.Tests
             Assert.Equal("idporten-loa-high", query["acr_values"]);
             Assert.Equal("S256", query["code_challenge_method"]);
             Assert.Contains(response.Headers.GetValues("Set-Cookie"), c => c.StartsWith("eDocument.Oidc.State="));
+        }
+
+        [Fact]
+        public void IdPortenLogOut_EndsTheSessionItNames()
+        {
+            string session = Guid.NewGuid().ToString("N");
+            string Token(string sessionIndex) => new ApiUser("12345678901") { SessionIndex = sessionIndex }.ToToken(DateTime.Now.AddMinutes(5), SiteFixture.JwtKey);
+
+            HttpResponseMessage foreign = _client.GetAsync($"minid/slo.ashx?iss=http://127.0.0.1:1/&sid={session}").Result;
+            Assert.Equal(HttpStatusCode.OK, SignedIn(Token(session)).StatusCode);
+            HttpResponseMessage logout = _client.GetAsync($"minid/slo.ashx?iss={HttpUtility.UrlEncode(_fixture.ProviderUrl)}&sid={session}").Result;
+
+            Assert.Equal(HttpStatusCode.BadRequest, foreign.StatusCode);
+            Assert.Equal(HttpStatusCode.OK, logout.StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, SignedIn(Token(session)).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, SignedIn(Token(Guid.NewGuid().ToString("N"))).StatusCode);
         }
 
         [Fact]
