@@ -28,9 +28,6 @@ global using Trace.Common.Transactions.Archiving;
 global using Trace.Common.Transactions.Queues.Models.Transaction;
 
 global using LandaRen.Core;
-global using LandaRen.Core.Communications.Http;
-global using LandaRen.Core.Notifications.SNS;
 global using LandaRen.Core.Security;
-global using LandaRen.Data;
 
 global using Newtonsoft.Json;

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using LandaRen.Data;
 using System.Data.SqlClient;
 
 namespace Trace.Common.Auditing

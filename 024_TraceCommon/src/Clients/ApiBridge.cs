@@ -26,9 +26,9 @@ namespace Trace.Common.Clients
 		/// <summary>
 		/// Uses API version 1.
 		/// </summary>
-		public ApiBridge(string baseuri, ApiProxySettings proxysettings, string securityid)
+		public ApiBridge(string baseuri, ApiProxySettings apiProxySettings, string serviceGuid)
 		{
-			SetupUriAndSecurityForVersion(baseuri, 1, securityid);
+			SetupUriAndSecurityForVersion(baseuri, 1, serviceGuid);
 		}
 
 		public ApiBridge(string baseuri, int apiversion, ApiProxySettings proxysettings, string securityid)

@@ -5,11 +5,9 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using Trace.Common.Clients.DataAccess;
-using Trace.Common.Clients.DataAccess.ClientDataSetTableAdapters;
 using Trace.Common.Core;
 using Trace.Common.Clients.Fax;
 using Trace.Common.Setup.DataAccess;
-using Trace.Common.Setup.DataAccess.FlagDataSetTableAdapters;
 using Trace.Common.Documents;
 using Trace.Common.Transactions;
 using Trace.Common.Transactions.Models;
@@ -19,8 +17,8 @@ using Trace.Common.Users.Models;
 using LandaRen.Core;
 using LandaRen.Core.Servers;
 using LandaRen.Core.Utilities;
-using LandaRen.Core.SecurityModule;
 using LandaRen.Core.Configuration.Models.Authentication;
+using CustomField = Trace.Common.Core.CustomField;
 
 namespace Trace.Common.Clients
 {
@@ -80,7 +78,7 @@ namespace Trace.Common.Clients
         /// </summary>
         public static void WriteToFile(User user, string filePath)
         {
-            File.WriteAllText(filePath, JsonConvert.SerializeObject(user, Formatting.Indented));
+            File.WriteAllText(filePath, JsonConvert.SerializeObject(user, Newtonsoft.Json.Formatting.Indented));
         }
 
         public static UserLoginResult LoginUser(string userId, string password, string vctwebDb, string aldavoDb, LdapConfig ldapConfig, LoginAuditAttempt loginAuditAttempt)

@@ -21,6 +21,12 @@ namespace Trace.Common.CustomFields
         public string RecordType { get; set; }
 
 		/// <summary>
+		/// A copy with the same field and values; every member is a value or an immutable string,
+		/// so a member-wise copy shares nothing with the original.
+		/// </summary>
+		public CustomFieldEntry DeepCopy() => (CustomFieldEntry)MemberwiseClone();
+
+		/// <summary>
 		/// Maps the one-letter stored type code to FieldTypeEnum. An unmatched or null code leaves
 		/// FieldType unchanged, at its default if never set, and throws nothing.
 		/// </summary>

@@ -15,5 +15,20 @@ namespace Trace.Common.CustomFields
         DateTime,
         LargeList,
         Connector,
+
+        // Other names of the same types, as other Trace programs spell them.
+        TEXT = Text,
+        DATE = Date,
+        BOOLEAN = Boolean,
+        DROPDOWN = Dropdown,
+        NUMBER = Number,
+        LARGELIST = LargeList,
+        CheckBox = Boolean,
+        Checkbox = Boolean,
+        CalendarDate = Date,
+        CalendarDateTime = DateTime,
+        DropDown = Dropdown,
+        MultiSelect = LargeList,
+        RichEditor = LargeList,
     }
 }

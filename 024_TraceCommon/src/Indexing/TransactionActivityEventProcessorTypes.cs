@@ -8,6 +8,10 @@ namespace Trace.Common.Indexing
         TraceUser = 1,
         AutoIndex = 2,
         CopyFromTransaction = 3,
-        TraceSystem = 4
+        TraceSystem = 4,
+        HL7 = 5,
+        Background = 6,
+        CustomProcessing = 7,
+        Export = 8
     }
 }

@@ -11,6 +11,7 @@ namespace Trace.Common.Indexing
         ClearFromList = 4,
         RemoveTransaction = 5,
         CopiedFromTransaction = 6,
-        ReconcileTransaction = 7
+        ReconcileTransaction = 7,
+        FaxSent = 8
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Threading.Tasks;
-using Trace.Common.Utilities;
 using Dapper;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;

@@ -12,10 +12,8 @@ using Trace.Common.Queues;
 using Trace.Common.Queues.Messages;
 using Trace.Common.Transactions;
 using LandaRen.Core;
-using LandaRen.Core.Reporting;
 using LandaRen.Core.Servers;
 using LandaRen.Core.Utilities;
-using LandaRen.Entities;
 
 namespace Trace.Common.Patients
 {

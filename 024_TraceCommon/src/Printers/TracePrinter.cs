@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LandaRen.Core.Utilities;
 using Trace.Common.Printers.DataAccess;
-using Trace.Common.Printers.DataAccess.PrintDataSetTableAdapters;
 
 namespace Trace.Common.Printers
 {

@@ -2,7 +2,6 @@ namespace Trace.Common.Transactions
 {
     using System.Collections.Generic;
     using Trace.Common.Transactions.DataAccess;
-    using Trace.Common.Transactions.DataAccess.ConfirmationDataSetTableAdapters;
     using LandaRen.Core.Utilities;
 
     /// <summary>

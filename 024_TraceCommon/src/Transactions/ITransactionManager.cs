@@ -11,9 +11,7 @@ using Trace.Common.Queues.Messages;
 using Trace.Common.Transactions.Archiving;
 using Trace.Common.Transactions.Faxes;
 using Trace.Common.Transactions.Queues.Models.Transaction;
-using Trace.Common.Transactions.TransactionLog;
 using Trace.Common.Transactions.Transcriptions;
-using Trace.Common.Transactions.Workflows;
 using Trace.Common.Users;
 using LandaRen.Core;
 

@@ -268,7 +268,7 @@ namespace Trace.Common.Transactions
             if(item != null)
             {
                 var fax = new Fax(CurrentServer);                
-                fax.MarkFaxCertDone(trackingNumber, TransactionActivityEventProcessorTypes.TraceSystem);
+                fax.MarkFaxCertDone(trackingNumber, TransactionActivityEventProcessorTypes.TraceSystem, null);
             }
         }
     }

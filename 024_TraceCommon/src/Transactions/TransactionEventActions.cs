@@ -3,7 +3,7 @@ using System;
 namespace Trace.Common.Transactions
 {
     /// <summary>
-    /// Explicit numbers from 0 to 7; keep them fixed if values are stored.
+    /// Explicit numbers from 0 to 8; keep them fixed if values are stored.
     /// </summary>
     public enum TransactionEventActions
     {
@@ -15,5 +15,6 @@ namespace Trace.Common.Transactions
         MoveToQueue = 5,
         MarkAsCompleted = 6,
         FaxAutoForward = 7,
+        DocumentIndexing = 8,
     }
 }

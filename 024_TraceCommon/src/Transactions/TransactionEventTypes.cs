@@ -1,7 +1,7 @@
 namespace Trace.Common.Transactions
 {
     /// <summary>
-    /// Explicit numbers from 0 to 11; blank lines split the values into groups.
+    /// Explicit numbers from 0 to 12; blank lines split the values into groups.
     /// </summary>
     public enum TransactionEventTypes
     {
@@ -22,5 +22,6 @@ namespace Trace.Common.Transactions
 
         PrintNetCompleted = 10,
         InboundFaxReceived = 11,
+        CustomProcessing = 12,
     }
 }

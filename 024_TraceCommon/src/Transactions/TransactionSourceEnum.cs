@@ -14,6 +14,8 @@ namespace Trace.Common.Transactions
         TrackerTransactionFromFiles = 6,
         TrackerDocumentationLetter = 7,
         TrackerFormSignatureProcess = 8,
+        Split = 9,
+        SplitPerPatient = 10,
 
         ClientGaltaTec = 100,
         ClientTvod = 101,

@@ -7,7 +7,6 @@ using Trace.Common.Users.DataAccess;
 using Trace.Common.Users.Models;
 using Trace.Common.Users.Providers;
 using LandaRen.Core;
-using LandaRen.Core.Clients.WebClients;
 using LandaRen.Core.Configuration.Models.Authentication;
 using LandaRen.Core.Servers;
 using LandaRen.Core.Utilities;

@@ -11,6 +11,7 @@ using LandaRen.Core.Configuration;
 using LandaRen.Core.Encryption;
 using LandaRen.Core.Servers;
 using LandaRen.Core.Utilities;
+using AesEncryption = LandaRen.Core.Encryption.AesEncryption;
 
 namespace Trace.Common.Users
 {

@@ -4,7 +4,6 @@ using System.ServiceProcess;
 using System.Timers;
 using LandaRen.Core;
 using LandaRen.Core.Utilities;
-using ApplicationVersion = LandaRen.Core.ApplicationVersion;
 using Timer = System.Timers.Timer;
 
 namespace Trace.Common.Users

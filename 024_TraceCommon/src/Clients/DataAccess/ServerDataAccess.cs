@@ -6,7 +6,6 @@ namespace Trace.Common.Clients.DataAccess {
 
     using Dapper;
 
-    using Trace.Common.Database;
 
     using LandaRen.Core;
     using LandaRen.Core.Utilities;

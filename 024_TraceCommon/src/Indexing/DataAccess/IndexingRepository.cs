@@ -1126,7 +1126,7 @@ namespace Trace.Common.Indexing.DataAccess
     {
       // The field's stored type decides which Saved* value is set. Single() in GetCustomFieldType
       // throws for an unknown field id.
-      FieldTypeEnum fieldType = GetCustomFieldType(fieldId).ConvertFieldType();
+      FieldTypeEnum fieldType = CustomFields.CustomFields.ConvertFieldType(GetCustomFieldType(fieldId));
 
       CustomFieldEntry customFieldEntry = new CustomFieldEntry { FieldID = fieldId, FieldType = fieldType };
 

@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using Dapper;
-using Trace.Common.Printers.DataAccess.PrintDataSetTableAdapters;
 using LandaRen.Core;
 using LandaRen.Core.Utilities;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Trace.Common.Transactions.Email;
 
 namespace Trace.Common.Queues.Messages
 {

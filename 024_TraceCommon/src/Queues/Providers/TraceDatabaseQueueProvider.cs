@@ -2,7 +2,6 @@ using System.Collections.Concurrent;
 using System.Data.SqlClient;
 using System.Web;
 using LandaRen.Core;
-using LandaRen.Core.Queues;
 using LandaRen.Core.Utilities;
 
 namespace Trace.Common.Queues.Providers

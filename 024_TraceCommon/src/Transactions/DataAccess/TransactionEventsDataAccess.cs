@@ -209,6 +209,18 @@ namespace Trace.Common.Transactions.DataAccess
         }
 
         /// <summary>
+        /// The rule actions queued for transactions that are not processed yet.
+        /// </summary>
+        internal List<TransactionEventQueue> GetOpenQueueItems()
+        {
+            using (var cn = new SqlConnection(ConnectionString))
+            {
+                return cn.Query<TransactionEventQueue>("TransactionEventQueue_RetrieveOpen",
+                    commandType: CommandType.StoredProcedure).ToList();
+            }
+        }
+
+        /// <summary>
         /// Returns an empty list, not null, when the rule has no properties.
         /// </summary>
         public List<TransactionEventProperty> GetPropertiesForRule(int ruleId)

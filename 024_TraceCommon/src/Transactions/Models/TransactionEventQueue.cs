@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Trace.Common.Transactions.DataAccess;
 using LandaRen.Core;
-using LandaRen.Core.Database;
 using Trace.Common.Transactions.Models;
 using System.Reflection.Emit;
 using LandaRen.Core.Utilities;

@@ -18,7 +18,9 @@ namespace Trace.Common.Transactions.Transcriptions
         /// </summary>
         AutomatedTranscritionNew = 12,
         AutomatedTranscriptionSubmitted = 13,
-        AutomatedTranscriptionRetrieved = 14
+        AutomatedTranscriptionRetrieved = 14,
+        Closed = 15,
+        Error = 16
 
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Trace.Common.Users.Models;
 
 namespace Trace.Common.Users.Providers
 {
