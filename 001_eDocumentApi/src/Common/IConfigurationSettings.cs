@@ -39,5 +39,14 @@ namespace eDocument.Api.Common
 
         /// <summary>The shared key a trusted application sends for the customer and category, or null if none.</summary>
         string TrustedTokenAppKey(string customerUsername, string category);
+
+        /// <summary>The base address of the DIFI signing API (ends with '/'), the sender's organisation number and the thumbprint of its certificate in the machine's personal store.</summary>
+        string DifiSignUrl { get; }
+        string DifiSignOrganizationNumber { get; }
+        string DifiSignCertificateThumbprint { get; }
+        /// <summary>The base address of the DIBS (Nets Easy) payment API, ending with '/'.</summary>
+        string DibsUrl { get; }
+        /// <summary>The address of the postal code register (tab separated, Latin-1); no update while empty.</summary>
+        string ZipCodeRegisterUrl { get; }
     }
 }

@@ -50,6 +50,8 @@ namespace eDocument.Model
         public bool PublisherIsActive { get; set; }
         public bool SubscriberIsActive { get; set; }
         public int SecurityLevel { get; set; }
+        /// <summary>The workflow process of the template; null when the template is no workflow form.</summary>
+        public Guid? FlowProcessId { get; set; }
     }
 
     public class FormBox

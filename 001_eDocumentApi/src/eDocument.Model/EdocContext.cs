@@ -39,6 +39,9 @@ namespace eDocument.Model
         public DbSet<UserManualSection> UserManualSections { get; set; }
         public DbSet<VapourClient> VapourClients { get; set; }
         public DbSet<Viewer> Viewers { get; set; }
+        public DbSet<AbortedProcess> AbortedProcesses { get; set; }
+        public DbSet<ExecutedProcessListItem> ExecutedProcesses { get; set; }
+        public DbSet<ZipCode> ZipCodes { get; set; }
 
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {

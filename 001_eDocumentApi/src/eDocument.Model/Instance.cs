@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations.Schema;
 
 namespace eDocument.Model
 {
@@ -14,6 +15,12 @@ namespace eDocument.Model
         public DateTime? CoreModelDeletedOn { get; set; }
         public int? NotDeletedReasonCode { get; set; }
         public string NotDeletedReasonInfo { get; set; }
+        public Guid TemplateVersionId { get; set; }
+        /// <summary>The hashed id of the user who saved or submitted the instance; null when it was submitted anonymously.</summary>
+        public string SubmituserUsername { get; set; }
+        public DateTime CreatedOn { get; set; }
+        public DateTime? UpdatedOn { get; set; }
+        public DateTime? SubmittedOn { get; set; }
     }
 
     public class InstanceTask
@@ -30,6 +37,8 @@ namespace eDocument.Model
         public Guid Id { get; set; }
         public Guid InstanceId { get; set; }
         public Guid? FlowStatusId { get; set; }
+        /// <summary>When the case entered its flow status.</summary>
+        public DateTime? FlowStatusChangedOn { get; set; }
     }
 
     public class CaseMessage
@@ -46,6 +55,9 @@ namespace eDocument.Model
     {
         public Guid Id { get; set; }
         public Guid ParentEndpointId { get; set; }
+        /// <summary>Minutes a case may stay in this status before it moves on to TimeoutFlowStatusId; no timeout when null.</summary>
+        public int? TimeoutMinutes { get; set; }
+        public Guid? TimeoutFlowStatusId { get; set; }
     }
 
     public class DifiSignJob
@@ -54,7 +66,12 @@ namespace eDocument.Model
         public Guid InstanceId { get; set; }
         public string RefId { get; set; }
         public string EncryptionKey { get; set; }
-        public string XadesInfo { get; set; }
+        /// <summary>Texts for the XAdES files of the job, sent with the job and written beside its attachments.</summary>
+        [NotMapped]
+        public string[] XadesInfo { get; set; }
+        /// <summary>The id of the signature job at DIFI and its last status there.</summary>
+        public long? SignatureJobId { get; set; }
+        public string Status { get; set; }
     }
 
     /// <summary>The user a submitted instance belongs to.</summary>

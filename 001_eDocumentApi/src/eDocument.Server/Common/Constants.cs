@@ -23,5 +23,10 @@ namespace eDocument.Server.Common
         public const string CONFIG_CASEIMAPCRONSCHEDULE = "eDocument.CaseImap.CronSchedule";
         /// <summary>Followed by ".{customerUsername}.{category}".</summary>
         public const string CONFIG_TRUSTEDTOKENAPPKEY = "eDocument.TrustedTokenAppKey";
+        public const string CONFIG_DIFISIGNURL = "eDocument.DifiSign.Url";
+        public const string CONFIG_DIFISIGNORGANIZATIONNUMBER = "eDocument.DifiSign.OrganizationNumber";
+        public const string CONFIG_DIFISIGNCERTIFICATETHUMBPRINT = "eDocument.DifiSign.CertificateThumbprint";
+        public const string CONFIG_DIBSURL = "eDocument.Dibs.Url";
+        public const string CONFIG_ZIPCODEREGISTERURL = "eDocument.ZipCodeRegister.Url";
     }
 }

@@ -55,6 +55,12 @@ namespace eDocument.Server.Common
             return Read($"{Constants.CONFIG_TRUSTEDTOKENAPPKEY}.{customerUsername}.{category}");
         }
 
+        public string DifiSignUrl => Read(Constants.CONFIG_DIFISIGNURL);
+        public string DifiSignOrganizationNumber => Read(Constants.CONFIG_DIFISIGNORGANIZATIONNUMBER);
+        public string DifiSignCertificateThumbprint => Read(Constants.CONFIG_DIFISIGNCERTIFICATETHUMBPRINT);
+        public string DibsUrl => Read(Constants.CONFIG_DIBSURL);
+        public string ZipCodeRegisterUrl => Read(Constants.CONFIG_ZIPCODEREGISTERURL);
+
         private string Folder(string name)
         {
             return Path.Combine(BaseFolder, name) + Path.DirectorySeparatorChar;
