@@ -10,7 +10,7 @@ namespace eDocument.Server
         public string Modules { get; set; }
     }
 
-    public class LicenseHandler
+    public class LicenseHandler : eDocument.Api.Common.IApiService
     {
         public Task<LicenseInfo> GetLicenseInfo(string customerUsername, bool useCache)
         {
