@@ -158,5 +158,67 @@ namespace eDocument.Tests
             Assert.Equal(7, _api.Db.Table<Instance>().Count(i => i.CustomerId == customer.Id));
             Assert.Equal(saves, _api.Db.SaveCount);
         }
+
+        [Fact]
+        public void WorkflowTimeoutJob_MovesOnlyTheCasesWhoseStatusTimedOut()
+        {
+            var waiting = new FlowStatus { Id = Guid.NewGuid(), TimeoutMinutes = 60, TimeoutFlowStatusId = Guid.NewGuid() };
+            _api.Db.Table<FlowStatus>().Add(waiting);
+            var late = new Case { Id = Guid.NewGuid(), FlowStatusId = waiting.Id, FlowStatusChangedOn = DateTime.Now.AddMinutes(-61) };
+            var onTime = new Case { Id = Guid.NewGuid(), FlowStatusId = waiting.Id, FlowStatusChangedOn = DateTime.Now.AddMinutes(-50) };
+            _api.Db.Table<Case>().AddRange(new[] { late, onTime });
+
+            Assert.Null(_api.RunJob(new JobKey("WorkflowTimeoutCheckerJob", "WorkflowTimeoutCheckerJob")));
+
+            Assert.Equal(waiting.TimeoutFlowStatusId, late.FlowStatusId);
+            Assert.True(late.FlowStatusChangedOn > DateTime.Now.AddMinutes(-1));
+            Assert.Equal(waiting.Id, onTime.FlowStatusId);
+        }
+
+        [Fact]
+        public void TemplateRepositoryJob_RemovesTheOldFilesOfVersionsTheDatabaseHasNot()
+        {
+            var version = new TemplateVersion { Id = Guid.NewGuid(), TemplateId = Guid.NewGuid() };
+            _api.Db.Table<TemplateVersion>().Add(version);
+            Guid removed = Guid.NewGuid(), fresh = Guid.NewGuid();
+            string json(Guid id) => Path.Combine(_api.Settings.Object.TemplateVersionFolder, id + ".json");
+            string resx(Guid id) => _api.Settings.Object.ResourceFolder + $"{version.TemplateId}#{id}_nb-NO.resx";
+            foreach (string file in new[] { json(version.Id), resx(version.Id), json(removed), resx(removed), json(fresh) })
+            {
+                File.WriteAllText(file, "{}");
+                File.SetLastWriteTime(file, file.Contains(fresh.ToString()) ? DateTime.Now : DateTime.Now.AddDays(-2));
+            }
+
+            Assert.Null(_api.RunJob(new JobKey("SynchronizeTemplateRepositoryJob", "SynchronizeTemplateRepositoryJob")));
+
+            Assert.True(File.Exists(json(version.Id)) && File.Exists(resx(version.Id)) && File.Exists(json(fresh)));
+            Assert.False(File.Exists(json(removed)) || File.Exists(resx(removed)));
+        }
+
+        [Fact]
+        public void ZipCodeJob_MakesThePostalCodesEqualToTheRegister()
+        {
+            var listener = new System.Net.HttpListener();
+            var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            byte[] register = Encoding.GetEncoding("ISO-8859-1").GetBytes("0001\tOSLO\t0301\tOSLO\tP\r\n1440\tDRØBAK\t3212\tFROGN\tB\r\n");
+            listener.GetContextAsync().ContinueWith(t => { t.Result.Response.OutputStream.Write(register, 0, register.Length); t.Result.Response.Close(); });
+            _api.Settings.Setup(s => s.ZipCodeRegisterUrl).Returns($"http://127.0.0.1:{port}/postnummerregister-ansi.txt");
+            _api.Db.Table<ZipCode>().AddRange(new[] { new ZipCode { Code = "0001", Place = "OLD" }, new ZipCode { Code = "9999", Place = "GONE" } });
+            try
+            {
+                Assert.Null(_api.RunJob(new JobKey("ZipCodeUpdaterJob", "ZipCodeUpdaterJob")));
+            }
+            finally
+            {
+                listener.Close();
+            }
+
+            Assert.Equal(new[] { "0001 OSLO 0301", "1440 DRØBAK 3212" }, _api.Db.Table<ZipCode>().Select(z => $"{z.Code} {z.Place} {z.MunicipalityNumber}").OrderBy(z => z).ToArray());
+        }
     }
 }
