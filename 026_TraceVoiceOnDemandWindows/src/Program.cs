@@ -11,7 +11,7 @@ using Trace.VoiceOnDemand.Windows.Forms;
 using Trace.VoiceOnDemand.Windows.Models;
 using LandaRen.Core.Utilities;
 using LandaRen.TraceVoice.Lib;
-using LandaRen.TraceVoice.Lib.Utilities.Logging;
+using static LandaRen.TraceVoice.Lib.Utilities.Logging;
 
 namespace Trace.VoiceOnDemand.Windows
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using LandaRen.Core.Flags.DataAccess;
 using LandaRen.Core.Utilities;
 using LandaRen.TraceVoice.Lib;
-using LandaRen.TraceVoice.Lib.Utilities.Logging;
+using static LandaRen.TraceVoice.Lib.Utilities.Logging;
 
 namespace Trace.VoiceOnDemand.Windows.AppCode
 {

@@ -13,6 +13,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System;
+using User = LandaRen.TraceVoice.Lib.User;
 
 namespace Trace.VoiceOnDemand.Windows.AppCode
 {

@@ -12,7 +12,7 @@ using System.Xml.Linq;
 using LandaRen.TraceVoice.Lib;
 using LandaRen.TraceVoice.Lib.ServiceObjects;
 using LandaRen.TraceVoice.Lib.Utilities;
-using LandaRen.TraceVoice.Lib.Utilities.Logging;
+using static LandaRen.TraceVoice.Lib.Utilities.Logging;
 using Encryption = LandaRen.TraceVoice.Lib.Utilities.Encryption;
 using ProxyEnum = LandaRen.TraceVoice.Lib.ProxyEnum;
 
@@ -348,7 +348,7 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
 
         public async Task<bool> SetLocalServerUriAsync(string userId)
         {
-            var url = DEFAULT_WEBSERVICE_URL;
+            var url = System.Configuration.ConfigurationManager.AppSettings["TraceServiceUrl"] ?? DEFAULT_WEBSERVICE_URL;
 
             var httpClient = new HttpClient();
             httpClient.BaseAddress = new Uri(url);
