@@ -120,19 +120,37 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
                 case OPENSANS:
                     // The family names must match the names inside the font files, or First
                     // throws. An unknown key returns null.
-                    return new Font(privateFonts.Families.First(e => e.Name == "Open Sans"), size);
+                    return new Font(GetFontFamily("Open Sans"), size);
                 case OPENSANS_BOLD:
-                    return new Font(privateFonts.Families.First(e => e.Name == "Open Sans"), size, FontStyle.Bold);
+                    return new Font(GetFontFamily("Open Sans"), size, FontStyle.Bold);
                 case OPENSANS_ITALIC:
-                    return new Font(privateFonts.Families.First(e => e.Name == "Open Sans"), size, FontStyle.Italic);
+                    return new Font(GetFontFamily("Open Sans"), size, FontStyle.Italic);
                 case OPENSANS_BOLD_ITALIC:
-                    return new Font(privateFonts.Families.First(e => e.Name == "Open Sans"), size,
+                    return new Font(GetFontFamily("Open Sans"), size,
                         FontStyle.Bold | FontStyle.Italic);
                 case FONTAWESOME:
-                    return new Font(privateFonts.Families.First(e => e.Name == "FontAwesome"), size);
+                    return new Font(GetFontFamily("FontAwesome"), size);
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// The family of the loaded font files. Where the graphics library cannot measure a
+        /// private family (libgdiplus), the installed family of the same name is taken.
+        /// </summary>
+        private FontFamily GetFontFamily(string name)
+        {
+            var family = privateFonts.Families.First(e => e.Name == name);
+            try
+            {
+                family.GetEmHeight(FontStyle.Regular);
+                return family;
+            }
+            catch (ArgumentException)
+            {
+                return new FontFamily(name);
+            }
         }
 
         public async Task CacheIndexingFields() {
