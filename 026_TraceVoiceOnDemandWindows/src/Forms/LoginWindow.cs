@@ -186,6 +186,9 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             passwordChange.Visible = visible;
             if (visible)
             {
+                // Scaled while hidden, the panel may keep its designed size: it takes the space
+                // of the login fields.
+                passwordChange.Size = new Size(ClientSize.Width - 2 * passwordChange.Left, ClientSize.Height - passwordChange.Top);
                 passwordChange.SetInitialFocus();
             }
         }
