@@ -23,7 +23,7 @@ namespace eDocument.Tests
 {
     /// <summary>
     /// The API started as the program starts it, without mocking, so the scheduler runs with every job on it; settings
-    /// point at a temporary folder and at the stand-ins of the tests, and the database is held in memory by EF's test
+    /// point at a temporary folder and at the stand-ins of the tests, and the database is held in memory by EF6 test
     /// doubles of the sets.
     /// </summary>
     public sealed class JobsFixture : IDisposable
@@ -52,10 +52,8 @@ namespace eDocument.Tests
             Settings.Setup(s => s.DifiSignUrl).Returns(Difi.Url + "api/");
             Settings.Setup(s => s.DifiSignOrganizationNumber).Returns(DifiStandIn.Broker);
 
-            var dbFactory = new Mock<IDbFactory>();
-            dbFactory.Setup(f => f.CreateDbContext()).Returns(() => Db.CreateContext());
             Assembly[] assemblies = { typeof(Startup).Assembly };
-            ApiState = new ApiState(dbFactory.Object, Settings.Object, new System.IO.Abstractions.FileSystem(), new DefaultClock(), assemblies, false);
+            ApiState = new ApiState(Db, Settings.Object, new System.IO.Abstractions.FileSystem(), new DefaultClock(), assemblies, false);
             ApiState.CreateDirectories();
             WebApiApplication.Application_Start(new HttpConfiguration(), ApiState, false, assemblies);
             Scheduler = new StdSchedulerFactory().GetScheduler().Result;
@@ -120,49 +118,42 @@ namespace eDocument.Tests
         }
     }
 
-    /// <summary>The rows of the tables in lists; each context made over them has EF's test doubles of its sets.</summary>
-    public sealed class TestDb
+    /// <summary>The rows of the tables in lists; each context made over them has a <see cref="MemorySet{T}"/> for each set.</summary>
+    public sealed class TestDb : IDbFactory
     {
         private readonly Dictionary<Type, IList> _tables = new Dictionary<Type, IList>();
 
         public int SaveCount;
 
-        public List<T> Table<T>()
+        public List<T> Table<T>() => (List<T>)Table(typeof(T));
+
+        public EdocContext CreateDbContext() => new Context(this);
+
+        private IList Table(Type type)
         {
             lock (_tables)
             {
-                if (!_tables.TryGetValue(typeof(T), out IList table))
-                    _tables[typeof(T)] = table = new List<T>();
-                return (List<T>)table;
+                if (!_tables.TryGetValue(type, out IList table))
+                    _tables[type] = table = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(type));
+                return table;
             }
         }
 
-        public EdocContext CreateContext()
+        private sealed class Context : EdocContext
         {
-            var context = new Mock<EdocContext>();
-            context.Setup(c => c.SaveChanges()).Returns(() => Interlocked.Increment(ref SaveCount));
-            EdocContext db = context.Object;
-            MethodInfo createSet = typeof(TestDb).GetMethod(nameof(CreateSet), BindingFlags.NonPublic | BindingFlags.Instance);
-            foreach (PropertyInfo set in typeof(EdocContext).GetProperties().Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(DbSet<>)))
-                set.SetValue(db, createSet.MakeGenericMethod(set.PropertyType.GetGenericArguments()).Invoke(this, null));
-            return db;
-        }
+            private readonly TestDb _db;
 
-        private DbSet<T> CreateSet<T>() where T : class
-        {
-            List<T> rows = Table<T>();
-            var set = new Mock<DbSet<T>>();
-            IQueryable<T> query() { lock (rows) return rows.ToList().AsQueryable(); }
-            set.As<IQueryable<T>>().Setup(q => q.Provider).Returns(() => query().Provider);
-            set.As<IQueryable<T>>().Setup(q => q.Expression).Returns(() => query().Expression);
-            set.As<IQueryable<T>>().Setup(q => q.ElementType).Returns(typeof(T));
-            set.As<IQueryable<T>>().Setup(q => q.GetEnumerator()).Returns(() => query().GetEnumerator());
-            set.Setup(s => s.AsNoTracking()).Returns(() => set.Object);
-            set.Setup(s => s.Add(It.IsAny<T>())).Returns<T>(row => { lock (rows) rows.Add(row); return row; });
-            set.Setup(s => s.AddRange(It.IsAny<IEnumerable<T>>())).Returns<IEnumerable<T>>(added => { lock (rows) rows.AddRange(added); return added; });
-            set.Setup(s => s.Remove(It.IsAny<T>())).Returns<T>(row => { lock (rows) rows.Remove(row); return row; });
-            set.Setup(s => s.RemoveRange(It.IsAny<IEnumerable<T>>())).Returns<IEnumerable<T>>(removed => { lock (rows) rows.RemoveAll(removed.ToList().Contains); return removed; });
-            return set.Object;
+            public Context(TestDb db)
+            {
+                _db = db;
+                foreach (PropertyInfo set in typeof(EdocContext).GetProperties().Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(DbSet<>)))
+                {
+                    Type entity = set.PropertyType.GetGenericArguments()[0];
+                    set.SetValue(this, Activator.CreateInstance(typeof(MemorySet<>).MakeGenericType(entity), db.Table(entity)));
+                }
+            }
+
+            public override int SaveChanges() => Interlocked.Increment(ref _db.SaveCount);
         }
     }
 }

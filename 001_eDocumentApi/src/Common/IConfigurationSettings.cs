@@ -40,6 +40,9 @@ namespace eDocument.Api.Common
         /// <summary>The shared key a trusted application sends for the customer and category, or null if none.</summary>
         string TrustedTokenAppKey(string customerUsername, string category);
 
+        /// <summary>The base address of the master licence API, which gives the licences of the customers' keys.</summary>
+        string LicenseMasterApiUrl { get; }
+
         /// <summary>The base address of the DIFI signing API (ends with '/'), the sender's organisation number and the thumbprint of its certificate in the machine's personal store.</summary>
         string DifiSignUrl { get; }
         string DifiSignOrganizationNumber { get; }

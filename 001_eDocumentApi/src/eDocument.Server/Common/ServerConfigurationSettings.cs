@@ -55,6 +55,7 @@ namespace eDocument.Server.Common
             return Read($"{Constants.CONFIG_TRUSTEDTOKENAPPKEY}.{customerUsername}.{category}");
         }
 
+        public string LicenseMasterApiUrl => Read(Constants.CONFIG_LICENSEMASTERAPIURL);
         public string DifiSignUrl => Read(Constants.CONFIG_DIFISIGNURL);
         public string DifiSignOrganizationNumber => Read(Constants.CONFIG_DIFISIGNORGANIZATIONNUMBER);
         public string DifiSignCertificateThumbprint => Read(Constants.CONFIG_DIFISIGNCERTIFICATETHUMBPRINT);
