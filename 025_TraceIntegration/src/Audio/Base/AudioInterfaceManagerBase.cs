@@ -94,7 +94,7 @@ namespace Trace.Integration.Audio.Base {
             // The profile must be loaded before IsAudioInterfaceConfigured or LoadAudioJobs is
             // called, because both read AudioInterfaceSettings.
             this.AudioProfile = audioProfile;
-            this.AudioInterfaceSettings = AudioInterfaceSetting.GetAllSettingsForAudioProfile(AudioProfile.ProfileID, this.CurrentServer.AldavoDb);
+            this.AudioInterfaceSettings = LandaRen.Core.Audio.DataAccess.AudioDataAccess.GetAllSettingsForAudioProfile(AudioProfile.ProfileID, this.CurrentServer.AldavoDb);
         }
 
         /// <summary>

@@ -1,11 +1,7 @@
 using Trace.Common;
 using Trace.Common.Patients.Models;
-using Trace.Common.Server;
 using Trace.Integration.Export.Admin.Profiles;
 using Trace.Integration.Export.Admin.Profiles.DataAccess;
-using Trace.Integration.Export.Admin.Setup;
-using Trace.Integration.Export.Admin.Setup.DataAccess;
-using Trace.Integration.Export.Admin.Setup.Models;
 using Trace.Integration.Export.Models;
 using Trace.Integration.Export.Transactions.DataAccess;
 using Trace.Integration.Export.Transfer;
@@ -17,6 +13,7 @@ using LandaRen.Core.Servers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Settings = Trace.Integration.Export.Admin.Profiles.Settings;
 
 // ReSharper disable once CheckNamespace
 namespace Trace.Integration.Export.Client

@@ -1,6 +1,4 @@
 using Trace.Common;
-using Trace.Common.Server;
-using Trace.Integration.Export.Admin.Setup;
 using Trace.Integration.Export.Transactions;
 using Trace.Integration.Export.Transactions.DataAccess;
 using WebAlvetor.ABCpdf12;
@@ -8,11 +6,9 @@ using LandaRen.Core;
 using LandaRen.Core.Configuration.Interfaces;
 using LandaRen.Core.Servers;
 using LandaRen.Core.Utilities;
-using LandaRen.Data;
 using System;
 using System.Drawing;
 using System.IO;
-using LandaRen.Core.Servers.Interfaces;
 
 namespace Trace.Integration.Export.ExportTools
 {

@@ -1,11 +1,8 @@
 using Trace.Common;
-using Trace.Common.Server;
-using Trace.Integration.Export.Admin.Setup;
 using Trace.Integration.Export.Transactions;
 using Trace.Integration.Export.Transactions.DataAccess;
 using LandaRen.Core.Servers;
 using LandaRen.Core.Utilities;
-using LandaRen.Data;
 using System;
 using System.Linq;
 using System.Text;
@@ -14,7 +11,6 @@ using System.IO;
 using System.Drawing.Imaging;
 using System.Data;
 using WebAlvetor.ABCpdf12;
-using LandaRen.Core.Servers.Interfaces;
 
 namespace Trace.Integration.Export.ExportTools
 {

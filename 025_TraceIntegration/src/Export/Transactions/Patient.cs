@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using Trace.Common.CustomFields;
-using Trace.Integration.Export.Interfaces;
 using Trace.Integration.Export.Transactions.DataAccess;
 using LandaRen.Core;
 using LandaRen.Core.Configuration.Interfaces;

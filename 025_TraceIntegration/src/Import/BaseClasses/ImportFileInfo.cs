@@ -6,7 +6,6 @@ using System.Xml.Linq;
 using Trace.Common.Transactions.Faxes;
 using LandaRen.Core;
 using LandaRen.Core.Configuration.Interfaces;
-using LandaRen.Core.Extensions;
 using LandaRen.Core.Servers;
 using LandaRen.Core.Utilities;
 

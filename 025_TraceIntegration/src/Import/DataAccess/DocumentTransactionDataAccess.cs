@@ -7,10 +7,7 @@ using LandaRen.Core.Utilities;
 using LandaRen.Core;
 using Trace.Common;
 using Trace.Common.CustomFields;
-using Trace.Common.Entities;
-using Trace.Common.Transactions.Audio;
 using Trace.Common.Transactions.Transcriptions;
-using Trace.Common.Entities.HL7;
 
 using Dapper;
 using Trace.Integration.Import.BaseClasses;

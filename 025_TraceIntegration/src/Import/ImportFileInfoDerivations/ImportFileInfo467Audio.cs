@@ -3,13 +3,11 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Xml.Linq;
 using Dapper;
-using Trace.Common.Accounts;
 using Trace.Common.Setup;
 using Trace.Integration.Import.BaseClasses;
 using Trace.Integration.Import.DataAccess;
 using LandaRen.Core;
 using LandaRen.Core.Utilities;
-using Document = Trace.Common.Documents.Document;
 
 namespace Trace.Integration.Import.ImportFileInfoDerivations
 {

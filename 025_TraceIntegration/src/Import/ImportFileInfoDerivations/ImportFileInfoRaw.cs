@@ -3,12 +3,9 @@ using System.Data.SqlClient;
 using Dapper;
 using Trace.Integration.Import.BaseClasses;
 using Trace.Common;
-using Trace.Common.Accounts;
 using Trace.Common.Documents;
 using LandaRen.Core;
-using AttributeValue = Trace.Integration.Export.Document.AttributeValue;
 using LandaRen.Core.Utilities;
-using LandaRen.Core.DataAccess;
 using Trace.Integration.Import.DataAccess;
 
 namespace Trace.Integration.Import.ImportFileInfoDerivations

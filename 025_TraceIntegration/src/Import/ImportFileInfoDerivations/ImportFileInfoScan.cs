@@ -5,7 +5,6 @@ using System.IO;
 using Trace.Integration.Import.DataAccess;
 using Trace.Common.Documents;
 using LandaRen.Core;
-using Trace.Common.Accounts;
 using Trace.Common.Setup;
 
 namespace Trace.Integration.Import.ImportFileInfoDerivations

@@ -4,12 +4,8 @@ namespace Trace.Integration.Export.Transfer.Models
     using System.Xml.Xsl;
     using Trace.Common.Auditing;
     using Trace.Integration.Export.Admin.Profiles;
-    using Trace.Integration.Export.Services.Common.Utilities;
     using Trace.Integration.Export.Transfer.DataAccess;
-    using Trace.Integration.Export.Transfer.Utilities;
-    using Trace.Integration.Utilities.ThreadUtilities;
     using LandaRen.Core;
-    using LandaRen.Core.Facade;
     using LandaRen.Core.Utilities;
 
     /// <summary>

@@ -3,10 +3,7 @@ namespace Trace.Integration.Export.Transfer.Models
     using System.Xml;
     using System.Xml.Xsl;
     using Trace.Common.Auditing;
-    using Trace.Integration.Export.Services.Common.Utilities;
-    using Trace.Integration.Utilities.ThreadUtilities;
     using LandaRen.Core;
-    using LandaRen.Core.Facade;
     using LandaRen.Core.Utilities;
 
     /// <summary>

@@ -47,7 +47,7 @@ namespace Trace.Integration.Lib.Api.Patients
         public async Task<PatientDataItemSimple> GetPatientAsync(int hl7VisitId)
         {
             // Passed by name because the callee takes the visit id as a named argument.
-            var results = await _patientAccess.GetPatientCoreDataAsync(hl7VisitId: hl7VisitId);
+            var results = await _patientAccess.GetPatientCoreDataAsync(visitId: null, hl7VisitId: hl7VisitId);
             return results;
         }
 

@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using Trace.Integration.Lib.Api.Models;
 using Trace.Integration.Lib.Api.Physicians.Data;
 using LandaRen.Core;
-using LandaRen.Core.Cryptography;
 
 namespace Trace.Integration.Lib.Api.Physicians
 {
