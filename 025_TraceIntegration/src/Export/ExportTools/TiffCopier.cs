@@ -11,6 +11,7 @@ using System.IO;
 using System.Drawing.Imaging;
 using System.Data;
 using WebAlvetor.ABCpdf12;
+using BitMiracle.LibTiff.Classic;
 
 namespace Trace.Integration.Export.ExportTools
 {
@@ -90,7 +91,16 @@ namespace Trace.Integration.Export.ExportTools
                 return 1;
             }
 
-            var retVal = PrepareMultiPageTiff(pageImages, coverPage);
+            int retVal;
+            try
+            {
+                retVal = PrepareMultiPageTiff(pageImages, coverPage);
+            }
+            catch (NotImplementedException)
+            {
+                // libgdiplus (Mono) writes no multi-frame TIFF: SaveAdd is not implemented there.
+                retVal = WriteMultiPageTiff(pageImages, coverPage);
+            }
 
             // Cleanup
             foreach (var pageImage in pageImages)
@@ -112,7 +122,10 @@ namespace Trace.Integration.Export.ExportTools
 
                 using (var tempMemoryStream = new MemoryStream())
                 {
-                    masterTiffImage.Save(tempMemoryStream, ImageFormat.Tiff);
+                    // The frame travels as PNG and is read from the start: libgdiplus (Mono) cannot
+                    // read back a TIFF it wrote to a stream, and reads from the current position.
+                    masterTiffImage.Save(tempMemoryStream, ImageFormat.Png);
+                    tempMemoryStream.Position = 0;
                     pageImages[i] = Image.FromStream(tempMemoryStream);
                 }
             }
@@ -180,6 +193,62 @@ namespace Trace.Integration.Export.ExportTools
             firstPageInSeries.Dispose();
 
             return totalPages;
+        }
+
+        /// <summary>
+        /// Writes the cover page, when there is one, and every page image as black and white CCITT
+        /// Group 4 pages of one TIFF, each at its own resolution. Returns the number of pages written.
+        /// </summary>
+        private int WriteMultiPageTiff(Image[] pageImages, Bitmap coverPage)
+        {
+            var pages = NeedsCoverPage ? new Image[] { coverPage }.Concat(pageImages).ToArray() : pageImages;
+
+            using (var tiff = Tiff.Open(DestinationFileName, "w"))
+            {
+                for (var page = 0; page < pages.Length; page++)
+                {
+                    using (var bitmap = new Bitmap(pages[page]))
+                    {
+                        int width = bitmap.Width, height = bitmap.Height;
+                        tiff.SetField(TiffTag.IMAGEWIDTH, width);
+                        tiff.SetField(TiffTag.IMAGELENGTH, height);
+                        tiff.SetField(TiffTag.BITSPERSAMPLE, 1);
+                        tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
+                        tiff.SetField(TiffTag.COMPRESSION, Compression.CCITTFAX4);
+                        tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.MINISWHITE);
+                        tiff.SetField(TiffTag.ROWSPERSTRIP, height);
+                        tiff.SetField(TiffTag.XRESOLUTION, (double)pages[page].HorizontalResolution);
+                        tiff.SetField(TiffTag.YRESOLUTION, (double)pages[page].VerticalResolution);
+                        tiff.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
+                        tiff.SetField(TiffTag.SUBFILETYPE, FileType.PAGE);
+                        tiff.SetField(TiffTag.PAGENUMBER, page, pages.Length);
+
+                        var data = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+                        var pixels = new int[width];
+                        var row = new byte[(width + 7) / 8];
+                        for (var y = 0; y < height; y++)
+                        {
+                            System.Runtime.InteropServices.Marshal.Copy(data.Scan0 + y * data.Stride, pixels, 0, width);
+                            Array.Clear(row, 0, row.Length);
+                            for (var x = 0; x < width; x++)
+                            {
+                                var color = Color.FromArgb(pixels[x]);
+                                if (color.R + color.G + color.B < 3 * 128)
+                                {
+                                    row[x >> 3] |= (byte)(0x80 >> (x & 7));
+                                }
+                            }
+
+                            tiff.WriteScanline(row, y);
+                        }
+
+                        bitmap.UnlockBits(data);
+                        tiff.WriteDirectory();
+                    }
+                }
+            }
+
+            return pages.Length;
         }
 
         private Bitmap GetCoverPageBmp(Server currentServer, string trackingNumber)
