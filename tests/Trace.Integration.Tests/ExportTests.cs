@@ -217,6 +217,18 @@ namespace Trace.Integration.Tests
         }
 
         [Fact]
+        public void Queue_fill_and_processing_stop_at_the_profile_database_and_log_it()
+        {
+            var config = new ExportConfiguration();
+
+            new TransferQueueFill(TempFolder.Server, config).FillTransferQueueProcess();
+            new TransferQueueProcess(TempFolder.Server, config).ProcessTransferQueue();
+
+            Assert.True(LogCapture.Contains("TransferQueue.FillTransferQueueProcess | Error processing, see exception"));
+            Assert.True(LogCapture.Contains("TransferQueue.ProcessTransferQueue | High level error in processing"));
+        }
+
+        [Fact]
         public void Transfer_pattern_fills_tokens_from_the_patient_xml()
         {
             var patientXml = new XmlDocument();
