@@ -1,17 +1,10 @@
 using System;
 using System.Collections.Generic;
+using Trace.Common.Clients;
 
 
 namespace Trace.Integration.Lib.Api.AutoIndexEvents
 {
-    public class AutoIndexCustomField
-    {
-        public int AutoIndexCustomFieldId { get; set; }
-        public int AutoIndexEventId { get; set; }
-        public int CustomFieldId { get; set; }
-        public string CustomFieldValue { get; set; }
-    }
-
     /// <summary>
     /// DateStamp is the client's own text; DateStampUtc replaces it only when server timezone
     /// conversion is enabled.
