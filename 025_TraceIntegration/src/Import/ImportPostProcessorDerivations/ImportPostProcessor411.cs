@@ -80,9 +80,8 @@ namespace Trace.Integration.Import.ImportPostProcessorDerivations
                             isIndexPatient = item.PropertyValue.ToBool();
                             break;
 
-                        // This key must match the stored property name exactly as spelled here. If
-                        // it does not match, the custom field stays unset.
-                        case "accessionustomfieldid":
+                        // The stored property name is TransactionEventPropertyIndexTypes.accessionCustomFieldID.
+                        case "accessioncustomfieldid":
                             // A value that is not an integer falls back to -1, which means no
                             // accession custom field.
                             accessionCustomField =
