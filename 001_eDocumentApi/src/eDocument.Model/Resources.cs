@@ -22,7 +22,8 @@ namespace eDocument.Model
     public class ResourceKey
     {
         public Guid Id { get; set; }
-        public Guid CustomerId { get; set; }
+        /// <summary>Null for the base keys every customer shares.</summary>
+        public Guid? CustomerId { get; set; }
         public Guid ResourceCategoryId { get; set; }
         public string Key { get; set; }
         public string Description { get; set; }

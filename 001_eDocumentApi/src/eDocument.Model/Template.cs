@@ -49,9 +49,14 @@ namespace eDocument.Model
         public Guid TemplateId { get; set; }
     }
 
+    /// <summary>A form the designer shows before it is saved: its JSON, and its texts as { culture: { key: text } }.</summary>
     public class Preview
     {
         public Guid Id { get; set; }
+        public Guid CustomerId { get; set; }
+        public string DocumentJson { get; set; }
+        public string Resources { get; set; }
+        public DateTime CreatedOn { get; set; }
     }
 
     public class UserManual

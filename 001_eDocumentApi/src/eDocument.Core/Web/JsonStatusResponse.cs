@@ -1,4 +1,5 @@
 using System;
+using eDocument.Server.Model.Responses;
 
 namespace eDocument.Core.Web
 {
@@ -11,6 +12,11 @@ namespace eDocument.Core.Web
         public static JsonStatusResponse FromException(Exception exception)
         {
             return new JsonStatusResponse { IsSuccess = false, Message = exception.Message };
+        }
+
+        public static JsonStatusResponse FromResponse(IResponse response)
+        {
+            return new JsonStatusResponse { IsSuccess = response.IsSuccess, Message = response.Message };
         }
     }
 }

@@ -1,0 +1,9 @@
+using System;
+
+namespace eDocument.Server.Model.Requests
+{
+    public class GetPreviewRequest : RequestBase
+    {
+        public Guid PreviewId { get; set; }
+    }
+}
