@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Security;
 using System.Security.Cryptography;
 using System.Text;
+using eDocument.Api.Core.Handlers.Resources;
 using eDocument.Core.Model;
 using eDocument.Core.Web;
 using eDocument.DOM;
@@ -143,6 +144,15 @@ namespace eDocument.Tests
 
             Assert.Equal("Det må være minst 1.", Post("kunde1/values/removeRow/items?rowId=2", removed, HttpStatusCode.BadRequest));
             Assert.Equal("Det kan være høyst 3.", Post("kunde1/values/addRow/items", Model("Kari", false, "1", "1", "1"), HttpStatusCode.BadRequest));
+        }
+
+        [Fact]
+        public void Cultures_AreStoredUnderTheirSpecificCulture()
+        {
+            Assert.Equal("NB-NO", ResourceHandler.NormalizeCulture("nb"));
+            Assert.Equal("NB-NO", ResourceHandler.NormalizeCulture("no"));
+            Assert.Equal("EN-GB", ResourceHandler.NormalizeCulture(" en_gb "));
+            Assert.Equal("", ResourceHandler.NormalizeCulture(null));
         }
 
         [Fact]
