@@ -9,6 +9,8 @@ namespace eDocument.Model
         public string DisplayName { get; set; }
         public string Email { get; set; }
         public bool IsSuperAdmin { get; set; }
+        /// <summary>The customer the user works for in the admin portal.</summary>
+        public Guid? SelectedCustomerId { get; set; }
     }
 
     public class AdminUserOnCustomer
@@ -23,6 +25,8 @@ namespace eDocument.Model
     {
         public Guid AdminUserId { get; set; }
         public Guid FlowEndpointId { get; set; }
+        /// <summary>What the user may do with the cases at the endpoint (<see cref="CasePermissions"/>).</summary>
+        public CasePermissions Permissions { get; set; }
     }
 
     public static class UserRoles

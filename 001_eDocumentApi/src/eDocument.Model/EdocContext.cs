@@ -43,6 +43,15 @@ namespace eDocument.Model
         public DbSet<AbortedProcess> AbortedProcesses { get; set; }
         public DbSet<ExecutedProcessListItem> ExecutedProcesses { get; set; }
         public DbSet<ZipCode> ZipCodes { get; set; }
+        public DbSet<FlowProcess> FlowProcesses { get; set; }
+        public DbSet<FlowEndpoint> FlowEndpoints { get; set; }
+        public DbSet<FlowRule> FlowRules { get; set; }
+        public DbSet<CaseNote> CaseNotes { get; set; }
+        public DbSet<CaseChange> CaseChanges { get; set; }
+        public DbSet<CaseColumns> CaseColumns { get; set; }
+        public DbSet<PendingProcess> PendingProcesses { get; set; }
+        public DbSet<VapourAction> VapourActions { get; set; }
+        public DbSet<XslFile> XslFiles { get; set; }
 
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {

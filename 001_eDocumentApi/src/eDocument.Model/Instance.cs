@@ -30,6 +30,8 @@ namespace eDocument.Model
         public Guid? AdminUserId { get; set; }
         public DateTime CreatedOn { get; set; }
         public DateTime? UpdatedOn { get; set; }
+        /// <summary>The hashed id of the end user the task is given to; null for a task of an admin user.</summary>
+        public string UserIdHashed { get; set; }
     }
 
     public class Case
@@ -39,6 +41,12 @@ namespace eDocument.Model
         public Guid? FlowStatusId { get; set; }
         /// <summary>When the case entered its flow status.</summary>
         public DateTime? FlowStatusChangedOn { get; set; }
+        /// <summary>The admin user the case is assigned to, if any.</summary>
+        public Guid? AssignedAdminUserId { get; set; }
+        public DateTime CreatedOn { get; set; }
+        public string Title { get; set; }
+        /// <summary>Where messages to the applicant are mailed; none when null.</summary>
+        public string Email { get; set; }
     }
 
     public class CaseMessage
@@ -58,6 +66,11 @@ namespace eDocument.Model
         /// <summary>Minutes a case may stay in this status before it moves on to TimeoutFlowStatusId; no timeout when null.</summary>
         public int? TimeoutMinutes { get; set; }
         public Guid? TimeoutFlowStatusId { get; set; }
+        public string Name { get; set; }
+        /// <summary>A case in this status cannot be changed.</summary>
+        public bool IsLocked { get; set; }
+        /// <summary>A case in this status is closed: it is listed among the archived cases.</summary>
+        public bool IsArchived { get; set; }
     }
 
     public class DifiSignJob
