@@ -295,6 +295,25 @@ namespace eDocument.Core.Model
             apiUser = ApiUser.FromJson(payload["user"] as JObject);
         }
 
+        /// <summary>
+        /// The model as the viewer gets it (see the overload above), without the state unless includeState (a copy that
+        /// cannot be saved back), in the culture when one is given, and with fillDefaults the empty fields set to
+        /// their default values.
+        /// </summary>
+        public JObject JsonSerialize(eDoc form, RSACryptoServiceProvider key, bool debug, bool includeState, string culture, bool fillDefaults)
+        {
+            JObject json = JsonSerialize(form, includeState ? key : null, debug && includeState);
+            if (culture != null) json["meta"]["culture"] = V(culture);
+            if (!fillDefaults) return json;
+            FieldSearcher.Walk(form.Pages, null, GetItems, (control, containerId) =>
+            {
+                string k = FieldSearcher.GetKey(containerId, control.Name);
+                if (control is Field field && string.IsNullOrEmpty(GetValue(k)) && field.DefaultValue != null)
+                    json["fields"][k]["value"] = V(field.DefaultValue);
+            });
+            return json;
+        }
+
         private JObject WriteState()
         {
             var state = new JObject();

@@ -34,10 +34,12 @@ namespace eDocument.Api.Core.Handlers.Template
         /// id, or the id of one of its versions) and its current version is read; else it is a version id. With
         /// jsonTemplate the answer also carries the template record and the form's JSON with the property layer
         /// applied; these come from the database, as does every lookup of a template by the customer. A version asked
-        /// for by its id alone is read from the template repository only. refId is the instance the form is shown for.
+        /// for by its id alone is read from the template repository only. refId is the instance the form is shown for:
+        /// when no property layer is asked for and the instance is a case, the layer is the endpoint of its status.
         /// </summary>
         public GetTemplateResponse GetTemplate(string templateId, string customerUsername, string refId, bool jsonTemplate = true, bool latest = false, string propertyLayer = null)
         {
+            if (propertyLayer == null && !string.IsNullOrEmpty(refId)) propertyLayer = GetEndpointName(refId);
             var response = new GetTemplateResponse { CurrentEndpointName = propertyLayer ?? string.Empty };
             Guid versionId;
             if (latest || jsonTemplate)
@@ -95,6 +97,20 @@ namespace eDocument.Api.Core.Handlers.Template
                 foreach (JProperty property in layer.Properties()) control[property.Name] = property.Value.DeepClone();
             }
             return result;
+        }
+
+        /// <summary>The name of the endpoint the case of the instance is at; null when the instance is no case.</summary>
+        private string GetEndpointName(string refId)
+        {
+            using (EdocContext db = _dbFactory.CreateDbContext())
+            {
+                return (from i in db.Instances
+                        join c in db.Cases on i.Id equals c.InstanceId
+                        join s in db.FlowStatuses on c.FlowStatusId equals (Guid?)s.Id
+                        join e in db.FlowEndpoints on s.ParentEndpointId equals e.Id
+                        where i.RefId == refId
+                        select e.Name).FirstOrDefault();
+            }
         }
 
         private static TemplateEntity FindTemplate(EdocContext db, eDocument.Model.Customer customer, string templateId, bool latest, out Guid versionId)
