@@ -22,13 +22,13 @@ namespace eDocument.Api.Core.Handlers.VaultVapour
         }
 
         /// <summary>
-        /// The PDF of the model with the form of its template version as shown at the endpoint (none: the form's own),
+        /// The PDF of the model with the form of its template version as shown at the endpoint (none: where its case is),
         /// texts in the model's culture.
         /// </summary>
         public byte[] DownloadPdfHelper(string customerUsername, CoreModel model, string endpoint)
         {
             GetTemplateResponse template = _getTemplateHandler.GetTemplate(model.eDocumentTemplateVersionID.ToString(), customerUsername, model.ReferenceNumber,
-                false, false, endpoint ?? string.Empty);
+                false, false, endpoint);
             if (!template.IsSuccess) throw new ApiException(HttpStatusCode.NotFound, template.Message);
 
             model.Meta.TryGetValue("culture", out string culture);
