@@ -78,6 +78,25 @@ namespace eDocument.Tests
         }
 
         [Fact]
+        public void VaultModel_IsGivenToTheUserTheRoleFieldOfTheCaseEndpointNames()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(_site.Site.Folder, "data", "CoreModel")).FullName;
+            File.WriteAllText(Path.Combine(folder, CaseDb.VaultInstance.ToString()),
+                $"<eDocument instanceId=\"{CaseDb.VaultInstance}\" templateVersionId=\"{CaseDb.Version}\" refId=\"QWERTY\"><fields/></eDocument>");
+            var client = new HttpClient { BaseAddress = new Uri(_site.Site.Url), Timeout = TimeSpan.FromMinutes(2) };
+            string Body(string userId) => new JObject(
+                new JProperty("instanceId", CaseDb.VaultInstance.ToString()),
+                new JProperty("user", new JObject(new JProperty("Id", userId))),
+                new JProperty("model", "<fields><field id=\"name\">12345678901</field></fields>")).ToString();
+
+            JObject model = Json(client.PostAsync("kunde1/vault/model", new StringContent(Body("12345678901"), Encoding.UTF8, "application/json")));
+
+            Assert.Equal("12345678901", (string)model["fields"]["name"]["value"]["v"]);
+            Assert.NotNull(model["meta"]["state"]);
+            Assert.Equal(HttpStatusCode.InternalServerError, Send(client.PostAsync("kunde1/vault/model", new StringContent(Body("10987654321"), Encoding.UTF8, "application/json"))));
+        }
+
+        [Fact]
         public void AdminFormData_ListsTheSubmittedInstancesOfTheFormInThePeriod()
         {
             string folder = Directory.CreateDirectory(Path.Combine(_site.Site.Folder, "data", "CoreModel")).FullName;
@@ -146,11 +165,12 @@ namespace eDocument.Tests
     /// <summary>
     /// Customer kunde1 with the workflow of form "soknad": Ny and Under behandling at endpoint "mottak" (Ann and Bob
     /// write), Avsluttet (locked, archived) at "arkiv" (Ann writes, Eve reads); a Vapour agent with a pending process
-    /// and an action through an XSL; instances submitted at several dates.
+    /// and an action through an XSL, whose instance is a case at "mottak", where the user named in field "name" takes
+    /// part; instances submitted at several dates.
     /// </summary>
     public static class CaseDb
     {
-        public static readonly Guid Ann = G(1), Bob = G(2), Eve = G(3), Open = G(4), Close = G(5), Version = G(6), PendingProcessId = G(7), XmlAction = G(8);
+        public static readonly Guid Ann = G(1), Bob = G(2), Eve = G(3), Open = G(4), Close = G(5), Version = G(6), PendingProcessId = G(7), XmlAction = G(8), VaultInstance = G(33);
         public static readonly Guid[] Submitted = { G(10), G(11), G(12), G(13) };
         public const string AgentToken = "agent-token";
 
@@ -160,7 +180,7 @@ namespace eDocument.Tests
         {
             var db = new TestDb();
             Guid customer = G(20), template = G(21), process = G(22), mottak = G(23), arkiv = G(24), ny = G(25), behandling = G(26), avsluttet = G(27);
-            Guid other = G(28), otherVersion = G(29), box = G(30), agent = G(31), xsl = G(32), instance = G(33);
+            Guid other = G(28), otherVersion = G(29), box = G(30), agent = G(31), xsl = G(32), instance = VaultInstance;
             db.Table<Customer>().Add(new Customer { Id = customer, Username = "kunde1" });
             db.Table<AdminUser>().AddRange(new[] { new AdminUser { Id = Ann, DisplayName = "Ann" }, new AdminUser { Id = Bob, DisplayName = "Bob" }, new AdminUser { Id = Eve, DisplayName = "Eve" } });
             db.Table<AdminUserOnCustomer>().Add(new AdminUserOnCustomer { AdminUserId = Ann, CustomerId = customer, Roles = "" });
@@ -172,7 +192,7 @@ namespace eDocument.Tests
             db.Table<TemplateVersion>().AddRange(new[] { new TemplateVersion { Id = Version, TemplateId = template }, new TemplateVersion { Id = otherVersion, TemplateId = other } });
             db.Table<Subscription>().Add(new Subscription { Id = G(34), TemplateId = template, SubscribedByCustomerId = customer, FlowProcessId = process });
             db.Table<FlowProcess>().Add(new FlowProcess { Id = process, CustomerId = customer, StartFlowStatusId = ny });
-            db.Table<FlowEndpoint>().AddRange(new[] { new FlowEndpoint { Id = mottak, FlowProcessId = process, Name = "mottak" }, new FlowEndpoint { Id = arkiv, FlowProcessId = process, Name = "arkiv" } });
+            db.Table<FlowEndpoint>().AddRange(new[] { new FlowEndpoint { Id = mottak, FlowProcessId = process, Name = "mottak", RoleFieldId = "name" }, new FlowEndpoint { Id = arkiv, FlowProcessId = process, Name = "arkiv" } });
             db.Table<FlowStatus>().AddRange(new[]
             {
                 new FlowStatus { Id = ny, ParentEndpointId = mottak, Name = "Ny" },
@@ -200,6 +220,7 @@ namespace eDocument.Tests
                 new Instance { Id = Submitted[2], CustomerId = customer, TemplateVersionId = otherVersion, IsSubmitted = true, SubmittedOn = new DateTime(2024, 3, 11) },
                 new Instance { Id = Submitted[3], CustomerId = customer, TemplateVersionId = Version, CreatedOn = new DateTime(2024, 3, 12) }
             });
+            db.Table<Case>().Add(new Case { Id = G(35), InstanceId = instance, FlowStatusId = ny });
             db.Table<VapourClient>().Add(new VapourClient { Id = agent, CustomerId = customer, Name = "agent", Token = AgentToken });
             db.Table<FormBox>().Add(new FormBox { Id = box, CustomerId = customer, VapourClientId = agent });
             db.Table<PendingProcess>().Add(new PendingProcess { Id = PendingProcessId, InstanceId = instance, FormBoxId = box, Status = PendingProcess.StatusPending });
