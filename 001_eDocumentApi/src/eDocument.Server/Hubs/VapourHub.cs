@@ -74,6 +74,23 @@ namespace eDocument.Server.Hubs
             vapourClient.ConnectionId = null;
         }
 
+        /// <summary>
+        /// Queues a submitted instance for the Vapour agent of the form box its subscription delivers to; the agent gets
+        /// it in its next bundle. The caller saves. Null when the box has no agent.
+        /// </summary>
+        public static PendingProcess AddPendingProcess(EdocContext db, eDocument.Model.Instance instance, DateTime now)
+        {
+            Guid? boxId = (from v in db.TemplateVersions
+                           join sub in db.Subscriptions on v.TemplateId equals sub.TemplateId
+                           join b in db.FormBoxes on sub.FormBoxId equals (Guid?)b.Id
+                           where v.Id == instance.TemplateVersionId && sub.SubscribedByCustomerId == instance.CustomerId && b.VapourClientId != null
+                           select (Guid?)b.Id).FirstOrDefault();
+            if (boxId == null) return null;
+            var process = new PendingProcess { Id = Guid.NewGuid(), InstanceId = instance.Id, FormBoxId = boxId.Value, Status = PendingProcess.StatusPending, CreatedOn = now };
+            db.PendingProcesses.Add(process);
+            return process;
+        }
+
         private void Connect()
         {
             string apiToken = Context.QueryString["apiToken"];

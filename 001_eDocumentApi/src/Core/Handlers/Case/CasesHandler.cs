@@ -238,31 +238,51 @@ namespace eDocument.Api.Core.Handlers.Case
                 if (start.Template.CurrentVersionId == null)
                     return Task.FromResult(new Result<string>(HttpStatusCode.BadRequest, $"Skjemaet {formId} har ingen aktiv versjon."));
 
-                DateTime now = _clock.Now;
                 var instance = new InstanceEntity
                 {
                     Id = Guid.NewGuid(),
                     CustomerId = customer.Id,
                     RefId = NewRefId(db),
                     TemplateVersionId = start.Template.CurrentVersionId.Value,
-                    CreatedOn = now
-                };
-                var @case = new CaseEntity
-                {
-                    Id = Guid.NewGuid(),
-                    InstanceId = instance.Id,
-                    FlowStatusId = start.Status.Id,
-                    FlowStatusChangedOn = now,
-                    CreatedOn = now,
-                    AssignedAdminUserId = adminUserId,
-                    Title = start.Template.Name
+                    CreatedOn = _clock.Now
                 };
                 db.Instances.Add(instance);
-                db.Cases.Add(@case);
-                AddChange(db, @case, adminUserId, "created", null, null);
+                OpenCase(db, instance, adminUserId);
                 db.SaveChanges();
                 return Task.FromResult(new Result<string>(instance.RefId));
             }
+        }
+
+        /// <summary>
+        /// Opens the case of an instance of a workflow form in the start status of its workflow, assigned to the admin
+        /// user who starts it (none for a submitted instance); the caller saves. Null when the form is no workflow form
+        /// or the instance has its case already.
+        /// </summary>
+        public CaseEntity OpenCase(EdocContext db, InstanceEntity instance, Guid? adminUserId)
+        {
+            if (db.Cases.Any(c => c.InstanceId == instance.Id)) return null;
+            var start = (from v in db.TemplateVersions
+                         join t in db.Templates on v.TemplateId equals t.Id
+                         join sub in db.Subscriptions on t.Id equals sub.TemplateId
+                         join p in db.FlowProcesses on sub.FlowProcessId equals (Guid?)p.Id
+                         where v.Id == instance.TemplateVersionId && sub.SubscribedByCustomerId == instance.CustomerId && p.StartFlowStatusId != null
+                         select new { t.Name, p.StartFlowStatusId }).FirstOrDefault();
+            if (start == null) return null;
+
+            DateTime now = _clock.Now;
+            var @case = new CaseEntity
+            {
+                Id = Guid.NewGuid(),
+                InstanceId = instance.Id,
+                FlowStatusId = start.StartFlowStatusId,
+                FlowStatusChangedOn = now,
+                CreatedOn = now,
+                AssignedAdminUserId = adminUserId,
+                Title = start.Name
+            };
+            db.Cases.Add(@case);
+            db.CaseChanges.Add(new CaseChange { Id = Guid.NewGuid(), CaseId = @case.Id, AdminUserId = adminUserId, Type = "created", ToFlowStatusId = @case.FlowStatusId, CreatedOn = now });
+            return @case;
         }
 
         /// <summary>The workflow forms the user can start a case on.</summary>
