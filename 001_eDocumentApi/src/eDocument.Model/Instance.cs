@@ -21,6 +21,8 @@ namespace eDocument.Model
         public DateTime CreatedOn { get; set; }
         public DateTime? UpdatedOn { get; set; }
         public DateTime? SubmittedOn { get; set; }
+        /// <summary>The reference of the application that saved or submitted the instance; null for the viewer's.</summary>
+        public string ExternalRefId { get; set; }
     }
 
     public class InstanceTask

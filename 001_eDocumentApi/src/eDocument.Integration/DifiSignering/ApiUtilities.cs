@@ -39,6 +39,16 @@ namespace eDocument.Integration.DifiSignering
             return new CryptoStream(stream, aes.CreateEncryptor(), CryptoStreamMode.Write);
         }
 
+        /// <summary>A stream that reads what <see cref="GetCryptoStream"/> wrote to the given stream, decrypted.</summary>
+        public static CryptoStream GetDecryptStream(Stream stream, Guid instanceId, string key)
+        {
+            Aes aes = Aes.Create();
+            using (SHA256 sha = SHA256.Create())
+                aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes(key));
+            aes.IV = instanceId.ToByteArray();
+            return new CryptoStream(stream, aes.CreateDecryptor(), CryptoStreamMode.Read);
+        }
+
         /// <summary>
         /// Reads the status of the instance's direct signing job from DIFI with the token DIFI gave the user's return,
         /// and keeps it on the job. A success when the job is signed; else the message is the status (or the signer's).
