@@ -235,7 +235,7 @@ namespace eDocument.Api.Controllers
 
             string encryptValue = null;
             if (Request.Headers.Contains("X-edoc-api-meta"))
-                Request.Headers.GetValues("X-edoc-api-meta").SingleOrDefault();
+                encryptValue = Request.Headers.GetValues("X-edoc-api-meta").SingleOrDefault();
             return _instanceApi.SaveInstanceAttachment(attachmentId, getFileName, encryptValue);
         }
 
