@@ -44,7 +44,7 @@ namespace eDocument.Api.Core.Handlers.Instance
         /// <summary>The name of the process that stores a submission.</summary>
         public const string SubmitProcessName = "Innsending";
 
-        private static readonly TimeSpan SubmitTokenLifetime = TimeSpan.FromHours(24);
+        private static readonly TimeSpan SubmitTokenLifetime = TimeSpan.FromDays(7);
         private static readonly ILog Log = LogManager.GetLogger(typeof(SubmitInstanceHandler).FullName);
 
         private readonly GetValidationMessagesHandler _getValidationMessagesHandler;
