@@ -7,12 +7,15 @@ using System.Configuration;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
+using System.Security.Principal;
 using System.Runtime.Remoting.Messaging;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
 using System.Web.Compilation;
 using System.Web.Http;
+using System.Web.Http.Controllers;
+using System.Web.Http.Routing;
 using System.Web.Routing;
 using Owin;
 
@@ -152,6 +155,7 @@ namespace Microsoft.Owin.Host.SystemWeb
                     request.Content?.Headers.TryAddWithoutValidation(name, values);
             }
             request.Properties["MS_HttpContext"] = new HttpContextWrapper(context);
+            request.SetRequestContext(new SystemWebRequestContext(context, request));
 
             using (HttpResponseMessage response = await _invoker.SendAsync(request, CancellationToken.None))
             {
@@ -171,6 +175,57 @@ namespace Microsoft.Owin.Host.SystemWeb
                 if (response.Content != null)
                     await response.Content.CopyToAsync(target.OutputStream);
             }
+        }
+    }
+
+    /// <summary>
+    /// The request context as IIS gives it: the principal an authentication filter sets is also the user of the
+    /// HttpContext and of the thread.
+    /// </summary>
+    internal sealed class SystemWebRequestContext : HttpRequestContext
+    {
+        private readonly HttpContext _context;
+        private readonly HttpRequestMessage _request;
+        private HttpConfiguration _configuration;
+
+        public SystemWebRequestContext(HttpContext context, HttpRequestMessage request)
+        {
+            _context = context;
+            _request = request;
+            Url = new UrlHelper(request);
+            IsLocal = context.Request.IsLocal;
+        }
+
+        public override HttpConfiguration Configuration
+        {
+            get { return _configuration ?? _request.GetConfiguration(); }
+            set { _configuration = value; }
+        }
+
+        public override IPrincipal Principal
+        {
+            get { return _context.User; }
+            set
+            {
+                _context.User = value;
+                Thread.CurrentPrincipal = value;
+            }
+        }
+
+        public override string VirtualPathRoot
+        {
+            get { return Configuration?.VirtualPathRoot ?? "/"; }
+            set { }
+        }
+
+        public override bool IncludeErrorDetail
+        {
+            get
+            {
+                IncludeErrorDetailPolicy policy = Configuration?.IncludeErrorDetailPolicy ?? IncludeErrorDetailPolicy.Default;
+                return policy == IncludeErrorDetailPolicy.Always || (policy != IncludeErrorDetailPolicy.Never && IsLocal);
+            }
+            set { }
         }
     }
 }

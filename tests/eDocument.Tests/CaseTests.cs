@@ -75,6 +75,9 @@ namespace eDocument.Tests
             request = new HttpRequestMessage(HttpMethod.Post, url) { Content = new StringContent("<fields/>") };
             request.Headers.Add("X-edoc-apiToken", "another-token");
             Assert.Equal(HttpStatusCode.Unauthorized, client.SendAsync(request).Result.StatusCode);
+            // Only an admin of the customer disconnects its agent.
+            Assert.Equal(HttpStatusCode.Forbidden, Send(_site.Client(CaseDb.Eve).GetAsync("kunde1/vapour/client/disconnect?clientId=" + CaseDb.Agent)));
+            Assert.Equal(HttpStatusCode.OK, Send(_site.Client(CaseDb.Ann).GetAsync("kunde1/vapour/client/disconnect?clientId=" + CaseDb.Agent)));
         }
 
         [Fact]
@@ -170,7 +173,7 @@ namespace eDocument.Tests
     /// </summary>
     public static class CaseDb
     {
-        public static readonly Guid Ann = G(1), Bob = G(2), Eve = G(3), Open = G(4), Close = G(5), Version = G(6), PendingProcessId = G(7), XmlAction = G(8), VaultInstance = G(33);
+        public static readonly Guid Ann = G(1), Bob = G(2), Eve = G(3), Open = G(4), Close = G(5), Version = G(6), PendingProcessId = G(7), XmlAction = G(8), VaultInstance = G(33), Agent = G(31);
         public static readonly Guid[] Submitted = { G(10), G(11), G(12), G(13) };
         public const string AgentToken = "agent-token";
 
@@ -180,7 +183,7 @@ namespace eDocument.Tests
         {
             var db = new TestDb();
             Guid customer = G(20), template = G(21), process = G(22), mottak = G(23), arkiv = G(24), ny = G(25), behandling = G(26), avsluttet = G(27);
-            Guid other = G(28), otherVersion = G(29), box = G(30), agent = G(31), xsl = G(32), instance = VaultInstance;
+            Guid other = G(28), otherVersion = G(29), box = G(30), agent = Agent, xsl = G(32), instance = VaultInstance;
             db.Table<Customer>().Add(new Customer { Id = customer, Username = "kunde1" });
             db.Table<AdminUser>().AddRange(new[] { new AdminUser { Id = Ann, DisplayName = "Ann" }, new AdminUser { Id = Bob, DisplayName = "Bob" }, new AdminUser { Id = Eve, DisplayName = "Eve" } });
             db.Table<AdminUserOnCustomer>().Add(new AdminUserOnCustomer { AdminUserId = Ann, CustomerId = customer, Roles = "" });
