@@ -62,6 +62,23 @@ namespace eDocument.Tests
         }
 
         [Fact]
+        public void Submit_OfAWorkflowForm_OpensItsCaseAndQueuesItForTheAgentOfItsFormBox()
+        {
+            var client = new HttpClient { BaseAddress = new Uri(_site.Site.Url), Timeout = TimeSpan.FromMinutes(2) };
+            JObject model = (JObject)Json(client.GetAsync("kunde1/instances/new/soknad"))["model"];
+            model["fields"]["name"]["value"]["v"] = "Ola";
+            string refId = (string)Json(client.PostAsync("kunde1/instances/submit", new StringContent(model.ToString(), Encoding.UTF8, "application/json")))["refId"];
+
+            JToken @case = Json(_site.Client(CaseDb.Ann).GetAsync("kunde1/case/cases"), a => a.Single(c => (string)c["refId"] == refId));
+            Assert.Equal(new object[] { "Ny", null }, new object[] { (string)@case["status"], (string)@case["assigneeId"] });
+            string instanceId = Json(_site.Client(CaseDb.Ann).PostAsync("kunde1/downloadFormData", Body("{ 'formId': 'soknad', 'from': '2000-01-01' }")),
+                a => (string)a.Single(i => (string)i["refId"] == refId)["instanceId"]);
+            var agent = new HttpRequestMessage(HttpMethod.Get, $"vapour/download/form?instanceId={instanceId}&alwaysReturnBinary=false");
+            agent.Headers.Add("X-edoc-apiToken", CaseDb.AgentToken);
+            Assert.Equal("soknad", (string)Json(client.SendAsync(agent))["id"]);
+        }
+
+        [Fact]
         public void VapourXml_IsThePostedModelTransformedByTheXslOfTheAction()
         {
             var client = new HttpClient { BaseAddress = new Uri(_site.Site.Url) };
@@ -167,9 +184,9 @@ namespace eDocument.Tests
 
     /// <summary>
     /// Customer kunde1 with the workflow of form "soknad": Ny and Under behandling at endpoint "mottak" (Ann and Bob
-    /// write), Avsluttet (locked, archived) at "arkiv" (Ann writes, Eve reads); a Vapour agent with a pending process
-    /// and an action through an XSL, whose instance is a case at "mottak", where the user named in field "name" takes
-    /// part; instances submitted at several dates.
+    /// write), Avsluttet (locked, archived) at "arkiv" (Ann writes, Eve reads); a Vapour agent of the form's box with
+    /// a pending process and an action through an XSL, whose instance is a case at "mottak", where the user named in
+    /// field "name" takes part; instances submitted at several dates.
     /// </summary>
     public static class CaseDb
     {
@@ -193,7 +210,7 @@ namespace eDocument.Tests
                 new Template { Id = other, CustomerId = customer, FormId = "annet", Name = "Annet", CurrentVersionId = otherVersion }
             });
             db.Table<TemplateVersion>().AddRange(new[] { new TemplateVersion { Id = Version, TemplateId = template }, new TemplateVersion { Id = otherVersion, TemplateId = other } });
-            db.Table<Subscription>().Add(new Subscription { Id = G(34), TemplateId = template, SubscribedByCustomerId = customer, FlowProcessId = process });
+            db.Table<Subscription>().Add(new Subscription { Id = G(34), TemplateId = template, SubscribedByCustomerId = customer, FlowProcessId = process, FormBoxId = G(30) });
             db.Table<FlowProcess>().Add(new FlowProcess { Id = process, CustomerId = customer, StartFlowStatusId = ny });
             db.Table<FlowEndpoint>().AddRange(new[] { new FlowEndpoint { Id = mottak, FlowProcessId = process, Name = "mottak", RoleFieldId = "name" }, new FlowEndpoint { Id = arkiv, FlowProcessId = process, Name = "arkiv" } });
             db.Table<FlowStatus>().AddRange(new[]

@@ -62,6 +62,8 @@ namespace eDocument.Server
                         Name = Api.Core.Handlers.Instance.SubmitInstanceHandler.SubmitProcessName,
                         ExecutedOn = now
                     });
+                    services.Resolve<Api.Core.Handlers.Case.CasesHandler>().OpenCase(db, instance, null);
+                    Hubs.VapourHub.AddPendingProcess(db, instance, now);
                 }
                 services.Resolve<ICoreModelRepository>().SaveCoreModel(instance.Id, model);
                 db.SaveChanges();
