@@ -28,5 +28,7 @@ namespace eDocument.Model
     public static class UserRoles
     {
         public const string Super = "Super";
+        public const string Designer = "Designer";
+        public const string Redaktor = "Redaktor";
     }
 }

@@ -48,7 +48,7 @@ namespace eDocument.Model
         public Guid? FormBoxId { get; set; }
         public Guid? MailReceiptId { get; set; }
         public bool PublisherIsActive { get; set; }
-        public bool SubscriberIsActive { get; set; }
+        public bool? SubscriberIsActive { get; set; }
         public int SecurityLevel { get; set; }
         /// <summary>The workflow process of the template; null when the template is no workflow form.</summary>
         public Guid? FlowProcessId { get; set; }
@@ -73,6 +73,8 @@ namespace eDocument.Model
         public Guid Id { get; set; }
         public Guid CustomerId { get; set; }
         public string Name { get; set; }
+        /// <summary>The address of the viewer, where the designer's previews are shown.</summary>
+        public string Url { get; set; }
     }
 
     public class VapourClient

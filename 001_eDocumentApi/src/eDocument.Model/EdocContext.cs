@@ -43,6 +43,7 @@ namespace eDocument.Model
         public DbSet<AbortedProcess> AbortedProcesses { get; set; }
         public DbSet<ExecutedProcessListItem> ExecutedProcesses { get; set; }
         public DbSet<ZipCode> ZipCodes { get; set; }
+        public DbSet<TemplateFieldRelation> TemplateFieldRelations { get; set; }
 
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {

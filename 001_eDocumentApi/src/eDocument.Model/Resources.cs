@@ -17,6 +17,8 @@ namespace eDocument.Model
         public Guid Id { get; set; }
         /// <summary>The culture name, e.g. "nb".</summary>
         public string Value { get; set; }
+        /// <summary>The culture's name as shown, e.g. "Norsk bokmål".</summary>
+        public string Caption { get; set; }
     }
 
     public class ResourceKey

@@ -9,7 +9,7 @@ namespace eDocument.Model
         public string FormId { get; set; }
         public string Name { get; set; }
         public DateTime CreatedOn { get; set; }
-        public Guid? CurrentVersionId { get; set; }
+        public Guid CurrentVersionId { get; set; }
         public Guid? CurrentlyEditedByAdminUserId { get; set; }
         public bool IsLockedBySuperAdmin { get; set; }
         public bool IsMaintainedInWebDesigner { get; set; }
@@ -62,6 +62,7 @@ namespace eDocument.Model
     public class UserManual
     {
         public Guid Id { get; set; }
+        public string Title { get; set; }
     }
 
     public class UserManualGroup
@@ -77,5 +78,20 @@ namespace eDocument.Model
         public Guid Id { get; set; }
         public Guid GroupId { get; set; }
         public int Sequence { get; set; }
+        public string Title { get; set; }
+        public string Body { get; set; }
+    }
+
+    /// <summary>
+    /// How the fields of a template work together: an autocomplete field ("autocompleteSearch") and the fields its
+    /// chosen option fills ("autocompleteFact", RelatedFieldName).
+    /// </summary>
+    public class TemplateFieldRelation
+    {
+        public Guid Id { get; set; }
+        public Guid TemplateId { get; set; }
+        public string FieldName { get; set; }
+        public string RelatedFieldName { get; set; }
+        public string RelationType { get; set; }
     }
 }

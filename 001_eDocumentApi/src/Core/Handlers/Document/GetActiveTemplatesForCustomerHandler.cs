@@ -39,7 +39,7 @@ namespace eDocument.Api.Core.Handlers.Document
             var templates = (from s in db.Subscriptions
                              join t in db.Templates on s.TemplateId equals t.Id
                              where s.SubscribedByCustomerId == customer.Id && s.PublisherIsActive && s.SubscriberIsActive != false
-                                   && t.CurrentVersionId != null && (categoryId == null || s.CategoryId == categoryId)
+                                   && t.CurrentVersionId != Guid.Empty && (categoryId == null || s.CategoryId == categoryId)
                              select new { t.Id, t.FormId, t.Name, t.CurrentVersionId, s.CategoryId, s.SecurityLevel }).AsNoTracking().ToList();
 
             Guid[] ids = templates.Select(t => t.Id).ToArray();

@@ -110,7 +110,7 @@ namespace eDocument.Api.Core.Handlers.Template
                     .OrderByDescending(t => t.CustomerId == customer.Id).FirstOrDefault();
                 if (template != null)
                 {
-                    versionId = template.CurrentVersionId ?? Guid.Empty;
+                    versionId = template.CurrentVersionId;
                     return template;
                 }
             }
