@@ -49,8 +49,10 @@ namespace eDocument.Core.Web.Filters
 
         public override void OnActionExecuting(HttpActionContext actionContext)
         {
+            // The actions run synchronously, on the thread of this filter. A scope with async flow is not used: Mono
+            // commits its transaction twice and fails every completed scope.
             if (UseTransaction)
-                actionContext.Request.Properties[TransactionKey] = new TransactionScope(TransactionScopeAsyncFlowOption.Enabled);
+                actionContext.Request.Properties[TransactionKey] = new TransactionScope();
         }
 
         public override void OnActionExecuted(HttpActionExecutedContext actionExecutedContext)
