@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -50,6 +51,8 @@ namespace eDocument.Tests
         public const string Customer = "designkunde";
         public static readonly Guid DesignerId = new Guid("1d5e7f20-3a4b-4c6d-8e9f-a0b1c2d3e4f5");
         public static readonly Guid RedaktorId = new Guid("2e6f8031-4b5c-4d7e-9fa0-b1c2d3e4f506");
+        public static readonly Guid BinaryTemplateId = new Guid("3f708142-5c6d-4e8f-a0b1-c2d3e4f50617");
+        public static readonly Guid BinaryVersionId = new Guid("40819253-6d7e-4f90-b1c2-d3e4f5061728");
 
         public static void Configuration(IAppBuilder app)
         {
@@ -64,6 +67,8 @@ namespace eDocument.Tests
             db.Table<AdminUser>().Add(new AdminUser { Id = RedaktorId, Username = "rolf", DisplayName = "Rolf Redaktør" });
             db.Table<AdminUserOnCustomer>().Add(new AdminUserOnCustomer { AdminUserId = DesignerId, CustomerId = customerId, Roles = UserRoles.Designer });
             db.Table<AdminUserOnCustomer>().Add(new AdminUserOnCustomer { AdminUserId = RedaktorId, CustomerId = customerId, Roles = UserRoles.Redaktor });
+            db.Table<Template>().Add(new Template { Id = BinaryTemplateId, CustomerId = customerId, FormId = "gammel", Name = "Gammel", CurrentVersionId = BinaryVersionId });
+            db.Table<TemplateVersion>().Add(new TemplateVersion { Id = BinaryVersionId, TemplateId = BinaryTemplateId, Version = 1 });
             db.Table<Viewer>().Add(new Viewer { Id = Guid.NewGuid(), CustomerId = customerId, Name = "Portal", Url = "http://127.0.0.1:8080/viewer/" });
             MockingStartup.Configuration(app, db, null);
         }
@@ -172,6 +177,7 @@ namespace eDocument.Tests
             HttpResponseMessage publish = SaveAndPublish(versionId, "betaling", form, "Med betaling");
 
             Assert.Contains("netsEasy", (string)Json(publish, HttpStatusCode.Forbidden));
+            Assert.Contains("refused the licence of key KEY-OF-DESIGNKUNDE", File.ReadAllText(_fixture.Site.LogFile));
             Assert.Empty(Json(Send(HttpMethod.Get, $"getversions?templateId={templateId}")));
             Assert.Equal(HttpStatusCode.Forbidden, Send(HttpMethod.Get, $"canPublish?templateVersionId={versionId}").StatusCode);
         }
@@ -189,6 +195,30 @@ namespace eDocument.Tests
             Assert.Equal("soknad", (string)Json(shown)["name"]);
             Assert.Equal(HttpStatusCode.BadRequest, Send(HttpMethod.Post, "preview",
                 new JObject { ["form"] = Form, ["resources"] = new JObject { ["en"] = new JArray() } }).StatusCode);
+        }
+
+        [Fact]
+        public void BinaryTemplate_IsConvertedToADraftWithItsTexts()
+        {
+            string versions = Directory.CreateDirectory(Path.Combine(_fixture.Site.Folder, "data", "TemplateVersion")).FullName;
+            string resources = Directory.CreateDirectory(Path.Combine(_fixture.Site.Folder, "data", "Resources")).FullName;
+            var form = (JObject)Form.DeepClone();
+            form["pages"][0]["fields"][0]["type"] = "autocomplete";
+            form["pages"][0]["fields"][0]["options"] = JArray.Parse("[ { 'value': 'kari', 'caption': 'Kari', 'skole': 'a' } ]");
+            using (var file = File.Create(Path.Combine(versions, DesignerStartup.BinaryVersionId + ".bin")))
+            using (var zip = new GZipStream(file, CompressionMode.Compress))
+            using (var writer = new StreamWriter(zip))
+                writer.Write(form.ToString());
+            File.WriteAllText(Path.Combine(resources, $"{DesignerStartup.BinaryTemplateId}#{DesignerStartup.BinaryVersionId}_nb.resx"),
+                "<root><data name=\"fornavn\"><value>Fornavn</value></data></root>");
+            Assert.True((bool)Json(Send(HttpMethod.Get, $"canConvertBinaryToJson?templateId={DesignerStartup.BinaryTemplateId}"))["canConvert"]);
+
+            JToken converted = Json(Send(HttpMethod.Get, $"convertBinaryToJson?templateId={DesignerStartup.BinaryTemplateId}"));
+
+            string draft = (string)converted["versionId"];
+            Assert.True(JToken.DeepEquals(form, Json(Send(HttpMethod.Get, $"resumedraft?templateVersionId={draft}"))));
+            Assert.Equal("Fornavn", (string)Json(Send(HttpMethod.Get, $"resxtojson?templateId={DesignerStartup.BinaryTemplateId}&templateVersionId={draft}"))["nb"][0]["fornavn"]);
+            Assert.False((bool)Json(Send(HttpMethod.Get, $"canConvertBinaryToJson?templateId={DesignerStartup.BinaryTemplateId}"))["canConvert"]);
         }
 
         [Fact]

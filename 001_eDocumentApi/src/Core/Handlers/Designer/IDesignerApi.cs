@@ -149,8 +149,12 @@ namespace eDocument.Api.Core.Handlers.Designer
 
             JObject form = _templateRepository.GetTemplateJson(templateVersionId);
             if (form == null) return new Result<JObject>(HttpStatusCode.BadRequest, $"Det finnes ikke json for versjon {templateVersionId}.");
-            LicenseInfo licenseInfo = _licenseHandler.GetLicenseInfo(customer.Username).Result;
-            List<string> missing = Modules(form).Where(m => !licenseInfo.ContainsModule(m)).ToList();
+            List<string> missing = Modules(form).ToList();
+            if (missing.Count > 0)
+            {
+                LicenseInfo licenseInfo = _licenseHandler.GetLicenseInfo(customer.Username).Result;
+                missing.RemoveAll(licenseInfo.ContainsModule);
+            }
             if (missing.Count > 0)
                 return new Result<JObject>(HttpStatusCode.Forbidden, $"Lisensen til {customer.Username} omfatter ikke modulen {string.Join(", ", missing)}, som skjemaet bruker.");
             if (canPublish) return new Result<JObject>(HttpStatusCode.OK, new JObject(new JProperty("canPublish", true)));
