@@ -2,6 +2,8 @@
 // from the container, and a module that registers the job types of given assemblies.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Autofac;
 using Quartz;
@@ -46,10 +48,34 @@ namespace Autofac.Extras.Quartz
 
         protected override void Load(ContainerBuilder builder)
         {
-            builder.RegisterAssemblyTypes(_assemblies)
-                .Where(t => typeof(IJob).IsAssignableFrom(t) && !t.IsAbstract)
+            builder.RegisterTypes(_assemblies.SelectMany(LoadableTypes).Where(IsJob).ToArray())
                 .AsSelf()
                 .InstancePerLifetimeScope();
+        }
+
+        // Types that cannot be loaded here (under Mono, those with fields of WPF types) are left out.
+        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null);
+            }
+        }
+
+        private static bool IsJob(Type type)
+        {
+            try
+            {
+                return typeof(IJob).IsAssignableFrom(type) && !type.IsAbstract;
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
         }
     }
 

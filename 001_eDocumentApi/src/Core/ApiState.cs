@@ -6,6 +6,7 @@ using System.Reflection;
 using Autofac;
 using eDocument.Api.Common;
 using eDocument.Api.Node.MessageHandlers;
+using eDocument.Core;
 using eDocument.Model;
 using eDocument.Server.Common;
 
@@ -56,8 +57,7 @@ namespace eDocument.Api.Core
             builder.RegisterInstance(Clock).As<IClock>();
             builder.RegisterInstance(ServiceFactory).As<IServiceFactory>();
             builder.RegisterInstance(new AssemblyResolver(Assemblies)).As<IAssembliesProvider>();
-            builder.RegisterAssemblyTypes(Assemblies)
-                .Where(t => typeof(IApiService).IsAssignableFrom(t) && !t.IsAbstract)
+            builder.RegisterTypes(Assemblies.SelectMany(Reflector.LoadableTypes).Where(IsApiService).ToArray())
                 .AsSelf()
                 .AsImplementedInterfaces();
             foreach (Action<ContainerBuilder> registration in _registrations)
@@ -65,6 +65,22 @@ namespace eDocument.Api.Core
 
             RootScope = builder.Build();
             return RootScope;
+        }
+
+        /// <summary>
+        /// Whether the type is a service to register. A type that cannot be loaded here (a field of a type of an
+        /// assembly Mono does not have, such as WPF's in the PDF library) is none.
+        /// </summary>
+        private static bool IsApiService(Type type)
+        {
+            try
+            {
+                return typeof(IApiService).IsAssignableFrom(type) && !type.IsAbstract;
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
         }
 
         /// <summary>Creates the working folders the settings name.</summary>

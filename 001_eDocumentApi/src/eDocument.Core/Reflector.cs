@@ -20,7 +20,8 @@ namespace eDocument.Core
             }
         }
 
-        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        /// <summary>The types of the assembly that can be loaded here.</summary>
+        public static IEnumerable<Type> LoadableTypes(Assembly assembly)
         {
             try
             {
