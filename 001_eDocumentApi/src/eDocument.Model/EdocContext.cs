@@ -43,6 +43,7 @@ namespace eDocument.Model
         public DbSet<AbortedProcess> AbortedProcesses { get; set; }
         public DbSet<ExecutedProcessListItem> ExecutedProcesses { get; set; }
         public DbSet<ZipCode> ZipCodes { get; set; }
+        public DbSet<TemplateFieldRelation> TemplateFieldRelations { get; set; }
         public DbSet<FlowProcess> FlowProcesses { get; set; }
         public DbSet<FlowEndpoint> FlowEndpoints { get; set; }
         public DbSet<FlowRule> FlowRules { get; set; }
