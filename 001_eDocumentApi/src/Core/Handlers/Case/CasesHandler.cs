@@ -235,7 +235,7 @@ namespace eDocument.Api.Core.Handlers.Case
                 var start = Startable(db, adminUserId).FirstOrDefault(s => s.Subscription.SubscribedByCustomerId == customer.Id && s.Template.FormId == formId);
                 if (start == null)
                     return Task.FromResult(new Result<string>(HttpStatusCode.Forbidden, $"Du kan ikke starte en sak på skjemaet {formId}."));
-                if (start.Template.CurrentVersionId == null)
+                if (start.Template.CurrentVersionId == Guid.Empty)
                     return Task.FromResult(new Result<string>(HttpStatusCode.BadRequest, $"Skjemaet {formId} har ingen aktiv versjon."));
 
                 var instance = new InstanceEntity
@@ -243,7 +243,7 @@ namespace eDocument.Api.Core.Handlers.Case
                     Id = Guid.NewGuid(),
                     CustomerId = customer.Id,
                     RefId = NewRefId(db),
-                    TemplateVersionId = start.Template.CurrentVersionId.Value,
+                    TemplateVersionId = start.Template.CurrentVersionId,
                     CreatedOn = _clock.Now
                 };
                 db.Instances.Add(instance);
