@@ -267,6 +267,21 @@ namespace eDocument.Tests
             return entity;
         }
 
+        public override IEnumerable<T> AddRange(IEnumerable<T> entities)
+        {
+            lock (_items) _items.AddRange(entities);
+            return entities;
+        }
+
+        public override IEnumerable<T> RemoveRange(IEnumerable<T> entities)
+        {
+            List<T> removed = entities.ToList();
+            lock (_items) _items.RemoveAll(removed.Contains);
+            return removed;
+        }
+
+        public override System.Data.Entity.Infrastructure.DbQuery<T> AsNoTracking() => this;
+
         private IQueryable<T> Snapshot()
         {
             lock (_items) return _items.ToList().AsQueryable();

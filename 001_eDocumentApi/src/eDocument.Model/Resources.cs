@@ -17,12 +17,15 @@ namespace eDocument.Model
         public Guid Id { get; set; }
         /// <summary>The culture name, e.g. "nb".</summary>
         public string Value { get; set; }
+        /// <summary>The culture's name as shown, e.g. "Norsk bokmål".</summary>
+        public string Caption { get; set; }
     }
 
     public class ResourceKey
     {
         public Guid Id { get; set; }
-        public Guid CustomerId { get; set; }
+        /// <summary>Null for the base keys every customer shares.</summary>
+        public Guid? CustomerId { get; set; }
         public Guid ResourceCategoryId { get; set; }
         public string Key { get; set; }
         public string Description { get; set; }

@@ -24,5 +24,10 @@ namespace eDocument.Server.Common
         /// <summary>Followed by ".{customerUsername}.{category}".</summary>
         public const string CONFIG_TRUSTEDTOKENAPPKEY = "eDocument.TrustedTokenAppKey";
         public const string CONFIG_LICENSEMASTERAPIURL = "eDocument.LicenseMasterApiUrl";
+        public const string CONFIG_DIFISIGNURL = "eDocument.DifiSign.Url";
+        public const string CONFIG_DIFISIGNORGANIZATIONNUMBER = "eDocument.DifiSign.OrganizationNumber";
+        public const string CONFIG_DIFISIGNCERTIFICATETHUMBPRINT = "eDocument.DifiSign.CertificateThumbprint";
+        public const string CONFIG_DIBSURL = "eDocument.Dibs.Url";
+        public const string CONFIG_ZIPCODEREGISTERURL = "eDocument.ZipCodeRegister.Url";
     }
 }

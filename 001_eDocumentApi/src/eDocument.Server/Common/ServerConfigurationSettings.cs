@@ -56,6 +56,11 @@ namespace eDocument.Server.Common
         }
 
         public string LicenseMasterApiUrl => Read(Constants.CONFIG_LICENSEMASTERAPIURL);
+        public string DifiSignUrl => Read(Constants.CONFIG_DIFISIGNURL);
+        public string DifiSignOrganizationNumber => Read(Constants.CONFIG_DIFISIGNORGANIZATIONNUMBER);
+        public string DifiSignCertificateThumbprint => Read(Constants.CONFIG_DIFISIGNCERTIFICATETHUMBPRINT);
+        public string DibsUrl => Read(Constants.CONFIG_DIBSURL);
+        public string ZipCodeRegisterUrl => Read(Constants.CONFIG_ZIPCODEREGISTERURL);
 
         private string Folder(string name)
         {
