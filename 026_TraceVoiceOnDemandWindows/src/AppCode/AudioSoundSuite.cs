@@ -8,7 +8,7 @@ using System.Linq;
 using System.Windows.Forms;
 using LandaRen.Core.Utilities;
 using LandaRen.TraceVoice.Lib.Utilities;
-using LandaRen.TraceVoice.Lib.Utilities.Logging;
+using static LandaRen.TraceVoice.Lib.Utilities.Logging;
 
 namespace Trace.VoiceOnDemand.Windows.AppCode
 {
@@ -288,7 +288,7 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
         /// <summary>
         /// Set the output device and playback volume.
         /// </summary>
-        public void SetPlaybackToReady( IntPtr? windowHandleForWaveform, Rectangle boundary, short outputDeviceId )
+        public void SetPlaybackToReady( IntPtr? windowHandleForWaveform = null, Rectangle boundary = default, short outputDeviceId = 0 )
         {
             if ( PlaybackControl == null ) {
                 throw new InvalidOperationException( "PlaybackControl is null" );

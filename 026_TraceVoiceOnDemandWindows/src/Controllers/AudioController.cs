@@ -7,8 +7,9 @@ using System.Threading.Tasks;
 using System.Timers;
 using Trace.VoiceOnDemand.Windows.AppCode;
 using Trace.VoiceOnDemand.Windows.Models;
+using LandaRen.TraceVoice.Lib;
 using LandaRen.TraceVoice.Lib.Utilities;
-using LandaRen.TraceVoice.Lib.Utilities.Logging;
+using static LandaRen.TraceVoice.Lib.Utilities.Logging;
 
 namespace Trace.VoiceOnDemand.Windows.Controllers
 {
@@ -17,6 +18,23 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
         #region Constructor
 
         public static AudioController Instance { get; } = new AudioController();
+
+        /// <summary>
+        /// Built at first use, after sign-in: the PCI pause timeout (TV-PauseTimeoutSeconds) and
+        /// the silence reminder threshold are read from the settings then.
+        /// </summary>
+        private AudioController()
+        {
+            playbackTimer = new System.Windows.Forms.Timer { Interval = 250 };
+            pciPauseTimeoutTimer = new System.Windows.Forms.Timer();
+            if (GlobalVar.Instance.AppSettings.IsPciMode)
+            {
+                pciPauseTimeoutTimer.Interval = GlobalVar.Instance.AppSettings.PciPauseTimeoutTimer * 1000;
+            }
+
+            recordingSilenceThreshold = GlobalVar.Instance.AppSettings.RecordingSilenceDetectionThreshold;
+            reminderTimer = new System.Timers.Timer(1000);
+        }
 
         #endregion
 

@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using LandaRen.TraceVoice.Lib;
 using LandaRen.TraceVoice.Lib.ServiceObjects;
 using LandaRen.TraceVoice.Lib.Utilities;
-using LandaRen.TraceVoice.Lib.Utilities.Logging;
+using static LandaRen.TraceVoice.Lib.Utilities.Logging;
 
 using Trace.VoiceOnDemand.Windows.AppCode;
 using Trace.VoiceOnDemand.Windows.Controls;

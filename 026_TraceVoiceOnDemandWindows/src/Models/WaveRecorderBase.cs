@@ -12,7 +12,11 @@ namespace Trace.VoiceOnDemand.Windows.Models
     public enum VoiceTransactionType
     {
         Phone = 1,
-        FaceToFace = 2
+        FaceToFace = 2,
+
+        // A new recording from the USB telephone or from a PC microphone.
+        NewPhone = Phone,
+        NewPc = FaceToFace
     }
 
     public enum SavedState { New = 1, AudioUploaded = 2, TransactionCreated = 3 }
