@@ -19,9 +19,9 @@ namespace TraceVoice.Tests
         {
             var result = DialogResult.None;
             string refusal = null;
-            var thread = new Thread(() =>
+            var done = new ManualResetEventSlim();
+            UiThread.Post(() =>
             {
-                SynchronizationContext.SetSynchronizationContext(null);
                 using (var window = new LoginWindow())
                 {
                     var step = 0;
@@ -57,10 +57,10 @@ namespace TraceVoice.Tests
                     timer.Dispose();
                     giveUp.Dispose();
                 }
+
+                done.Set();
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
+            done.Wait();
 
             Assert.Equal("The user ID or password is incorrect.", refusal);
             Assert.Equal(DialogResult.OK, result);
