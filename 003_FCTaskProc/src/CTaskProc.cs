@@ -63,7 +63,7 @@ namespace FCTaskProc
                 convertSrcTypes = new[] { FileType.FC_XLS, FileType.FC_XLSX, FileType.FC_CSV },
                 convertDstTypes = new[] { FileType.FC_PDF, FileType.FS_XPS, FileType.FC_XLS, FileType.FC_XLSX },
                 features = new[] { EProcID.PROC_SinglePrintTask_PrintZoomLevel } },
-            new CHelperDef { id = EHelperID.HID_ABCpdf, saBuildFolders = new[] { "009_ABCHelper" }, sExeName = "ABCHelper.exe",
+            new CHelperDef { id = EHelperID.HID_ABCHelper, saBuildFolders = new[] { "009_ABCHelper" }, sExeName = "ABCHelper.exe",
                 printTypes = new[] { FileType.FC_PDF, FileType.FC_TIF, FileType.FC_JPG, FileType.FC_PNG, FileType.FC_BMP, FileType.FC_GIF,
                     FileType.FC_HTML, FileType.FC_MHT, FileType.FC_TXT, FileType.FC_ZPL } },
             new CHelperDef { id = EHelperID.HID_SolidEdge, saBuildFolders = new[] { "012_SEHelper" }, sExeName = "SEHelper.exe",
@@ -278,7 +278,7 @@ namespace FCTaskProc
                 case EHelperID.HID_SolidEdge:
                     args.AddRange(new[] { "-pageorient", sOrient, "-bw", Bool(ps.nColorMode == EPrinterColorMode.COLOR_MODE_GRAY) });
                     break;
-                case EHelperID.HID_ABCpdf:
+                case EHelperID.HID_ABCHelper:
                     // ABCHelper prints every page: it reads no page range.
                     args.AddRange(new[] { "-pageorient", sOrient,
                         "-prnasimg", ps.bPrintAsImage ? (ps.nResolutionID > 0 ? ps.nResolutionID : 300).ToString() : "0",

@@ -28,7 +28,7 @@ namespace FCTaskProc
             HID_AdobeReader = HelperId.HID_AdobeReader,
             HID_MsOffice = HelperId.HID_MsOffice,
             HID_Outlook = HelperId.HID_Outlook,
-            HID_ABCpdf = HelperId.HID_ABCpdf,
+            HID_ABCHelper = HelperId.HID_ABCHelper,
             HID_SolidEdge = HelperId.HID_SolidEdge,
             HID_Mathcad = HelperId.HID_Mathcad,
             HID_Inventor = HelperId.HID_Inventor,

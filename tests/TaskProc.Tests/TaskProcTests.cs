@@ -41,7 +41,7 @@ namespace TaskProc.Tests
             Info(EHelperID.HID_AdobeReader, EProcID.PROC_QueryPrinterCaps_Duplex, ERetcode.UnsupportedFeature);
             Assert.Contains(FileType.FC_XLSX, Info(EHelperID.HID_MsOffice, EProcID.PROC_SinglePrintTask_PrintZoomLevel, ERetcode.OK).srcFilesList);
             Assert.Contains(FileType.FC_PDF, Info(EHelperID.HID_MsOffice, EProcID.PROC_ConvertFile, ERetcode.OK).dstFilesList);
-            Assert.Contains(FileType.FC_HTML, Info(EHelperID.HID_ABCpdf, EProcID.PROC_PrintFile, ERetcode.OK).srcFilesList);
+            Assert.Contains(FileType.FC_HTML, Info(EHelperID.HID_ABCHelper, EProcID.PROC_PrintFile, ERetcode.OK).srcFilesList);
             Assert.Contains(FileType.FC_DFT, Info(EHelperID.HID_SolidEdge, EProcID.PROC_QueryPrinterCaps_PrintInGrayscale, ERetcode.OK).srcFilesList);
             Assert.Contains(FileType.FC_XMCD, Info(EHelperID.HID_Mathcad, EProcID.PROC_PrintFile, ERetcode.OK).srcFilesList);
             Assert.Contains(FileType.FC_IDW, Info(EHelperID.HID_Inventor, EProcID.PROC_PrintFile, ERetcode.OK).srcFilesList);

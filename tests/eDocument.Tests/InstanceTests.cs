@@ -90,6 +90,8 @@ namespace eDocument.Tests
             Json(Send(HttpMethod.Post, "kunde21/instances/submit?paymentId=pay1", model), HttpStatusCode.Forbidden);
 
             model["submitToken"] = token;
+            Assert.Equal(HttpStatusCode.PaymentRequired, Send(HttpMethod.Post, "kunde21/instances/submit?paymentId=pay1", model).StatusCode);
+            _fixture.Dibs.Charged.Add("pay1");
             JObject submitted = Json(Send(HttpMethod.Post, "kunde21/instances/submit?paymentId=pay1", model));
             Assert.Equal((string)model["meta"]["refId"]["v"], (string)submitted["refId"]);
             Assert.Contains("test-secret", _fixture.Dibs.Authorizations);
@@ -147,7 +149,7 @@ namespace eDocument.Tests
         }
     }
 
-    /// <summary>The site on the data of <see cref="InstanceData"/>, with its template version in the site's folder and a DIBS payment API that has one payment (pay1).</summary>
+    /// <summary>The site on the data of <see cref="InstanceData"/>, with its template version in the site's folder and a DIBS payment API on which the test charges its payments.</summary>
     public sealed class InstanceFixture : IDisposable
     {
         public InstanceFixture()
@@ -198,13 +200,13 @@ namespace eDocument.Tests
         {
             var customerId = Guid.NewGuid();
             var templateId = Guid.NewGuid();
-            Db.Table<Customer>().Add(new Customer { Id = customerId, Username = "kunde21", IsLicenseActive = true, JsonProperties = "{'netsEasy':{'secretKey':'test-secret'}}" });
+            Db.Table<Customer>().Add(new Customer { Id = customerId, Username = "kunde21", JsonProperties = "{'netsEasy':{'secretKey':'test-secret'}}" });
             Db.Table<Template>().Add(new Template { Id = templateId, CustomerId = customerId, FormId = "order", Name = "Bestilling", CurrentVersionId = VersionId });
             Db.Table<TemplateVersion>().Add(new TemplateVersion { Id = VersionId, TemplateId = templateId });
         }
     }
 
-    /// <summary>The DIBS payment API: the payment pay1 is charged; it keeps the secret keys it was asked with.</summary>
+    /// <summary>The DIBS payment API: a payment is charged only once the test adds it to <see cref="Charged"/>; it keeps the secret keys it was asked with.</summary>
     public sealed class DibsStandIn : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
@@ -231,7 +233,8 @@ namespace eDocument.Tests
                         return;
                     }
                     lock (Authorizations) Authorizations.Add(context.Request.Headers["Authorization"]);
-                    bool known = context.Request.Url.AbsolutePath == "/v1/payments/pay1";
+                    bool known;
+                    lock (Charged) known = Charged.Any(id => context.Request.Url.AbsolutePath == "/v1/payments/" + id);
                     context.Response.StatusCode = known ? 200 : 404;
                     byte[] body = Encoding.UTF8.GetBytes(known ? "{\"payment\":{\"summary\":{\"chargedAmount\":100}}}" : "{}");
                     context.Response.OutputStream.Write(body, 0, body.Length);
@@ -242,6 +245,8 @@ namespace eDocument.Tests
 
         public string Url { get; }
         public List<string> Authorizations { get; } = new List<string>();
+
+        public HashSet<string> Charged { get; } = new HashSet<string>();
 
         public void Dispose() => _listener.Close();
     }

@@ -26,8 +26,10 @@ namespace eDocument.Server
         /// <summary>The request the information was asked for with, where the caller attaches it.</summary>
         public LicenseRequest LicenseRequest { get; set; }
 
+        /// <summary>An inactive or expired licence holds no module.</summary>
         public bool ContainsModule(string module)
         {
+            if (!IsActive || (ValidTo.HasValue && ValidTo.Value < DateTime.Now)) return false;
             return Modules != null && Modules.Split('|').Any(m => m.Trim().Equals(module, StringComparison.OrdinalIgnoreCase));
         }
     }

@@ -1,7 +1,7 @@
 namespace Utils {
     /// <summary>
     /// Helpers known to the task processor. The ones of this package: HID_AdobeReader (AcrobatHelper),
-    /// HID_MsOffice (XLSHelper), HID_Outlook (OutlookHelper), HID_ABCpdf (ABCHelper), HID_SolidEdge
+    /// HID_MsOffice (XLSHelper), HID_Outlook (OutlookHelper), HID_ABCHelper (ABCHelper), HID_SolidEdge
     /// (SEHelper), HID_Mathcad (MCADHelper), HID_Inventor (InventorHelper), HID_InventorView
     /// (CIVProcessor), HID_XmlConverter (CXMLHelper, in process). The others name print routes of
     /// other programs that hosts may ask for.
@@ -11,7 +11,7 @@ namespace Utils {
         HID_AdobeReader = 1,
         HID_MsOffice = 2,
         HID_Outlook = 3,
-        HID_ABCpdf = 4,
+        HID_ABCHelper = 4,
         HID_SolidEdge = 5,
         HID_Mathcad = 6,
         HID_Inventor = 7,

@@ -133,8 +133,8 @@ namespace RenbeTra.SmartFieldPackEditor.Duration
 
             this.ClearFields();
 
-            // Quoted text is tried first, so pattern letters inside quotes stay literal and do not
-            // become editable fields.
+            // Escaped characters and quoted text are tried first, so pattern letters inside them stay
+            // literal and do not become editable fields.
             Regex staticfieldSeparator = new Regex("(\\\\.)|('[^']*')|(:)|(D+|d+|H+|h+|M+|m+|S+|s+|F+|f+|T+|t+|[Vv][0-9.]+)");
             MatchCollection matches = staticfieldSeparator.Matches(this.customFormat);
             string leadingString = "";
