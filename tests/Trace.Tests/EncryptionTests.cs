@@ -19,7 +19,7 @@ namespace Trace.Tests
             var aes = new CoreAes();
             var key = aes.GenerateRandomNumber(32);
             var iv = aes.GenerateRandomNumber(16);
-            var clear = Encoding.UTF8.GetBytes("{\"ExpirationDate\":\"2030-01-01\"}");
+            var clear = Encoding.UTF8.GetBytes("dictation 1042, page 3");
 
             var cipher = aes.Encrypt(clear, key, iv);
             Assert.NotEqual(clear, cipher);
