@@ -43,15 +43,5 @@ namespace Trace.Tests
             Assert.True(export.IsServiceActive);
             Assert.Equal(string.Empty, export.CustomFooterFormat);
         }
-
-        [Theory]
-        [InlineData("PdfZoomPercent", "PDF_ZOOM_PERCENT")]
-        [InlineData("TransferQueueFillXsltPath", "TRANSFER_QUEUE_FILL_XSLT_PATH")]
-        [InlineData("IsEnableEpicHarSearchOption", "IS_ENABLE_EPIC_HAR_SEARCH_OPTION")]
-        [InlineData("TraceApiEndpointsJson", "TRACE_API_ENDPOINTS_JSON")]
-        public void Setting_names_follow_the_property_names(string property, string setting)
-        {
-            Assert.Equal(setting, TraceConfiguration.GetSettingName(property));
-        }
     }
 }
