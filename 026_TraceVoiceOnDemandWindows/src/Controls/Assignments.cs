@@ -94,7 +94,7 @@ namespace Trace.VoiceOnDemand.Windows.Controls
             // the checking step.
             this.assignmentList.Nodes.Clear();
             
-            foreach (var item in results.NotificationsList)
+            foreach (NotificationItem item in results.NotificationsList)
             {
                 var node = this.assignmentList.Nodes.Add(item.ItemName);
                 // The Tag holds the NotificationItem that both selection methods cast back.

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 namespace Trace.VoiceOnDemand.Windows.Controls
 {
-    using Trace.Clients.UI;
+    using LandaRen.TraceVoice.Lib;
     using Trace.VoiceOnDemand.Windows.AppCode;
     using Trace.VoiceOnDemand.Windows.Controllers;
     using Trace.VoiceOnDemand.Windows.Models;

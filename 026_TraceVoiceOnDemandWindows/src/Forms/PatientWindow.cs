@@ -103,8 +103,8 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             FormHelper.SetFont(closeWindow, "opensans", 10);
             FormHelper.SetFont(selectPatient, "opensans_bold", 10);
             FormHelper.SetFont(messages, "opensans_bolditalic", 12);
-            FormHelper.SetColors(closeWindow, Clients.UI.TraceColors.MedicalBlueDarkest, Color.White);
-            FormHelper.SetColors(selectPatient, Clients.UI.TraceColors.MedicalBlueDarkest, Color.White);
+            FormHelper.SetColors(closeWindow, LandaRen.TraceVoice.Lib.TraceColors.MedicalBlueDarkest, Color.White);
+            FormHelper.SetColors(selectPatient, LandaRen.TraceVoice.Lib.TraceColors.MedicalBlueDarkest, Color.White);
             var style = new DataGridViewCellStyle
             {
                 Font = GlobalVar.Instance.GetFont("fontawesome", 12),

@@ -13,7 +13,7 @@ namespace Trace.VoiceOnDemand.Windows.Forms
         {
             InitializeComponent();
             FormHelper.SetFont(closeWindow, "opensans", 10);
-            FormHelper.SetColors(closeWindow, Clients.UI.TraceColors.MedicalBlueDarkest, Color.White);
+            FormHelper.SetColors(closeWindow, LandaRen.TraceVoice.Lib.TraceColors.MedicalBlueDarkest, Color.White);
         }
 
         protected override void OnLoad(EventArgs e)

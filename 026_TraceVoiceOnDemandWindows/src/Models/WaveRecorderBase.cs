@@ -6,7 +6,10 @@ namespace Trace.VoiceOnDemand.Windows.Models
 
         Manual = 2,
 
-        PatientSystem = 3
+        PatientSystem = 3,
+
+        // A visit of the Trace server; saved, like a manual one, under its VisitID.
+        ServerTransfer = Manual
     }
 
     public enum VoiceTransactionType
