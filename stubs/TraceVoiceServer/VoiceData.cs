@@ -16,7 +16,8 @@ namespace TraceVoiceServer
     {
         private readonly object sync = new object();
         private readonly string dataFile;
-        private readonly XDocument document;
+        private XDocument loadedDocument;
+        private DateTime loadedTime;
         private int trackingNumber;
 
         public VoiceData(string dataFolder)
@@ -29,17 +30,37 @@ namespace TraceVoiceServer
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "voicedata.xml"), dataFile);
             }
 
-            document = XDocument.Load(dataFile);
-            trackingNumber = (int?)document.Root.Attribute("lastTrackingNumber") ?? 1000;
+            trackingNumber = (int?)Document.Root.Attribute("lastTrackingNumber") ?? 1000;
         }
 
         public string DataFolder { get; }
+
+        /// <summary>
+        /// The data file; changes made to it while the server runs are read at the next request.
+        /// </summary>
+        private XDocument Document
+        {
+            get
+            {
+                lock (sync)
+                {
+                    var time = File.GetLastWriteTimeUtc(dataFile);
+                    if (loadedDocument == null || time != loadedTime)
+                    {
+                        loadedDocument = XDocument.Load(dataFile);
+                        loadedTime = time;
+                    }
+
+                    return loadedDocument;
+                }
+            }
+        }
 
         public string RecordingsFolder { get; }
 
         private XElement FindUser(string userId)
         {
-            return document.Root.Element("users").Elements("user")
+            return Document.Root.Element("users").Elements("user")
                 .FirstOrDefault(u => string.Equals((string)u.Attribute("id"), userId, StringComparison.OrdinalIgnoreCase));
         }
 
@@ -138,7 +159,7 @@ namespace TraceVoiceServer
             lock (sync)
             {
                 trackingNumber++;
-                document.Root.SetAttributeValue("lastTrackingNumber", trackingNumber);
+                Document.Root.SetAttributeValue("lastTrackingNumber", trackingNumber);
                 Save();
                 return trackingNumber;
             }
@@ -147,7 +168,7 @@ namespace TraceVoiceServer
         public StandardFields GetStandardFields()
         {
             var fields = new StandardFields { Succeeded = true, IsDisplayModeSupported = true };
-            fields.Fields.AddRange(document.Root.Element("standardFields").Elements("field").Select(f => new StandardField
+            fields.Fields.AddRange(Document.Root.Element("standardFields").Elements("field").Select(f => new StandardField
             {
                 FieldID = (int)f.Attribute("id"),
                 Description = (string)f.Attribute("description"),
@@ -159,7 +180,7 @@ namespace TraceVoiceServer
         public CustomFields GetCustomFields()
         {
             var fields = new CustomFields { Succeeded = true };
-            fields.Fields.AddRange(document.Root.Element("customFields").Elements("field").Select(f => new CustomField
+            fields.Fields.AddRange(Document.Root.Element("customFields").Elements("field").Select(f => new CustomField
             {
                 FieldID = (int)f.Attribute("id"),
                 FieldName = (string)f.Attribute("name"),
@@ -176,7 +197,7 @@ namespace TraceVoiceServer
         /// </summary>
         public List<string> SearchLongList(int fieldId, string text)
         {
-            var field = document.Root.Element("customFields").Elements("field").FirstOrDefault(f => (int)f.Attribute("id") == fieldId);
+            var field = Document.Root.Element("customFields").Elements("field").FirstOrDefault(f => (int)f.Attribute("id") == fieldId);
             return field == null
                 ? new List<string>()
                 : field.Elements("item").Select(i => i.Value).Where(v => v.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
@@ -184,13 +205,13 @@ namespace TraceVoiceServer
 
         public string[] GetInsuranceProviders()
         {
-            return document.Root.Element("insurance").Elements("provider").Select(p => p.Value).ToArray();
+            return Document.Root.Element("insurance").Elements("provider").Select(p => p.Value).ToArray();
         }
 
         public NotificationResponse GetAssignments()
         {
             var response = new NotificationResponse();
-            foreach (var a in document.Root.Element("assignments").Elements("assignment"))
+            foreach (var a in Document.Root.Element("assignments").Elements("assignment"))
             {
                 response.NotificationsList.Add(new NotificationItem((string)a.Attribute("userId"), (string)a.Attribute("itemName"),
                     (string)a.Attribute("secGroupId"), (string)a.Attribute("homeTeamId"), (string)a.Attribute("homeTeamDescription")));
@@ -205,7 +226,7 @@ namespace TraceVoiceServer
         /// </summary>
         public PatientSearchItem[] SearchPatients(string lastName, string firstName, string account, string mrn, string dateOfBirth, string policy, string insurance)
         {
-            return document.Root.Element("patients").Elements("patient")
+            return Document.Root.Element("patients").Elements("patient")
                 .Where(p => StartsWith(p, "lastName", lastName) && StartsWith(p, "firstName", firstName) && StartsWith(p, "insurance", insurance)
                     && Same(p, "account", account) && Same(p, "mrn", mrn) && Same(p, "policy", policy) && SameDate(p, "dateOfBirth", dateOfBirth))
                 .Select(ToSearchItem)
@@ -263,14 +284,16 @@ namespace TraceVoiceServer
                 File.WriteAllBytes(Path.Combine(RecordingsFolder, $"{Path.GetFileName(trackingNumber)}_data.enc"), encrypted);
                 var standard = string.Join(";", recording.StandardFieldsList.Fields.Select(f => $"{f.FieldID}={f.SavedValue}"));
                 var custom = string.Join(";", recording.CustomFieldsList.Fields.Select(f => $"{f.FieldID}={f.SavedValue}"));
+                var notify = recording.NotificationItems == null ? string.Empty : string.Join(";", recording.NotificationItems.Cast<object>());
                 File.AppendAllText(Path.Combine(DataFolder, "transactions.txt"),
-                    $"{trackingNumber}\t{userId}\t{recording.TransactionType}\t{recording.Duration}\t{standard}\t{custom}\t{recording.Comment}{Environment.NewLine}");
+                    $"{trackingNumber}\t{userId}\t{recording.TransactionType}\t{recording.Duration}\t{standard}\t{custom}\t{notify}\t{recording.Comment}{Environment.NewLine}");
             }
         }
 
         private void Save()
         {
-            document.Save(dataFile);
+            Document.Save(dataFile);
+            loadedTime = File.GetLastWriteTimeUtc(dataFile);
         }
     }
 }

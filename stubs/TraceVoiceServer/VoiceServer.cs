@@ -182,8 +182,10 @@ namespace TraceVoiceServer
                         Arg("dateBirth"), Arg("policyNo"), Arg("insCompName")));
                     break;
                 case "quickindexpatientsearch":
-                    WriteObject(response, Data.SearchPatients(null, null, Arg("accountNumber"), Arg("mrn"), null, null, null).FirstOrDefault()
-                        ?? new PatientSearchItem());
+                    // The client sends the account "UNASSIGNED" with an MRN search.
+                    var account = Arg("accountNumber");
+                    WriteObject(response, Data.SearchPatients(null, null, string.Equals(account, "UNASSIGNED", StringComparison.OrdinalIgnoreCase) ? null : account,
+                        Arg("mrn"), null, null, null).FirstOrDefault() ?? new PatientSearchItem());
                     break;
                 case "sendfiles":
                     SaveUploadedFile(request);

@@ -34,6 +34,7 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
 
             recordingSilenceThreshold = GlobalVar.Instance.AppSettings.RecordingSilenceDetectionThreshold;
             reminderTimer = new System.Timers.Timer(1000);
+            Mode = AudioMode.Stopped;
         }
 
         #endregion

@@ -268,7 +268,9 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                 Fields = new List<StandardField>(8),
                 Succeeded = false
             };
-            standardFields.Fields.AddRange(GlobalVar.Instance.IndexingStandardFields.Fields);
+            // A deep copy, as for the custom fields, so that a saved recording keeps its values
+            // when the table is read again for the next one.
+            standardFields.Fields.AddRange(JsonConvert.DeserializeObject<List<StandardField>>(JsonConvert.SerializeObject(GlobalVar.Instance.IndexingStandardFields.Fields)));
 
             foreach (var field in standardFields.Fields)
             {

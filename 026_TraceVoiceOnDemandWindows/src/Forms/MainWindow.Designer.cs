@@ -24,6 +24,8 @@ namespace Trace.VoiceOnDemand.Windows.Forms
         private ToolStripMenuItem usbMicrophoneMenuItem;
         private ToolStripMenuItem internalMicrophoneMenuItem;
         private ToolStripMenuItem playbackDeviceMenuItem;
+        private ToolStripMenuItem helpMenu;
+        private ToolStripMenuItem tellUsMenuItem;
         private Panel recorderPanel;
         private Button record;
         private Button pause;
@@ -43,6 +45,12 @@ namespace Trace.VoiceOnDemand.Windows.Forms
         private FlowLayoutPanel savedRecordingsList;
         private GroupBox indexingGroup;
         private TableLayoutPanel indexingPanel;
+        private FlowLayoutPanel patientButtons;
+        private Button findPatient;
+        private Button clearPatient;
+        private GroupBox assignmentsGroup;
+        private Controls.Assignments assignments;
+        private Controls.QuickIndexing quickIndexing;
         private AudioSoundRecorder.AudioSoundRecorder audioSoundRecorder;
         private AudioSoundEditor.AudioSoundEditor audioSoundEditor;
         private AudioDjStudio.AudioDjStudio audioDjStudio;
@@ -85,6 +93,8 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             this.usbMicrophoneMenuItem = new ToolStripMenuItem();
             this.internalMicrophoneMenuItem = new ToolStripMenuItem();
             this.playbackDeviceMenuItem = new ToolStripMenuItem();
+            this.helpMenu = new ToolStripMenuItem();
+            this.tellUsMenuItem = new ToolStripMenuItem();
             this.recorderPanel = new Panel();
             this.record = new Button();
             this.pause = new Button();
@@ -104,6 +114,12 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             this.savedRecordingsList = new FlowLayoutPanel();
             this.indexingGroup = new GroupBox();
             this.indexingPanel = new TableLayoutPanel();
+            this.patientButtons = new FlowLayoutPanel();
+            this.findPatient = new Button();
+            this.clearPatient = new Button();
+            this.assignmentsGroup = new GroupBox();
+            this.assignments = new Controls.Assignments();
+            this.quickIndexing = new Controls.QuickIndexing();
             this.audioSoundRecorder = new AudioSoundRecorder.AudioSoundRecorder();
             this.audioSoundEditor = new AudioSoundEditor.AudioSoundEditor();
             this.audioDjStudio = new AudioDjStudio.AudioDjStudio();
@@ -115,14 +131,17 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             this.actionsPanel.SuspendLayout();
             this.savedRecordingsGroup.SuspendLayout();
             this.indexingGroup.SuspendLayout();
+            this.patientButtons.SuspendLayout();
+            this.assignmentsGroup.SuspendLayout();
+            this.quickIndexingPanel.SuspendLayout();
             this.SuspendLayout();
             // 
             // menuStrip
             // 
-            this.menuStrip.Items.AddRange(new ToolStripItem[] { this.fileMenu, this.viewMenu, this.devicesMenu });
+            this.menuStrip.Items.AddRange(new ToolStripItem[] { this.fileMenu, this.viewMenu, this.devicesMenu, this.helpMenu });
             this.menuStrip.Location = new Point(0, 0);
             this.menuStrip.Name = "menuStrip";
-            this.menuStrip.Size = new Size(760, 24);
+            this.menuStrip.Size = new Size(920, 24);
             this.menuStrip.TabIndex = 0;
             // 
             // fileMenu
@@ -203,6 +222,18 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             this.playbackDeviceMenuItem.Name = "playbackDeviceMenuItem";
             this.playbackDeviceMenuItem.Text = "&Playback device";
             // 
+            // helpMenu
+            // 
+            this.helpMenu.DropDownItems.AddRange(new ToolStripItem[] { this.tellUsMenuItem });
+            this.helpMenu.Name = "helpMenu";
+            this.helpMenu.Text = "&Help";
+            // 
+            // tellUsMenuItem
+            // 
+            this.tellUsMenuItem.Name = "tellUsMenuItem";
+            this.tellUsMenuItem.Text = "&Tell us...";
+            this.tellUsMenuItem.Click += new System.EventHandler(this.TellUsMenuItem_Click);
+            // 
             // recorderPanel
             // 
             this.recorderPanel.BackColor = Color.White;
@@ -218,7 +249,7 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             this.recorderPanel.Dock = DockStyle.Top;
             this.recorderPanel.Location = new Point(0, 24);
             this.recorderPanel.Name = "recorderPanel";
-            this.recorderPanel.Size = new Size(760, 150);
+            this.recorderPanel.Size = new Size(920, 150);
             this.recorderPanel.TabIndex = 1;
             // 
             // record
@@ -297,16 +328,17 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             this.waveform.BackColor = Color.Black;
             this.waveform.Location = new Point(12, 62);
             this.waveform.Name = "waveform";
-            this.waveform.Size = new Size(736, 78);
+            this.waveform.Size = new Size(896, 78);
             this.waveform.TabIndex = 8;
             this.waveform.TabStop = false;
             // 
             // quickIndexingPanel
             // 
+            this.quickIndexingPanel.Controls.Add(this.quickIndexing);
             this.quickIndexingPanel.Dock = DockStyle.Top;
             this.quickIndexingPanel.Location = new Point(0, 174);
             this.quickIndexingPanel.Name = "quickIndexingPanel";
-            this.quickIndexingPanel.Size = new Size(760, 60);
+            this.quickIndexingPanel.Size = new Size(920, 60);
             this.quickIndexingPanel.TabIndex = 2;
             this.quickIndexingPanel.Visible = false;
             // 
@@ -316,9 +348,9 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             this.actionsPanel.Controls.Add(this.save);
             this.actionsPanel.Controls.Add(this.submit);
             this.actionsPanel.Dock = DockStyle.Bottom;
-            this.actionsPanel.Location = new Point(0, 512);
+            this.actionsPanel.Location = new Point(0, 552);
             this.actionsPanel.Name = "actionsPanel";
-            this.actionsPanel.Size = new Size(760, 48);
+            this.actionsPanel.Size = new Size(920, 48);
             this.actionsPanel.TabIndex = 5;
             // 
             // message
@@ -326,14 +358,14 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             this.message.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             this.message.Location = new Point(12, 8);
             this.message.Name = "message";
-            this.message.Size = new Size(516, 32);
+            this.message.Size = new Size(676, 32);
             this.message.TabIndex = 0;
             this.message.TextAlign = ContentAlignment.MiddleLeft;
             // 
             // save
             // 
             this.save.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            this.save.Location = new Point(538, 8);
+            this.save.Location = new Point(698, 8);
             this.save.Name = "save";
             this.save.Size = new Size(100, 32);
             this.save.TabIndex = 1;
@@ -344,7 +376,7 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             // submit
             // 
             this.submit.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            this.submit.Location = new Point(648, 8);
+            this.submit.Location = new Point(808, 8);
             this.submit.Name = "submit";
             this.submit.Size = new Size(100, 32);
             this.submit.TabIndex = 2;
@@ -356,10 +388,10 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             // 
             this.savedRecordingsGroup.Controls.Add(this.savedRecordingsList);
             this.savedRecordingsGroup.Dock = DockStyle.Right;
-            this.savedRecordingsGroup.Location = new Point(500, 234);
+            this.savedRecordingsGroup.Location = new Point(610, 234);
             this.savedRecordingsGroup.Name = "savedRecordingsGroup";
             this.savedRecordingsGroup.Padding = new Padding(6);
-            this.savedRecordingsGroup.Size = new Size(260, 278);
+            this.savedRecordingsGroup.Size = new Size(310, 318);
             this.savedRecordingsGroup.TabIndex = 4;
             this.savedRecordingsGroup.TabStop = false;
             this.savedRecordingsGroup.Text = "Recordings";
@@ -376,11 +408,12 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             // indexingGroup
             // 
             this.indexingGroup.Controls.Add(this.indexingPanel);
+            this.indexingGroup.Controls.Add(this.patientButtons);
             this.indexingGroup.Dock = DockStyle.Fill;
             this.indexingGroup.Location = new Point(0, 234);
             this.indexingGroup.Name = "indexingGroup";
             this.indexingGroup.Padding = new Padding(6);
-            this.indexingGroup.Size = new Size(500, 278);
+            this.indexingGroup.Size = new Size(390, 318);
             this.indexingGroup.TabIndex = 3;
             this.indexingGroup.TabStop = false;
             this.indexingGroup.Text = "Indexing";
@@ -388,12 +421,64 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             // indexingPanel
             // 
             this.indexingPanel.AutoScroll = true;
-            this.indexingPanel.ColumnCount = 2;
-            this.indexingPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 140F));
+            this.indexingPanel.ColumnCount = 3;
+            this.indexingPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 110F));
+            this.indexingPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 190F));
             this.indexingPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
             this.indexingPanel.Dock = DockStyle.Fill;
             this.indexingPanel.Name = "indexingPanel";
-            this.indexingPanel.TabIndex = 0;
+            this.indexingPanel.TabIndex = 1;
+            // 
+            // patientButtons
+            // 
+            this.patientButtons.Controls.Add(this.findPatient);
+            this.patientButtons.Controls.Add(this.clearPatient);
+            this.patientButtons.Dock = DockStyle.Top;
+            this.patientButtons.Name = "patientButtons";
+            this.patientButtons.Size = new Size(378, 34);
+            this.patientButtons.TabIndex = 0;
+            // 
+            // findPatient
+            // 
+            this.findPatient.Name = "findPatient";
+            this.findPatient.Size = new Size(110, 26);
+            this.findPatient.TabIndex = 0;
+            this.findPatient.Text = "Find patient";
+            this.toolTip.SetToolTip(this.findPatient, "Search the patients by the names, date of birth, account or MRN typed below (or press Enter in one of them)");
+            this.findPatient.Click += new System.EventHandler(this.FindPatient_Click);
+            // 
+            // clearPatient
+            // 
+            this.clearPatient.Name = "clearPatient";
+            this.clearPatient.Size = new Size(110, 26);
+            this.clearPatient.TabIndex = 1;
+            this.clearPatient.Text = "Clear patient";
+            this.toolTip.SetToolTip(this.clearPatient, "Clear the selected patient to type or search another");
+            this.clearPatient.Click += new System.EventHandler(this.ClearPatient_Click);
+            // 
+            // assignmentsGroup
+            // 
+            this.assignmentsGroup.Controls.Add(this.assignments);
+            this.assignmentsGroup.Dock = DockStyle.Right;
+            this.assignmentsGroup.Location = new Point(390, 234);
+            this.assignmentsGroup.Name = "assignmentsGroup";
+            this.assignmentsGroup.Padding = new Padding(6);
+            this.assignmentsGroup.Size = new Size(220, 318);
+            this.assignmentsGroup.TabIndex = 6;
+            this.assignmentsGroup.TabStop = false;
+            this.assignmentsGroup.Text = "Notify";
+            // 
+            // assignments
+            // 
+            this.assignments.Dock = DockStyle.Fill;
+            this.assignments.Name = "assignments";
+            this.assignments.TabIndex = 0;
+            // 
+            // quickIndexing
+            // 
+            this.quickIndexing.Dock = DockStyle.Left;
+            this.quickIndexing.Name = "quickIndexing";
+            this.quickIndexing.TabIndex = 0;
             // 
             // audioSoundRecorder
             // 
@@ -426,8 +511,9 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             this.AutoScaleDimensions = new SizeF(6F, 13F);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.BackColor = Color.White;
-            this.ClientSize = new Size(760, 560);
+            this.ClientSize = new Size(920, 600);
             this.Controls.Add(this.indexingGroup);
+            this.Controls.Add(this.assignmentsGroup);
             this.Controls.Add(this.savedRecordingsGroup);
             this.Controls.Add(this.actionsPanel);
             this.Controls.Add(this.quickIndexingPanel);
@@ -440,6 +526,7 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             this.Name = "MainWindow";
             this.StartPosition = FormStartPosition.CenterScreen;
             this.FormClosing += new FormClosingEventHandler(this.MainWindow_FormClosing);
+            this.FormClosed += new FormClosedEventHandler(this.MainWindow_FormClosed);
             this.menuStrip.ResumeLayout(false);
             this.menuStrip.PerformLayout();
             this.recorderPanel.ResumeLayout(false);
@@ -447,6 +534,9 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             this.actionsPanel.ResumeLayout(false);
             this.savedRecordingsGroup.ResumeLayout(false);
             this.indexingGroup.ResumeLayout(false);
+            this.patientButtons.ResumeLayout(false);
+            this.assignmentsGroup.ResumeLayout(false);
+            this.quickIndexingPanel.ResumeLayout(false);
             this.ResumeLayout(false);
             this.PerformLayout();
         }

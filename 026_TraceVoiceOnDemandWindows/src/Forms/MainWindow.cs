@@ -1,6 +1,10 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Trace.VoiceOnDemand.Windows.AppCode;
 using Trace.VoiceOnDemand.Windows.Controllers;
@@ -14,8 +18,10 @@ namespace Trace.VoiceOnDemand.Windows.Forms
     /// The recording screen. It hosts the audio controls, records, pauses (with the server's
     /// blackout calls), plays back and appends through the AudioController, and saves the recording
     /// in the user's working folder and submits it to the server through the TransactionsController.
-    /// The indexing table, the quick indexing panel and the list of recordings are the places of
-    /// the patient indexing and the saved recordings.
+    /// The recording is indexed to a patient in the indexing table (IndexingController), by quick
+    /// indexing or by a tvod: link, and the users to notify are chosen in the assignments. The
+    /// saved and failed recordings are listed (RecordingsController) to be edited, added to, sent
+    /// again or deleted.
     /// </summary>
     public partial class MainWindow : Form
     {
@@ -33,6 +39,16 @@ namespace Trace.VoiceOnDemand.Windows.Forms
         private bool isPlaybackLoaded;
         private bool isBusy;
 
+        /// <summary>
+        /// The recording of the list being edited: its indexing is in the table, and play and
+        /// append work on it.
+        /// </summary>
+        private SavedRecording editingRecording;
+        private List<SavedRecording> savedRecordings = new List<SavedRecording>();
+        private bool isCurrentDeleted;
+        private bool isIndexingLoaded;
+        private TvodProtocolSearchArguments pendingUrlSearch;
+
         public MainWindow()
         {
             InitializeComponent();
@@ -43,8 +59,64 @@ namespace Trace.VoiceOnDemand.Windows.Forms
 
         private ToolStripMenuItem[] ViewModeMenuItems => new[] { fullModeMenuItem, indexingModeMenuItem, miniModeMenuItem, quickIndexingModeMenuItem };
 
+        /// <summary>
+        /// Looks up the patient of a tvod: link by its MRN, for users with custom URL integration
+        /// (flag TV-CustomUrlIntegrationOn). A search that comes before the indexing is loaded waits
+        /// for it.
+        /// </summary>
         public void RunUrlIntegrationSearch(TvodProtocolSearchArguments search)
         {
+            if (!isIndexingLoaded)
+            {
+                pendingUrlSearch = search;
+                return;
+            }
+
+            if (string.IsNullOrEmpty(search?.MRN))
+            {
+                return;
+            }
+
+            if (!GlobalVar.Instance.IsCustomUrlIntegrationEnabled)
+            {
+                ShowMessage("Opening patients from a link is not turned on for your account.");
+                return;
+            }
+
+            Activate();
+            _ = RunAsync(() => IndexingController.Instance.LookupPatients(search.MRN));
+        }
+
+        /// <summary>
+        /// A second start of the program, from a link, leaves the MRN in patientloadfile.txt for
+        /// this window.
+        /// </summary>
+        private void CheckUrlIntegrationFile()
+        {
+            if (!isIndexingLoaded || isBusy)
+            {
+                return;
+            }
+
+            var file = Path.Combine(TraceDirectories.AppDirectory.FullName, GlobalVar.URL_INTEGRATION_FILENAME);
+            if (!File.Exists(file))
+            {
+                return;
+            }
+
+            string mrn;
+            try
+            {
+                mrn = File.ReadAllText(file).Trim();
+                File.Delete(file);
+            }
+            catch (IOException)
+            {
+                // Still being written; read on the next tick.
+                return;
+            }
+
+            RunUrlIntegrationSearch(new TvodProtocolSearchArguments { MRN = mrn });
         }
 
         private void SetupFontStyles()
@@ -63,6 +135,9 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             FormHelper.SetFont(submit, GlobalVar.OPENSANS_BOLD, 10);
             FormHelper.SetFont(indexingGroup, GlobalVar.OPENSANS_BOLD, 9);
             FormHelper.SetFont(savedRecordingsGroup, GlobalVar.OPENSANS_BOLD, 9);
+            FormHelper.SetFont(assignmentsGroup, GlobalVar.OPENSANS_BOLD, 9);
+            FormHelper.SetFont(findPatient, GlobalVar.OPENSANS, 8);
+            FormHelper.SetFont(clearPatient, GlobalVar.OPENSANS, 8);
             FormHelper.SetColors(timeLabel, Color.White, TraceColors.MedicalBlack);
             FormHelper.SetColors(save, TraceColors.MedicalBlueDarkest, Color.White);
             FormHelper.SetColors(submit, TraceColors.MedicalGreenDark, Color.White);
@@ -84,20 +159,57 @@ namespace Trace.VoiceOnDemand.Windows.Forms
                 ShowRecordingDevice();
 
                 AudioController.Instance.InitializeEventHandlers();
-                AudioController.Instance.TimecodePosition += (sender, timecode) => timeLabel.Text = timecode;
-                AudioController.Instance.StoppedPlayback += (sender, args) => UpdateControls();
+                AudioController.Instance.TimecodePosition += AudioController_TimecodePosition;
+                AudioController.Instance.StoppedPlayback += AudioController_StoppedPlayback;
                 AudioController.Instance.RecordingSilence += AudioController_RecordingSilence;
 
                 SetViewMode(GlobalVar.Instance.AppSettings.ApplicationViewMode);
                 statusTimer.Start();
                 UpdateControls();
 
-                await GlobalVar.Instance.CacheIndexingFields();
             }
             catch (Exception ex)
             {
                 DiagnosticLog.AddToDiagnosticLog(nameof(MainWindow) + ":" + nameof(OnLoad), ex);
                 FormHelper.DisplayErrorMessageDialog("Error Occurred", "The recorder could not be set up.", ex.Message);
+            }
+
+            await LoadIndexing();
+        }
+
+        /// <summary>
+        /// Builds the indexing table from the team's fields, loads the users to notify and the
+        /// saved recordings (the files of sent ones are archived first), then runs a tvod: link
+        /// search that came with the start.
+        /// </summary>
+        private async Task LoadIndexing()
+        {
+            try
+            {
+                await GlobalVar.Instance.CacheIndexingFields();
+                await IndexingController.Instance.AddIndexing(indexingPanel);
+                await assignments.LoadAssignmentList(null);
+                IndexingController.Instance.SelectedPatient += IndexingController_SelectedPatient;
+                RecordingsController.Instance.StartingEditing += Recordings_StartingEditing;
+                RecordingsController.Instance.StoppedEditing += Recordings_StoppedEditing;
+                RecordingsController.Instance.EditCommand += Recordings_EditCommand;
+
+                RecordingsController.Instance.CleanupAudioFilesOnDisk(await RecordingsController.Instance.LoadSavedRecordings());
+                await LoadRecordingsList();
+                isIndexingLoaded = true;
+            }
+            catch (Exception ex)
+            {
+                DiagnosticLog.AddToDiagnosticLog(nameof(MainWindow) + ":" + nameof(LoadIndexing), ex);
+                FormHelper.DisplayErrorMessageDialog("Error Occurred", "The indexing could not be loaded.", ex.Message);
+                return;
+            }
+
+            if (pendingUrlSearch != null)
+            {
+                var search = pendingUrlSearch;
+                pendingUrlSearch = null;
+                BeginInvoke(new Action(() => RunUrlIntegrationSearch(search)));
             }
         }
 
@@ -125,6 +237,7 @@ namespace Trace.VoiceOnDemand.Windows.Forms
                     UnloadPlayback();
                     savedRecording = null;
                     isSubmitted = false;
+                    isCurrentDeleted = false;
                     ShowMessage(string.Empty);
                 }
 
@@ -132,10 +245,16 @@ namespace Trace.VoiceOnDemand.Windows.Forms
 
                 if (!isStarting && isAppending)
                 {
+                    var target = editingRecording ?? savedRecording;
                     var appendedTimes = await controller.AppendTransaction(controller.CurrentTransaction);
-                    await TransactionsController.UpdateTransactionWithAppend(savedRecording, appendedTimes);
+                    await TransactionsController.UpdateTransactionWithAppend(target, appendedTimes);
                     controller.IsAppendMode = false;
-                    ShowMessage($"The addition was joined to recording #{savedRecording.RecordingData.TrackNo}.", false);
+                    ShowMessage($"The addition was joined to recording #{target.RecordingData.TrackNo}.", false);
+                    if (editingRecording != null)
+                    {
+                        // Keeps the indexing of the table with the recording and ends the edit.
+                        RecordingsController.Instance.UpdateEditFromAppendMode();
+                    }
                 }
             });
         }
@@ -165,7 +284,7 @@ namespace Trace.VoiceOnDemand.Windows.Forms
                 {
                     if (!isPlaybackLoaded)
                     {
-                        var trackingNumber = controller.CurrentTransaction.TrackingNumber.ToString();
+                        var trackingNumber = editingRecording?.RecordingData.TrackNo ?? controller.CurrentTransaction.TrackingNumber.ToString();
                         var audioFile = UserManager5.GetUserWorkingEncryptedTransaction(trackingNumber, GlobalVar.Instance.CurrentTraceServer.ServerID);
                         controller.SetAudioPlayerToPlaybackState(trackingNumber, audioFile.FullName, waveform.Handle, waveform.ClientRectangle, AudioSoundSuite.Instance.CurrentOutputDeviceId);
                         isPlaybackLoaded = true;
@@ -189,7 +308,8 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             await RunAsync(async () =>
             {
                 UnloadPlayback();
-                var data = savedRecording.RecordingData;
+                isCurrentDeleted = false;
+                var data = (editingRecording ?? savedRecording).RecordingData;
                 await AudioController.Instance.StartAppendingRecording(Convert.ToInt32(data.TrackNo), TimeSpan.Parse(data.Duration), TimeSpan.Parse(data.DurationWithPauses));
             });
         }
@@ -210,6 +330,16 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             isPlaybackLoaded = false;
         }
 
+        private void AudioController_TimecodePosition(object sender, string timecode)
+        {
+            timeLabel.Text = timecode;
+        }
+
+        private void AudioController_StoppedPlayback(object sender, EventArgs e)
+        {
+            UpdateControls();
+        }
+
         private void AudioController_RecordingSilence(object sender, string text)
         {
             // Raised on a timer thread.
@@ -225,21 +355,26 @@ namespace Trace.VoiceOnDemand.Windows.Forms
         #region Save and submit
 
         /// <summary>
-        /// Writes the transaction of the stopped recording, encrypted, beside its audio in the
-        /// user's working folder.
+        /// Writes the transaction of the stopped recording, with its indexing and assignments,
+        /// encrypted beside its audio in the user's working folder; the table is then cleared for
+        /// the next recording.
         /// </summary>
         private async void Save_Click(object sender, EventArgs e)
         {
-            await RunAsync(() =>
+            await RunAsync(async () =>
             {
-                SaveRecording();
-                ShowMessage($"Recording #{savedRecording.RecordingData.TrackNo} was saved on this computer.", false);
+                if (SaveRecording())
+                {
+                    ShowMessage($"Recording #{savedRecording.RecordingData.TrackNo} was saved on this computer.", false);
+                    ResetIndexing();
+                    await LoadRecordingsList();
+                }
             });
         }
 
         /// <summary>
         /// Saves the recording if it is not saved yet, then sends its audio and its transaction to
-        /// the server.
+        /// the server. One that could not be sent stays in the list of recordings, to be sent again.
         /// </summary>
         private async void Submit_Click(object sender, EventArgs e)
         {
@@ -247,7 +382,12 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             {
                 if (savedRecording == null)
                 {
-                    SaveRecording();
+                    if (!SaveRecording())
+                    {
+                        return;
+                    }
+
+                    ResetIndexing();
                 }
 
                 if (await TransactionsController.CreateTraceTransaction(savedRecording.TransactionFilename, savedRecording.RecordingData))
@@ -257,30 +397,213 @@ namespace Trace.VoiceOnDemand.Windows.Forms
                 }
                 else
                 {
-                    ShowMessage($"Recording #{savedRecording.RecordingData.TrackNo} could not be sent. It stays saved on this computer.");
+                    ShowMessage($"Recording #{savedRecording.RecordingData.TrackNo} could not be sent. It stays saved on this computer, to be sent again from the list of recordings.");
                 }
+
+                await LoadRecordingsList();
             });
         }
 
-        private void SaveRecording()
+        private bool SaveRecording()
         {
-            savedRecording = TransactionsController.SaveTransactionDetailsToDisk(GetTransactionDetails());
+            var details = GetIndexingDetails();
+            if (details == null)
+            {
+                return false;
+            }
+
+            details.Transaction = AudioController.Instance.CurrentTransaction;
+            savedRecording = TransactionsController.SaveTransactionDetailsToDisk(details);
+            return true;
         }
 
         /// <summary>
-        /// The stopped recording with the indexing fields of the user's team and no assignments.
+        /// The indexing of the table and the chosen assignments; null, with a message, while a
+        /// required field is empty.
         /// </summary>
-        private TransactionDetails GetTransactionDetails()
+        private TransactionDetails GetIndexingDetails()
         {
+            var standardFields = IndexingController.Instance.GetIndexedStandardFields();
+            var customFields = IndexingController.Instance.GetIndexedCustomFields();
+            if (standardFields.MissingRequiredFields || customFields.MissingRequiredFields)
+            {
+                ShowMessage("Fill in the indexing fields marked * first.");
+                return null;
+            }
+
+            assignments.SetSelectedAssignments();
             return new TransactionDetails
             {
-                Transaction = AudioController.Instance.CurrentTransaction,
-                StandardFields = GlobalVar.Instance.IndexingStandardFields,
-                CustomFields = GlobalVar.Instance.IndexingCustomFields,
-                Comments = string.Empty,
-                IndexingType = PatientIndexingType.New,
-                Assignments = new ArrayList()
+                StandardFields = standardFields,
+                CustomFields = customFields,
+                Comments = IndexingController.Instance.GetComments(),
+                VisitId = IndexingController.Instance.VisitId,
+                IndexingType = IndexingController.Instance.VisitIndexingType,
+                Assignments = assignments.GetAssignments()
             };
+        }
+
+        /// <summary>
+        /// Clears the patient, the fields (back to their defaults), the assignments and the quick
+        /// indexing for the next recording.
+        /// </summary>
+        private void ResetIndexing()
+        {
+            IndexingController.Instance.ClearSelectedPatient();
+            IndexingController.Instance.ResetIndexing(indexingPanel);
+            assignments.Reset();
+            quickIndexing.Reset();
+        }
+
+        #endregion
+
+        #region Indexing
+
+        private async void FindPatient_Click(object sender, EventArgs e)
+        {
+            await RunAsync(() => IndexingController.Instance.LookupPatients());
+        }
+
+        private void ClearPatient_Click(object sender, EventArgs e)
+        {
+            IndexingController.Instance.ClearSelectedPatient();
+        }
+
+        private void IndexingController_SelectedPatient(object sender, EventArgs e)
+        {
+            ShowMessage("The patient was set for this recording.", false);
+        }
+
+        #endregion
+
+        #region Saved recordings
+
+        private async Task LoadRecordingsList()
+        {
+            savedRecordings = await RecordingsController.Instance.LoadSavedRecordings();
+            RecordingsController.Instance.BuildTransactionList(savedRecordings, savedRecordingsList);
+        }
+
+        /// <summary>
+        /// The recording chosen in the list is loaded into the indexing table and the assignments;
+        /// play and append then work on it.
+        /// </summary>
+        private async void Recordings_StartingEditing(object sender, string trackingNumber)
+        {
+            UnloadPlayback();
+            editingRecording = savedRecordings.First(recording => recording.RecordingData.TrackNo == trackingNumber);
+            IndexingController.Instance.ReloadSavedIndexing(indexingPanel, editingRecording);
+            assignments.Reset();
+            quickIndexing.Reset();
+            ShowMessage($"Recording #{trackingNumber}: change its indexing, then update it or send it to Trace.", false);
+            await RunAsync(() => assignments.LoadAssignmentList(editingRecording.RecordingData.NotificationItems));
+        }
+
+        private void Recordings_StoppedEditing(object sender, EventArgs e)
+        {
+            if (editingRecording == null)
+            {
+                return;
+            }
+
+            UnloadPlayback();
+            editingRecording = null;
+            ResetIndexing();
+            UpdateControls();
+        }
+
+        /// <summary>
+        /// The commands of the edited recording: update keeps the indexing of the table with it,
+        /// save_final also sends it to Trace (again, after a failure), delete removes its files
+        /// where the flag TV-CanDeleteRecordings allows it.
+        /// </summary>
+        private async void Recordings_EditCommand(object sender, EditEventArgs e)
+        {
+            var recording = editingRecording;
+            if (recording == null)
+            {
+                return;
+            }
+
+            switch (e.Command)
+            {
+                case "update":
+                    if (UpdateRecording(recording))
+                    {
+                        RecordingsController.Instance.UpdateRecordingData(e.TrackingNumber, recording);
+                        ShowMessage($"Recording #{e.TrackingNumber} was updated on this computer.", false);
+                    }
+
+                    break;
+                case "save_final":
+                    await RunAsync(async () =>
+                    {
+                        if (!UpdateRecording(recording))
+                        {
+                            return;
+                        }
+
+                        if (await TransactionsController.CreateTraceTransaction(recording.TransactionFilename, recording.RecordingData))
+                        {
+                            recording.RecordingData.Succeeded = true;
+                            isSubmitted |= savedRecording?.RecordingData.TrackNo == recording.RecordingData.TrackNo;
+                            RecordingsController.Instance.SetReadOnlyAndClose(e.TrackingNumber);
+                            ShowMessage($"Recording #{e.TrackingNumber} was sent to Trace.", false);
+                        }
+                        else
+                        {
+                            ShowMessage($"Recording #{e.TrackingNumber} could not be sent. Try again later.");
+                        }
+                    });
+                    break;
+                case "delete":
+                    if (!GlobalVar.Instance.CanDeleteRecordings)
+                    {
+                        ShowMessage("Your account may not delete recordings.");
+                        break;
+                    }
+
+                    UnloadPlayback();
+                    TransactionsController.DeleteTransaction(new[] { recording.TransactionFilename, recording.AudioFilename });
+                    if (AudioController.Instance.CurrentTransaction?.TrackingNumber == e.TrackingNumber)
+                    {
+                        savedRecording = null;
+                        isCurrentDeleted = true;
+                    }
+
+                    // The row is taken out but not disposed: the command comes from its delete
+                    // dialog, which is still open.
+                    savedRecordings.Remove(recording);
+                    var row = savedRecordingsList.Controls.OfType<Controls.SavedRecordingItem>().First(item => item.TrackingNumber == recording.RecordingData.TrackNo);
+                    RecordingsController.Instance.CancelEdit();
+                    savedRecordingsList.Controls.Remove(row);
+                    if (savedRecordings.Count == 0)
+                    {
+                        RecordingsController.Instance.BuildTransactionList(savedRecordings, savedRecordingsList);
+                    }
+
+                    ShowMessage($"Recording #{e.TrackingNumber} was deleted.", false);
+                    break;
+            }
+        }
+
+        private bool UpdateRecording(SavedRecording recording)
+        {
+            var details = GetIndexingDetails();
+            if (details == null)
+            {
+                return false;
+            }
+
+            var data = recording.RecordingData;
+            data.StandardFieldsList = details.StandardFields;
+            data.CustomFieldsList = details.CustomFields;
+            data.Comment = details.Comments;
+            data.HL7VisitID = details.IndexingType == PatientIndexingType.PatientSystem ? details.VisitId.ToString() : string.Empty;
+            data.VisitID = details.IndexingType == PatientIndexingType.Manual ? details.VisitId.ToString() : string.Empty;
+            data.NotificationItems = details.Assignments;
+            TransactionsController.UpdateTransactionDetailsToDisk(recording);
+            return true;
         }
 
         #endregion
@@ -374,13 +697,18 @@ namespace Trace.VoiceOnDemand.Windows.Forms
 
             SuspendLayout();
             indexingGroup.Visible = mode == ViewMode.FullMode || mode == ViewMode.IndexingMode;
+            assignmentsGroup.Visible = indexingGroup.Visible;
             savedRecordingsGroup.Visible = mode == ViewMode.FullMode;
             quickIndexingPanel.Visible = mode == ViewMode.QuickIndexingMode;
             var height = indexingGroup.Visible
-                ? 560
+                ? 600
                 : menuStrip.Height + recorderPanel.Height + actionsPanel.Height + (quickIndexingPanel.Visible ? quickIndexingPanel.Height : 0);
             ClientSize = new Size(ClientSize.Width, height);
             ResumeLayout(true);
+            if (assignmentsGroup.Visible)
+            {
+                assignments.EnsureAssignmentItemDisplaysCorrectly();
+            }
         }
 
         #endregion
@@ -395,6 +723,7 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             }
 
             UpdateControls();
+            CheckUrlIntegrationFile();
         }
 
         /// <summary>
@@ -404,35 +733,41 @@ namespace Trace.VoiceOnDemand.Windows.Forms
         {
             var controller = AudioController.Instance;
             var mode = controller.Mode;
-            var hasRecording = controller.CurrentTransaction != null;
+            var hasRecording = controller.CurrentTransaction != null && !isCurrentDeleted;
+            var isEditing = editingRecording != null;
+            var trackingNumber = isEditing ? editingRecording.RecordingData.TrackNo : controller.CurrentTransaction?.TrackingNumber.ToString();
             var isRecording = hasRecording && (mode & AudioMode.Recording) != 0;
             var isPlaying = (mode & AudioMode.Playback) != 0;
             var isStopped = !isRecording && !isPlaying;
             var isAppendPending = TransactionsController.AppendMode.TransactionFileName != null || TransactionsController.AppendMode.AudioFileName != null;
             var canChange = !isBusy && !isAppendPending;
 
-            record.Enabled = canChange && !isPlaying;
+            // While a recording of the list is edited, only an addition to it can be recorded, and it
+            // is updated or sent from the list.
+            record.Enabled = canChange && !isPlaying && (!isEditing || isRecording);
             record.Text = isRecording ? GLYPH_STOP : GLYPH_RECORD;
             toolTip.SetToolTip(record, isRecording ? "Stop recording" : "Record");
             pause.Enabled = canChange && isRecording && (mode & AudioMode.Listening) == 0;
-            play.Enabled = canChange && hasRecording && !isRecording;
+            play.Enabled = canChange && (hasRecording || isEditing) && !isRecording;
             play.Text = mode == AudioMode.Playback ? GLYPH_PAUSE : GLYPH_PLAY;
             stopPlayback.Enabled = canChange && isPlaying;
-            append.Enabled = canChange && isStopped && savedRecording != null && !isSubmitted;
-            save.Enabled = canChange && isStopped && hasRecording && savedRecording == null;
-            submit.Enabled = canChange && isStopped && hasRecording && !isSubmitted;
+            append.Enabled = canChange && isStopped && (isEditing ? !editingRecording.RecordingData.Succeeded : savedRecording != null && !isSubmitted);
+            save.Enabled = canChange && !isEditing && isStopped && hasRecording && savedRecording == null;
+            submit.Enabled = canChange && !isEditing && isStopped && hasRecording && !isSubmitted;
+            RecordingsController.Instance.AudioMode = mode;
 
-            statusLabel.Text = !hasRecording ? "Ready"
+            statusLabel.Text = !hasRecording && !isEditing ? "Ready"
                 : mode == (AudioMode.Recording | AudioMode.Paused)
                     ? GlobalVar.Instance.AppSettings.IsPciMode
-                        ? $"Paused #{controller.CurrentTransaction.TrackingNumber} (resumes after {GlobalVar.Instance.AppSettings.PciPauseTimeoutTimer} s)"
-                        : $"Paused #{controller.CurrentTransaction.TrackingNumber}"
+                        ? $"Paused #{trackingNumber} (resumes after {GlobalVar.Instance.AppSettings.PciPauseTimeoutTimer} s)"
+                        : $"Paused #{trackingNumber}"
                 : mode == (AudioMode.Recording | AudioMode.Listening) ? "Listening"
-                : isRecording ? (controller.IsAppendMode ? "Adding to" : "Recording") + $" #{controller.CurrentTransaction.TrackingNumber}"
-                : isPlaying ? $"Playing #{controller.CurrentTransaction.TrackingNumber}"
-                : isSubmitted ? $"Sent #{controller.CurrentTransaction.TrackingNumber}"
-                : savedRecording != null ? $"Saved #{controller.CurrentTransaction.TrackingNumber}"
-                : $"Recorded #{controller.CurrentTransaction.TrackingNumber}";
+                : isRecording ? (controller.IsAppendMode ? "Adding to" : "Recording") + $" #{trackingNumber}"
+                : isPlaying ? $"Playing #{trackingNumber}"
+                : isEditing ? $"Editing #{trackingNumber}"
+                : isSubmitted ? $"Sent #{trackingNumber}"
+                : savedRecording != null ? $"Saved #{trackingNumber}"
+                : $"Recorded #{trackingNumber}";
         }
 
         /// <summary>
@@ -480,6 +815,14 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             Close();
         }
 
+        private void TellUsMenuItem_Click(object sender, EventArgs e)
+        {
+            using (var window = new TellUsWindow())
+            {
+                window.ShowDialog(this);
+            }
+        }
+
         /// <summary>
         /// A recording in progress is stopped, so that its audio is kept encrypted in the working
         /// folder; with auto record the window stays open unless the TV-AutoRecordAllowClose flag
@@ -503,6 +846,24 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             }
 
             UnloadPlayback();
+
+            // Plain audio left in the working folder (playback, additions) is encrypted or
+            // removed, and the files of sent recordings are archived.
+            if (isIndexingLoaded)
+            {
+                RecordingsController.Instance.CleanupAudioFilesOnDisk(Task.Run(() => RecordingsController.Instance.LoadSavedRecordings()).Result);
+            }
+        }
+
+        private void MainWindow_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            AudioController.Instance.TimecodePosition -= AudioController_TimecodePosition;
+            AudioController.Instance.StoppedPlayback -= AudioController_StoppedPlayback;
+            AudioController.Instance.RecordingSilence -= AudioController_RecordingSilence;
+            IndexingController.Instance.SelectedPatient -= IndexingController_SelectedPatient;
+            RecordingsController.Instance.StartingEditing -= Recordings_StartingEditing;
+            RecordingsController.Instance.StoppedEditing -= Recordings_StoppedEditing;
+            RecordingsController.Instance.EditCommand -= Recordings_EditCommand;
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
@@ -29,7 +30,7 @@ namespace Trace.VoiceOnDemand.Windows.Forms
 
             // URL-encoded so any query-reserved characters in the cipher text survive.
             var encryptedData = System.Web.HttpUtility.UrlEncode(AesEncryption.Encrypt256(sb.ToString()));
-            var url = "https://feedback.example/tellus/default.aspx?data=" + encryptedData;
+            var url = (ConfigurationManager.AppSettings["TellUsUrl"] ?? "https://feedback.example/tellus/default.aspx") + "?data=" + encryptedData;
             webBrowser1.Navigate(url);
         }
 
