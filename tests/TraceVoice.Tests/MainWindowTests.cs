@@ -50,7 +50,8 @@ namespace TraceVoice.Tests
                 Window.Show();
             });
             Assert.True(shown.Wait(TimeSpan.FromSeconds(30)));
-            WaitUntil(() => GlobalVar.Instance.IndexingCustomFields != null);
+            // The list of recordings is built last, after the indexing table and the assignments.
+            WaitUntil(() => Find<Control>("savedRecordingsList").Controls.Count > 0);
         }
 
         public MainWindow Window { get; private set; }
@@ -58,6 +59,22 @@ namespace TraceVoice.Tests
         public void Click(string button)
         {
             Window.Invoke(new Action(() => ((Button)Window.Controls.Find(button, true)[0]).PerformClick()));
+        }
+
+        public T Find<T>(string name) where T : Control => (T)Window.Controls.Find(name, true)[0];
+
+        /// <summary>
+        /// Types the required indexing: the patient's names and MRN, and the procedure.
+        /// </summary>
+        public void Index(string lastName = "Walker", string firstName = "Anna", string mrn = "100200")
+        {
+            Window.Invoke(new Action(() =>
+            {
+                Find<TextBox>("LastName").Text = lastName;
+                Find<TextBox>("FirstName").Text = firstName;
+                Find<TextBox>("MRN").Text = mrn;
+                Find<ComboBox>("S11").SelectedItem = "Follow-up";
+            }));
         }
 
         public bool IsEnabled(string control) => (bool)Window.Invoke(new Func<bool>(() => Window.Controls.Find(control, true)[0].Enabled));
@@ -133,6 +150,7 @@ namespace TraceVoice.Tests
             StartRecording("record");
             Thread.Sleep(1500);
             var recording = StopRecording();
+            main.Index();
             main.Click("submit");
             main.WaitUntil(() => main.Text("message").Contains("was sent"));
 
@@ -156,6 +174,7 @@ namespace TraceVoice.Tests
             StartRecording("record");
             Thread.Sleep(1200);
             var first = StopRecording().RecordingDuration;
+            main.Index();
             main.Click("save");
 
             StartRecording("append");
