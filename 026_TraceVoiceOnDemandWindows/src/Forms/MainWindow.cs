@@ -255,6 +255,10 @@ namespace Trace.VoiceOnDemand.Windows.Forms
                         // Keeps the indexing of the table with the recording and ends the edit.
                         RecordingsController.Instance.UpdateEditFromAppendMode();
                     }
+                    else
+                    {
+                        await LoadRecordingsList();
+                    }
                 }
             });
         }
@@ -507,6 +511,12 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             }
 
             UnloadPlayback();
+            if (savedRecording?.RecordingData.TrackNo == editingRecording.RecordingData.TrackNo)
+            {
+                // The recording of the window was the one edited.
+                savedRecording = editingRecording;
+            }
+
             editingRecording = null;
             ResetIndexing();
             UpdateControls();
