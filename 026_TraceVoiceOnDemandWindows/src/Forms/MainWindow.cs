@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -194,7 +193,7 @@ namespace Trace.VoiceOnDemand.Windows.Forms
                 RecordingsController.Instance.StoppedEditing += Recordings_StoppedEditing;
                 RecordingsController.Instance.EditCommand += Recordings_EditCommand;
 
-                RecordingsController.Instance.CleanupAudioFilesOnDisk(await RecordingsController.Instance.LoadSavedRecordings());
+                CleanupWorkingFolder();
                 await LoadRecordingsList();
                 isIndexingLoaded = true;
             }
@@ -482,6 +481,22 @@ namespace Trace.VoiceOnDemand.Windows.Forms
 
         #region Saved recordings
 
+        /// <summary>
+        /// Plain audio left in the working folder (playback, additions) is encrypted or removed,
+        /// and the files of sent recordings are archived.
+        /// </summary>
+        private static void CleanupWorkingFolder()
+        {
+            try
+            {
+                RecordingsController.Instance.CleanupAudioFilesOnDisk(Task.Run(() => RecordingsController.Instance.LoadSavedRecordings()).Result);
+            }
+            catch (Exception ex)
+            {
+                DiagnosticLog.AddToDiagnosticLog(nameof(MainWindow) + ":" + nameof(CleanupWorkingFolder), ex);
+            }
+        }
+
         private async Task LoadRecordingsList()
         {
             savedRecordings = await RecordingsController.Instance.LoadSavedRecordings();
@@ -495,7 +510,13 @@ namespace Trace.VoiceOnDemand.Windows.Forms
         private async void Recordings_StartingEditing(object sender, string trackingNumber)
         {
             UnloadPlayback();
-            editingRecording = savedRecordings.First(recording => recording.RecordingData.TrackNo == trackingNumber);
+            editingRecording = savedRecordings.FirstOrDefault(recording => recording.RecordingData.TrackNo == trackingNumber);
+            if (editingRecording == null)
+            {
+                RecordingsController.Instance.CancelEdit();
+                return;
+            }
+
             IndexingController.Instance.ReloadSavedIndexing(indexingPanel, editingRecording);
             assignments.Reset();
             quickIndexing.Reset();
@@ -856,12 +877,9 @@ namespace Trace.VoiceOnDemand.Windows.Forms
             }
 
             UnloadPlayback();
-
-            // Plain audio left in the working folder (playback, additions) is encrypted or
-            // removed, and the files of sent recordings are archived.
             if (isIndexingLoaded)
             {
-                RecordingsController.Instance.CleanupAudioFilesOnDisk(Task.Run(() => RecordingsController.Instance.LoadSavedRecordings()).Result);
+                CleanupWorkingFolder();
             }
         }
 
