@@ -89,7 +89,7 @@ namespace LandaRen.Core.Imaging
                             doc.Rect.String = doc.MediaBox.String;
                             using (var bitmap = doc.Rendering.GetBitmap())
                             {
-                                WriteFaxPage(tiff, bitmap, page, doc.PageCount);
+                                WriteGroup4Page(tiff, bitmap, page - 1, doc.PageCount, FaxDotsPerInch, FaxDotsPerInch);
                             }
                         }
                     }
@@ -99,7 +99,11 @@ namespace LandaRen.Core.Imaging
             }
         }
 
-        private static void WriteFaxPage(Tiff tiff, Bitmap bitmap, int page, int pageCount)
+        /// <summary>
+        /// Writes the bitmap as one black-and-white CCITT Group 4 page (page index pageIndex of pageCount) of the
+        /// TIFF: a pixel darker than mid-grey is black.
+        /// </summary>
+        public static void WriteGroup4Page(Tiff tiff, Bitmap bitmap, int pageIndex, int pageCount, double xDpi, double yDpi)
         {
             int width = bitmap.Width, height = bitmap.Height;
             tiff.SetField(TiffTag.IMAGEWIDTH, width);
@@ -110,11 +114,11 @@ namespace LandaRen.Core.Imaging
             tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.MINISWHITE);
             tiff.SetField(TiffTag.FILLORDER, FillOrder.MSB2LSB);
             tiff.SetField(TiffTag.ROWSPERSTRIP, height);
-            tiff.SetField(TiffTag.XRESOLUTION, (double)FaxDotsPerInch);
-            tiff.SetField(TiffTag.YRESOLUTION, (double)FaxDotsPerInch);
+            tiff.SetField(TiffTag.XRESOLUTION, xDpi);
+            tiff.SetField(TiffTag.YRESOLUTION, yDpi);
             tiff.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
             tiff.SetField(TiffTag.SUBFILETYPE, FileType.PAGE);
-            tiff.SetField(TiffTag.PAGENUMBER, page - 1, pageCount);
+            tiff.SetField(TiffTag.PAGENUMBER, pageIndex, pageCount);
 
             var data = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
             try

@@ -3,6 +3,7 @@ using Trace.Integration.Export.Transactions;
 using Trace.Integration.Export.Transactions.DataAccess;
 using LandaRen.Core.Servers;
 using LandaRen.Core.Utilities;
+using LandaRen.Core.Imaging;
 using System;
 using System.Linq;
 using System.Text;
@@ -209,41 +210,8 @@ namespace Trace.Integration.Export.ExportTools
                 {
                     using (var bitmap = new Bitmap(pages[page]))
                     {
-                        int width = bitmap.Width, height = bitmap.Height;
-                        tiff.SetField(TiffTag.IMAGEWIDTH, width);
-                        tiff.SetField(TiffTag.IMAGELENGTH, height);
-                        tiff.SetField(TiffTag.BITSPERSAMPLE, 1);
-                        tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
-                        tiff.SetField(TiffTag.COMPRESSION, Compression.CCITTFAX4);
-                        tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.MINISWHITE);
-                        tiff.SetField(TiffTag.ROWSPERSTRIP, height);
-                        tiff.SetField(TiffTag.XRESOLUTION, (double)pages[page].HorizontalResolution);
-                        tiff.SetField(TiffTag.YRESOLUTION, (double)pages[page].VerticalResolution);
-                        tiff.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
-                        tiff.SetField(TiffTag.SUBFILETYPE, FileType.PAGE);
-                        tiff.SetField(TiffTag.PAGENUMBER, page, pages.Length);
-
-                        var data = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
-                        var pixels = new int[width];
-                        var row = new byte[(width + 7) / 8];
-                        for (var y = 0; y < height; y++)
-                        {
-                            System.Runtime.InteropServices.Marshal.Copy(data.Scan0 + y * data.Stride, pixels, 0, width);
-                            Array.Clear(row, 0, row.Length);
-                            for (var x = 0; x < width; x++)
-                            {
-                                var color = Color.FromArgb(pixels[x]);
-                                if (color.R + color.G + color.B < 3 * 128)
-                                {
-                                    row[x >> 3] |= (byte)(0x80 >> (x & 7));
-                                }
-                            }
-
-                            tiff.WriteScanline(row, y);
-                        }
-
-                        bitmap.UnlockBits(data);
-                        tiff.WriteDirectory();
+                        PdfDocument.WriteGroup4Page(tiff, bitmap, page, pages.Length,
+                            pages[page].HorizontalResolution, pages[page].VerticalResolution);
                     }
                 }
             }
