@@ -1,6 +1,8 @@
 using System;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using LandaRen.Core.Encryption;
 
 namespace Trace.Clients.Helpers
 {
@@ -51,19 +53,8 @@ namespace Trace.Clients.Helpers
                 throw new CryptographicException("The data is too short.");
             }
 
-            using (var aes = Aes.Create())
-            {
-                aes.Mode = CipherMode.CBC;
-                aes.Padding = PaddingMode.PKCS7;
-                aes.Key = aesKey;
-                var iv = new byte[IV_LENGTH];
-                Array.Copy(bytes, iv, IV_LENGTH);
-                aes.IV = iv;
-                using (var decryptor = aes.CreateDecryptor())
-                {
-                    return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(bytes, IV_LENGTH, bytes.Length - IV_LENGTH));
-                }
-            }
+            var clearBytes = new AesEncryption().Decrypt(bytes.Skip(IV_LENGTH).ToArray(), aesKey, bytes.Take(IV_LENGTH).ToArray());
+            return Encoding.UTF8.GetString(clearBytes);
         }
 
         private static byte[] ToAesKey(string keySetting)
