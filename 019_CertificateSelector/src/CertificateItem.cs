@@ -43,7 +43,7 @@ namespace CertificateSelector {
 				case 0:
 				case 1:
 				case 2:
-					foreach (KeyValuePair<X509Certificate2, bool> entry in CertificateManager.ReadStore(kind, store, password)) {
+					foreach (KeyValuePair<X509Certificate2, bool> entry in CertificateManager.Certificates(kind, store, password)) {
 						if (subject == "*" || Base64Helper.n(entry.Key.Subject, subject)) {
 							SetCertificate(new X509CertificateParser().ReadCertificate(entry.Key.RawData));
 							return;

@@ -20,6 +20,8 @@ namespace CertificateSelector {
 		private string password = "";
 		private List<KeyValuePair<X509Certificate2, bool>> certificates = new List<KeyValuePair<X509Certificate2, bool>>();
 		private CertificateItem selected = null;
+		[System.ThreadStatic]
+		private static CertificateManager listing;
 
 		public CertificateManager(object owner, object sink) {
 			events = (ICertificateEvents)sink;
@@ -48,13 +50,31 @@ namespace CertificateSelector {
 		public void wa() { foreach (string name in storeNames) events.FireStoreList(name); }
 
 		public void wE() {
-			foreach (KeyValuePair<X509Certificate2, bool> entry in certificates) {
-				X509Certificate2 cert = entry.Key;
-				events.FireCertList(cert.RawData, cert.Subject, cert.Issuer, cert.SerialNumber, entry.Value);
+			listing = this;
+			try {
+				foreach (KeyValuePair<X509Certificate2, bool> entry in certificates) {
+					X509Certificate2 cert = entry.Key;
+					events.FireCertList(cert.RawData, cert.Subject, cert.Issuer, cert.SerialNumber, entry.Value);
+				}
+			}
+			finally {
+				listing = null;
 			}
 		}
 
 		public void K(CertificateItem cert) { selected = cert; }
+
+		/// <summary>
+		/// The certificates of a store: for the store that wE() is listing (the form makes an item of
+		/// each certificate it reports), the ones it lists, else read from the store.
+		/// </summary>
+		internal static List<KeyValuePair<X509Certificate2, bool>> Certificates(int storeType, byte[] store, string password) {
+			CertificateManager open = listing;
+			if (open != null && open.storeType == storeType && open.store == store && open.password == password) {
+				return open.certificates;
+			}
+			return ReadStore(storeType, store, password);
+		}
 
 		/// <summary>
 		/// The certificates of a store, each with whether its private key is at hand. PFX files are
