@@ -308,46 +308,36 @@ AND EXISTS (SELECT 1 FROM [AldaVo].[dbo].[TeamSecGroup] tsg
         private static string GetCustomFieldCondition(FilterOptionItem filter, SearchParameterHelper parameters)
         {
             string table;
-            string column;
             switch (filter.ComparisonValueType)
             {
                 case SearchFieldFormatEnum.Date:
                 case SearchFieldFormatEnum.DateRange:
                     table = "DateValue";
-                    column = "cv.DateValue";
                     break;
                 case SearchFieldFormatEnum.Boolean:
                     table = "BoolValue";
-                    column = "cv.BoolValue";
                     break;
                 case SearchFieldFormatEnum.Integer:
                 case SearchFieldFormatEnum.Number:
                     table = "NumberValue";
-                    column = "cv.NumberValue";
                     break;
                 case SearchFieldFormatEnum.Dropdown:
                 case SearchFieldFormatEnum.LargeList:
                     table = "SelectValue";
-                    column = "cv.SelectValue";
                     break;
                 default:
                     table = "TextValue";
-                    column = "cv.TextValue";
                     break;
             }
 
-            var fieldId = parameters.AddFilterParameter(filter.CustomFieldID);
-            var valueCondition = filter.ComparisonValueType == SearchFieldFormatEnum.Boolean
-                ? GetYesNoCondition(filter, column + " = 1")
-                : GetComparison(filter, column, parameters);
+            var valueRows = "SELECT 1 FROM [AldaVo].[Custom].[" + table + "] cv WHERE cv.TrackNo = uv.TrackNo AND cv.PatientNo = uv.PatientNo AND cv.FieldID = "
+                            + parameters.AddFilterParameter(filter.CustomFieldID);
+            var sql = "EXISTS (" + valueRows + " AND " + GetComparison(filter, "cv." + table, parameters) + ")";
 
             // A blank value also means no value row at all.
-            var sql = "EXISTS (SELECT 1 FROM [AldaVo].[Custom].[" + table + "] cv WHERE cv.TrackNo = uv.TrackNo AND cv.PatientNo = uv.PatientNo AND cv.FieldID = "
-                      + fieldId + " AND " + valueCondition + ")";
             if (filter.Comparison == FilterComparableOperatorEnum.IsBlank || filter.Comparison == FilterComparableOperatorEnum.IsBlankOrEqual)
             {
-                sql += " OR NOT EXISTS (SELECT 1 FROM [AldaVo].[Custom].[" + table + "] cv WHERE cv.TrackNo = uv.TrackNo AND cv.PatientNo = uv.PatientNo AND cv.FieldID = "
-                       + fieldId + ")";
+                sql += " OR NOT EXISTS (" + valueRows + ")";
             }
 
             return sql;
