@@ -429,9 +429,9 @@ AND EXISTS (SELECT 1 FROM [AldaVo].[dbo].[TeamSecGroup] tsg
             switch (filter.Comparison)
             {
                 case FilterComparableOperatorEnum.Equal:
-                    return column + " >= " + parameters.AddFilterParameter(day) + " AND " + column + " < " + parameters.AddFilterParameter(day.AddDays(1));
+                    return GetDayRange(column, day, day, parameters);
                 case FilterComparableOperatorEnum.NotEqual:
-                    return "NOT (" + column + " >= " + parameters.AddFilterParameter(day) + " AND " + column + " < " + parameters.AddFilterParameter(day.AddDays(1)) + ")";
+                    return "NOT (" + GetDayRange(column, day, day, parameters) + ")";
                 case FilterComparableOperatorEnum.LessThan:
                     return column + " < " + parameters.AddFilterParameter(day);
                 case FilterComparableOperatorEnum.LessThanOrEqual:
@@ -441,16 +441,24 @@ AND EXISTS (SELECT 1 FROM [AldaVo].[dbo].[TeamSecGroup] tsg
                 case FilterComparableOperatorEnum.GreaterThanOrEqual:
                     return column + " >= " + parameters.AddFilterParameter(day);
                 case FilterComparableOperatorEnum.Between:
-                    return column + " >= " + parameters.AddFilterParameter(day) + " AND " + column + " < " + parameters.AddFilterParameter(filter.ComparisonDateEndValue.Date.AddDays(1));
+                    return GetDayRange(column, day, filter.ComparisonDateEndValue.Date, parameters);
                 case FilterComparableOperatorEnum.NotBetween:
-                    return "NOT (" + column + " >= " + parameters.AddFilterParameter(day) + " AND " + column + " < " + parameters.AddFilterParameter(filter.ComparisonDateEndValue.Date.AddDays(1)) + ")";
+                    return "NOT (" + GetDayRange(column, day, filter.ComparisonDateEndValue.Date, parameters) + ")";
                 case FilterComparableOperatorEnum.IsBlank:
                     return column + " IS NULL";
                 case FilterComparableOperatorEnum.IsBlankOrEqual:
-                    return "(" + column + " IS NULL OR (" + column + " >= " + parameters.AddFilterParameter(day) + " AND " + column + " < " + parameters.AddFilterParameter(day.AddDays(1)) + "))";
+                    return "(" + column + " IS NULL OR (" + GetDayRange(column, day, day, parameters) + "))";
                 default:
                     throw new ArgumentOutOfRangeException(nameof(filter), filter.Comparison, "Unexpected comparison for a date");
             }
+        }
+
+        /// <summary>
+        /// From the start of the first day up to the end of the last day.
+        /// </summary>
+        private static string GetDayRange(string column, DateTime firstDay, DateTime lastDay, SearchParameterHelper parameters)
+        {
+            return column + " >= " + parameters.AddFilterParameter(firstDay) + " AND " + column + " < " + parameters.AddFilterParameter(lastDay.AddDays(1));
         }
 
         /// <summary>
