@@ -59,7 +59,7 @@ AND EXISTS (SELECT 1 FROM [AldaVo].[dbo].[TeamSecGroup] tsg
         /// </summary>
         public static string GetBaseSearchSelectStatement(string whereClause, SearchParameterHelper parameters)
         {
-            return "SELECT DISTINCT uv.TrackNo FROM " + SearchSource + Environment.NewLine + "WHERE " + whereClause;
+            return GetAdvancedSearchSelectForReporting(whereClause);
         }
 
         /// <summary>
