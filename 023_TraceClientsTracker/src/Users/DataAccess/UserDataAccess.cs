@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using Dapper;
 using LandaRen.Core.Utilities;
 using Trace.Clients.Tracker.Users.Models;
+using Trace.Common.Printers.DataAccess;
 
 namespace Trace.Clients.Tracker.Users.DataAccess
 {
@@ -70,14 +71,7 @@ namespace Trace.Clients.Tracker.Users.DataAccess
         /// </summary>
         public DataTable GetTeamPrinters(string teamId)
         {
-            using (var conn = new SqlConnection(ConnectionString))
-            using (var reader = conn.ExecuteReader("aldavo.dbo.Printers_TeamRetrieveNonRetired", new { Team = teamId },
-                       commandType: CommandType.StoredProcedure))
-            {
-                var printers = new DataTable();
-                printers.Load(reader);
-                return printers;
-            }
+            return PrintDataAccess.GetActivePrinters(ConnectionString, teamId);
         }
 
         /// <summary>
