@@ -9,6 +9,7 @@ using Dapper;
 using LandaRen.Core.Utilities;
 using Trace.Clients.Tracker.Users.Models;
 using Trace.Common.Printers.DataAccess;
+using Trace.Common.Setup.DataAccess;
 
 namespace Trace.Clients.Tracker.Users.DataAccess
 {
@@ -137,7 +138,7 @@ namespace Trace.Clients.Tracker.Users.DataAccess
         /// </summary>
         public string RetrieveUserFlag(string userId, string flag)
         {
-            return GetUserFlagRow(userId, flag)?.Value_1;
+            return GetUserFlagRow(userId, flag)?["Value_1"] as string;
         }
 
         /// <summary>
@@ -149,7 +150,7 @@ namespace Trace.Clients.Tracker.Users.DataAccess
             var row = GetUserFlagRow(userId, flag);
             return row == null
                 ? (string.Empty, string.Empty, string.Empty, false)
-                : (row.Value_1 ?? string.Empty, row.Value_2 ?? string.Empty, row.Value_3 ?? string.Empty, true);
+                : (row["Value_1"] as string ?? string.Empty, row["Value_2"] as string ?? string.Empty, row["Value_3"] as string ?? string.Empty, true);
         }
 
         public List<UserListItem> GetUserList(string selectedHospital)
@@ -265,13 +266,10 @@ namespace Trace.Clients.Tracker.Users.DataAccess
             }
         }
 
-        private UserFlagRow GetUserFlagRow(string userId, string flag)
+        private DataRow GetUserFlagRow(string userId, string flag)
         {
-            using (var conn = new SqlConnection(ConnectionString))
-            {
-                return conn.Query<UserFlagRow>("Flag_RetrieveUserFlag", new { UserID = userId, FlagName = flag },
-                    commandType: CommandType.StoredProcedure).FirstOrDefault();
-            }
+            var rows = new FlagDataAccess(ConnectionString).RetrieveUserFlag(userId, flag);
+            return rows.Count == 0 ? null : rows[0];
         }
 
         private T QuerySingle<T>(string procedure, object parameters)
@@ -304,13 +302,6 @@ namespace Trace.Clients.Tracker.Users.DataAccess
             public string Hospital { get; set; }
             public int TeamId { get; set; }
             public int HospitalId { get; set; }
-        }
-
-        private class UserFlagRow
-        {
-            public string Value_1 { get; set; }
-            public string Value_2 { get; set; }
-            public string Value_3 { get; set; }
         }
     }
 }
