@@ -153,12 +153,7 @@ namespace Trace.Clients.Tracker.Patients.DataAccess
         /// </summary>
         public string PatientPageRangeFound(int trackingNumber, int patientNumber)
         {
-            using (var conn = new SqlConnection(ConnectionString))
-            {
-                return conn.Query<string>("SELECT PageRange FROM VCPatientPages WHERE TrackNo = @TrackingNumber AND PatientNo = @PatientNumber",
-                    new { TrackingNumber = trackingNumber, PatientNumber = patientNumber },
-                    commandType: CommandType.Text).FirstOrDefault();
-            }
+            return new Common.Patients.DataAccess.PatientDataAccess(ConnectionString).GetPatientPageAssignment(trackingNumber, patientNumber);
         }
 
         public string GetAccountNumber(int hl7VisitId)
