@@ -15,6 +15,9 @@ namespace Trace.Common.Auditing
         PatientCopy = 7,
         PatientUpdateCustomFields = 8,
         Exported = 9,
-        FaxUpdatedOnFileSystem = 10
+        FaxUpdatedOnFileSystem = 10,
+        TransactionDelete = 76,
+        IndexPatient = 100,
+        FaxSplit = 146
     }
 }
