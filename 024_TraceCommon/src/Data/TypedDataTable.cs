@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using System.Runtime.Serialization;
 
 namespace Trace.Common.Data
 {
@@ -25,11 +24,6 @@ namespace Trace.Common.Data
             {
                 Columns.Add(new DataColumn(column.Name, column.Type));
             }
-        }
-
-        protected TypedDataTable(SerializationInfo info, StreamingContext context, Func<DataRowBuilder, TRow> createRow) : base(info, context)
-        {
-            this.createRow = createRow;
         }
 
         public int Count => Rows.Count;
