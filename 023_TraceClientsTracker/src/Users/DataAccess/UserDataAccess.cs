@@ -80,12 +80,8 @@ namespace Trace.Clients.Tracker.Users.DataAccess
         /// </summary>
         public bool VerifyTrackerUserAccess(string userId)
         {
-            using (var conn = new SqlConnection(ConnectionString))
-            {
-                var account = conn.Query<VctwebUserAccountData>("Tracker_RHA_GetAccountDetails",
-                    new { UserId = userId }, commandType: CommandType.StoredProcedure).FirstOrDefault();
-                return account != null && account.IsTrackerActive && account.Active == "Y";
-            }
+            var account = new AccountDetailsDataAccess(ConnectionString).GetVctUserAccountDetails(userId);
+            return account != null && account.IsTrackerActive && account.Active == "Y";
         }
 
         /// <summary>
@@ -194,11 +190,7 @@ namespace Trace.Clients.Tracker.Users.DataAccess
         /// </summary>
         public int GetTraceUserId(string userId)
         {
-            using (var conn = new SqlConnection(ConnectionString))
-            {
-                return conn.Query<int>("User_GetTraceUserId", new { UserId = userId },
-                    commandType: CommandType.StoredProcedure).SingleOrDefault();
-            }
+            return new AccountDetailsDataAccess(ConnectionString).GetTraceUserId(userId);
         }
 
         /// <summary>
@@ -239,7 +231,7 @@ namespace Trace.Clients.Tracker.Users.DataAccess
         /// </summary>
         public string[] GetUserSecurityGroups(string userId)
         {
-            return QueryList<string>("SecGroupMembers_RetrieveUser", new { UserId = userId }).ToArray();
+            return new AccountDetailsDataAccess(ConnectionString).GetUserSecurityGroups(userId).ToArray();
         }
 
         /// <summary>
