@@ -59,7 +59,7 @@ AND EXISTS (SELECT 1 FROM [AldaVo].[dbo].[TeamSecGroup] tsg
         /// </summary>
         public static string GetBaseSearchSelectStatement(string whereClause, SearchParameterHelper parameters)
         {
-            return "SELECT DISTINCT uv.TrackNo FROM " + SearchSource + Environment.NewLine + "WHERE " + whereClause;
+            return GetAdvancedSearchSelectForReporting(whereClause);
         }
 
         /// <summary>
@@ -308,46 +308,36 @@ AND EXISTS (SELECT 1 FROM [AldaVo].[dbo].[TeamSecGroup] tsg
         private static string GetCustomFieldCondition(FilterOptionItem filter, SearchParameterHelper parameters)
         {
             string table;
-            string column;
             switch (filter.ComparisonValueType)
             {
                 case SearchFieldFormatEnum.Date:
                 case SearchFieldFormatEnum.DateRange:
                     table = "DateValue";
-                    column = "cv.DateValue";
                     break;
                 case SearchFieldFormatEnum.Boolean:
                     table = "BoolValue";
-                    column = "cv.BoolValue";
                     break;
                 case SearchFieldFormatEnum.Integer:
                 case SearchFieldFormatEnum.Number:
                     table = "NumberValue";
-                    column = "cv.NumberValue";
                     break;
                 case SearchFieldFormatEnum.Dropdown:
                 case SearchFieldFormatEnum.LargeList:
                     table = "SelectValue";
-                    column = "cv.SelectValue";
                     break;
                 default:
                     table = "TextValue";
-                    column = "cv.TextValue";
                     break;
             }
 
-            var fieldId = parameters.AddFilterParameter(filter.CustomFieldID);
-            var valueCondition = filter.ComparisonValueType == SearchFieldFormatEnum.Boolean
-                ? GetYesNoCondition(filter, column + " = 1")
-                : GetComparison(filter, column, parameters);
+            var valueRows = "SELECT 1 FROM [AldaVo].[Custom].[" + table + "] cv WHERE cv.TrackNo = uv.TrackNo AND cv.PatientNo = uv.PatientNo AND cv.FieldID = "
+                            + parameters.AddFilterParameter(filter.CustomFieldID);
+            var sql = "EXISTS (" + valueRows + " AND " + GetComparison(filter, "cv." + table, parameters) + ")";
 
             // A blank value also means no value row at all.
-            var sql = "EXISTS (SELECT 1 FROM [AldaVo].[Custom].[" + table + "] cv WHERE cv.TrackNo = uv.TrackNo AND cv.PatientNo = uv.PatientNo AND cv.FieldID = "
-                      + fieldId + " AND " + valueCondition + ")";
             if (filter.Comparison == FilterComparableOperatorEnum.IsBlank || filter.Comparison == FilterComparableOperatorEnum.IsBlankOrEqual)
             {
-                sql += " OR NOT EXISTS (SELECT 1 FROM [AldaVo].[Custom].[" + table + "] cv WHERE cv.TrackNo = uv.TrackNo AND cv.PatientNo = uv.PatientNo AND cv.FieldID = "
-                       + fieldId + ")";
+                sql += " OR NOT EXISTS (" + valueRows + ")";
             }
 
             return sql;
@@ -439,9 +429,9 @@ AND EXISTS (SELECT 1 FROM [AldaVo].[dbo].[TeamSecGroup] tsg
             switch (filter.Comparison)
             {
                 case FilterComparableOperatorEnum.Equal:
-                    return column + " >= " + parameters.AddFilterParameter(day) + " AND " + column + " < " + parameters.AddFilterParameter(day.AddDays(1));
+                    return GetDayRange(column, day, day, parameters);
                 case FilterComparableOperatorEnum.NotEqual:
-                    return "NOT (" + column + " >= " + parameters.AddFilterParameter(day) + " AND " + column + " < " + parameters.AddFilterParameter(day.AddDays(1)) + ")";
+                    return "NOT (" + GetDayRange(column, day, day, parameters) + ")";
                 case FilterComparableOperatorEnum.LessThan:
                     return column + " < " + parameters.AddFilterParameter(day);
                 case FilterComparableOperatorEnum.LessThanOrEqual:
@@ -451,16 +441,24 @@ AND EXISTS (SELECT 1 FROM [AldaVo].[dbo].[TeamSecGroup] tsg
                 case FilterComparableOperatorEnum.GreaterThanOrEqual:
                     return column + " >= " + parameters.AddFilterParameter(day);
                 case FilterComparableOperatorEnum.Between:
-                    return column + " >= " + parameters.AddFilterParameter(day) + " AND " + column + " < " + parameters.AddFilterParameter(filter.ComparisonDateEndValue.Date.AddDays(1));
+                    return GetDayRange(column, day, filter.ComparisonDateEndValue.Date, parameters);
                 case FilterComparableOperatorEnum.NotBetween:
-                    return "NOT (" + column + " >= " + parameters.AddFilterParameter(day) + " AND " + column + " < " + parameters.AddFilterParameter(filter.ComparisonDateEndValue.Date.AddDays(1)) + ")";
+                    return "NOT (" + GetDayRange(column, day, filter.ComparisonDateEndValue.Date, parameters) + ")";
                 case FilterComparableOperatorEnum.IsBlank:
                     return column + " IS NULL";
                 case FilterComparableOperatorEnum.IsBlankOrEqual:
-                    return "(" + column + " IS NULL OR (" + column + " >= " + parameters.AddFilterParameter(day) + " AND " + column + " < " + parameters.AddFilterParameter(day.AddDays(1)) + "))";
+                    return "(" + column + " IS NULL OR (" + GetDayRange(column, day, day, parameters) + "))";
                 default:
                     throw new ArgumentOutOfRangeException(nameof(filter), filter.Comparison, "Unexpected comparison for a date");
             }
+        }
+
+        /// <summary>
+        /// From the start of the first day up to the end of the last day.
+        /// </summary>
+        private static string GetDayRange(string column, DateTime firstDay, DateTime lastDay, SearchParameterHelper parameters)
+        {
+            return column + " >= " + parameters.AddFilterParameter(firstDay) + " AND " + column + " < " + parameters.AddFilterParameter(lastDay.AddDays(1));
         }
 
         /// <summary>

@@ -8,6 +8,8 @@ using System.Threading.Tasks;
 using Dapper;
 using LandaRen.Core.Utilities;
 using Trace.Clients.Tracker.Users.Models;
+using Trace.Common.Printers.DataAccess;
+using Trace.Common.Setup.DataAccess;
 
 namespace Trace.Clients.Tracker.Users.DataAccess
 {
@@ -70,14 +72,7 @@ namespace Trace.Clients.Tracker.Users.DataAccess
         /// </summary>
         public DataTable GetTeamPrinters(string teamId)
         {
-            using (var conn = new SqlConnection(ConnectionString))
-            using (var reader = conn.ExecuteReader("aldavo.dbo.Printers_TeamRetrieveNonRetired", new { Team = teamId },
-                       commandType: CommandType.StoredProcedure))
-            {
-                var printers = new DataTable();
-                printers.Load(reader);
-                return printers;
-            }
+            return PrintDataAccess.GetActivePrinters(ConnectionString, teamId);
         }
 
         /// <summary>
@@ -85,12 +80,8 @@ namespace Trace.Clients.Tracker.Users.DataAccess
         /// </summary>
         public bool VerifyTrackerUserAccess(string userId)
         {
-            using (var conn = new SqlConnection(ConnectionString))
-            {
-                var account = conn.Query<VctwebUserAccountData>("Tracker_RHA_GetAccountDetails",
-                    new { UserId = userId }, commandType: CommandType.StoredProcedure).FirstOrDefault();
-                return account != null && account.IsTrackerActive && account.Active == "Y";
-            }
+            var account = new AccountDetailsDataAccess(ConnectionString).GetVctUserAccountDetails(userId);
+            return account != null && account.IsTrackerActive && account.Active == "Y";
         }
 
         /// <summary>
@@ -143,7 +134,7 @@ namespace Trace.Clients.Tracker.Users.DataAccess
         /// </summary>
         public string RetrieveUserFlag(string userId, string flag)
         {
-            return GetUserFlagRow(userId, flag)?.Value_1;
+            return GetUserFlagRow(userId, flag)?["Value_1"] as string;
         }
 
         /// <summary>
@@ -155,7 +146,7 @@ namespace Trace.Clients.Tracker.Users.DataAccess
             var row = GetUserFlagRow(userId, flag);
             return row == null
                 ? (string.Empty, string.Empty, string.Empty, false)
-                : (row.Value_1 ?? string.Empty, row.Value_2 ?? string.Empty, row.Value_3 ?? string.Empty, true);
+                : (row["Value_1"] as string ?? string.Empty, row["Value_2"] as string ?? string.Empty, row["Value_3"] as string ?? string.Empty, true);
         }
 
         public List<UserListItem> GetUserList(string selectedHospital)
@@ -199,11 +190,7 @@ namespace Trace.Clients.Tracker.Users.DataAccess
         /// </summary>
         public int GetTraceUserId(string userId)
         {
-            using (var conn = new SqlConnection(ConnectionString))
-            {
-                return conn.Query<int>("User_GetTraceUserId", new { UserId = userId },
-                    commandType: CommandType.StoredProcedure).SingleOrDefault();
-            }
+            return new AccountDetailsDataAccess(ConnectionString).GetTraceUserId(userId);
         }
 
         /// <summary>
@@ -244,7 +231,7 @@ namespace Trace.Clients.Tracker.Users.DataAccess
         /// </summary>
         public string[] GetUserSecurityGroups(string userId)
         {
-            return QueryList<string>("SecGroupMembers_RetrieveUser", new { UserId = userId }).ToArray();
+            return new AccountDetailsDataAccess(ConnectionString).GetUserSecurityGroups(userId).ToArray();
         }
 
         /// <summary>
@@ -271,13 +258,10 @@ namespace Trace.Clients.Tracker.Users.DataAccess
             }
         }
 
-        private UserFlagRow GetUserFlagRow(string userId, string flag)
+        private DataRow GetUserFlagRow(string userId, string flag)
         {
-            using (var conn = new SqlConnection(ConnectionString))
-            {
-                return conn.Query<UserFlagRow>("Flag_RetrieveUserFlag", new { UserID = userId, FlagName = flag },
-                    commandType: CommandType.StoredProcedure).FirstOrDefault();
-            }
+            var rows = new FlagDataAccess(ConnectionString).RetrieveUserFlag(userId, flag);
+            return rows.Count == 0 ? null : rows[0];
         }
 
         private T QuerySingle<T>(string procedure, object parameters)
@@ -310,13 +294,6 @@ namespace Trace.Clients.Tracker.Users.DataAccess
             public string Hospital { get; set; }
             public int TeamId { get; set; }
             public int HospitalId { get; set; }
-        }
-
-        private class UserFlagRow
-        {
-            public string Value_1 { get; set; }
-            public string Value_2 { get; set; }
-            public string Value_3 { get; set; }
         }
     }
 }
