@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using MsgReader;
 
 namespace OutlookHelper
@@ -12,70 +11,23 @@ namespace OutlookHelper
     /// "download" saves the message's attachments to the output folder; any other action writes the
     /// message body (an HTML page headed by the sender, recipients and subject) and its attachments
     /// there. The files are first extracted into the helper folder, then moved to the output folder,
-    /// under unique names unless -overwrite is set.
+    /// under unique names unless -overwrite is set. m_ProcessedPagesCounter counts the message bodies
+    /// written: 1 after processing, 0 after a download.
     /// </summary>
-    class CMessageProcessor
+    class CMessageProcessor : CCommon
     {
         const string m_sHelperID = "OutlookHelper";
 
-        public string m_sHelperAction;
         public string m_sMSGFile;
         public string m_sOutputFolder;
         public bool m_bOwervriteExistingFile;
 
-        /// <summary>
-        /// Counts the message bodies written: 1 after processing, 0 after a download.
-        /// </summary>
-        public int m_ProcessedPagesCounter;
-
-        public DateTime m_HelperStartTime;
-
-        private string m_sLogFilePath;
-        private string m_sHelperFolder;
         private List<string> m_saOutFilesList;
 
-        public CMessageProcessor()
+        public CMessageProcessor() : base(m_sHelperID)
         {
             m_sHelperAction = "";
-            m_ProcessedPagesCounter = 0;
             m_saOutFilesList = new List<string>();
-            m_HelperStartTime = DateTime.Now.ToLocalTime();
-        }
-
-        // ==========================Log section==========================
-
-        /// <summary>
-        /// Appends a line to the log; nothing is written while the path is null, "no" or "*".
-        /// </summary>
-        public void TextMsgToLog(string msg)
-        {
-            if (m_sLogFilePath == null || m_sLogFilePath == "no" || m_sLogFilePath == "*")
-            {
-                return;
-            }
-
-            try
-            {
-                string sFolder = Path.GetDirectoryName(Path.GetFullPath(m_sLogFilePath));
-                Directory.CreateDirectory(sFolder);
-                using (StreamWriter w = new StreamWriter(m_sLogFilePath, true, Encoding.UTF8))
-                {
-                    w.WriteLine("  {0}", msg);
-                }
-            }
-            catch (Exception e)
-            {
-            }
-        }
-
-        public void SpannedMsgToLog(string msg)
-        {
-            TextMsgToLog("<span>" + msg + " (" + DateTime.Now.ToLocalTime() + ")</span>");
-        }
-
-        public void ErrorMsgToLog(string msg)
-        {
-            TextMsgToLog("<span style=\"background-color:#ff0000;color:#FFFFFF;\">" + msg + "</span>");
         }
 
         // ==========================Command line section==========================
@@ -83,37 +35,23 @@ namespace OutlookHelper
         /// <summary>
         /// OutlookHelper.exe -log [ filepath | no | * ] -verb [ download | unpack ] -src message.msg
         /// -outfolder folder -overwrite [ 0 | 1 ]
-        /// Names and values come in pairs after the program path; a repeated name keeps its first
-        /// value. Booleans are integers, any nonzero value is true.
+        /// Booleans are integers, any nonzero value is true.
         /// </summary>
         public bool MSGHelperLoadCMD()
         {
-            string[] saArgs = Environment.GetCommandLineArgs();
-            Dictionary<string, string> args = new Dictionary<string, string>();
-            for (int nPos = 1; nPos + 1 < saArgs.Length; nPos += 2)
-            {
-                if (!args.ContainsKey(saArgs[nPos]))
-                {
-                    args.Add(saArgs[nPos], saArgs[nPos + 1]);
-                }
-            }
-
-            Func<string, string, string> GetFeatureValue = (sFeature, sDefault) =>
-                args.ContainsKey(sFeature) && args[sFeature].Length > 0 ? args[sFeature] : sDefault;
-
-            m_sLogFilePath = GetFeatureValue("-log", "no").Trim(" \r\n".ToCharArray());
+            CCmdLineParser oCmdLine = new CCmdLineParser(Environment.GetCommandLineArgs());
+            SetLogFilePath(oCmdLine.GetFeatureValue("-log", "no"));
 
             SpannedMsgToLog("MSGHelperLoadCMD() begins");
-            SpannedMsgToLog("MSGHelperLoadCMD() parsed features list:<br>\r\n" +
-                string.Join("", args.Select(kvp => kvp.Key + " '" + kvp.Value + "'<br>\r\n")));
+            SpannedMsgToLog("MSGHelperLoadCMD() parsed features list:<br>\r\n" + oCmdLine.GetFeaturesList());
 
-            m_sHelperAction = GetFeatureValue("-verb", "").ToLower();
-            m_sMSGFile = GetFeatureValue("-src", "");
-            m_sOutputFolder = GetFeatureValue("-outfolder", "");
+            m_sHelperAction = oCmdLine.GetFeatureValue("-verb", "").ToLower();
+            m_sMSGFile = oCmdLine.GetFeatureValue("-src", "");
+            m_sOutputFolder = oCmdLine.GetFeatureValue("-outfolder", "");
 
             try
             {
-                m_bOwervriteExistingFile = Convert.ToInt32(GetFeatureValue("-overwrite", "0")) != 0;
+                m_bOwervriteExistingFile = oCmdLine.GetBooleanFeatureValue("-overwrite", false);
             }
             catch (Exception e)
             {
@@ -175,10 +113,7 @@ namespace OutlookHelper
 
             try
             {
-                m_sHelperFolder = Path.Combine(Path.GetTempPath(), m_sHelperID, Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(m_sHelperFolder);
-
-                string[] saFiles = new Reader().ExtractToFolder(m_sMSGFile, m_sHelperFolder);
+                string[] saFiles = new Reader().ExtractToFolder(m_sMSGFile, GetHelperFolderPath());
                 SpannedMsgToLog("ExtractMessage(): '" + m_sMSGFile + "' gives " + saFiles.Length + " file(s)");
                 return saFiles;
             }
@@ -203,7 +138,7 @@ namespace OutlookHelper
                     }
                     else
                     {
-                        sTarget = CreateUnicueFileName(sTarget);
+                        sTarget = CreateUnicueFileName(ref sTarget, false);
                     }
 
                     File.Move(sFile, sTarget);
@@ -219,22 +154,6 @@ namespace OutlookHelper
             return true;
         }
 
-        /// <summary>
-        /// "name.ext" if it is free, else the first free of "name (1).ext", "name (2).ext", ...
-        /// </summary>
-        private static string CreateUnicueFileName(string sPath)
-        {
-            string sFolder = Path.GetDirectoryName(sPath);
-            string sName = Path.GetFileNameWithoutExtension(sPath);
-            string sExt = Path.GetExtension(sPath);
-
-            for (int nCounter = 1; File.Exists(sPath); nCounter++)
-            {
-                sPath = Path.Combine(sFolder, sName + " (" + nCounter + ")" + sExt);
-            }
-            return sPath;
-        }
-
         // ==========================Close section==========================
 
         /// <summary>
@@ -245,17 +164,7 @@ namespace OutlookHelper
         {
             SpannedMsgToLog("OLCloseHelperApp() begins");
 
-            try
-            {
-                if (m_sHelperFolder != null)
-                {
-                    Directory.Delete(m_sHelperFolder, true);
-                }
-            }
-            catch (Exception e)
-            {
-                SpannedMsgToLog("OLCloseHelperApp(): helper folder is not removed: '" + e.Message + "'");
-            }
+            Clean();
 
             SpannedMsgToLog("TimeSpent= " + (DateTime.Now.ToLocalTime() - m_HelperStartTime).TotalSeconds + " sec");
 
@@ -271,12 +180,12 @@ namespace OutlookHelper
                 TextMsgToLog("<!--/data-->");
                 SpannedMsgToLog("CloseHelperApp( 'success' )");
                 SpannedMsgToLog("------------------------------");
-                Environment.Exit(0);
+                ExitProcess(0);
             }
 
             SpannedMsgToLog("CloseHelperApp( 'FAIL!' )");
             SpannedMsgToLog("------------------------------");
-            Environment.Exit(1);
+            ExitProcess(1);
         }
     }
 }
