@@ -189,23 +189,22 @@ namespace CIVProcessor
         /// <param name="sErr"></param>
         private void CloseApp(uint uExitCode, string sErr)
         {
-            // Environment.Exit ends the process and never returns, so the code after each
-            // CloseApp call never runs; Form1_Load depends on this. Only 1 gives exit code 0; any
-            // other value gives 1.
+            // ExitProcess ends the process and never returns, so the code after each CloseApp call
+            // never runs; Form1_Load depends on this. Only 1 gives exit code 0; any other value
+            // gives 1.
             MsgToLog("CloseApp(" + sErr + ")");
 
             // code = 1, if success
             if (uExitCode == 1)
-                Environment.Exit(0);
+                ExitProcess(0);
 
-            Environment.Exit(1); 
+            ExitProcess(1); 
         }
         /// <summary>
-        /// Close application with specified exit code for C++ WinAPI library.
+        /// Close application with specified exit code.
         /// </summary>
         /// <param name="uExitCode"></param>
-        [DllImport("kernel32.dll")]
-        private static extern void ExitProcess(uint uExitCode);
+        private static void ExitProcess(uint uExitCode) => Environment.Exit((int)uExitCode);
 
         public void AddInventorPath()
         {

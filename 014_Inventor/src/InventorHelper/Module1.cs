@@ -49,14 +49,13 @@ namespace InventorHelper {
             }
         }
 
-        [DllImport("kernel32", EntryPoint = "ExitProcess", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        private static extern void ExitProcess(long uExitCode);
+        private static void ExitProcess(long uExitCode) => Environment.Exit((int)uExitCode);
 
         private static void CloseApp(iRetcode rc = iRetcode.irc_Error) {
             MsgToLog("CloseApp(" + Conversions.ToString((int)rc) + ")");
             // Ends the process at once with rc as the exit code; code after a CloseApp call in
             // Main never runs.
-            Environment.Exit((int)rc);
+            ExitProcess((int)rc);
         }
 
         private static bool LoadCMD() {
