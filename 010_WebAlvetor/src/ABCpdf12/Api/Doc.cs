@@ -258,10 +258,7 @@ namespace WebAlvetor.ABCpdf12
 
 		public void Dispose()
 		{
-			mDoc?.Dispose();
-			mDoc = NewDocument();
-			mSnapshot = null;
-			mPageIndex = -1;
+			Clear();
 		}
 
 		/// <summary>
