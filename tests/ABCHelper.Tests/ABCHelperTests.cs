@@ -9,6 +9,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using LabelService;
 using WebAlvetor.ABCpdf12;
+using WebAlvetor.Tests;
 using Xunit;
 
 namespace ABCHelper.Tests
@@ -86,43 +87,6 @@ namespace ABCHelper.Tests
             return path;
         }
 
-        /// <summary>
-        /// An uncompressed 8-bit gray TIFF of white pages, 300 x 200 pixels at 100 dpi.
-        /// </summary>
-        private string Tiff(string name, int pages)
-        {
-            string path = Path.Combine(m_Dir, name);
-            using (BinaryWriter w = new BinaryWriter(File.Create(path)))
-            {
-                const int width = 300, height = 200;
-                w.Write(new byte[] { (byte)'I', (byte)'I', 42, 0 });
-                w.Write(8);
-                for (int page = 0; page < pages; page++)
-                {
-                    int ifd = (int)w.BaseStream.Position, rational = ifd + 2 + 12 * 12 + 4, data = rational + 8;
-                    int[][] entries =
-                    {
-                        new[] { 256, 4, width }, new[] { 257, 4, height }, new[] { 258, 3, 8 }, new[] { 259, 3, 1 },
-                        new[] { 262, 3, 1 }, new[] { 273, 4, data }, new[] { 277, 3, 1 }, new[] { 278, 4, height },
-                        new[] { 279, 4, width * height }, new[] { 282, 5, rational }, new[] { 283, 5, rational }, new[] { 296, 3, 2 },
-                    };
-                    w.Write((short)entries.Length);
-                    foreach (int[] e in entries)
-                    {
-                        w.Write((short)e[0]);
-                        w.Write((short)e[1]);
-                        w.Write(1);
-                        w.Write(e[2]);
-                    }
-                    w.Write(page == pages - 1 ? 0 : data + width * height);
-                    w.Write(100);
-                    w.Write(1);
-                    w.Write(Enumerable.Repeat((byte)255, width * height).ToArray());
-                }
-            }
-            return path;
-        }
-
         private string Source(string type)
         {
             switch (type)
@@ -130,7 +94,9 @@ namespace ABCHelper.Tests
                 case "pdf":
                     return Pdf("doc.pdf", 3);
                 case "tif":
-                    return Tiff("scan.tif", 3);
+                    string tif = Path.Combine(m_Dir, "scan.tif");
+                    File.WriteAllBytes(tif, GrayTiff.White(300, 200, 100, 3));
+                    return tif;
                 case "html":
                     string html = Path.Combine(m_Dir, "page.html");
                     File.WriteAllText(html, "<html><body><p>One</p><p style=\"page-break-before:always\">Two</p><p style=\"page-break-before:always\">Three</p></body></html>");
