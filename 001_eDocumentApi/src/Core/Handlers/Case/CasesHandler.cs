@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Mail;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
 using Common.Logging;
@@ -30,8 +29,6 @@ namespace eDocument.Api.Core.Handlers.Case
 
         /// <summary>The columns of the case list, in the order of a list without saved columns.</summary>
         public static readonly string[] Columns = { "refId", "title", "form", "status", "assignee", "createdOn", "statusChangedOn" };
-
-        private const string RefIdLetters = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
 
         private readonly IDbFactory _dbFactory;
         private readonly IConfigurationSettings _configurationSettings;
@@ -824,15 +821,10 @@ namespace eDocument.Api.Core.Handlers.Case
 
         private static string NewRefId(EdocContext db)
         {
-            var bytes = new byte[6];
-            using (var random = RandomNumberGenerator.Create())
+            while (true)
             {
-                while (true)
-                {
-                    random.GetBytes(bytes);
-                    string refId = new string(bytes.Select(b => RefIdLetters[b % RefIdLetters.Length]).ToArray());
-                    if (!db.Instances.Any(i => i.RefId == refId)) return refId;
-                }
+                string refId = Instance.InstanceHandler.NewReferenceNumber();
+                if (!db.Instances.Any(i => i.RefId == refId)) return refId;
             }
         }
 

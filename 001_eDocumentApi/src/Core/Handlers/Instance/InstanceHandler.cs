@@ -23,7 +23,7 @@ namespace eDocument.Api.Core.Handlers.Instance
         public const string RefIdHeader = "X-edoc-RefId";
         public const string RequiredSecurityLevelHeader = "X-edoc-requiredSecurityLevel";
 
-        private const string ReferenceCharacters = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
+        private const string ReferenceCharacters = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
 
         private readonly bool _debug;
 
@@ -65,10 +65,10 @@ namespace eDocument.Api.Core.Handlers.Instance
                 || db.AdminUserOnCustomer.Any(a => a.AdminUserId == adminUserId && a.CustomerId == customerId);
         }
 
-        /// <summary>A new reference number: eight characters that cannot be mistaken for one another.</summary>
+        /// <summary>A new reference number: six capital letters, as the case mail fetcher finds it in a reply's subject ("[ABCDEF]").</summary>
         public static string NewReferenceNumber()
         {
-            var bytes = new byte[8];
+            var bytes = new byte[6];
             using (var random = RandomNumberGenerator.Create())
                 random.GetBytes(bytes);
             return new string(bytes.Select(b => ReferenceCharacters[b % ReferenceCharacters.Length]).ToArray());
