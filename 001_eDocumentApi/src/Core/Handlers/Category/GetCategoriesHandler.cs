@@ -34,9 +34,7 @@ namespace eDocument.Api.Core.Handlers.Category
                 eDocument.Model.Customer customer = db.Customers.AsNoTracking().SingleOrDefault(c => c.Username == customerUsername);
                 if (customer == null) return new Result(HttpStatusCode.NotFound, $"Fant ikke kunden {customerUsername}.");
 
-                string normalized = ResourceHandler.NormalizeCulture(options.Culture);
-                Guid[] cultureIds = db.ResourceCulture.AsNoTracking().ToList()
-                    .Where(c => ResourceHandler.NormalizeCulture(c.Value) == normalized).Select(c => c.Id).ToArray();
+                Guid[] cultureIds = ResourceHandler.CultureIds(db, options.Culture);
                 Dictionary<string, string> captions = (from key in db.ResourceKey
                                                        join value in db.ResourceValue on key.Id equals value.ResourceKeyId
                                                        where key.CustomerId == customer.Id && key.ResourceCategoryId == ResourceCategory.CategoryId

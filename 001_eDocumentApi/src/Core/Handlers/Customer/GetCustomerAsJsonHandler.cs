@@ -31,9 +31,7 @@ namespace eDocument.Api.Core.Handlers.Customer
 
                 JObject properties = string.IsNullOrEmpty(customer.JsonProperties) ? new JObject() : JObject.Parse(customer.JsonProperties);
                 string standardCulture = (string)properties["standardCulture"];
-                string normalized = ResourceHandler.NormalizeCulture(string.IsNullOrEmpty(request.Culture) ? standardCulture : request.Culture);
-                Guid[] cultureIds = db.ResourceCulture.AsNoTracking().ToList()
-                    .Where(c => ResourceHandler.NormalizeCulture(c.Value) == normalized).Select(c => c.Id).ToArray();
+                Guid[] cultureIds = ResourceHandler.CultureIds(db, string.IsNullOrEmpty(request.Culture) ? standardCulture : request.Culture);
 
                 var texts = (from key in db.ResourceKey
                              join value in db.ResourceValue on key.Id equals value.ResourceKeyId

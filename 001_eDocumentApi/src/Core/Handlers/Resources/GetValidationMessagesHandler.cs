@@ -42,9 +42,7 @@ namespace eDocument.Api.Core.Handlers.Resources
                 using (EdocContext db = _dbFactory.CreateDbContext())
                 {
                     Guid? customerId = db.Customers.Where(c => c.Username == request.CustomerUsername).Select(c => (Guid?)c.Id).SingleOrDefault();
-                    string normalized = ResourceHandler.NormalizeCulture(culture.Name);
-                    Guid[] cultureIds = db.ResourceCulture.AsEnumerable()
-                        .Where(c => ResourceHandler.NormalizeCulture(c.Value) == normalized).Select(c => c.Id).ToArray();
+                    Guid[] cultureIds = ResourceHandler.CultureIds(db, culture.Name);
                     var texts = (from key in db.ResourceKey
                                  join category in db.ResourceCategory on key.ResourceCategoryId equals category.Id
                                  join value in db.ResourceValue on key.Id equals value.ResourceKeyId

@@ -1,5 +1,7 @@
 using System;
 using System.Globalization;
+using System.Linq;
+using eDocument.Model;
 
 namespace eDocument.Api.Core.Handlers.Resources
 {
@@ -24,6 +26,13 @@ namespace eDocument.Api.Core.Handlers.Resources
             {
             }
             return name.ToUpperInvariant();
+        }
+
+        /// <summary>The ids of the stored cultures that are the culture (compared as <see cref="NormalizeCulture"/> names them).</summary>
+        public static Guid[] CultureIds(EdocContext db, string culture)
+        {
+            string normalized = NormalizeCulture(culture);
+            return db.ResourceCulture.AsNoTracking().ToList().Where(c => NormalizeCulture(c.Value) == normalized).Select(c => c.Id).ToArray();
         }
     }
 }
