@@ -6,8 +6,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Xml.Linq;
 using eDocument.Core.Web;
@@ -26,12 +24,8 @@ namespace eDocument.Tests
 
         public DesignerFixture()
         {
-            var port = new TcpListener(IPAddress.Loopback, 0);
-            port.Start();
-            string licenseApiUrl = $"http://127.0.0.1:{((IPEndPoint)port.LocalEndpoint).Port}/";
-            port.Stop();
-            _licenseApi = (IDisposable)Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LicenseServer.exe"))
-                .GetType("LicenseServer.MasterLicenseApi").GetMethod("Start").Invoke(null, new object[] { licenseApiUrl });
+            string licenseApiUrl = HttpStandIn.FreeUrl();
+            _licenseApi = HttpStandIn.StartLicenseApi(licenseApiUrl);
             Site = new SiteFixture(typeof(DesignerStartup), config => config.Element("appSettings").Elements("add")
                 .Single(e => (string)e.Attribute("key") == Constants.CONFIG_LICENSEMASTERAPIURL).SetAttributeValue("value", licenseApiUrl));
         }

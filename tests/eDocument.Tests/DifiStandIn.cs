@@ -3,10 +3,8 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 
 namespace eDocument.Tests
 {
@@ -19,20 +17,14 @@ namespace eDocument.Tests
         public const string Broker = "910000001";
         private const string Schema = "http://signering.posten.no/schema/v1";
 
-        private readonly HttpListener _listener = new HttpListener();
+        private readonly HttpStandIn _server;
 
         public DifiStandIn()
         {
-            var port = new TcpListener(IPAddress.Loopback, 0);
-            port.Start();
-            Url = $"http://127.0.0.1:{((IPEndPoint)port.LocalEndpoint).Port}/";
-            port.Stop();
-            _listener.Prefixes.Add(Url);
-            _listener.Start();
-            Task.Run(Serve);
+            _server = new HttpStandIn(Answer);
         }
 
-        public string Url { get; }
+        public string Url => _server.Url;
 
         /// <summary>Direct jobs: (job id, status query token) → job status and the signer's status.</summary>
         public ConcurrentDictionary<(long, string), (string Job, string Signer)> DirectJobs { get; } = new ConcurrentDictionary<(long, string), (string, string)>();
@@ -46,24 +38,7 @@ namespace eDocument.Tests
 
         public void Dispose()
         {
-            _listener.Close();
-        }
-
-        private async Task Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await _listener.GetContextAsync().ConfigureAwait(false);
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                Answer(context);
-            }
+            _server.Dispose();
         }
 
         private void Answer(HttpListenerContext context)

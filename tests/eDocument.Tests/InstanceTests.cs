@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
-using System.Threading.Tasks;
 using System.Xml.Linq;
 using eDocument.Api.Common;
 using eDocument.Api.Core.Handlers.Instance;
@@ -209,45 +208,27 @@ namespace eDocument.Tests
     /// <summary>The DIBS payment API: a payment is charged only once the test adds it to <see cref="Charged"/>; it keeps the secret keys it was asked with.</summary>
     public sealed class DibsStandIn : IDisposable
     {
-        private readonly HttpListener _listener = new HttpListener();
+        private readonly HttpStandIn _server;
 
         public DibsStandIn()
         {
-            var port = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-            port.Start();
-            Url = $"http://127.0.0.1:{((IPEndPoint)port.LocalEndpoint).Port}/";
-            port.Stop();
-            _listener.Prefixes.Add(Url);
-            _listener.Start();
-            Task.Run(() =>
+            _server = new HttpStandIn(context =>
             {
-                while (_listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try
-                    {
-                        context = _listener.GetContext();
-                    }
-                    catch (HttpListenerException)
-                    {
-                        return;
-                    }
-                    lock (Authorizations) Authorizations.Add(context.Request.Headers["Authorization"]);
-                    bool known;
-                    lock (Charged) known = Charged.Any(id => context.Request.Url.AbsolutePath == "/v1/payments/" + id);
-                    context.Response.StatusCode = known ? 200 : 404;
-                    byte[] body = Encoding.UTF8.GetBytes(known ? "{\"payment\":{\"summary\":{\"chargedAmount\":100}}}" : "{}");
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                }
+                lock (Authorizations) Authorizations.Add(context.Request.Headers["Authorization"]);
+                bool known;
+                lock (Charged) known = Charged.Any(id => context.Request.Url.AbsolutePath == "/v1/payments/" + id);
+                context.Response.StatusCode = known ? 200 : 404;
+                byte[] body = Encoding.UTF8.GetBytes(known ? "{\"payment\":{\"summary\":{\"chargedAmount\":100}}}" : "{}");
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
             });
         }
 
-        public string Url { get; }
+        public string Url => _server.Url;
         public List<string> Authorizations { get; } = new List<string>();
 
         public HashSet<string> Charged { get; } = new HashSet<string>();
 
-        public void Dispose() => _listener.Close();
+        public void Dispose() => _server.Dispose();
     }
 }

@@ -198,24 +198,12 @@ namespace eDocument.Tests
         [Fact]
         public void ZipCodeJob_MakesThePostalCodesEqualToTheRegister()
         {
-            var listener = new System.Net.HttpListener();
-            var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
             byte[] register = Encoding.GetEncoding("ISO-8859-1").GetBytes("0001\tOSLO\t0301\tOSLO\tP\r\n1440\tDRØBAK\t3212\tFROGN\tB\r\n");
-            listener.GetContextAsync().ContinueWith(t => { t.Result.Response.OutputStream.Write(register, 0, register.Length); t.Result.Response.Close(); });
-            _api.Settings.Setup(s => s.ZipCodeRegisterUrl).Returns($"http://127.0.0.1:{port}/postnummerregister-ansi.txt");
-            _api.Db.Table<ZipCode>().AddRange(new[] { new ZipCode { Code = "0001", Place = "OLD" }, new ZipCode { Code = "9999", Place = "GONE" } });
-            try
+            using (var server = new HttpStandIn(c => { c.Response.OutputStream.Write(register, 0, register.Length); c.Response.Close(); }))
             {
+                _api.Settings.Setup(s => s.ZipCodeRegisterUrl).Returns(server.Url + "postnummerregister-ansi.txt");
+                _api.Db.Table<ZipCode>().AddRange(new[] { new ZipCode { Code = "0001", Place = "OLD" }, new ZipCode { Code = "9999", Place = "GONE" } });
                 Assert.Null(_api.RunJob(new JobKey("ZipCodeUpdaterJob", "ZipCodeUpdaterJob")));
-            }
-            finally
-            {
-                listener.Close();
             }
 
             Assert.Equal(new[] { "0001 OSLO 0301", "1440 DRØBAK 3212" }, _api.Db.Table<ZipCode>().Select(z => $"{z.Code} {z.Place} {z.MunicipalityNumber}").OrderBy(z => z).ToArray());

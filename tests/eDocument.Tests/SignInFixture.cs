@@ -51,19 +51,14 @@ namespace eDocument.Tests
 
         private readonly X509Certificate2 _certificate = new X509Certificate2(Convert.FromBase64String(ClientCertificate));
         private readonly IDisposable _licenseApi;
-        private readonly HttpListener _provider = new HttpListener();
+        private readonly HttpStandIn _provider;
 
         public SignInFixture()
         {
-            string licenseApiUrl = FreeUrl();
-            // Loaded by its path, so that the site (which loads this assembly) needs no copy of the program.
-            _licenseApi = (IDisposable)Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LicenseServer.exe"))
-                .GetType("LicenseServer.MasterLicenseApi").GetMethod("Start").Invoke(null, new object[] { licenseApiUrl });
+            string licenseApiUrl = HttpStandIn.FreeUrl();
+            _licenseApi = HttpStandIn.StartLicenseApi(licenseApiUrl);
             Smtp = new SmtpSink();
-            ProviderUrl = FreeUrl();
-            _provider.Prefixes.Add(ProviderUrl);
-            _provider.Start();
-            new Thread(ServeProvider) { IsBackground = true }.Start();
+            _provider = new HttpStandIn(AnswerProvider);
             // The client configuration opens the machine's default store, as this does.
             using (var store = new X509Store(StoreLocation.LocalMachine))
             {
@@ -93,13 +88,13 @@ namespace eDocument.Tests
 
         public SiteFixture Site { get; }
         public SmtpSink Smtp { get; }
-        public string ProviderUrl { get; }
+        public string ProviderUrl => _provider.Url;
 
         public void Dispose()
         {
             Site.Dispose();
             _licenseApi.Dispose();
-            _provider.Close();
+            _provider.Dispose();
             Smtp.Dispose();
             using (var store = new X509Store(StoreLocation.LocalMachine))
             {
@@ -108,38 +103,17 @@ namespace eDocument.Tests
             }
         }
 
-        private static string FreeUrl()
-        {
-            var port = new TcpListener(IPAddress.Loopback, 0);
-            port.Start();
-            string url = $"http://127.0.0.1:{((IPEndPoint)port.LocalEndpoint).Port}/";
-            port.Stop();
-            return url;
-        }
-
         /// <summary>The provider's discovery document and an empty key set.</summary>
-        private void ServeProvider()
+        private void AnswerProvider(HttpListenerContext context)
         {
-            while (_provider.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _provider.GetContext();
-                }
-                catch (Exception) when (!_provider.IsListening)
-                {
-                    return;
-                }
-                string body = context.Request.Url.AbsolutePath == "/.well-known/openid-configuration"
-                    ? $"{{\"issuer\":\"{ProviderUrl}\",\"authorization_endpoint\":\"{ProviderUrl}authorize\",\"token_endpoint\":\"{ProviderUrl}token\"," +
-                      $"\"end_session_endpoint\":\"{ProviderUrl}endsession\",\"jwks_uri\":\"{ProviderUrl}jwks\"}}"
-                    : "{\"keys\":[]}";
-                byte[] bytes = Encoding.UTF8.GetBytes(body);
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
+            string body = context.Request.Url.AbsolutePath == "/.well-known/openid-configuration"
+                ? $"{{\"issuer\":\"{ProviderUrl}\",\"authorization_endpoint\":\"{ProviderUrl}authorize\",\"token_endpoint\":\"{ProviderUrl}token\"," +
+                  $"\"end_session_endpoint\":\"{ProviderUrl}endsession\",\"jwks_uri\":\"{ProviderUrl}jwks\"}}"
+                : "{\"keys\":[]}";
+            byte[] bytes = Encoding.UTF8.GetBytes(body);
+            context.Response.ContentType = "application/json";
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
         }
     }
 

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Web.Http;
 using System.Web.Http.Dispatcher;
 using System.Xml.Linq;
@@ -57,10 +55,7 @@ namespace eDocument.Tests
             configure?.Invoke(config.Root);
             config.Save(Path.Combine(Folder, "web.config"));
 
-            var port = new TcpListener(IPAddress.Loopback, 0);
-            port.Start();
-            Url = $"http://127.0.0.1:{((IPEndPoint)port.LocalEndpoint).Port}/";
-            port.Stop();
+            Url = HttpStandIn.FreeUrl();
             _server = SiteServer.Start(Url, Folder);
         }
 
