@@ -186,7 +186,7 @@ namespace eDocument.Tests
     {
         public static void Configuration(IAppBuilder app)
         {
-            MockingStartup.Configuration(app, new MemoryDbFactory(), apiState => apiState.Register(builder => builder.RegisterModule(new MemoryUsersModule())));
+            MockingStartup.Configuration(app, MemoryDb.Db, apiState => apiState.Register(builder => builder.RegisterModule(new MemoryUsersModule())));
         }
     }
 
@@ -195,27 +195,11 @@ namespace eDocument.Tests
     {
         public const string UnlicensedCustomer = "nolicence";
 
-        public static readonly List<Customer> Customers = new List<Customer>
+        public static readonly TestDb Db = new TestDb();
+
+        static MemoryDb()
         {
-            new Customer { Id = SignInFixture.UnlicensedCustomerId, Username = UnlicensedCustomer, LicenseKey = "KEY-OF-NOLICENCE", IsLicenseActive = false }
-        };
-
-        public static readonly List<RefreshToken> RefreshTokens = new List<RefreshToken>();
-    }
-
-    public sealed class MemoryDbFactory : IDbFactory
-    {
-        public EdocContext CreateDbContext() => new MemoryEdocContext();
-
-        private sealed class MemoryEdocContext : EdocContext
-        {
-            public MemoryEdocContext()
-            {
-                Customers = new MemorySet<Customer>(MemoryDb.Customers);
-                RefreshTokens = new MemorySet<RefreshToken>(MemoryDb.RefreshTokens);
-            }
-
-            public override int SaveChanges() => 0;
+            Db.Table<Customer>().Add(new Customer { Id = SignInFixture.UnlicensedCustomerId, Username = UnlicensedCustomer, LicenseKey = "KEY-OF-NOLICENCE", IsLicenseActive = false });
         }
     }
 
