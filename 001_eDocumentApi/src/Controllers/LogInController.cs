@@ -140,15 +140,8 @@ namespace eDocument.Api.Controllers
                 SessionIndex = login.SessionId
             };
             DateTime expiryDate = DateTime.Now.AddMinutes(timeout);
-            var cookie = new HttpCookie(settings.JwtCookieName, apiUser.ToToken(expiryDate, settings.JwtTokenKey))
-            {
-                Expires = expiryDate,
-                HttpOnly = true,
-                Secure = context.Request.IsSecureConnection,
-                Path = "/"
-            };
-            if (!string.IsNullOrEmpty(settings.JwtCookieDomain)) cookie.Domain = settings.JwtCookieDomain;
-            context.Response.Cookies.Add(cookie);
+            JwtCookie.Set(context.Response, settings.JwtCookieName, settings.JwtCookieDomain, context.Request.IsSecureConnection,
+                apiUser.ToToken(expiryDate, settings.JwtTokenKey), expiryDate);
         }
 
         /// <summary>ID-porten's assurance levels as the security levels 2 to 4 the forms require.</summary>

@@ -14,18 +14,24 @@ namespace eDocument.Core.Web
             return request.Headers.GetCookies(cookieName).FirstOrDefault()?[cookieName]?.Value;
         }
 
-        /// <summary>Makes the browser drop the cookie: the same cookie, empty and expired.</summary>
-        public static void Remove(string cookieName, string domain, bool secure)
+        /// <summary>Gives the browser the token in the cookie, until it expires.</summary>
+        public static void Set(HttpResponse response, string cookieName, string domain, bool secure, string token, DateTime expires)
         {
-            var cookie = new HttpCookie(cookieName, string.Empty)
+            var cookie = new HttpCookie(cookieName, token)
             {
-                Expires = DateTime.Now.AddDays(-1),
+                Expires = expires,
                 HttpOnly = true,
                 Secure = secure,
                 Path = "/"
             };
             if (!string.IsNullOrEmpty(domain)) cookie.Domain = domain;
-            HttpContext.Current.Response.Cookies.Add(cookie);
+            response.Cookies.Add(cookie);
+        }
+
+        /// <summary>Makes the browser drop the cookie: the same cookie, empty and expired.</summary>
+        public static void Remove(string cookieName, string domain, bool secure)
+        {
+            Set(HttpContext.Current.Response, cookieName, domain, secure, string.Empty, DateTime.Now.AddDays(-1));
         }
     }
 }
