@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Abstractions;
 using System.Net;
 using eDocument.Api.Common;
+using eDocument.Api.Core.Handlers.Instance;
 using eDocument.Api.Core.Handlers.Vapour;
 using eDocument.Model;
 
@@ -28,7 +29,7 @@ namespace eDocument.Api.Core.Handlers.Vault
             Guid instanceId;
             using (EdocContext db = _dbFactory.CreateDbContext())
                 instanceId = Delivery.Load(db, new Guid(pendingProcessId), apiToken).Instance.Id;
-            string path = _configurationSettings.AttachmentRepositoryFolder + "/" + instanceId + "_" + Uri.EscapeDataString(attachmentId);
+            string path = _configurationSettings.AttachmentRepositoryFolder + "/" + LocalFilenameMultipartFormDataStreamProvider.GetFileName(instanceId, attachmentId);
             if (!_fileSystem.File.Exists(path))
                 throw new ApiException(HttpStatusCode.NotFound, $"Fant ikke vedlegget {attachmentId}.");
             return _fileSystem.File.OpenRead(path);
