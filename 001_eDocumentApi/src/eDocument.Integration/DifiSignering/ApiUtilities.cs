@@ -32,21 +32,22 @@ namespace eDocument.Integration.DifiSignering
         /// </summary>
         public static CryptoStream GetCryptoStream(Stream stream, Guid instanceId, string key)
         {
-            Aes aes = Aes.Create();
-            using (SHA256 sha = SHA256.Create())
-                aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes(key));
-            aes.IV = instanceId.ToByteArray();
-            return new CryptoStream(stream, aes.CreateEncryptor(), CryptoStreamMode.Write);
+            return new CryptoStream(stream, Cipher(instanceId, key).CreateEncryptor(), CryptoStreamMode.Write);
         }
 
         /// <summary>A stream that reads what <see cref="GetCryptoStream"/> wrote to the given stream, decrypted.</summary>
         public static CryptoStream GetDecryptStream(Stream stream, Guid instanceId, string key)
         {
+            return new CryptoStream(stream, Cipher(instanceId, key).CreateDecryptor(), CryptoStreamMode.Read);
+        }
+
+        private static Aes Cipher(Guid instanceId, string key)
+        {
             Aes aes = Aes.Create();
             using (SHA256 sha = SHA256.Create())
                 aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes(key));
             aes.IV = instanceId.ToByteArray();
-            return new CryptoStream(stream, aes.CreateDecryptor(), CryptoStreamMode.Read);
+            return aes;
         }
 
         /// <summary>
