@@ -3,9 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Resources;
-using System.Xml.Linq;
+using eDocument.Core.Web.Util;
 
 namespace eDocument.Api.Core.Common
 {
@@ -46,12 +45,12 @@ namespace eDocument.Api.Core.Common
 
         private sealed class ResxReader : IResourceReader
         {
-            private readonly Hashtable _entries = new Hashtable();
+            private readonly Hashtable _entries;
 
             public ResxReader(string file)
             {
-                foreach (XElement data in XDocument.Load(file).Root.Elements("data").Where(d => d.Attribute("type") == null))
-                    _entries[(string)data.Attribute("name")] = (string)data.Element("value") ?? string.Empty;
+                using (Stream stream = File.OpenRead(file))
+                    _entries = new Hashtable(ResxFile.Read(stream));
             }
 
             public IDictionaryEnumerator GetEnumerator() => _entries.GetEnumerator();
