@@ -37,6 +37,10 @@ namespace Trace.Tests
             {
                 Directory.Delete(programData, true);
             }
+            else
+            {
+                File.Delete(file);
+            }
 
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldHome);
             Directory.Delete(home, true);

@@ -74,6 +74,10 @@ namespace TraceVoice.Tests
             {
                 Directory.Delete(programData, true);
             }
+            else
+            {
+                File.Delete(file);
+            }
 
             Directory.Delete(home, true);
         }
