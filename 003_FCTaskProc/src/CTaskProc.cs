@@ -422,11 +422,11 @@ namespace FCTaskProc
         }
 
         /// <summary>
-        /// A log path of its own for one helper run, in lower case (InventorHelper lower-cases it).
+        /// A log path of its own for one helper run.
         /// </summary>
         string NewRunLog(CHelperDef def)
         {
-            return Path.Combine(GetWorkFolder(), (def.id + "-" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".log.html").ToLowerInvariant());
+            return Path.Combine(GetWorkFolder(), def.id + "-" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".log.html");
         }
 
         void Log(string sMsg, bool bError)

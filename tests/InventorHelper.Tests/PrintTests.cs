@@ -13,7 +13,8 @@ namespace InventorHelper.Tests
     /// </summary>
     public class PrintTests : IDisposable
     {
-        private readonly string m_Dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        // Capitals in the folder name: the log path must be used as given.
+        private readonly string m_Dir = Path.Combine(Path.GetTempPath(), "Print-" + Guid.NewGuid().ToString("N"));
 
         public PrintTests()
         {
@@ -79,6 +80,7 @@ namespace InventorHelper.Tests
             Assert.Contains("colormode=kPrintGrayScale", record);
             Assert.Contains("scalemode=kPrintBestFitScale", record);
             Assert.Contains("pages=2", record);
+            Assert.Contains("CloseApp(0)", Log);
         }
 
         [Fact]

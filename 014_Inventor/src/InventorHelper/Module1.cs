@@ -33,7 +33,7 @@ namespace InventorHelper {
         private static void MsgToLog(String msg) {
             // Logging is off when the path is no or *; no is also the default, so lines logged
             // before LoadCMD sets the path are dropped.
-            if (Operators.CompareString(m_sLogFilePath, "no", false) == 0 | Operators.CompareString(m_sLogFilePath, "*", false) == 0) {
+            if (Operators.CompareString(m_sLogFilePath.ToLower(), "no", false) == 0 | Operators.CompareString(m_sLogFilePath.ToLower(), "*", false) == 0) {
                 return;
             }
 
@@ -83,9 +83,9 @@ namespace InventorHelper {
             // ends with an unhandled exception instead of exit code 1.
             m_nCopyesToPrint = Convert.ToInt32(cmd.GetValue(4));
             m_bGrayPrint = Convert.ToBoolean(Convert.ToInt32(cmd.GetValue(5)));
-            // Lower-casing the log path lets NO and * also turn logging off, as MsgToLog tests for
-            // those values.
-            m_sLogFilePath = cmd.GetValue(6).ToString().ToLower();
+            // The log path is kept as given; MsgToLog compares it in lower case, so NO also turns
+            // logging off.
+            m_sLogFilePath = cmd.GetValue(6).ToString();
             m_nTimeForAppCloseWaiting = Convert.ToInt32(cmd.GetValue(7));
             MsgToLog("LoadCMD() - 5");
             return true;
