@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
 using Xunit;
 
 namespace Helpers.Tests
@@ -61,6 +63,9 @@ namespace Helpers.Tests
                 Assert.Equal(0, h.ExitCode);
                 Assert.Equal("3", h.Data()["PageCount"]);
                 Assert.Equal(3, h.Printed("Plotter").Length);
+                // -pageorient 1 asks for landscape.
+                using (PdfDocument job = PdfReader.Open(h.Printed("Plotter")[0], PdfDocumentOpenMode.Import))
+                    Assert.True(job.Pages[0].Width.Point > job.Pages[0].Height.Point);
             }
         }
 
@@ -75,7 +80,7 @@ namespace Helpers.Tests
 
                 Assert.Equal(0, h.ExitCode);
                 Assert.Equal("older", File.ReadAllText(h.File("part.pdf")));
-                Assert.Equal("drawing", File.ReadAllText(h.File("part (1).pdf")));
+                Assert.Equal(1, HelperRun.Pages(h.File("part (1).pdf")));
             }
         }
     }
