@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using WebAlvetor.ABCpdf12;
@@ -228,6 +229,69 @@ namespace WebAlvetor.Tests
 				Assert.Equal(2, doc.PageCount);
 				Assert.Equal("0 0 144 72", doc.MediaBox.String);
 			}
+		}
+
+		[Fact]
+		public void PngOfOneBitPerSampleIsDrawn()
+		{
+			using (XImage image = new XImage())
+			using (Doc doc = new Doc())
+			{
+				image.SetData(OneBitPng(40, 20));
+				doc.Page = doc.AddPage();
+				Assert.NotEqual(0, doc.AddImageObject(image, true));
+				using (Pig pig = Pig.Open(doc.GetData()))
+					Assert.Equal(40, pig.GetPage(1).GetImages().Single().WidthInSamples);
+			}
+		}
+
+		/// <summary>
+		/// A 1-bit gray PNG, as scanners write them: black on the left half, white on the right.
+		/// </summary>
+		private static byte[] OneBitPng(int width, int height)
+		{
+			int stride = (width + 7) / 8 + 1;
+			byte[] raw = new byte[stride * height];
+			for (int y = 0; y < height; y++)
+				for (int x = width / 2; x < width; x++)
+					raw[y * stride + 1 + x / 8] |= (byte)(0x80 >> x % 8);
+			uint a = 1, b = 0;
+			foreach (byte c in raw)
+			{
+				a = (a + c) % 65521;
+				b = (b + a) % 65521;
+			}
+			MemoryStream idat = new MemoryStream();
+			idat.Write(new byte[] { 0x78, 0x01 }, 0, 2);
+			using (DeflateStream z = new DeflateStream(idat, CompressionMode.Compress, true))
+				z.Write(raw, 0, raw.Length);
+			idat.Write(BigEndian(b << 16 | a), 0, 4);
+			MemoryStream png = new MemoryStream();
+			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+			PngChunk(png, "IHDR", BigEndian((uint)width).Concat(BigEndian((uint)height)).Concat(new byte[] { 1, 0, 0, 0, 0 }).ToArray());
+			PngChunk(png, "IDAT", idat.ToArray());
+			PngChunk(png, "IEND", new byte[0]);
+			return png.ToArray();
+		}
+
+		private static void PngChunk(MemoryStream png, string type, byte[] data)
+		{
+			byte[] body = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+			uint crc = 0xFFFFFFFF;
+			foreach (byte c in body)
+			{
+				crc ^= c;
+				for (int k = 0; k < 8; k++)
+					crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+			}
+			png.Write(BigEndian((uint)data.Length), 0, 4);
+			png.Write(body, 0, body.Length);
+			png.Write(BigEndian(~crc), 0, 4);
+		}
+
+		private static byte[] BigEndian(uint value)
+		{
+			return new[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value };
 		}
 
 		/// <summary>

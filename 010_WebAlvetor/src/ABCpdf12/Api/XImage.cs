@@ -79,14 +79,15 @@ namespace WebAlvetor.ABCpdf12
 		}
 
 		/// <summary>
-		/// The current frame as data PDFsharp can embed: a JPEG or PNG file as it is, any other
-		/// frame as PNG.
+		/// The current frame as data PDFsharp can embed: a JPEG or PNG file (8 or 16 bits per sample)
+		/// as it is, any other frame as PNG.
 		/// </summary>
 		internal byte[] GetFrameData(bool transparent)
 		{
 			if (mImage == null)
 				throw PDFException.Create("No image is loaded");
-			bool asIs = FrameCount == 1 && (mImage.RawFormat.Equals(ImageFormat.Jpeg) || (transparent && mImage.RawFormat.Equals(ImageFormat.Png)));
+			// PDFsharp reads a PNG of 8 or 16 bits per sample only (the bit depth is byte 24, in IHDR).
+			bool asIs = FrameCount == 1 && (mImage.RawFormat.Equals(ImageFormat.Jpeg) || (transparent && mImage.RawFormat.Equals(ImageFormat.Png) && mData[24] >= 8));
 			return asIs ? mData : EncodePng(mImage, transparent);
 		}
 
