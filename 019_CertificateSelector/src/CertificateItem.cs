@@ -43,9 +43,12 @@ namespace CertificateSelector {
 				case 0:
 				case 1:
 				case 2:
-					foreach (KeyValuePair<X509Certificate2, bool> entry in CertificateManager.Certificates(kind, store, password)) {
-						if (subject == "*" || Base64Helper.n(entry.Key.Subject, subject)) {
-							SetCertificate(new X509CertificateParser().ReadCertificate(entry.Key.RawData));
+					foreach ((X509Certificate2 Certificate, bool HasKey, AsymmetricKeyParameter Key) entry in CertificateManager.Certificates(kind, store, password)) {
+						if (subject == "*" || Base64Helper.n(entry.Certificate.Subject, subject)) {
+							SetCertificate(new X509CertificateParser().ReadCertificate(entry.Certificate.RawData));
+							if (entry.Key != null) {
+								privateKey = PemText(entry.Key);
+							}
 							return;
 						}
 					}

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
+using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Pkcs;
 
 namespace CertificateSelector {
@@ -18,7 +19,7 @@ namespace CertificateSelector {
 		private int storeType = 0;
 		private byte[] store = new byte[0];
 		private string password = "";
-		private List<KeyValuePair<X509Certificate2, bool>> certificates = new List<KeyValuePair<X509Certificate2, bool>>();
+		private List<(X509Certificate2 Certificate, bool HasKey, AsymmetricKeyParameter Key)> certificates = new List<(X509Certificate2 Certificate, bool HasKey, AsymmetricKeyParameter Key)>();
 		private CertificateItem selected = null;
 		[System.ThreadStatic]
 		private static CertificateManager listing;
@@ -52,9 +53,9 @@ namespace CertificateSelector {
 		public void wE() {
 			listing = this;
 			try {
-				foreach (KeyValuePair<X509Certificate2, bool> entry in certificates) {
-					X509Certificate2 cert = entry.Key;
-					events.FireCertList(cert.RawData, cert.Subject, cert.Issuer, cert.SerialNumber, entry.Value);
+				foreach ((X509Certificate2 Certificate, bool HasKey, AsymmetricKeyParameter Key) entry in certificates) {
+					X509Certificate2 cert = entry.Certificate;
+					events.FireCertList(cert.RawData, cert.Subject, cert.Issuer, cert.SerialNumber, entry.HasKey);
 				}
 			}
 			finally {
@@ -68,7 +69,7 @@ namespace CertificateSelector {
 		/// The certificates of a store: for the store that wE() is listing (the form makes an item of
 		/// each certificate it reports), the ones it lists, else read from the store.
 		/// </summary>
-		internal static List<KeyValuePair<X509Certificate2, bool>> Certificates(int storeType, byte[] store, string password) {
+		internal static List<(X509Certificate2 Certificate, bool HasKey, AsymmetricKeyParameter Key)> Certificates(int storeType, byte[] store, string password) {
 			CertificateManager open = listing;
 			if (open != null && open.storeType == storeType && open.store == store && open.password == password) {
 				return open.certificates;
@@ -77,11 +78,12 @@ namespace CertificateSelector {
 		}
 
 		/// <summary>
-		/// The certificates of a store, each with whether its private key is at hand. PFX files are
-		/// read with BouncyCastle, which also reads the AES/PBKDF2 protection of current files.
+		/// The certificates of a store, each with whether its private key is at hand; a PFX entry also
+		/// gives its private key. PFX files are read with BouncyCastle, which also reads the AES/PBKDF2
+		/// protection of current files.
 		/// </summary>
-		internal static List<KeyValuePair<X509Certificate2, bool>> ReadStore(int storeType, byte[] store, string password) {
-			List<KeyValuePair<X509Certificate2, bool>> found = new List<KeyValuePair<X509Certificate2, bool>>();
+		internal static List<(X509Certificate2 Certificate, bool HasKey, AsymmetricKeyParameter Key)> ReadStore(int storeType, byte[] store, string password) {
+			List<(X509Certificate2 Certificate, bool HasKey, AsymmetricKeyParameter Key)> found = new List<(X509Certificate2 Certificate, bool HasKey, AsymmetricKeyParameter Key)>();
 			if (storeType == 2) {
 				Pkcs12Store pfx = new Pkcs12StoreBuilder().Build();
 				using (Stream file = File.OpenRead(Base64Helper.gq(store))) {
@@ -90,7 +92,8 @@ namespace CertificateSelector {
 				foreach (string alias in pfx.Aliases) {
 					X509CertificateEntry entry = pfx.GetCertificate(alias);
 					if (entry != null) {
-						found.Add(new KeyValuePair<X509Certificate2, bool>(new X509Certificate2(entry.Certificate.GetEncoded()), pfx.IsKeyEntry(alias)));
+						AsymmetricKeyEntry key = pfx.GetKey(alias);
+						found.Add((new X509Certificate2(entry.Certificate.GetEncoded()), key != null, key == null ? null : key.Key));
 					}
 				}
 			}
@@ -98,7 +101,7 @@ namespace CertificateSelector {
 				using (X509Store certStore = new X509Store(Base64Helper.gq(store), storeType == 1 ? StoreLocation.LocalMachine : StoreLocation.CurrentUser)) {
 					certStore.Open(OpenFlags.ReadOnly);
 					foreach (X509Certificate2 cert in certStore.Certificates) {
-						found.Add(new KeyValuePair<X509Certificate2, bool>(cert, cert.HasPrivateKey));
+						found.Add((cert, cert.HasPrivateKey, null));
 					}
 				}
 			}

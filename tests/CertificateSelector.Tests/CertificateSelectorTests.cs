@@ -84,6 +84,30 @@ public class CertificateSelectorTests : IDisposable {
 		Assert.ThrowsAny<Exception>(() => new CertificateItem(2, pfx, "wrong", "*"));
 	}
 
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void PfxCertificateCarriesTheKeyOfItsEntry(bool privateKeyOnly) {
+		OpenSsl("req -x509 -newkey rsa:2048 -nodes -keyout key.pem -out cert.pem -days 30 -subj /CN=Keyed", "cert.pem");
+		OpenSsl("req -x509 -newkey rsa:2048 -nodes -keyout other.pem -out plain.pem -days 30 -subj /CN=Plain", "plain.pem");
+		string pfx = OpenSsl("pkcs12 -export -in cert.pem -inkey key.pem -certfile plain.pem -caname Plain -out both.pfx -passout pass:secret", "both.pfx");
+		// The key as the PEM tab gives it, with the public key of the certificate.
+		CertificateItem pem = new CertificateItem(6, Path.Combine(dir, "key.pem"), "", "*");
+		using (Selector form = new Selector(privateKeyOnly)) {
+			Assert.Null(form.Select(new CertificateItem(2, pfx, "secret", "CN=Keyed")));
+			CertificateItem picked = form.GetSelectedCertificate();
+			Assert.Equal("CN=Keyed", picked.Wx());
+			Assert.Equal(pem.WJ(), picked.WJ());
+			Assert.Equal(pem.WW(), picked.WW());
+			// The entry without a key is listed in the normal mode only, and carries none.
+			Assert.Equal(privateKeyOnly ? 1 : 2, form.PfxList.Items.Count);
+			if (!privateKeyOnly) {
+				Assert.Null(form.Select(new CertificateItem(2, pfx, "secret", "CN=Plain")));
+				Assert.Equal("", form.GetSelectedCertificate().WJ());
+			}
+		}
+	}
+
 	[Fact]
 	public void PemKeyOpensWithItsPassphraseOnly() {
 		string pem = OpenSsl("genpkey -algorithm RSA -pkeyopt rsa_keygen_bits:1024 -aes256 -pass pass:right -out key.pem", "key.pem");
