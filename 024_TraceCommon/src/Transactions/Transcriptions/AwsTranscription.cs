@@ -449,13 +449,8 @@ namespace Trace.Common.Transactions.Transcriptions
                     {
                         double timeCode = Convert.ToDouble(item.start_time);
 
-                        // Segments that start at time 0 are dropped, so a speaker who starts the
-                        // audio is listed only from their next change.
-                        if (timeCode > 0.0)
-                        {
-                            speakers.Add((item.speaker_label, timeCode));
-                            prevSpeaker = item.speaker_label;
-                        }
+                        speakers.Add((item.speaker_label, timeCode));
+                        prevSpeaker = item.speaker_label;
                     }
                 }
             }
@@ -509,8 +504,7 @@ namespace Trace.Common.Transactions.Transcriptions
 
                 if (i == 0)
                 {
-                    // With speaker labels this throws if the speaker list is empty, for example
-                    // when every segment started at 0.
+                    // With speaker labels this throws if the speaker list is empty.
                     speaker = isMultiSpeaker ? speakers[speakerIndex].Item1 : "Speaker";
 
                     builder.Append(this.GetStartTableRow());
