@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using LandaRen.Core.Audio;
 using LandaRen.Core.Configuration.Settings;
@@ -132,17 +134,34 @@ namespace Trace.Integration.Tests
         }
 
         [Fact]
-        public void Engage_download_gives_no_file_when_the_recorder_does_not_answer()
+        public void Engage_download_asks_the_recorder_and_gives_no_file_when_it_fails()
         {
             using (var folder = new TempFolder())
+            using (var recorder = new HttpListener())
             {
                 var record = new EngageAudioRecord { uid = "R1", PORT = "12" };
+                var port = FreePort();
+                recorder.Prefixes.Add($"http://127.0.0.1:{port}/");
+                recorder.Start();
+                // The recorder answers every request with a server error.
+                var request = recorder.GetContextAsync().ContinueWith(t => { t.Result.Response.StatusCode = 500; t.Result.Response.Close(); return t.Result.Request.HttpMethod; });
 
                 var config = new GivenAudioImportConfiguration(new Dictionary<string, string> { ["TEMP_DOWNLOAD_DIRECTORY"] = folder.Path });
 
-                Assert.Equal(string.Empty, new EngageApi().DownloadRecordingFile(record, "http://127.0.0.1:9/DownloadService", config));
+                Assert.Equal(string.Empty, new EngageApi().DownloadRecordingFile(record, $"http://127.0.0.1:{port}/DownloadService", config));
+                Assert.True(request.Wait(5000));
+                Assert.Equal("POST", request.Result);
                 Assert.Empty(Directory.GetFiles(folder.Path));
             }
+        }
+
+        private static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
     }
 }

@@ -64,13 +64,10 @@ namespace Trace.Integration.Audio.Interfaces.Engage {
 
         private IDownloadService GetDownloadClient(string serviceUrl) {
             try {
-                var serverBinding = new WSHttpBinding {
+                var serverBinding = new WSHttpBinding(SecurityMode.None) {
                     MaxReceivedMessageSize = int.MaxValue,
                     SendTimeout = new TimeSpan(0, 10, 0),
-                    ReceiveTimeout = new TimeSpan(0, 10, 0),
-                    Security = new WSHttpSecurity {
-                        Mode = SecurityMode.None
-                    }
+                    ReceiveTimeout = new TimeSpan(0, 10, 0)
                 };
 
                 var factory = new ChannelFactory<IDownloadService>(serverBinding);
