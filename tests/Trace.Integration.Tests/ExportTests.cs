@@ -37,19 +37,23 @@ namespace Trace.Integration.Tests
             MedicalRecordNumber = "M-9"
         };
 
+        private static byte[] MakePdf(params int[] rotations) => MakePdf("0 0 612 792", rotations);
+
         /// <summary>
-        /// One page per rotation, each with its number as text.
+        /// One page of the given size per rotation, each with its number as text in its top 40 points.
         /// </summary>
-        private static byte[] MakePdf(params int[] rotations)
+        private static byte[] MakePdf(string mediaBox, params int[] rotations)
         {
             using (var doc = new Doc())
             using (var stream = new MemoryStream())
             {
+                doc.MediaBox.String = mediaBox;
                 foreach (var rotation in rotations)
                 {
                     doc.AddPage();
                     doc.PageNumber = doc.PageCount;
-                    doc.Rect.String = "100 600 500 700";
+                    doc.Rect.String = doc.MediaBox.String;
+                    doc.Rect.Bottom = doc.Rect.Top - 40;
                     doc.FontSize = 20;
                     doc.AddText("Source page " + doc.PageCount);
                     doc.SetInfo(doc.Page, "/Rotate:Num", rotation.ToString());
@@ -100,6 +104,26 @@ namespace Trace.Integration.Tests
         }
 
         [Fact]
+        public void Pdf_copier_copies_the_pages_of_an_a4_source_whole()
+        {
+            using (var folder = new TempFolder())
+            {
+                var output = Path.Combine(folder.Path, "a4.pdf");
+
+                Assert.Equal(2, new PdfCopier(new ExportConfiguration(), MakePdf("0 0 595 842", 0, 0, 0), output, "1-2", null).ProcessPdf());
+
+                using (var doc = new Doc())
+                {
+                    doc.Read(output);
+                    doc.PageNumber = 2;
+                    Assert.Equal("0 0 595 842", doc.MediaBox.String);
+                }
+
+                Assert.Contains("Source page 2", PdfText(output));
+            }
+        }
+
+        [Fact]
         public void Pdf_copier_zoom_draws_each_page_as_a_picture()
         {
             using (var folder = new TempFolder())
@@ -114,7 +138,7 @@ namespace Trace.Integration.Tests
         }
 
         /// <summary>
-        /// A black and white TIFF whose page n is n * 100 pixels wide.
+        /// A black and white fax TIFF (204x196 dpi) whose page n is n * 100 pixels wide.
         /// </summary>
         private static byte[] MakeTiff(int pageCount)
         {
@@ -131,8 +155,8 @@ namespace Trace.Integration.Tests
                     tiff.SetField(TiffTag.COMPRESSION, Compression.CCITTFAX4);
                     tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.MINISWHITE);
                     tiff.SetField(TiffTag.ROWSPERSTRIP, 50);
-                    tiff.SetField(TiffTag.XRESOLUTION, 200.0);
-                    tiff.SetField(TiffTag.YRESOLUTION, 200.0);
+                    tiff.SetField(TiffTag.XRESOLUTION, 204.0);
+                    tiff.SetField(TiffTag.YRESOLUTION, 196.0);
                     tiff.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
                     tiff.SetField(TiffTag.SUBFILETYPE, FileType.PAGE);
                     tiff.SetField(TiffTag.PAGENUMBER, page - 1, pageCount);
@@ -152,19 +176,23 @@ namespace Trace.Integration.Tests
             return data;
         }
 
-        private static List<int> TiffPageWidths(string path)
+        /// <summary>
+        /// Width, compression and resolution of each page, e.g. "100 CCITT_T6 204x196" (CCITT_T6 is Group 4).
+        /// </summary>
+        private static List<string> TiffPages(string path)
         {
-            var widths = new List<int>();
+            var pages = new List<string>();
             using (var tiff = Tiff.Open(path, "r"))
             {
                 do
                 {
-                    widths.Add(tiff.GetField(TiffTag.IMAGEWIDTH)[0].ToInt());
+                    pages.Add($"{tiff.GetField(TiffTag.IMAGEWIDTH)[0].ToInt()} {(Compression)tiff.GetField(TiffTag.COMPRESSION)[0].ToInt()} " +
+                        $"{tiff.GetField(TiffTag.XRESOLUTION)?[0].ToFloat()}x{tiff.GetField(TiffTag.YRESOLUTION)?[0].ToFloat()}");
                 }
                 while (tiff.ReadDirectory());
             }
 
-            return widths;
+            return pages;
         }
 
         [Fact]
@@ -176,7 +204,7 @@ namespace Trace.Integration.Tests
 
                 Assert.Equal(2, new TiffCopier(MakeTiff(3), output, "3,1", Patient).ProcessTiff());
 
-                Assert.Equal(new[] { 300, 100 }, TiffPageWidths(output));
+                Assert.Equal(new[] { "300 CCITT_T6 204x196", "100 CCITT_T6 204x196" }, TiffPages(output));
             }
         }
 
@@ -189,7 +217,7 @@ namespace Trace.Integration.Tests
 
                 Assert.Equal(1, new TiffCopier(MakeTiff(3), output, "2", null).ProcessTiff());
 
-                Assert.Equal(new[] { 200 }, TiffPageWidths(output));
+                Assert.Equal(new[] { "200 CCITT_T6 204x196" }, TiffPages(output));
             }
         }
 

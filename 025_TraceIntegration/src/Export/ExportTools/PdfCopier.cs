@@ -225,6 +225,8 @@ namespace Trace.Integration.Export.ExportTools
 
             if (!NeedsZoom)
             {
+                // The destination page takes the source page's size, and the page is drawn over all of it.
+                destinationFileDoc.MediaBox.String = destinationFileDoc.Rect.String = originalSourceRect;
                 destinationFileDoc.AddImageDoc(sourceFileDoc, oldPageNumber, null);
             }
             else

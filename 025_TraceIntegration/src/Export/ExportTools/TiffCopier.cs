@@ -76,20 +76,10 @@ namespace Trace.Integration.Export.ExportTools
                 ProcessMasterForPageBitmaps(masterTiffImage, pageImages);
             }
 
-            var myImageCodecInfo = ImageCodecInfo.GetImageEncoders().Where(item => item.MimeType == "image/tiff").First();
-
-            // Save just the one image, no mods
+            // Save just the one image, no mods, as Group 4 (libgdiplus ignores CCITT4 and writes it uncompressed)
             if ((pageImages.Length == 1) && (!NeedsCoverPage))
             {
-                var myEncoderParameters = new EncoderParameters(1)
-                {
-                    Param =
-                    {
-                        [0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Compression, (long) EncoderValue.CompressionCCITT4)
-                    }
-                };
-                pageImages[0].Save(DestinationFileName, myImageCodecInfo, myEncoderParameters);
-                return 1;
+                return WriteMultiPageTiff(pageImages, coverPage);
             }
 
             int retVal;
@@ -128,6 +118,8 @@ namespace Trace.Integration.Export.ExportTools
                     masterTiffImage.Save(tempMemoryStream, ImageFormat.Png);
                     tempMemoryStream.Position = 0;
                     pageImages[i] = Image.FromStream(tempMemoryStream);
+                    // PNG does not carry the frame's resolution back, so it is set from the frame.
+                    ((Bitmap)pageImages[i]).SetResolution(masterTiffImage.HorizontalResolution, masterTiffImage.VerticalResolution);
                 }
             }
         }
