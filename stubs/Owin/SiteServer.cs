@@ -112,7 +112,15 @@ namespace Microsoft.Owin.Host.SystemWeb
             catch (Exception e)
             {
                 Console.Error.WriteLine("Request " + source.HttpMethod + " " + source.RawUrl + " failed: " + e.Message);
-                target.StatusCode = 500;
+                try
+                {
+                    target.StatusCode = 500;
+                }
+                catch (InvalidOperationException)
+                {
+                    // Already answered: the listener answers a POST without Content-Length with 411 itself and closes
+                    // the response (ObjectDisposedException), or the headers went out before the failure.
+                }
             }
             finally
             {

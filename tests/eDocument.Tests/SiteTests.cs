@@ -1,9 +1,12 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using eDocument.Core.Web;
 using Newtonsoft.Json.Linq;
@@ -73,6 +76,46 @@ namespace eDocument.Tests
             Assert.Equal("true", allowed.Headers.GetValues("Access-Control-Allow-Credentials").Single());
             Assert.Equal(HttpStatusCode.OK, other.StatusCode);
             Assert.False(other.Headers.Contains("Access-Control-Allow-Origin"));
+        }
+
+        [Fact]
+        public void ApiVersion_AnswersTheInformationalVersionOfTheBuild()
+        {
+            HttpResponseMessage response = _client.GetAsync("api-version").Result;
+
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            string version = typeof(eDocument.Api.Startup).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion;
+            Assert.Equal(version, (string)JObject.Parse(response.Content.ReadAsStringAsync().Result)["version"]);
+        }
+
+        [Fact]
+        public void PostWithoutBody_IsAnsweredAndTheHostGoesOnServing()
+        {
+            // The host program on the fixture's site, in a process of its own: it ends on an exception left unhandled.
+            string url = HttpStandIn.FreeUrl();
+            string program = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OwinHost.exe");
+            using (Process host = Process.Start(new ProcessStartInfo("mono", $"\"{program}\" \"{_site.Folder}\" {url}") { RedirectStandardOutput = true, UseShellExecute = false }))
+            {
+                try
+                {
+                    string line;
+                    while ((line = host.StandardOutput.ReadLine()) != null && !line.StartsWith("First request")) { }
+                    var uri = new Uri(url);
+                    using (var client = new TcpClient(uri.Host, uri.Port))
+                    using (var reader = new StreamReader(client.GetStream()))
+                    {
+                        byte[] request = Encoding.ASCII.GetBytes("POST /login/refresh HTTP/1.1\r\nHost: " + uri.Authority + "\r\n\r\n");
+                        client.GetStream().Write(request, 0, request.Length);
+                        Assert.StartsWith("HTTP/1.1 ", reader.ReadLine());
+                    }
+
+                    Assert.Equal(HttpStatusCode.Unauthorized, new HttpClient().GetAsync(url + "test/signedin").Result.StatusCode);
+                }
+                finally
+                {
+                    if (!host.HasExited) host.Kill();
+                }
+            }
         }
 
         private HttpResponseMessage Get(string path, string token)
