@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Printing;
 using System.Runtime.InteropServices;
 using System.Security;
 using System.Text;
@@ -53,11 +54,7 @@ namespace MathcadPrime
             foreach (string sLine in m_sText.Replace("\r\n", "\n").Split('\n'))
                 for (int i = 0; i == 0 || i < sLine.Length; i += 90)
                     lines.Add(new string(sLine.Substring(i, Math.Min(90, sLine.Length - i)).Select(c => char.IsControl(c) ? ' ' : c).ToArray()));
-            string[] candidates = { Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "arial.ttf"), "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf" };
-            string sFont = candidates.FirstOrDefault(File.Exists)
-                ?? (Directory.Exists("/usr/share/fonts") ? Directory.EnumerateFiles("/usr/share/fonts", "*.ttf", SearchOption.AllDirectories).FirstOrDefault() : null);
-            if (sFont == null)
-                throw new FileNotFoundException("No TrueType font found to set the worksheet in.");
+            string sFont = PrinterOutput.FontFile();
 
             using (ZipArchive zip = ZipFile.Open(sFile, ZipArchiveMode.Create))
             {

@@ -143,28 +143,4 @@ namespace SolidEdge
             m_Owner.Open_.Remove(this);
         }
     }
-
-    /// <summary>
-    /// Every typeface is drawn with one TrueType font of this machine (Arial on Windows, DejaVu Sans
-    /// or the first one found under /usr/share/fonts elsewhere).
-    /// </summary>
-    internal class FontResolver : IFontResolver
-    {
-        public const string Family = "Sans";
-
-        public FontResolverInfo ResolveTypeface(string familyName, bool isBold, bool isItalic)
-        {
-            return new FontResolverInfo(Family);
-        }
-
-        public byte[] GetFont(string faceName)
-        {
-            string[] candidates = { Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "arial.ttf"), "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf" };
-            string sFont = candidates.FirstOrDefault(File.Exists)
-                ?? (Directory.Exists("/usr/share/fonts") ? Directory.EnumerateFiles("/usr/share/fonts", "*.ttf", SearchOption.AllDirectories).FirstOrDefault() : null);
-            if (sFont == null)
-                throw new FileNotFoundException("No TrueType font found to draw the document with.");
-            return File.ReadAllBytes(sFont);
-        }
-    }
 }

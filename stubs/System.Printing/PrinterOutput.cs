@@ -3,6 +3,7 @@
 // one sub-folder per printer. Compiled into every stand-in that prints.
 using System;
 using System.IO;
+using System.Linq;
 
 namespace System.Printing
 {
@@ -24,6 +25,20 @@ namespace System.Printing
                 if (!File.Exists(sFile))
                     return sFile;
             }
+        }
+
+        /// <summary>
+        /// The TrueType font printed pages are set in: Arial on Windows, DejaVu Sans or the first one
+        /// found under /usr/share/fonts elsewhere.
+        /// </summary>
+        public static string FontFile()
+        {
+            string[] candidates = { Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "arial.ttf"), "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf" };
+            string sFont = candidates.FirstOrDefault(File.Exists)
+                ?? (Directory.Exists("/usr/share/fonts") ? Directory.EnumerateFiles("/usr/share/fonts", "*.ttf", SearchOption.AllDirectories).FirstOrDefault() : null);
+            if (sFont == null)
+                throw new FileNotFoundException("No TrueType font found to set the printed pages in.");
+            return sFont;
         }
     }
 }
