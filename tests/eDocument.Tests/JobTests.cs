@@ -3,8 +3,10 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Security.Cryptography;
 using System.Text;
+using System.Web.Http;
 using System.Web.Http.Results;
 using Autofac;
 using eDocument.Api.Controllers;
@@ -92,6 +94,9 @@ namespace eDocument.Tests
             // A token DIFI does not know for the job, and an instance without a job.
             Assert.Equal(viewer + "?difiSignError=ERROR", controller.GetSignJob("forged", viewer, job.InstanceId.ToString()).Location.OriginalString);
             Assert.Equal(viewer + "?difiSignError=UNKNOWN_JOB", controller.GetSignJob("signed-token", viewer, Guid.NewGuid().ToString()).Location.OriginalString);
+            // A viewer on an origin that is neither this host nor allowed to call the API.
+            var refused = Assert.Throws<HttpResponseException>(() => controller.GetSignJob("signed-token", "https://elsewhere.example/form", job.InstanceId.ToString()));
+            Assert.Equal(HttpStatusCode.BadRequest, refused.Response.StatusCode);
         }
 
         [Fact]

@@ -51,6 +51,7 @@ namespace eDocument.Tests
             Settings.Setup(s => s.CaseImapCronSchedule).Returns(CaseImapCron);
             Settings.Setup(s => s.DifiSignUrl).Returns(Difi.Url + "api/");
             Settings.Setup(s => s.DifiSignOrganizationNumber).Returns(DifiStandIn.Broker);
+            Settings.Setup(s => s.CorsOrigins).Returns("https://viewer.example");
 
             Assembly[] assemblies = { typeof(Startup).Assembly };
             ApiState = new ApiState(Db, Settings.Object, new System.IO.Abstractions.FileSystem(), new DefaultClock(), assemblies, false);

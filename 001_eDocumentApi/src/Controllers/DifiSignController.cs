@@ -1,6 +1,7 @@
 using System;
 using System.Data.Entity.Migrations;
 using System.IO;
+using System.Net;
 using System.Text;
 using System.Web.Http;
 using Newtonsoft.Json;
@@ -129,6 +130,15 @@ namespace eDocument.Api.Controllers
         [Route("difiSign")]
         public RedirectResult GetSignJob(string status_query_token, string viewerUrl, string eDocId)
         {
+            // The viewer is on this host or on an origin that may call the API (as for CORS).
+            Uri viewerUri;
+            if (!Uri.TryCreate(viewerUrl, UriKind.Absolute, out viewerUri)
+                || (viewerUri.Scheme != Uri.UriSchemeHttp && viewerUri.Scheme != Uri.UriSchemeHttps)
+                || !(_configurationSettings.IsDebug
+                    || _configurationSettings.CorsOrigins.Split(',').Contains(viewerUri.GetLeftPart(UriPartial.Authority))
+                    || string.Equals(viewerUri.Host, Request?.RequestUri.Host, StringComparison.OrdinalIgnoreCase)))
+                throw new HttpResponseException(HttpStatusCode.BadRequest);
+
             var getSignJob = ApiUtilities.GetJobStatus(status_query_token, eDocId, DifiSignHandler.OrganizationNumber);
             if (getSignJob.IsSuccess)
                 return Redirect(viewerUrl + "?signJobToken=" + status_query_token + "#_edoc_operation=submit");
