@@ -146,6 +146,13 @@ namespace eDocument.Tests
             Assert.Contains("Bestilling", content);
             Assert.Contains("Kari Nordmann", content);
         }
+
+        [Fact]
+        public void Resources_OfAForm_AreNotGivenFromTheCacheToAnotherCustomer()
+        {
+            Assert.Equal(HttpStatusCode.OK, Send(HttpMethod.Get, "kunde21/resources/order?culture=nb").StatusCode);
+            Assert.Equal(HttpStatusCode.BadRequest, Send(HttpMethod.Get, "kunde22/resources/order?culture=nb").StatusCode);
+        }
     }
 
     /// <summary>The site on the data of <see cref="InstanceData"/>, with its template version in the site's folder and a DIBS payment API on which the test charges its payments.</summary>
@@ -200,6 +207,7 @@ namespace eDocument.Tests
             var customerId = Guid.NewGuid();
             var templateId = Guid.NewGuid();
             Db.Table<Customer>().Add(new Customer { Id = customerId, Username = "kunde21", JsonProperties = "{'netsEasy':{'secretKey':'test-secret'}}" });
+            Db.Table<Customer>().Add(new Customer { Id = Guid.NewGuid(), Username = "kunde22" });
             Db.Table<Template>().Add(new Template { Id = templateId, CustomerId = customerId, FormId = "order", Name = "Bestilling", CurrentVersionId = VersionId });
             Db.Table<TemplateVersion>().Add(new TemplateVersion { Id = VersionId, TemplateId = templateId });
         }

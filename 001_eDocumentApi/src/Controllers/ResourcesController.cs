@@ -223,9 +223,9 @@ namespace eDocument.Api.Controllers {
 				}
 			}
 
-			// The key leaves out customerId and library. Two customers asking for the same formId
-			// and culture get the same cached entry.
-			var cacheKey = string.Concat("resx_", formId, "_", culture);
+			// The key leaves out library. Each customer gets its own cached entry for a formId
+			// and culture.
+			var cacheKey = string.Concat("resx_", customerId, "/", formId, "_", culture);
 			// HttpContext.Current is null outside an ASP.NET request. In that case the cache is
 			// skipped entirely and resources are built every time.
 			var result = HttpContext.Current?.Cache.Get(cacheKey) as JObject;
