@@ -98,6 +98,18 @@ namespace eDocument.Tests
         }
 
         [Fact]
+        public void VapourXsl_IsGivenOnlyWithAnAgentToken()
+        {
+            var client = new HttpClient { BaseAddress = new Uri(_site.Site.Url) };
+            const string url = "vapour/download/xsl?xslId=00000000-0000-0000-0000-000000000032";
+            var request = new HttpRequestMessage(HttpMethod.Get, url);
+            request.Headers.Add("X-edoc-apiToken", CaseDb.AgentToken);
+
+            Assert.Equal(HttpStatusCode.OK, Send(client.SendAsync(request)));
+            Assert.Equal(HttpStatusCode.Unauthorized, Send(client.GetAsync(url)));
+        }
+
+        [Fact]
         public void VaultModel_IsGivenToTheUserTheRoleFieldOfTheCaseEndpointNames()
         {
             string folder = Directory.CreateDirectory(Path.Combine(_site.Site.Folder, "data", "CoreModel")).FullName;

@@ -67,7 +67,8 @@ namespace eDocument.Api.Controllers
             var customer = _adminAuthorizeHandler.Authorize(customerUsername);
             using (var db = _dbFactory.CreateDbContext())
             {
-                var vapourClient = db.VapourClients.Where(client => client.CustomerId == customer.Id && client.Id == new Guid(clientId))
+                var clientGuid = new Guid(clientId);
+                var vapourClient = db.VapourClients.Where(client => client.CustomerId == customer.Id && client.Id == clientGuid)
                     .OrderBy(client => client.Name)
                     .Single();
 
@@ -237,6 +238,14 @@ namespace eDocument.Api.Controllers
         [Route("vapour/download/xsl")]
         public HttpResponseMessage DownloadXsl(Guid xslId)
         {
+            using (var db = _dbFactory.CreateDbContext())
+            {
+                VapourClient client;
+                HttpResponseMessage errorResponse;
+                AuthenticateVapourClient(db, out client, out errorResponse, Request);
+                if (client == null)
+                    return errorResponse;
+            }
             XmlDocument xslAsXmlDocument = _xslRepositoryBll.GetXslFileAsXmlDocument(xslId);
 
             var result = new HttpResponseMessage(HttpStatusCode.OK);
