@@ -49,10 +49,11 @@ namespace eDocument.Api
                     if (!fileExists)
                     {
                         Log.DebugFormat("Key not found");
-                        _key = CreateKey();
+                        var key = CreateKey();
                         Log.DebugFormat("Key created");
-                        SaveKey(_key, configurationSettings);
+                        SaveKey(key, configurationSettings);
                         Log.DebugFormat("Key saved to file");
+                        _key = key;
                     }
                     else
                     {

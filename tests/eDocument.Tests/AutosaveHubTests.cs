@@ -80,5 +80,35 @@ namespace eDocument.Tests
             Assert.Equal(new[] { "needModel " }, Calls(other));
             Assert.Equal("Kari", (string)saved.Model["fields"]["name"]["value"]["v"]);
         }
+
+        [Fact]
+        public void KeyStore_WhoseKeyWasNotSaved_SavesItOnTheNextStart()
+        {
+            // In a domain of its own, as the key is held in a static field.
+            AppDomain domain = AppDomain.CreateDomain("keystore", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.SetData("folder", _folder);
+                domain.DoCallBack(StartKeyStoreTwice);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+
+            Assert.True(File.Exists(Path.Combine(_folder, "Keys", "CoreModel.key")));
+        }
+
+        private static void StartKeyStoreTwice()
+        {
+            string folder = (string)AppDomain.CurrentDomain.GetData("folder");
+            var settings = new Mock<IConfigurationSettings>();
+            settings.Setup(s => s.CoreModelKeyPath).Returns(Path.Combine(folder, "Keys", "CoreModel.key"));
+            // A file where the key's folder goes: the key cannot be saved.
+            File.WriteAllText(Path.Combine(folder, "Keys"), "");
+            Assert.ThrowsAny<IOException>(() => new CoreModelKeyStore(settings.Object, new System.IO.Abstractions.FileSystem()));
+            File.Delete(Path.Combine(folder, "Keys"));
+            new CoreModelKeyStore(settings.Object, new System.IO.Abstractions.FileSystem());
+        }
     }
 }
