@@ -76,6 +76,23 @@ namespace eDocument.Tests
         }
 
         [Fact]
+        public void CaseMailJob_ImportsAReplyOnce()
+        {
+            var instance = new Instance { Id = Guid.NewGuid(), RefId = "ASDFGH" };
+            var @case = new Case { Id = Guid.NewGuid(), InstanceId = instance.Id };
+            _api.Db.Table<Instance>().Add(instance);
+            _api.Db.Table<Case>().Add(@case);
+            _api.Imap.Deliver("ola@example.org", "SV: Klage [ASDFGH]", "Takk.\r\n");
+
+            Assert.Null(_api.RunJob(new JobKey("CaseMessageFetcherJob", "CaseMessageFetcherJob")));
+            Assert.Null(_api.RunJob(new JobKey("CaseMessageFetcherJob", "CaseMessageFetcherJob")));
+
+            int imported = _api.Db.Table<CaseMessage>().RemoveAll(m => m.CaseId == @case.Id);
+            _api.Imap.Inbox.RemoveAll(m => m.Text.Contains("[ASDFGH]"));
+            Assert.Equal(1, imported);
+        }
+
+        [Fact]
         public void DifiSignReturn_RedirectsByTheJobStatusReadFromDifi()
         {
             var job = new DifiSignJob { Id = Guid.NewGuid(), InstanceId = Guid.NewGuid(), RefId = "SIGNME", SignatureJobId = 7001 };

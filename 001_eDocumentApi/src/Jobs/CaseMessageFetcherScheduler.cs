@@ -114,6 +114,9 @@ namespace eDocument.Api.Jobs
                     {
                         foreach (var summary in messages)
                         {
+                            if (summary.Flags.HasValue && summary.Flags.Value.HasFlag(MessageFlags.Seen))
+                                continue;
+
                             var message = inbox.GetMessage(summary.UniqueId);
                             Log.Debug(message.Subject);
 
