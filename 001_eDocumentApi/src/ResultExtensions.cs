@@ -77,8 +77,8 @@ namespace eDocument.Api
             if (!result.IsSuccess)
             {
                 response.StatusCode = result.StatusCode ?? HttpStatusCode.InternalServerError;
-                // No null check on Message here, unlike the generic path.
-                response.Content = new StringContent(result.Message);
+                // A placeholder body is written when a failure has no message, as in the generic path.
+                response.Content = new StringContent(result.Message ?? "no-message");
             }
             else
             {
@@ -102,7 +102,7 @@ namespace eDocument.Api
             if (!result.IsSuccess)
             {
                 response.StatusCode = result.StatusCode ?? HttpStatusCode.InternalServerError;
-                response.Content = new StringContent(result.Message);
+                response.Content = new StringContent(result.Message ?? "no-message");
             }
             else
             {

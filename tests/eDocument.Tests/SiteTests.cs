@@ -8,6 +8,8 @@ using System.Net.Http.Headers;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
+using eDocument.Api;
+using eDocument.Api.Core.Handlers;
 using eDocument.Core.Web;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -116,6 +118,15 @@ namespace eDocument.Tests
                     if (!host.HasExited) host.Kill();
                 }
             }
+        }
+
+        [Fact]
+        public void FailedResult_WithoutAMessage_AnswersItsStatusCode()
+        {
+            var request = new HttpRequestMessage();
+
+            Assert.Equal(HttpStatusCode.NotFound, new Result<string> { IsSuccess = false, StatusCode = HttpStatusCode.NotFound }.ToHttpResponseMessage(request).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, new AttachmentResult<byte[]>(HttpStatusCode.NotFound, null).ToHttpResponseMessage(request).StatusCode);
         }
 
         private HttpResponseMessage Get(string path, string token)
