@@ -7,12 +7,12 @@ namespace eDocument.Api;
 public class WebApiEnvironment : IEnvironment, IApiService
 {
 	/// <summary>
-	/// Requires a current request. Url.Host omits the port, so any non-default port is lost.
+	/// Requires a current request. Url.Authority keeps any non-default port.
 	/// </summary>
 	public string GetApiUrl(string customerUsername)
 	{
 		HttpContext current = HttpContext.Current;
 
-		return current.Request.Url.Scheme + "://" + current.Request.Url.Host + current.Request.ApplicationPath + "/" + customerUsername;
+		return current.Request.Url.Scheme + "://" + current.Request.Url.Authority + current.Request.ApplicationPath.TrimEnd('/') + "/" + customerUsername;
 	}
 }

@@ -127,4 +127,11 @@ namespace eDocument.Tests
             return ApiUser.FromPrincipal(User).IdHashed;
         }
     }
+
+    public class ApiUrlTestController : ApiController
+    {
+        [HttpGet]
+        [Route("test/apiurl")]
+        public string Get() => new WebApiEnvironment().GetApiUrl("kunde1");
+    }
 }

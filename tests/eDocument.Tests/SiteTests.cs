@@ -129,6 +129,12 @@ namespace eDocument.Tests
             Assert.Equal(HttpStatusCode.NotFound, new AttachmentResult<byte[]>(HttpStatusCode.NotFound, null).ToHttpResponseMessage(request).StatusCode);
         }
 
+        [Fact]
+        public void ApiUrl_IsTheSitesAddressWithTheCustomer()
+        {
+            Assert.Equal("\"" + _site.Url + "kunde1\"", _client.GetAsync("test/apiurl").Result.Content.ReadAsStringAsync().Result);
+        }
+
         private HttpResponseMessage Get(string path, string token)
         {
             var request = new HttpRequestMessage(HttpMethod.Get, path);
