@@ -76,11 +76,11 @@ namespace ABCHelper
             httpRequest.Accept = "application/pdf";
             httpRequest.ContentType = "application/x-www-form-urlencoded";
             httpRequest.ContentLength = byteArray.Length;
-            Stream outputStream = httpRequest.GetRequestStream();
-            outputStream.Write(byteArray, 0, byteArray.Length);
-            outputStream.Close();
             try
             {
+                Stream outputStream = httpRequest.GetRequestStream();
+                outputStream.Write(byteArray, 0, byteArray.Length);
+                outputStream.Close();
                 Stream srcStream = (httpRequest.GetResponse() as HttpWebResponse).GetResponseStream();
 
                 Stream dstStream = File.Create(sOurFile);
@@ -259,7 +259,7 @@ namespace ABCHelper
                         bUTF8 = true;
                     }
                     else if (nPos + 2 < bytes.Length
-                        && bytes[nPos] >= 0xE0 && bytes[nPos] <= 0xF0
+                        && bytes[nPos] >= 0xE0 && bytes[nPos] <= 0xEF
                         && bytes[nPos + 1] >= 0x80 && bytes[nPos + 1] < 0xC0
                         && bytes[nPos + 2] >= 0x80 && bytes[nPos + 2] < 0xC0)
                     {
