@@ -401,7 +401,7 @@ namespace ABCHelper
             }
 
             Doc docDest = null;
-            string sFileExt = CFileTools2.GetFileExt(ref sFile).ToLower();
+            string sFileExt = (CFileTools2.GetFileExt(ref sFile) ?? "").ToLower();
             switch (sFileExt)
             {
                 case ".htm":

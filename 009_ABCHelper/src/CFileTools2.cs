@@ -198,8 +198,8 @@ namespace ABCHelper
 
 
         /// <summary>
-        /// Returns the extension including the dot, or null without one. The last dot anywhere in
-        /// the path counts, so "C:\a.b\file" gives ".b\file".
+        /// Returns the extension including the dot, or null without one. Only a dot after the last
+        /// backslash or directory separator counts, so "C:\a.b\file" gives null.
         /// </summary>
         public static string GetFileExt(ref string sSrcPath)
         {
@@ -212,7 +212,7 @@ namespace ABCHelper
 
             nPos = sSrcPath.LastIndexOf(".");
 
-            if ( nPos < 0 )
+            if ( nPos < 0 || nPos < sSrcPath.LastIndexOfAny(new[] { '\\', Path.DirectorySeparatorChar }) )
             {
                 return null;
             }
@@ -267,12 +267,12 @@ namespace ABCHelper
             bool bFileNameTooLong;
             int nMaxFileNameLen;
 
-            string sDstDirectory = GetFileDirectory(ref sSrcPath);
-            string sFileExt = GetFileExt(ref sSrcPath);
+            string sDstDirectory = GetFileDirectory(ref sSrcPath) ?? "";
+            string sFileExt = GetFileExt(ref sSrcPath) ?? "";
             string sFileName = GetFileName(ref sSrcPath);
 
             // A path with no backslash or no dot makes GetFileDirectory or GetFileExt return null,
-            // and this line then throws NullReferenceException.
+            // which is counted here as an empty string.
             nMaxFileNameLen = checked(m_nMaxPathLen - (sDstDirectory.Length + 1 + sFileExt.Length));
 
             bFileNameTooLong = sFileName.Length > nMaxFileNameLen;
@@ -303,8 +303,8 @@ namespace ABCHelper
             if ( Path.DirectorySeparatorChar != '/' )
                 sSrcPath = sSrcPath.Replace("/", " ");  // it messes file path in CombinePath()
 
-            sDstDirectory = GetFileDirectory(ref sSrcPath);
-            sFileExt = GetFileExt(ref sSrcPath);
+            sDstDirectory = GetFileDirectory(ref sSrcPath) ?? ".";
+            sFileExt = GetFileExt(ref sSrcPath) ?? "";
             sFileName = GetFileName(ref sSrcPath);
 
             CreateFolder(ref sDstDirectory);

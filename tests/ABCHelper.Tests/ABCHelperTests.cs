@@ -146,6 +146,19 @@ namespace ABCHelper.Tests
         }
 
         [Fact]
+        public void FileWithoutExtensionOnALongPathIsRead()
+        {
+            // A path this long is read from a copy in the helper folder, whose name has a dot.
+            string dir = Path.Combine(m_Dir, new string('a', 120), new string('b', 120));
+            Directory.CreateDirectory(dir);
+            string src = Path.Combine(dir, "scan");
+            File.Move(Pdf("doc.pdf", 2), src);
+
+            Assert.Equal(0, Run("-verb", "getinfo", "-src", src));
+            Assert.Equal(2, PageCount);
+        }
+
+        [Fact]
         public void ZplLabelsAreReadThroughTheLabelService()
         {
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
