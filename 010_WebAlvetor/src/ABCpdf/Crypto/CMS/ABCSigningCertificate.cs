@@ -46,14 +46,16 @@ namespace WebAlvetor.ABCpdf.Crypto.CMS
                 RSACryptoServiceProvider rsaProvider = SigningCert.PrivateKey as RSACryptoServiceProvider;
                 if (rsaProvider != null)
                 {
-                    signature = (doSilentChange) ? rsaProvider.SignData(data, hashAlgoOid) : new RSACryptoServiceProvider(GetCspParameters(rsaProvider, silent)).SignData(data, hashAlgoOid);
+                    CspParameters rsaParams = (doSilentChange) ? null : GetCspParameters(rsaProvider, silent);
+                    signature = (rsaParams == null) ? rsaProvider.SignData(data, hashAlgoOid) : new RSACryptoServiceProvider(rsaParams).SignData(data, hashAlgoOid);
                 }
                 else
                 {
                     DSACryptoServiceProvider dsaProvider = SigningCert.PrivateKey as DSACryptoServiceProvider;
                     if (dsaProvider != null)
                     {
-                        signature = (doSilentChange) ? dsaProvider.SignData(data) : new DSACryptoServiceProvider(GetCspParameters(dsaProvider, silent)).SignData(data);
+                        CspParameters dsaParams = (doSilentChange) ? null : GetCspParameters(dsaProvider, silent);
+                        signature = (dsaParams == null) ? dsaProvider.SignData(data) : new DSACryptoServiceProvider(dsaParams).SignData(data);
                     }
                     else
                     {
