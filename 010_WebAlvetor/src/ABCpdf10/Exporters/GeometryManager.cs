@@ -58,8 +58,8 @@ namespace WebAlvetor.ABCpdf10.Exporters
             // left edge to zero. For example, left 10, scale 2 and translate 5 give -25, so a
             // vertex at x=25 maps to u=0.
             double deviceSpaceOffsetX = -(inGeo.Bounds.Left * matrix.Matrix.Elements[0] + matrix.Matrix.Elements[4]);
-            // The Y offset is built from Bounds.Bottom and does not include pageOffset. Vertices
-            // shifted by pageOffset below therefore also shift their V coordinate.
+            // The Y offset is built from Bounds.Bottom and does not include pageOffset, so
+            // pageOffset is taken back out of the vertex Y before the V coordinate is computed.
             double deviceSpaceOffsetY = -(inGeo.Bounds.Bottom * matrix.Matrix.Elements[3] + matrix.Matrix.Elements[5]);
 
             // Texture coordinates are only produced for triangles. A texture passed with lines or
@@ -95,7 +95,7 @@ namespace WebAlvetor.ABCpdf10.Exporters
                     // [0, uvScale]. A zero-width or zero-height bounds gives a division by zero
                     // here.
                     double uvX = ClampUV((vertices[i].X + deviceSpaceOffsetX) / deviceSpaceWidth) * uvScaleX;
-                    double uvY = ClampUV((vertices[i].Y + deviceSpaceOffsetY) / deviceSpaceHeight) * uvScaleY;
+                    double uvY = ClampUV((vertices[i].Y - pageOffset + deviceSpaceOffsetY) / deviceSpaceHeight) * uvScaleY;
                     texCoords[i] = new TextureCoord(uvX, uvY);
                 }
             }
