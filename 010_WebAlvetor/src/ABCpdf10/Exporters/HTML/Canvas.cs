@@ -147,6 +147,7 @@ namespace WebAlvetor.ABCpdf10.Exporters.HTML
 				// literal.
 				WriteLine(inWriter, string.Format("fillImg.src = \"{0}\\\\{1}\";", mResourceFolder.Replace("\\", "\\\\"), image.File));
 				StartBlock(inWriter, "fillImg.onload = function()");
+				WriteLine(inWriter, "var fillImg = this;");
 				double width = Scale(image.Width);
 				double height = Scale(image.Height);
 				// When scaling changes the size or a view is set, the image is first redrawn into
@@ -212,6 +213,7 @@ namespace WebAlvetor.ABCpdf10.Exporters.HTML
 				WriteLine(inWriter, "var strokeImg = new Image();");
 				WriteLine(inWriter, string.Format("strokeImg.src = \"{0}\\\\{1}\";", mResourceFolder.Replace("\\", "\\\\"), image.File));
 				StartBlock(inWriter, "strokeImg.onload = function()");
+				WriteLine(inWriter, "var strokeImg = this;");
 				WriteLine(inWriter, "var ptrn = ctx.createPattern(strokeImg, 'repeat');");
 				WriteLine(inWriter, "ctx.strokeStyle = ptrn;");
 				WriteRegion(inWriter, inPathObj, false, true);
