@@ -57,8 +57,12 @@ namespace WebAlvetor.ABCpdf10.Exporters.HTML {
 			mWriter.WriteFullEndElement();
 			mWriter.WriteFullEndElement();
 			mWriter.WriteFullEndElement();
-			mJsWriter.Close();
-			mStyleWriter.Close();
+			if (mJsWriter != null) {
+				mJsWriter.Close();
+			}
+			if (mStyleWriter != null) {
+				mStyleWriter.Close();
+			}
 			mWriter.Close();
 			Cleanup();
 		} // EndDoc
@@ -301,6 +305,7 @@ namespace WebAlvetor.ABCpdf10.Exporters.HTML {
 					// a CSS family.
 					fontName = fontName.Replace(' ', '_');
 					fontName = fontName.Replace('+', '_');
+					fontName = SafeFileName(fontName);
 					string fontFilePath = Path.Combine(mFolder, fontName) + (inFont.FontType == PdfFont.TFontType.TrueType ? ".ttf" : ".otf");
 					using (FileStream outStream = new FileStream(fontFilePath, FileMode.Create, FileAccess.Write)) {
 						FileUtils.StreamToStream(inFont.Stream, outStream);
@@ -837,9 +842,19 @@ namespace WebAlvetor.ABCpdf10.Exporters.HTML {
 		/// A missing title gives fixed file names; otherwise the title names the .css and .js
 		/// files.
 		/// </summary>
-		private string StyleSheetName { get { return (mTitle == NO_TITLE_AVAILABLE ? "DefaultStyle" : mTitle) + ".css"; } }
+		private string StyleSheetName { get { return SafeFileName(mTitle == NO_TITLE_AVAILABLE ? "DefaultStyle" : mTitle) + ".css"; } }
 
-		private string JavaScriptName { get { return (mTitle == NO_TITLE_AVAILABLE ? "DefaultCode" : mTitle) + ".js"; } }
+		private string JavaScriptName { get { return SafeFileName(mTitle == NO_TITLE_AVAILABLE ? "DefaultCode" : mTitle) + ".js"; } }
+
+		private static string SafeFileName(string inName) {
+			if (inName == null) {
+				return inName;
+			}
+			foreach (char c in Path.GetInvalidFileNameChars()) {
+				inName = inName.Replace(c, '_');
+			}
+			return inName;
+		} // SafeFileName
 
 		public CssStyle DefaultPageStyle {
 			get {
