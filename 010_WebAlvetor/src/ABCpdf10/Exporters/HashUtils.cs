@@ -96,11 +96,11 @@ namespace WebAlvetor.ABCpdf10.Exporters
             int length;
             do
             {
-                // Reading stops at the first short read. Each chunk is hashed before the next
+                // Reading stops when Read returns no bytes. Each chunk is hashed before the next
                 // read.
                 length = stream.Read(block, 0, block.Length);
                 digest.BlockUpdate(block, 0, length);
-            } while (length >= block.Length);
+            } while (length > 0);
 
             byte[] encoding = new byte[digest.GetDigestSize()];
             digest.DoFinal(encoding, 0);
