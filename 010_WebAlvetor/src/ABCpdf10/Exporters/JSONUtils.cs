@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -46,21 +47,21 @@ namespace WebAlvetor.ABCpdf10.Exporters
 		/// </summary>
 		private static void VertexToJSON(Vertex v, ref StringBuilder outstr)
 		{
-			if (v.X % 1.0 == 0) outstr.Append(v.X); else outstr.Append(v.X.ToString("0.000"));
+			if (v.X % 1.0 == 0) outstr.Append(v.X.ToString(CultureInfo.InvariantCulture)); else outstr.Append(v.X.ToString("0.000", CultureInfo.InvariantCulture));
 			outstr.Append(",");
-			if (v.Y % 1.0 == 0) outstr.Append(v.Y); else outstr.Append(v.Y.ToString("0.000"));
+			if (v.Y % 1.0 == 0) outstr.Append(v.Y.ToString(CultureInfo.InvariantCulture)); else outstr.Append(v.Y.ToString("0.000", CultureInfo.InvariantCulture));
 			outstr.Append(",");
-			if (v.Z % 1.0 == 0) outstr.Append(v.Z); else outstr.Append(v.Z.ToString("0.000"));
+			if (v.Z % 1.0 == 0) outstr.Append(v.Z.ToString(CultureInfo.InvariantCulture)); else outstr.Append(v.Z.ToString("0.000", CultureInfo.InvariantCulture));
 		}
 
 		private static void VertexColorToJSON(VertexColor vc, ref StringBuilder outstr)
 		{
-			outstr.Append(vc.R).Append(",").Append(vc.G).Append(",").Append(vc.B).Append(",").Append(vc.A);
+			outstr.Append(vc.R.ToString(CultureInfo.InvariantCulture)).Append(",").Append(vc.G.ToString(CultureInfo.InvariantCulture)).Append(",").Append(vc.B.ToString(CultureInfo.InvariantCulture)).Append(",").Append(vc.A.ToString(CultureInfo.InvariantCulture));
 		}
 
 		private static void TextureCoordToJSON(TextureCoord tc, ref StringBuilder outstr)
 		{
-			outstr.Append(tc.U).Append(",").Append(tc.V);
+			outstr.Append(tc.U.ToString(CultureInfo.InvariantCulture)).Append(",").Append(tc.V.ToString(CultureInfo.InvariantCulture));
 		}
 
 		private static void GetPositionsAsJSON(GeometryBase geo, ref StringBuilder outstr, ref Indent indent)
