@@ -160,7 +160,7 @@ namespace WebAlvetor.ABCpdf10.Exporters.OBJ
 				{
 					// OBJ is limited in that it appears only to support a single vertex colour, but allows for material
 					// indexing per set of faces (faces are effectively vertices indexes).
-					VertexColor colour = new VertexColor(clipColor.R / 255.0, clipColor.G / 255.0, clipColor.B / 255.0, clipColor.A);
+					VertexColor colour = new VertexColor(clipColor.R / 255.0, clipColor.G / 255.0, clipColor.B / 255.0, clipColor.A / 255.0);
 
 					mGeoManager.CreateObject(geoInfo, mergedTransform, mDocData.CurrentPageOffset, colour, null);
 				}
