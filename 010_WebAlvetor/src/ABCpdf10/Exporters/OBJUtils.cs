@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -14,7 +15,7 @@ namespace WebAlvetor.ABCpdf10.Exporters
 		/// </summary>
 		public static void	VertexToOBJ(Vertex v, ref StringBuilder outstr)
 		{
-			outstr.Append("v ").Append(v.X.ToString("0.000")).Append(" ").Append(v.Y.ToString("0.000")).Append(" ").Append(v.Z.ToString("0.000"));
+			outstr.Append("v ").Append(v.X.ToString("0.000", CultureInfo.InvariantCulture)).Append(" ").Append(v.Y.ToString("0.000", CultureInfo.InvariantCulture)).Append(" ").Append(v.Z.ToString("0.000", CultureInfo.InvariantCulture));
 		}
 
 		public static bool PointSetToOBJ(PointSet points, ref StringBuilder outstr, string groupName, int addIndexOffset)
@@ -116,9 +117,9 @@ namespace WebAlvetor.ABCpdf10.Exporters
 				  .Append("newmtl ").Append(materialName).Append("\n")
 				  .Append("Ns 33.0\n")
 				  .Append("Ka 0.0 0.0 0.0\n")
-				  .Append("Kd ").Append(materialDiffuseColor.R.ToString("0.000")).Append(" ")
-				  .Append(materialDiffuseColor.G.ToString("0.000")).Append(" ")
-				  .Append(materialDiffuseColor.B.ToString("0.000")).Append("\n")
+				  .Append("Kd ").Append(materialDiffuseColor.R.ToString("0.000", CultureInfo.InvariantCulture)).Append(" ")
+				  .Append(materialDiffuseColor.G.ToString("0.000", CultureInfo.InvariantCulture)).Append(" ")
+				  .Append(materialDiffuseColor.B.ToString("0.000", CultureInfo.InvariantCulture)).Append("\n")
 				  .Append("Ks 0.1 0.1 0.1\n")
 				  .Append("d 1\n")
 				  .Append("illum 2\n");
