@@ -97,10 +97,12 @@ internal sealed class WordPage : IDisposable
         mTransform = new XTransform(resScaleX , 0, 0, resScaleY, 0, 0);
 
         // magnify to page box
-        if (pdfBox.Width != mBox.Width || pdfBox.Height != mBox.Height) {
+        double srcWidth = mLandscape ? pdfBox.Height : pdfBox.Width;
+        double srcHeight = mLandscape ? pdfBox.Width : pdfBox.Height;
+        if (srcWidth != mBox.Width || srcHeight != mBox.Height) {
             // Rescales only when GetPageBox clipped the box, so PDF content shrinks to fit inside
             // the capped Word page size.
-            mTransform.Magnify(mBox.Width / pdfBox.Width, mBox.Height / pdfBox.Height, 0, 0);
+            mTransform.Magnify(mBox.Width / srcWidth, mBox.Height / srcHeight, 0, 0);
         }
 
         // create a transform to be used by externals objects
