@@ -423,7 +423,7 @@ namespace WebAlvetor.ABCpdf10.Exporters.Office
 
 			public string Color
 			{
-				get { return TextUtils.MakeString(mTextRun.RenderingMode.IsFill ? mStyle.Fill : mStyle.Stroke); }
+				get { return TextUtils.MakeString((mTextRun == null || mTextRun.RenderingMode.IsFill) ? mStyle.Fill : mStyle.Stroke); }
 			}
 
 			public string FontName
@@ -1387,14 +1387,14 @@ namespace WebAlvetor.ABCpdf10.Exporters.Office
 			factory.NewElementWithAttributes(Document, rPr, factory.NewParam("w:szCs"), factory.NewParam("w:val", TextUtils.MakeString(fontSize)));
 
             // Bold and italic are written only for substituted fonts, where the replacement face
-            // may not carry the weight or slant itself. This assumes a text run is present.
-            if (inFormat.TextRun.Font.Bold && inFormat.TextRun.Font.IsSubstituted)
+            // may not carry the weight or slant itself. Neither is written without a text run.
+            if (inFormat.TextRun != null && inFormat.TextRun.Font.Bold && inFormat.TextRun.Font.IsSubstituted)
             {
                 factory.NewElementWithAttributes(Document, rPr, factory.NewParam("w:b"), factory.NewParam("w:val", "true"));
                 factory.NewElementWithAttributes(Document, rPr, factory.NewParam("w:bCs"), factory.NewParam("w:val", "true"));
             }
 
-            if (inFormat.TextRun.Font.Italic && inFormat.TextRun.Font.IsSubstituted)
+            if (inFormat.TextRun != null && inFormat.TextRun.Font.Italic && inFormat.TextRun.Font.IsSubstituted)
             { 
                 factory.NewElementWithAttributes(Document, rPr, factory.NewParam("w:i"), factory.NewParam("w:val", "true"));
                 factory.NewElementWithAttributes(Document, rPr, factory.NewParam("w:iCs"), factory.NewParam("w:val", "true"));
