@@ -55,8 +55,8 @@ namespace WebAlvetor.ABCpdf10.Exporters {
         sk = page.UserUnit;
         PdfBox.Magnify(sk, sk);
       }
-      // The Y scale also uses mScaleX.
-      Transform = new XTransform(mScaleX * scaleFactor, 0d, 0d, mScaleX * scaleFactor, 0d, 0d);
+      // The Y scale uses mScaleY.
+      Transform = new XTransform(mScaleX * scaleFactor, 0d, 0d, mScaleY * scaleFactor, 0d, 0d);
       // When UserUnit changed the box, the transform is stretched by the same ratio, e.g. UserUnit
       // 2 doubles both axes.
       if (sg != PdfBox.Width || sj != PdfBox.Height) {
@@ -81,8 +81,8 @@ namespace WebAlvetor.ABCpdf10.Exporters {
       if (swapWidthHeight) {
         double tw = PdfBox.Height;
         double th = PdfBox.Width;
-        double tempX = PdfBox.Left * scaleFactor;
-        PdfBox.Left = PdfBox.Bottom * scaleFactor;
+        double tempX = PdfBox.Left;
+        PdfBox.Left = PdfBox.Bottom;
         PdfBox.Bottom = tempX;
         PdfBox.Right = PdfBox.Left + tw;
         PdfBox.Top = PdfBox.Bottom + th;
