@@ -209,7 +209,7 @@ namespace WebAlvetor.ABCpdf10.Exporters
             {
                 StringBuilder pXPSPath = new StringBuilder();
 
-                if (inRegion.EvenOdd)
+                if (!inRegion.EvenOdd)
                     pXPSPath.Append("F 1 ");
 	            for (int i = 0; i < inRegion.Points.Length; i++)
 	            {
@@ -274,6 +274,7 @@ namespace WebAlvetor.ABCpdf10.Exporters
                         String cp2 = inPointCallback(geo.Vertices[i + 1].X, geo.Vertices[i + 1].Y, inMatrix);
                         String point = inPointCallback(geo.Vertices[i + 2].X, geo.Vertices[i + 2].Y, inMatrix);
                         i += 2;
+                        closed = (geo.Flags[i] & 0x80) != 0;
 
                         pXPSPath.AppendFormat(" C {0} {1} {2}", cp1, cp2, point);
                     }
@@ -298,7 +299,7 @@ namespace WebAlvetor.ABCpdf10.Exporters
 			{
 				StringBuilder pXPSPath = new StringBuilder();
 
-				if (inGeometry.FillRule == FillRule.EvenOdd)
+				if (inGeometry.FillRule == FillRule.Nonzero)
 					pXPSPath.Append("F 1 ");
 				foreach (PathFigure figure in inGeometry.Figures)
 				{
@@ -561,6 +562,8 @@ namespace WebAlvetor.ABCpdf10.Exporters
 									}
 
 									// compute new size
+									eigen1 = Math.Sqrt(Math.Abs(eigen1));
+									eigen2 = Math.Sqrt(Math.Abs(eigen2));
 									if (width == height)
 									{
 										eigen1 = eigen1 * width;
