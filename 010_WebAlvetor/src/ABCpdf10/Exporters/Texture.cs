@@ -77,7 +77,7 @@ namespace WebAlvetor.ABCpdf10.Exporters
 
             if( mOriginalWidth != mWidth || mOriginalHeight != mHeight ) //Need a stretch operation beforehand?
             {
-                int bytesPerPixel = inBitmap.ScanInfo.HasAlpha ? 4 : 3;
+                int bytesPerPixel = inBitmap.ScanInfo.HasAlpha || pixelFormat.BitsPerPixel == 32 ? 4 : 3;
                 int dataPitch = (int)( mWidth * bytesPerPixel );
                 int dataSize = (int)mHeight * dataPitch;
                 byte[] data = new byte[dataSize];
