@@ -123,32 +123,34 @@ namespace WebAlvetor.ABCpdf10.Exporters.WebGL
                 // Create new vertices + uv's
                 {
                     // Each edge of the quad only ever moves inward toward the clip, never outward.
-                    // The UV on that side moves by the same distance divided by the texture size.
+                    // The UV on that side moves by the same fraction of the quad's original size.
                     float left_uv = 0.0f, right_uv = ratioWidth, top_uv = 0.0f, bottom_uv = ratioHeight;
+                    double quadWidth = quadRect.Width;
+                    double quadHeight = quadRect.Height;
                     if (clipRect.Left > quadRect.Left)
                     {
                         // Adjust UV's
                         double distance_x = clipRect.Left - quadRect.Left;
-                        left_uv += (float)distance_x / (float)tex.Width;
+                        left_uv += (float)(distance_x / quadWidth) * ratioWidth;
                         quadRect.Left = clipRect.Left;
                     }
                     if (clipRect.Right < quadRect.Right)
                     {
                         // Adjust UV's
                         double distance_x = quadRect.Right - clipRect.Right;
-                        right_uv -= (float)distance_x / (float)tex.Width;
+                        right_uv -= (float)(distance_x / quadWidth) * ratioWidth;
                         quadRect.Right = clipRect.Right;
                     }
                     if (clipRect.Bottom > quadRect.Bottom)
                     {
                         double distance_y = clipRect.Bottom - quadRect.Bottom;
-                        bottom_uv -= (float)distance_y / (float)tex.Height;
+                        bottom_uv -= (float)(distance_y / quadHeight) * ratioHeight;
                         quadRect.Bottom = clipRect.Bottom;
                     }
                     if (clipRect.Top < quadRect.Top)
                     {
                         double distance_y = quadRect.Top - clipRect.Top;
-                        top_uv += (float)distance_y / (float)tex.Height;
+                        top_uv += (float)(distance_y / quadHeight) * ratioHeight;
                         quadRect.Top = clipRect.Top;
                     }
                     // These points are already in page space, so no matrix is passed here, unlike
