@@ -480,12 +480,12 @@ namespace WebAlvetor.ABCpdf10.Internal
                     for (uint i = 0; i < nCodes; i++)
                     {
                         uint code = CFFSubsetter.ReadNumber(Stream, 1);
-                        encodingToGID[code] = i;
+                        encodingToGID[code] = i + 1;
                     }
                 }
                 else if (encodingFormat == 1)
                 {
-                    uint gid = 0;
+                    uint gid = 1;
                     uint nRanges = CFFSubsetter.ReadNumber(Stream, 1);
                     for (uint i = 0; i < nRanges; i++)
                     {
@@ -636,6 +636,11 @@ namespace WebAlvetor.ABCpdf10.Internal
             public void Read(Stream stream)
             {
                 uint count = CFFSubsetter.ReadNumber(stream, 2);
+                if (count == 0)
+                {
+                    Chunks = new CFFSubsetter.Chunk[0];
+                    return;
+                }
                 uint offSize = CFFSubsetter.ReadNumber(stream, 1);
 
                 if ((count * offSize) > stream.Length)
