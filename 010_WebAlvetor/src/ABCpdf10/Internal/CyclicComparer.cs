@@ -71,8 +71,8 @@ namespace WebAlvetor.ABCpdf10.Internal {
 		}
 
 		public override T Add(T v, int diff) {
-			// Boxes an int. Unboxing to a T that is not int throws InvalidCastException.
-			return (T)(object)(v.ToInt32(CultureInfo.InvariantCulture) + diff);
+			// Boxes as T, keeping the low bits of the int that fit the width of T.
+			return (T)Enum.ToObject(typeof(T), v.ToInt32(CultureInfo.InvariantCulture) + diff);
 		}
 	}
 
@@ -241,7 +241,7 @@ namespace WebAlvetor.ABCpdf10.Internal {
 		}
 
 		public override T Add(T v, int diff) {
-			return (T)(object)(v.ToUInt32(CultureInfo.InvariantCulture) + diff);
+			return (T)Enum.ToObject(typeof(T), v.ToUInt32(CultureInfo.InvariantCulture) + diff);
 		}
 	}
 
