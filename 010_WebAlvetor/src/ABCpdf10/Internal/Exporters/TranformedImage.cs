@@ -74,7 +74,7 @@ namespace WebAlvetor.ABCpdf10.Internal.Exporters
 			double[] e = mMatrix.Elements;
 			MatrixTransform transform = new MatrixTransform(e[0], e[1], e[2], e[3], e[4], e[5]);
 
-			System.Windows.Rect size = transform.TransformBounds(new System.Windows.Rect(0, 0, mBitmap.Width, mBitmap.Height));
+			System.Windows.Rect size = transform.TransformBounds(new System.Windows.Rect(0, 0, mBitmap.PixelWidth, mBitmap.PixelHeight));
 			PathGeometry clip = null;
 			if (mStyle.Clip != null)
 			{
@@ -95,7 +95,7 @@ namespace WebAlvetor.ABCpdf10.Internal.Exporters
 			{
 				// Bounds are moved to the origin so the render target starts at 0,0, and the clip
 				// gets the same shift (plus the flip) to stay aligned.
-				if (size.Left != 0.0 || size.Top != 0.0)
+				if (size.Left != 0.0 || size.Top != 0.0 || (mFlipHeight && clip != null))
 				{
 					Matrix matrix = transform.Matrix;
 					matrix.Translate(-size.Left, -size.Top);
