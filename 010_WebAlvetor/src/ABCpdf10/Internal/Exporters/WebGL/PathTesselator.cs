@@ -17,6 +17,7 @@ namespace WebAlvetor.ABCpdf10.Internal.Exporters.WebGL
 		bool mInContour;
 		private List<Vertex> mVertices;
 		private List<ushort> mIndices;
+		private List<System.Runtime.InteropServices.GCHandle> mPinnedHandles = new List<System.Runtime.InteropServices.GCHandle>();
 
 		private bool mHadError;
 		private bool mFinished;
@@ -62,6 +63,11 @@ namespace WebAlvetor.ABCpdf10.Internal.Exporters.WebGL
 		public void Dispose()
 		{
 			Glu32.DeleteTess(mTess);
+			foreach (System.Runtime.InteropServices.GCHandle handle in mPinnedHandles)
+			{
+				handle.Free();
+			}
+			mPinnedHandles.Clear();
 		}
 
 		public bool RunTesselator()
@@ -162,6 +168,7 @@ namespace WebAlvetor.ABCpdf10.Internal.Exporters.WebGL
 			data.Z = v[2];
 			// Pin the vertex data
 			System.Runtime.InteropServices.GCHandle pinnedData = SafeUtils.GCHandle_Alloc(data, System.Runtime.InteropServices.GCHandleType.Pinned);
+			mPinnedHandles.Add(pinnedData);
 			// Get a reference to the pinned data
 			System.IntPtr ptrVertex = SafeUtils.GCHandle_AddrOfPinnedObject(ref pinnedData);
 			// Assign the vertex data to the now pinned data
@@ -229,6 +236,7 @@ namespace WebAlvetor.ABCpdf10.Internal.Exporters.WebGL
 
 			// Pin the vertex data
 			System.Runtime.InteropServices.GCHandle pinnedData = SafeUtils.GCHandle_Alloc(vD, System.Runtime.InteropServices.GCHandleType.Pinned);
+			mPinnedHandles.Add(pinnedData);
 			// Get a reference to the pinned data
 			outData = SafeUtils.GCHandle_AddrOfPinnedObject(ref pinnedData);
 			// Assign the vertex data to the now pinned data
