@@ -652,9 +652,9 @@ namespace WebAlvetor.ABCpdf10.Internal
                 if (altView != Microsoft.Win32.RegistryView.Default)
                 {
                     string altRes = GetMSOfficeFolder(altView, regKey ?? "Common", fileName, ref outFilePath, ref outVersion, ref outMajorVersion);
-                    // The alternative view's result wins when the default view found nothing or
-                    // the alternative lookup assigned outFilePath.
-                    if (res == null || (object)outFilePath != (object)firstFilePath)
+                    // The alternative view's result wins when it found a folder and either the
+                    // default view found nothing or the alternative lookup assigned outFilePath.
+                    if (altRes != null && (res == null || (object)outFilePath != (object)firstFilePath))
                     {
                         outWow64 = (altView == Microsoft.Win32.RegistryView.Registry32) ? Wow64.x86 : Wow64.W6432;
                         return altRes;
