@@ -67,9 +67,9 @@ namespace WebAlvetor.ABCpdf10.Internal {
             href = match.Groups["Href"].ToString();
 
             if (elem.Equals("base", StringComparison.OrdinalIgnoreCase)) {
-                // From here on, later links resolve against this base. It must be absolute, or the
-                // Uri constructor throws.
-                _baseURI = new Uri(href);
+                // From here on, later links resolve against this base. A relative base is resolved
+                // against the current one.
+                _baseURI = new Uri(_baseURI, href);
                 return "";
             }
 
@@ -105,9 +105,9 @@ namespace WebAlvetor.ABCpdf10.Internal {
                     // can be found by its full address.
                     if (_explorer.Action == UrlExplorer.ActionType.SaveToWebArchive)
                         plainText = plainText.Replace(href, uri.AbsoluteUri);
-                    // Only plain http links are followed. https, mailto and other schemes stay in
+                    // Only http and https links are followed. mailto and other schemes stay in
                     // the text but are never downloaded.
-                    if (uri.Scheme.Equals("http"))
+                    if (uri.Scheme.Equals("http") || uri.Scheme.Equals("https"))
                         _explorer.GotAHREF(uri, ConvertNCR(saveAs), _file.DownloadAttempts);
                 } catch (UriFormatException) {
                 }
@@ -152,13 +152,13 @@ namespace WebAlvetor.ABCpdf10.Internal {
         }
 
         /// <summary>
-        /// Inserts a "saved from url" comment after the doctype, with the byte length padded to
+        /// Inserts a "saved from url" comment after the doctype, with the URL length padded to
         /// four digits, for example 512 gives "(0512)". Only the first doctype match is used.
         /// </summary>
         string AddWebMark(string plainText, int contentLength) {
             StringBuilder textBuilder = new StringBuilder();
             textBuilder.Append(Environment.NewLine)
-                .Append("<!-- saved from url=(").Append(String.Format("{0:0000}", contentLength)).Append(")").Append(CurrentURI.AbsoluteUri).Append(" -->")
+                .Append("<!-- saved from url=(").Append(String.Format("{0:0000}", CurrentURI.AbsoluteUri.Length)).Append(")").Append(CurrentURI.AbsoluteUri).Append(" -->")
                 .Append(Environment.NewLine);
             return HtmlRegex.Doctype.Replace(plainText, "${Doctype}" + textBuilder.ToString() + "${Html}", 1);
         }
@@ -204,6 +204,15 @@ namespace WebAlvetor.ABCpdf10.Internal {
                         }
                         catch (FormatException) {
                             buffer.Append ('?'); // unknown character
+                        }
+                        catch (IndexOutOfRangeException) {
+                            buffer.Append ('?'); // empty reference
+                        }
+                        catch (ArgumentOutOfRangeException) {
+                            buffer.Append ('?'); // empty hex reference
+                        }
+                        catch (OverflowException) {
+                            buffer.Append ('?'); // number too large
                         }
                         // Skips past the ';' so the next search starts after this reference.
                         pos++;
