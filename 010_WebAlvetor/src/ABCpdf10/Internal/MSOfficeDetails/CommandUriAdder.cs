@@ -189,6 +189,8 @@ namespace WebAlvetor.ABCpdf10.Internal.MSOfficeDetails
 					{
 						rangeArgs[1] = end;
 						_subRange.Call("SetRange", rangeArgs);
+						_originalLinks.Dispose();
+						_originalLinks = null;
 					}
 				}
 
@@ -431,7 +433,7 @@ namespace WebAlvetor.ABCpdf10.Internal.MSOfficeDetails
 							break;
 						}
 
-						outHintEnd = ptr;
+						outHintEnd = ptr + 1;
 						if (outHintStart < end)
 						{
 							break;
