@@ -291,9 +291,8 @@ namespace WebAlvetor.ABCpdf10.Internal
 		/// </summary>
 		public void CopyDataTo(int dataIndex, byte[] data, int index, int count)
 		{
-			// Reads from the start of the data: dataIndex is not passed on, and ObjectMethod.Data
-			// with index 0 is used whatever dataIndex holds.
-			ObjectUtils.GetPropData(_obj, ObjectMethod.Data, 0, data, index, count);
+			// Reads from dataIndex within the data.
+			ObjectUtils.GetPropData(_obj, ObjectMethod.Data, dataIndex, data, index, count);
 		}
 
 		/// <summary>
