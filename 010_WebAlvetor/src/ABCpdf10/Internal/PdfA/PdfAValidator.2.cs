@@ -34,7 +34,8 @@ namespace WebAlvetor.ABCpdf10.Internal.PdfA
 			bool flag = false;
 			ValidationObject validationObject3 = null;
 			ValidationObject validationObject = ResolveObj(_doc.Root, null, ref flag);
-			ValidateReported(validationObject.Object);
+			if (validationObject != null)
+				ValidateReported(validationObject.Object);
 			if (IsPdfAPart1)
 			{
 				// The profile is taken only when the first output intent's S is GTS_PDFA1.
@@ -60,8 +61,15 @@ namespace WebAlvetor.ABCpdf10.Internal.PdfA
 			// document catalog.
 			if (_minorVer < 5 || !_hasXRefStream)
 			{
-				validationObject.AddContext(new ValidationContext(PdfAObjectDefinitions.GetDef(PdfObjectType.Catalog), validationObject.Atom));
-				EnqueueValidation(validationObject, flag);
+				if (validationObject == null)
+				{
+					AddError(PdfAClause.None, "Catalog is missing.");
+				}
+				else
+				{
+					validationObject.AddContext(new ValidationContext(PdfAObjectDefinitions.GetDef(PdfObjectType.Catalog), validationObject.Atom));
+					EnqueueValidation(validationObject, flag);
+				}
 			}
 			else
 			{
@@ -121,7 +129,7 @@ namespace WebAlvetor.ABCpdf10.Internal.PdfA
 				}
 				DequeueValidation();
 			}
-			AddMetadata(validationObject.Atom as DictAtom, isDocLevel: true);
+			AddMetadata((validationObject == null) ? null : (validationObject.Atom as DictAtom), isDocLevel: true);
 			if (IsPdfAPart1 && _metadataList.Count > 0)
 			{
 				DictAtom dictAtom = null;
@@ -349,7 +357,7 @@ namespace WebAlvetor.ABCpdf10.Internal.PdfA
 				}
 			}
 			_containerList = ContainerList.None;
-			if (array != null)
+			if (IsPdfAPart1)
 			{
 				for (int m = 0; m < _type3FontInfoList.Count; m++)
 				{
@@ -473,7 +481,7 @@ namespace WebAlvetor.ABCpdf10.Internal.PdfA
 					{
 						flag4 = true;
 					}
-					break;
+					continue;
 				}
 				foreach (Atom resources in value3.ResourcesList)
 				{
