@@ -475,12 +475,12 @@ namespace WebAlvetor.ABCpdf10.Internal.Render {
             } else {
               transform.GetBezierBounds(startPoint.X, startPoint.Y, vc.ControlX0, vc.ControlY0, vc.ControlX1, vc.ControlY1, vc.EndX, vc.EndY, out scX0, out scY0, out scX1, out scY1);
             }
-            // The values from GetBezierBounds are passed to RectD as its third and fourth
-            // arguments.
+            // GetBezierBounds gives minimum and maximum coordinates; RectD takes the differences
+            // as its third and fourth arguments.
             if (rc == null)
-              rc = new RectD(scX0, scY0, scX1, scY1);
+              rc = new RectD(scX0, scY0, scX1 - scX0, scY1 - scY0);
             else
-              rc.Union(scX0, scY0, scX1, scY1);
+              rc.Union(scX0, scY0, scX1 - scX0, scY1 - scY0);
             break;
           case GraphicsPath.ConstructType.Rectangle:
             Rectangle vrc = (Rectangle) construct;
