@@ -219,12 +219,10 @@ namespace WebAlvetor.ABCpdf10.Internal.SVG.Elements
 
         private void SaveInitialPoint()
         {
-            // Only the first moveto after a close records the subpath start.
-            if (mbInitialPoint) {
-                mInitialX = mAbsX;
-                mInitialY = mAbsY;
-                mbInitialPoint = false;
-            }
+            // Every moveto records the subpath start.
+            mInitialX = mAbsX;
+            mInitialY = mAbsY;
+            mbInitialPoint = false;
         }
 
         private void RestoreInitialPoint()
@@ -522,6 +520,12 @@ namespace WebAlvetor.ABCpdf10.Internal.SVG.Elements
             // Negative radii are taken as their magnitudes.
             rx = Math.Abs(rx);
             ry = Math.Abs(ry);
+            // A zero radius turns the arc into a straight line to the end point.
+            if (rx == 0 || ry == 0) {
+                mContent.Line(x, y);
+                mBbc.AddPoint(x, y);
+                return;
+            }
             double sinth = Math.Sin(xAxisRotation * (Math.PI/180.0));
             double costh = Math.Cos(xAxisRotation * (Math.PI/180.0));
 
