@@ -169,6 +169,12 @@ namespace WebAlvetor.ABCpdf10.Internal
 					// Workers loop forever, so aborting them is the only way they stop.
 					if (t != null) t.Abort("reset");
 				}
+				// Each aborted worker still runs its finally blocks, which use the throttle and the
+				// done event, so those are kept until every worker has ended.
+				foreach (Thread t in _workerThreads)
+				{
+					if (t != null) t.Join();
+				}
 			}
 			catch { };
 
@@ -315,7 +321,7 @@ namespace WebAlvetor.ABCpdf10.Internal
 			{
 				// On success, this restores the waiter's count and re-arms the event for the next
 				// wait.
-				_remainingWorkItems = 1;
+				Interlocked.Increment(ref _remainingWorkItems);
 				_done.Reset();
 			}
 			else
