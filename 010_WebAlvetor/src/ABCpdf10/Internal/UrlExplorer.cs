@@ -152,6 +152,7 @@ namespace WebAlvetor.ABCpdf10.Internal {
             try {
                 if (ValidateOutputPath(outputPath)) {
                     State state = new State(new Uri(url));
+                    Dispose();
                     _pool = new ThreadPoolThrottle(_simultaneousThreadNumber, _downloadAttemptsNumber);
                     _pool.QueueUserWorkItem(new WaitCallback(Download), state, 0);
                     // Blocks until every queued download has finished, including ones that parsed
@@ -190,6 +191,7 @@ namespace WebAlvetor.ABCpdf10.Internal {
             try {
                 if (ValidateOutputPath(outputPath)) {
                     State state = new State(new Uri(url));
+                    Dispose();
                     _pool = new ThreadPoolThrottle(_simultaneousThreadNumber, _downloadAttemptsNumber);
                     _pool.QueueUserWorkItem(new WaitCallback(Download), state, 0);
                     _pool.WaitOne();
@@ -248,13 +250,14 @@ namespace WebAlvetor.ABCpdf10.Internal {
                     // Added before the download so that the download can find the entry in
                     // Visited.
                     Visited.Add(uri.AbsoluteUri, tmp);
+                    Dispose();
                     _pool = new ThreadPoolThrottle(_simultaneousThreadNumber, _downloadAttemptsNumber);
-                    _pool.QueueUserWorkItem(new WaitCallback(Download), uri, tmp.DownloadAttempts - 1);
+                    _pool.QueueUserWorkItem(new WaitCallback(Download), new State(uri), tmp.DownloadAttempts - 1);
                     _pool.WaitOne();
 
                     if (Visited.TryGetValue(uri.AbsoluteUri, out tmp)) {
                         if (tmp.LocalPath == "")
-                            tmp.LocalPath = Path.Combine(outputPath, _title) + ext;
+                            tmp.LocalPath = Path.Combine(outputPath, ValidateFilename(HtmlParser.ConvertNCR(_title))) + ext;
                         SaveToFile(tmp);
                     }
                 }
@@ -314,7 +317,7 @@ namespace WebAlvetor.ABCpdf10.Internal {
             FileStream output = null;
             string dir = Path.GetDirectoryName(file.LocalPath);
             try {
-                if (!Directory.Exists(dir))
+                if (!String.IsNullOrEmpty(dir) && !Directory.Exists(dir))
                     Directory.CreateDirectory(dir);
                 output = new FileStream(file.LocalPath, FileMode.Create);
                 BinaryWriter writer = new BinaryWriter(output);
