@@ -54,8 +54,9 @@ namespace WebAlvetor.ABCpdf10.Internal {
                     lock (((ICollection)_explorer.Visited).SyncRoot) {
                         if (_explorer.StartPage == null)
                             _explorer.StartPage = WebPage.AbsoluteUri;
-                        // Add throws if another thread already stored this address.
-                        _explorer.Visited.Add(WebPage.AbsoluteUri, file);
+                        // The entry queued for this address, or stored by another thread, is
+                        // replaced by the downloaded file.
+                        _explorer.Visited[WebPage.AbsoluteUri] = file;
                     }
                     // The check is ordinal and case-sensitive, so "Text/..." would not be parsed.
                     if (webResponse.ContentType.IndexOf("text", StringComparison.Ordinal) != -1) {
@@ -79,6 +80,7 @@ namespace WebAlvetor.ABCpdf10.Internal {
                             }
                         }
                     }
+                    e.Response.Close();
                 }
                 else
                     _explorer.ReportError(this, WebPage.AbsoluteUri, e);
