@@ -495,6 +495,11 @@ namespace WebAlvetor.ABCpdf10.Internal
                                         }
                                         if (f == 1)
                                         {
+                                            if (avoidRanges.ForBookmark == null)
+                                            {
+                                                avoidRanges.ForBookmark = new CommandUriAdder.AvoidRangesT();
+                                                if (avoidRanges.ForAll != null) { avoidRanges.ForBookmark.Ranges.AddRange(avoidRanges.ForAll.Ranges); }
+                                            }
                                             avoidRanges.ForBookmark.Ranges.Add(range);
                                         }
                                         else
