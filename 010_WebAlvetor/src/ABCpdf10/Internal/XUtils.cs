@@ -359,8 +359,8 @@ namespace WebAlvetor.ABCpdf10.Internal
 
 			doc.ConvertTextToData(id, remapId, s, s.Length, hex, noBreak, noRandom, out mem, out length, out outErr);
 			if(outErr != null) throw PDFException.Create(outErr);
-			// Results of 10 bytes or fewer are discarded and an empty array is returned.
-			if(length <= 10) length = 0;
+			// A non-positive length yields an empty array.
+			if(length <= 0) length = 0;
 			
 			try
 			{
@@ -390,7 +390,7 @@ namespace WebAlvetor.ABCpdf10.Internal
 
 			doc.ConvertATextToData(id, remapId, s, s.Length, hex, noBreak, noRandom, out mem, out length, out outErr);
 			if(outErr != null) throw PDFException.Create(outErr);
-			if(length <= 10) length = 0;
+			if(length <= 0) length = 0;
 			
 			try
 			{
@@ -1263,7 +1263,7 @@ namespace WebAlvetor.ABCpdf10.Internal
 				return false;
 			}
 
-			byte c = data[leAlign ? 2 : 1];
+			byte c = data[leAlign ? 2 : 3];
 			return (c == 42) || (c == 43);
 		}
 
