@@ -30,7 +30,7 @@ namespace WebAlvetor.ABCpdf11
 			if (rect != null)
 				doc.SetInfo( _io.ID, _path + "/Rect", rect.String);
 			else
-				doc.SetInfo( _io.ID, _path + "/AR", string.Empty); //removes the rect.
+				doc.SetInfo( _io.ID, _path + "/Rect", string.Empty); //removes the rect.
 			return rect;
 		}
 
@@ -50,7 +50,7 @@ namespace WebAlvetor.ABCpdf11
 				// Walks up parent entries, at most 99, until one holds a value.
 				for (int pass = 1; pass < 100; pass++)
 				{
-					current = doc.GetInfo(id, _path + "/SD");
+					current = doc.GetInfo(id, _path + "/Rect");
 					if (current.Length > 0)
 					{
 						rect.mRect.String = current;
