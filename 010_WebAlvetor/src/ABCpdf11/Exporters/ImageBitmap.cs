@@ -156,6 +156,7 @@ namespace WebAlvetor.ABCpdf11.Exporters
 			lock (mCallback.SyncRoot)
 			{
 				mCallback.ExecuteNativeFunc((int)RequestId.DisableScanMasking);
+				mBitmapData = null;
 				mPaletteGotten = false;
 				mPalette = null;
 			}
