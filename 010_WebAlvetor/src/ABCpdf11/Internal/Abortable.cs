@@ -59,7 +59,10 @@ namespace WebAlvetor.ABCpdf11.Internal {
 			{
 				if (_state == TaskState.Running && _kids.Count == 0 && !_locked)
 					return;
-				Abort(span);
+			}
+			Abort(span);
+			lock ( _owner)
+			{
 				foreach (Abortable child in _kids)
 					child._parent = null;
 				_kids.Clear();
