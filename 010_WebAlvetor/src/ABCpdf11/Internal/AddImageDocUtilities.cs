@@ -524,10 +524,10 @@ namespace WebAlvetor.ABCpdf11.Internal
 
 		private static double GetLengthScale(XTransform xform)
 		{
-			// Uses only the diagonal terms, so rotation or skew is not reflected. Scales of 2 and
-			// 0.5 give 1.25.
-			double scaleX = Math.Abs(xform.Elements[0]);
-			double scaleY = Math.Abs(xform.Elements[3]);
+			// Uses the lengths of the transformed unit axes, so rotation does not change the scale.
+			// Scales of 2 and 0.5 give 1.25.
+			double scaleX = Math.Sqrt(xform.Elements[0] * xform.Elements[0] + xform.Elements[1] * xform.Elements[1]);
+			double scaleY = Math.Sqrt(xform.Elements[2] * xform.Elements[2] + xform.Elements[3] * xform.Elements[3]);
 			return (scaleX + scaleY) / 2.0;
 		}
 
@@ -594,8 +594,8 @@ namespace WebAlvetor.ABCpdf11.Internal
 				return;
 			}
 			double[] scales = new double[3];
-			scales[0] = Math.Abs(xform.Elements[0]);
-			scales[1] = Math.Abs(xform.Elements[3]);
+			scales[0] = Math.Sqrt(xform.Elements[0] * xform.Elements[0] + xform.Elements[1] * xform.Elements[1]);
+			scales[1] = Math.Sqrt(xform.Elements[2] * xform.Elements[2] + xform.Elements[3] * xform.Elements[3]);
 			scales[2] = (scales[0] + scales[1]) / 2.0;
 			int count = border.Count;
 			for (int i = 0; i < count; i++)
