@@ -119,7 +119,7 @@ namespace WebAlvetor.ABCpdf11.Internal
 		{
 			// Slot 0 carries the last class of the previous fragment, or the base direction on the
 			// first call, so that the backward-looking rules below can see across fragment
-			// boundaries. _bidis therefore always holds one more entry than there are code points.
+			// boundaries. _bidis therefore always holds one more entry than there are UTF-16 chars.
 			UnicodeBidiClass dir = (_bidis.Count > 0 ? _bidis[_bidis.Count - 1] : (BaseDirection == Direction.LeftToRight ? UnicodeBidiClass.LeftToRight : UnicodeBidiClass.RightToLeft));
 			_bidis.Clear();
 			_bidis.Add(dir);
@@ -129,9 +129,11 @@ namespace WebAlvetor.ABCpdf11.Internal
 				bool isSurrogatePair = Char.IsSurrogatePair(fragment, n);
 				UnicodeBidiClass b = NDoc.GetUnicodeBidiClass((uint)Char.ConvertToUtf32(fragment, n));
 				_bidis.Add(b);
-				_chars.Add(isSurrogatePair ? fragment[n + 1] : fragment[n]);
+				_chars.Add(fragment[n]);
 				if (isSurrogatePair)
 				{
+					_bidis.Add(b);
+					_chars.Add(fragment[n + 1]);
 					n++;
 				}
 			}
@@ -150,11 +152,11 @@ namespace WebAlvetor.ABCpdf11.Internal
 				_bidis.Reverse();
 			}
 			// W1 - non spacing marks
-			for (int n = 1; n < _bidis.Count - 1; n++)
+			for (int n = 1; n < _bidis.Count; n++)
 			{
 				if (_bidis[n] == UnicodeBidiClass.NonspacingMark)
 				{
-					UnicodeBidiClass next = _bidis[n + 1];
+					UnicodeBidiClass next = n + 1 < _bidis.Count ? _bidis[n + 1] : UnicodeBidiClass.OtherNeutral;
 					if (next == UnicodeBidiClass.LeftToRightIsolate || next == UnicodeBidiClass.RightToLeftIsolate || next == UnicodeBidiClass.FirstStrongIsolate || next == UnicodeBidiClass.PopDirectionalIsolate)
 					{
 						_bidis[n] = UnicodeBidiClass.OtherNeutral;
