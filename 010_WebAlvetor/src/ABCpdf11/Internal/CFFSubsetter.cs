@@ -506,6 +506,11 @@ namespace WebAlvetor.ABCpdf11.Internal
 			public void Read(Stream stream)
 			{
 				uint count = ReadNumber(stream, 2);
+				if (count == 0)
+				{
+					Chunks = new Chunk[0];
+					return;
+				}
 				uint offSize = ReadNumber(stream, 1);
 
 				if (count * offSize > stream.Length)
@@ -933,6 +938,7 @@ namespace WebAlvetor.ABCpdf11.Internal
 
                     if (op.Command == OpCommand.hintmask || op.Command == OpCommand.cntrmask)
                     {
+                        vstems += ops.Count / 2;
                         int maskLength = (stems + vstems + 7) / 8;
                         for (int i = 0; i < maskLength; i++)
                             stream.ReadByte();
