@@ -106,9 +106,9 @@ namespace WebAlvetor.ABCpdf11.Internal
 
         public override T Add(T v, int diff)
         {
-            // The boxed int is unboxed straight to T. That only succeeds when T's runtime type is
-            // int, so the result for other types depends on the type T actually has.
-            return (T)(object)(v.ToInt32(System.Globalization.CultureInfo.InvariantCulture) + diff);
+            // The int result is converted to T through Enum.ToObject, which handles any underlying
+            // integral type of the enum.
+            return (T)Enum.ToObject(typeof(T), v.ToInt32(System.Globalization.CultureInfo.InvariantCulture) + diff);
         }
     }
 
@@ -315,7 +315,7 @@ namespace WebAlvetor.ABCpdf11.Internal
 
         public override T Add(T v, int diff)
         {
-            return (T)(object)(v.ToUInt32(System.Globalization.CultureInfo.InvariantCulture) + diff);
+            return (T)(object)(UInt32)(v.ToUInt32(System.Globalization.CultureInfo.InvariantCulture) + diff);
         }
     }
 
@@ -625,6 +625,7 @@ namespace WebAlvetor.ABCpdf11.Internal
                     }
                     array[++index] = range.Max;
                 }
+                index++;
             }
         }
 
