@@ -306,7 +306,7 @@ namespace WebAlvetor.ABCpdf11.Internal.HTML
 				lDist += lRun.Left - mEndPos;
 			}
 
-			if (lDist > 0) AddSpaces(mEndPos, lDist, null);
+			if (lDist > 0) AddSpaces((inIdx > 0) ? mEndPos : lRun.Left, lDist, null);
 
 			bool lNeedsTag = lRun.Style.Hash != mStyle.Hash;
 			if (!lNeedsTag)
