@@ -779,7 +779,7 @@ namespace WebAlvetor.ABCpdf11.Internal
                 if (view != RegistryView.Default)
                 {
                     string res = GetMSOfficeFolder(view, outKey ?? "Common", appFile, ref outFilePath, ref outVersion, ref outMajorVersion);
-                    if (result == null || !object.ReferenceEquals(outFilePath, origPath))
+                    if (res != null && (result == null || !object.ReferenceEquals(outFilePath, origPath)))
                     {
                         // The result from the alternative view is used, with its bitness recorded,
                         // when the default view found nothing or that view located the executable.
