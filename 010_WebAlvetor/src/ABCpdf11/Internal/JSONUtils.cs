@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Collections.Generic;
+using System.Globalization;
 
 using WebAlvetor.ABCpdf11.Exporters;
 
@@ -54,24 +55,24 @@ namespace WebAlvetor.ABCpdf11.Internal
         public static void VectorToJSON(Vector3D v, ref StringBuilder outstr)
         {
             // Whole numbers are written with no decimals and others are rounded to three places,
-            // e.g. 2.0 gives "2" and 0.12345 gives "0.123". The format follows the current
-            // culture, so a comma decimal separator would break the JSON.
+            // e.g. 2.0 gives "2" and 0.12345 gives "0.123". The format uses the invariant
+            // culture, so the decimal separator is always a point.
             if (v.X % 1 == 0)
-                outstr.Append(v.X);
+                outstr.Append(v.X.ToString(CultureInfo.InvariantCulture));
             else
-                outstr.Append(v.X.ToString("0.000"));
+                outstr.Append(v.X.ToString("0.000", CultureInfo.InvariantCulture));
             outstr.Append(",");
 
             if (v.Y % 1 == 0)
-                outstr.Append(v.Y);
+                outstr.Append(v.Y.ToString(CultureInfo.InvariantCulture));
             else
-                outstr.Append(v.Y.ToString("0.000"));
+                outstr.Append(v.Y.ToString("0.000", CultureInfo.InvariantCulture));
             outstr.Append(",");
 
             if (v.Z % 1 == 0)
-                outstr.Append(v.Z);
+                outstr.Append(v.Z.ToString(CultureInfo.InvariantCulture));
             else
-                outstr.Append(v.Z.ToString("0.000"));
+                outstr.Append(v.Z.ToString("0.000", CultureInfo.InvariantCulture));
         }
 
         //=======================================================================================
@@ -79,14 +80,14 @@ namespace WebAlvetor.ABCpdf11.Internal
         {
             // Alpha comes fourth unless skipAlpha is set, so readers must know whether each colour
             // has three or four numbers.
-            outstr.Append(vc.R).Append(",").Append(vc.G).Append(",").Append(vc.B);
-            if (!skipAlpha) outstr.Append(",").Append(vc.A);
+            outstr.Append(vc.R.ToString(CultureInfo.InvariantCulture)).Append(",").Append(vc.G.ToString(CultureInfo.InvariantCulture)).Append(",").Append(vc.B.ToString(CultureInfo.InvariantCulture));
+            if (!skipAlpha) outstr.Append(",").Append(vc.A.ToString(CultureInfo.InvariantCulture));
         }
 
         //=======================================================================================
         public static void TextureCoordToJSON(TextureCoord tc, ref StringBuilder outstr)
         {
-            outstr.Append(tc.U).Append(",").Append(tc.V);
+            outstr.Append(tc.U.ToString(CultureInfo.InvariantCulture)).Append(",").Append(tc.V.ToString(CultureInfo.InvariantCulture));
         }
         #endregion
 
