@@ -422,6 +422,10 @@ namespace WebAlvetor.ABCpdf11.Internal.MSHtml
                 {
                     SafeUtils.Marshal_WriteInt32(parameters, (int)response.StatusCode);
                 }
+                if (exc.Response != null)
+                {
+                    exc.Response.Close();
+                }
             }
             catch (Exception exc)
             {
