@@ -123,6 +123,8 @@ namespace WebAlvetor.ABCpdf11.Internal.MSOfficeDetails
                     {
                         rangeSet[1] = end;
                         _subRange.Call("SetRange", rangeSet);
+                        _originalLinks.Dispose();
+                        _originalLinks = null;
                     }
                 }
                 rangeSet = null;
@@ -322,7 +324,7 @@ namespace WebAlvetor.ABCpdf11.Internal.MSOfficeDetails
                         }
                         if (hyperlinkCount > hintLinkCount || strictLinkCount && hyperlinkCount != hintLinkCount)
                             break;
-                        outHintEnd = i;
+                        outHintEnd = i + 1;
                         // Only the first matching character sets outHintStart. Later matches only
                         // move outHintEnd.
                         if (outHintStart < end)
