@@ -122,6 +122,7 @@ namespace WebAlvetor.ABCpdf11.Internal.MSOfficeDetails
             CopyFromChild(ref _uri, ch._uri);
             CopyFromChild(ref Annotations.FileLink, ch.Annotations.FileLink);
             CopyFromChild(ref Annotations.Bookmark, ch.Annotations.Bookmark);
+            CopyFromChild(ref Annotations.TextField, ch.Annotations.TextField);
             // The child's comment wins, because it is more likely to be up-to-date
             if (ch.Annotations.Comment != null)
                 Annotations.Comment = ch.Annotations.Comment;
