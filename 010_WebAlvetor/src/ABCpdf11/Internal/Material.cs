@@ -98,7 +98,7 @@ namespace WebAlvetor.ABCpdf11.Internal
     internal sealed class MaterialManager
     {
         private System.Collections.Generic.List<Material> mMaterials = null;
-        private MaterialInfo                               mTestMaterial = null;
+        private MaterialInfo                               mTestMaterial = default(MaterialInfo);
 
 
         public MaterialManager() 
