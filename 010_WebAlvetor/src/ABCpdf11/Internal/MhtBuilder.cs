@@ -142,18 +142,20 @@ namespace WebAlvetor.ABCpdf11.Internal {
 		public void SaveToFile(string outputFilePath) {
 			StreamWriter sw = null;
 			try {
-				// Write errors are swallowed and the body is always dropped, so a failed save
-				// leaves no file and cannot be tried again.
+				// Write errors reach the caller and the body is kept until a save succeeds,
+				// so a failed save can be tried again.
 				sw = new StreamWriter(outputFilePath, false, Encoding.UTF8);
 				sw.Write(_body.ToString());
+				sw.Close();
+				sw = null;
+				_body = null;
 			}
 			catch( Exception ) {
-				// ignore
+				throw;
 			}
 			finally {
 				if( sw != null )
 					sw.Close();
-				_body = null;
 			}
 		}
 	}
