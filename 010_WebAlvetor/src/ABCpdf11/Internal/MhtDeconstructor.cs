@@ -194,10 +194,9 @@ namespace WebAlvetor.ABCpdf11.Internal {
 
 							// do we raise the default document?
 							foreach( string name in DefaultDocuments ) {
-								// A page named like a server default document (index, default,
-								// iistart) is renamed to the output name, in whichever folder it
-								// sits.
-								if( String.Compare(Path.GetFileNameWithoutExtension(outputPath), name, StringComparison.OrdinalIgnoreCase) == 0 ) {
+								// The main page named like a server default document (index,
+								// default, iistart) is renamed to the output name.
+								if( isHtml && String.Compare(Path.GetFileNameWithoutExtension(outputPath), name, StringComparison.OrdinalIgnoreCase) == 0 ) {
 									outputPath = Path.Combine(
 										Path.GetDirectoryName(outputPath),
 										outputFileName + ".htm");
@@ -334,9 +333,10 @@ namespace WebAlvetor.ABCpdf11.Internal {
 					_skippedUrls = skippedUrls;
 				}
 				catch( UriFormatException ) {
-					// Note that new Uri("") throws UriFormatException, so a location that is not a
-					// valid URI makes this constructor throw.
-					_baseUri = new Uri("");
+					// A location that is not a valid URI leaves no base, so hrefs are left as they
+					// are.
+					_baseUri = null;
+					_skippedUrls = skippedUrls;
 				}
 			}
 
@@ -352,7 +352,7 @@ namespace WebAlvetor.ABCpdf11.Internal {
 
 				//generating link
 				string currFileName = Path.GetFileName(matchedCssHref);
-				if( currFileName.Length > 0 ) {
+				if( currFileName.Length > 0 && _baseUri != null ) {
 					try {
 						Uri relativeUrl = new Uri(_baseUri, matchedCssHref);
 						result = result.Replace(matchedCssHref, relativeUrl.AbsoluteUri);
