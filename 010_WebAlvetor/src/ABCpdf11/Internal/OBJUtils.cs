@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Media.Media3D;
 using System.Text;
+using System.Globalization;
 using WebAlvetor.ABCpdf11.Exporters;
 
 namespace WebAlvetor.ABCpdf11.Internal
@@ -12,15 +13,15 @@ namespace WebAlvetor.ABCpdf11.Internal
         public static void VertexToOBJ(Vector3D v, ref StringBuilder outstr)
         {
             // Positions are always written with three decimals, so precision beyond 0.001 is lost.
-            // OBJ needs a dot as decimal separator, but the format follows the current culture.
-            outstr.Append("v ").Append(v.X.ToString("0.000")).Append(" ").Append(v.Y.ToString("0.000")).Append(" ").Append(v.Z.ToString("0.000"));
+            // OBJ needs a dot as decimal separator, so the invariant culture is used.
+            outstr.Append("v ").Append(v.X.ToString("0.000", CultureInfo.InvariantCulture)).Append(" ").Append(v.Y.ToString("0.000", CultureInfo.InvariantCulture)).Append(" ").Append(v.Z.ToString("0.000", CultureInfo.InvariantCulture));
         }
 
         //=======================================================================================
         public static void TextureCoordToOBJ(TextureCoord t, ref StringBuilder outstr)
         {
             // Texture coordinates keep six decimals so texel positions survive in large textures.
-            outstr.Append("vt ").Append(t.U.ToString("0.000000")).Append(" ").Append(t.V.ToString("0.000000"));
+            outstr.Append("vt ").Append(t.U.ToString("0.000000", CultureInfo.InvariantCulture)).Append(" ").Append(t.V.ToString("0.000000", CultureInfo.InvariantCulture));
         }
 
         //=======================================================================================
@@ -169,10 +170,10 @@ namespace WebAlvetor.ABCpdf11.Internal
             // and the alpha change the look.
             outstr.Append("Ns 33.0").Append("\n");
             outstr.Append("Ka 0.0 0.0 0.0").Append("\n");
-            outstr.Append("Kd ").Append(materialDiffuseColor.R.ToString("0.000")).Append(" ").Append(materialDiffuseColor.G.ToString("0.000")).Append(" ").Append(materialDiffuseColor.B.ToString("0.000")).Append("\n");
+            outstr.Append("Kd ").Append(materialDiffuseColor.R.ToString("0.000", CultureInfo.InvariantCulture)).Append(" ").Append(materialDiffuseColor.G.ToString("0.000", CultureInfo.InvariantCulture)).Append(" ").Append(materialDiffuseColor.B.ToString("0.000", CultureInfo.InvariantCulture)).Append("\n");
             outstr.Append("Ks 0.0 0.0 0.0").Append("\n");
             // d is opacity from 0 to 1, rounded to three places.
-            outstr.Append("d ").Append(alpha.ToString("0.000")).Append("\n");
+            outstr.Append("d ").Append(alpha.ToString("0.000", CultureInfo.InvariantCulture)).Append("\n");
             outstr.Append("illum 2").Append("\n\n");
         }
 
@@ -182,13 +183,13 @@ namespace WebAlvetor.ABCpdf11.Internal
             outstr.Append("newmtl ").Append(materialName).Append("\n");
             outstr.Append("Ns 33.0").Append("\n");
             outstr.Append("Ka 0.0 0.0 0.0").Append("\n");
-            // Diffuse colour is black because the map_Kd texture supplies the colour.
-            outstr.Append("Kd 0.0 0.0 0.0").Append("\n");
+            // Diffuse colour is white because the map_Kd texture supplies the colour.
+            outstr.Append("Kd 1.0 1.0 1.0").Append("\n");
             outstr.Append("Ks 0.0 0.0 0.0").Append("\n");
             // The path is written as given; a path with spaces may not be read by every OBJ
             // loader.
             outstr.Append("map_Kd ").Append(texturePath).Append("\n");
-            outstr.Append("d ").Append(alpha.ToString("0.000")).Append("\n");
+            outstr.Append("d ").Append(alpha.ToString("0.000", CultureInfo.InvariantCulture)).Append("\n");
             outstr.Append("illum 2").Append("\n\n");
         }
         #endregion
