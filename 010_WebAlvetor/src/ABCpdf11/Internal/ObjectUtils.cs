@@ -29,7 +29,7 @@ namespace WebAlvetor.ABCpdf11.Internal
 		public const string ICCBasedCS = "[/ICCBased null]";
 		public const string LabCS =
 			"[/Lab <</WhitePoint [0.9505 1.0000 1.0890] /Range [-128 127 -128 127]" +
-			"]>>]";
+			">>]";
 		public const string IndexedCS =
 			"[/Indexed /DeviceRGB 15 <" +
 			"000000 800000 008000 808000 000080 800080 008080 C0C0C0" +
