@@ -622,13 +622,13 @@ namespace WebAlvetor.ABCpdf11.Internal.Office
 				factory.NewParam("w:val", TextUtils.MakeString(fontSizeHalfPts))});
 			// Bold and italic are added only for substituted fonts; an embedded font already draws
 			// its style.
-			if (inFormat.TextRun.Font.Bold && inFormat.TextRun.Font.IsSubstituted) {
+			if (inFormat.TextRun != null && inFormat.TextRun.Font.Bold && inFormat.TextRun.Font.IsSubstituted) {
 				factory.NewElementWithAttributes(Document, format, factory.NewParam("w:b"), new OpenXmlFactory.XmlParam[] {
 					factory.NewParam("w:val", "true")});
 				factory.NewElementWithAttributes(Document, format, factory.NewParam("w:bCs"), new OpenXmlFactory.XmlParam[] {
 					factory.NewParam("w:val", "true")});
 			}
-			if (inFormat.TextRun.Font.Italic && inFormat.TextRun.Font.IsSubstituted) {
+			if (inFormat.TextRun != null && inFormat.TextRun.Font.Italic && inFormat.TextRun.Font.IsSubstituted) {
 				factory.NewElementWithAttributes(Document, format, factory.NewParam("w:i"), new OpenXmlFactory.XmlParam[] {
 					factory.NewParam("w:val", "true")});
 				factory.NewElementWithAttributes(Document, format, factory.NewParam("w:iCs"), new OpenXmlFactory.XmlParam[] {
@@ -1256,7 +1256,7 @@ namespace WebAlvetor.ABCpdf11.Internal.Office
 
 			public string Color {
 				get {
-					return TextUtils.MakeString(mTextRun.IsFill ? mStyle.Fill : mStyle.Stroke);
+					return TextUtils.MakeString((mTextRun == null || mTextRun.IsFill) ? mStyle.Fill : mStyle.Stroke);
 				}
 			}
 
