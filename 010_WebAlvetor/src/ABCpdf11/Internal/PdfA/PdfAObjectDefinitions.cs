@@ -188,7 +188,7 @@ namespace WebAlvetor.ABCpdf11.Internal.PdfA
 		}
 		private static ItemDef NewRequiredNumberItem(params KeyValuePair<double, NumberDef.EnumDef>[] enumValues)
 		{
-			return NumberDef.NewItemDef(PdfVerDef, ItemFlags.None, NumberFlags.None, 0, 0, double.NaN, double.NaN, 0, -1, enumValues);
+			return NumberDef.NewItemDef(PdfVerDef, ItemFlags.Required, NumberFlags.None, 0, 0, double.NaN, double.NaN, 0, -1, enumValues);
 		}
 		private static ItemDef NewOptionalNumberItem(params KeyValuePair<double, NumberDef.EnumDef>[] enumValues)
 		{
