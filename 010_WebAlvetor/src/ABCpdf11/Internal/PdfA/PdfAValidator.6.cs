@@ -297,7 +297,8 @@ namespace WebAlvetor.ABCpdf11.Internal.PdfA {
 			// validate document catalog
 			bool isNew = false;
 			ValidationObject catalogObj = ResolveObj(_doc.Root, null, ref isNew);
-			ValidateReported(catalogObj.Object);
+			if (catalogObj != null)
+				ValidateReported(catalogObj.Object);
 
 			if (IsPdfAPart1) {
 				int outputIntentObjId = _doc.GetInfo(_doc.Root, "/OutputIntents*[0]*/S*:Name") == "GTS_PDFA1"
@@ -318,8 +319,12 @@ namespace WebAlvetor.ABCpdf11.Internal.PdfA {
 			// catalog. Otherwise it starts from the xref stream, and the catalog is enqueued
 			// directly only when the stream's Root is missing or points elsewhere.
 			if (_minorVer < 5 || !_hasXRefStream) {
-				catalogObj.AddContext(new ValidationContext(PdfAObjectDefinitions.GetDef(PdfObjectType.Catalog), catalogObj.Atom));
-				EnqueueValidation(catalogObj, isNew);
+				if (catalogObj == null) {
+					AddError(PdfAClause.None, "Catalog is missing.");
+				} else {
+					catalogObj.AddContext(new ValidationContext(PdfAObjectDefinitions.GetDef(PdfObjectType.Catalog), catalogObj.Atom));
+					EnqueueValidation(catalogObj, isNew);
+				}
 			} else {
 				// trailer
 				StreamObject trailerRaw = _doc.ObjectSoup.GetTrailer(_cache.Invoke);
@@ -372,7 +377,7 @@ namespace WebAlvetor.ABCpdf11.Internal.PdfA {
 				DequeueValidation();
 			}
 
-			AddMetadata(catalogObj.Atom as DictAtom, true);
+			AddMetadata(catalogObj == null ? null : catalogObj.Atom as DictAtom, true);
 			if (IsPdfAPart1 && _metadataList.Count > 0) {
 				// validate metadata
 				DictAtom trailerDict = null, docInfoDict = null;
@@ -542,7 +547,7 @@ namespace WebAlvetor.ABCpdf11.Internal.PdfA {
 			}
 
 			_containerList = 0;
-			if (type3GlyphItemNames != null) {
+			if (IsPdfAPart1) {
 				for (int i = 0; i < _type3FontInfoList.Count; i++) {
 					Type3FontInfo fontInfo = _type3FontInfoList[i];
 					// Any glyph that was never matched to a content stream with an equal width is
@@ -619,7 +624,7 @@ namespace WebAlvetor.ABCpdf11.Internal.PdfA {
 								usesDeviceCMYK = true;
 							if (chkDeviceGray)
 								usesDeviceGray = true;
-							break;
+							continue;
 						}
 						foreach (Atom resAtom in resObj.ResourcesList) {
 							DictAtom colorSpaceDict = resAtom as DictAtom;
