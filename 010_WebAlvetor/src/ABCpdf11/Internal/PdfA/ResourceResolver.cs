@@ -43,13 +43,13 @@ namespace WebAlvetor.ABCpdf11.Internal.PdfA {
 			int index = (int)type;
 			DictAtom subres;
 			if (_resList == null) {
-				// The array is sized to max(8, index), and index == size falls into the growth
-				// branch below. For example, index 9 starts with 9 slots.
-				_resList = new IdResources[Math.Max(8, index)];
+				// The array is sized to max(8, index + 1), so index always has a slot.
+				// For example, index 9 starts with 10 slots.
+				_resList = new IdResources[Math.Max(8, index + 1)];
 				subres = null;
 			} else if (index >= _resList.Length) {
-				// Grows to exactly index slots.
-				var l = new IdResources[index];
+				// Grows to exactly index + 1 slots.
+				var l = new IdResources[index + 1];
 				Array.Copy(_resList, l, _resList.Length);
 				_resList = l;
 				subres = null;
