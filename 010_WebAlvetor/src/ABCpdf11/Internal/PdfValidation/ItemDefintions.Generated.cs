@@ -264,8 +264,8 @@ namespace WebAlvetor.ABCpdf11.Internal.PdfValidation
 								}
 								// Walks from an abstract object def to concrete ones until one has
 								// an atom type. If GetConcreteType returns the same type, the
-								// state is rolled back but refdef does not change, so the loop
-								// only ends once refdef has an atom type.
+								// state is rolled back and the loop ends with no atom type, so
+								// this alternative does not match.
 								while ((type = refdef.AtomType) == PdfAtomType.None)
 								{
 									var concrete = refdef.GetConcreteType(resolver, obj, atom, parent);
@@ -273,6 +273,7 @@ namespace WebAlvetor.ABCpdf11.Internal.PdfValidation
 									{
 										cached.Flush();
 										defList.RemoveRange(oldF, defList.Count - oldF);
+										break;
 									}
 									else
 										refdef = resolver.GetDef(concrete);
