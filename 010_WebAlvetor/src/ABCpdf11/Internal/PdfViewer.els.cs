@@ -204,7 +204,9 @@ namespace WebAlvetor.ABCpdf11.Internal {
 			// If the weakly held string is still alive, it is reused and the compressed data
 			// dropped. In that case false is returned because no decompression took place.
 			if ( _str == null && _weakStr != null ) {
-				_str = _weakStr.Target as string;
+				string cached = _weakStr.Target as string;
+				if ( cached != null && cached.Length >= _len )
+					_str = cached;
 				_weakStr = null;
 			}
 
@@ -587,6 +589,8 @@ namespace WebAlvetor.ABCpdf11.Internal {
 						// An incomplete surrogate pair or similar.
 
 						charLen2 = (int) len;
+						if ( _byteBuffer == null )
+							_byteBuffer = new byte[ 1 + 1024*8 + 1024*8 ];
 						SafeUtils.Marshal_Copy( data, _byteBuffer, _byteBufferLen, charLen2 );
 						_bufferByteLen += charLen2;
 						_byteBufferLen += charLen2;
