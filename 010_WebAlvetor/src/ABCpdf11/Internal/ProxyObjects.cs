@@ -159,9 +159,9 @@ namespace WebAlvetor.ABCpdf11.Internal {
 
             public static string CreateXPSPath(ClipRegion inRegion, XTransform inMatrix, PointCallback inPointCallback) {
                 StringBuilder building = new StringBuilder();
-                if (inRegion.EvenOdd) {
-                    // "F 1" selects the nonzero winding rule in XPS syntax, yet it is written here
-                    // only when the region is even-odd.
+                if (!inRegion.EvenOdd) {
+                    // "F 1" selects the nonzero winding rule in XPS syntax, so it is written here
+                    // only when the region is not even-odd.
                     building.Append("F 1 ");    // use non zero winding fill rule
                 }
                 for (int i = 0; i < inRegion.Points.Length; i++) {
@@ -200,7 +200,7 @@ namespace WebAlvetor.ABCpdf11.Internal {
                 }
                 StringBuilder building = new StringBuilder();
                 // This overload writes "F 1" (nonzero) when the geometry is not even-odd, which is
-                // the opposite condition to the ClipRegion and PathGeometry overloads.
+                // the same condition as the ClipRegion and PathGeometry overloads.
                 if (!geo.EvenOdd) {
                     building.Append("F 1 ");    // use non zero winding fill rule
                 }
@@ -221,8 +221,9 @@ namespace WebAlvetor.ABCpdf11.Internal {
                         string p2 = inPointCallback(geo.Vertices[i+1].X, geo.Vertices[i+1].Y, inMatrix);
                         string p3 = inPointCallback(geo.Vertices[i+2].X, geo.Vertices[i+2].Y, inMatrix);
                         // The loop increment adds one more, so a Bezier takes exactly three
-                        // vertices; the close flag read is the one on the first vertex.
+                        // vertices; the close flag read is the one on the end vertex.
                         i += 2;
+                        closed = (geo.Flags[i] & 0x80) != 0;
                         building.AppendFormat(" C {0} {1} {2}", p1, p2, p3);
                     }
                     if (closed) {
@@ -239,8 +240,8 @@ namespace WebAlvetor.ABCpdf11.Internal {
             }
             public static string CreateXPSPath(PathGeometry inGeometry) {
                 StringBuilder building = new StringBuilder();
-                if (inGeometry.FillRule == System.Windows.Media.FillRule.EvenOdd) {
-                    // The condition tests for EvenOdd even though "F 1" stands for nonzero in XPS
+                if (inGeometry.FillRule != System.Windows.Media.FillRule.EvenOdd) {
+                    // The condition tests for a rule other than EvenOdd, since "F 1" stands for nonzero in XPS
                     // syntax; the ClipRegion overload has the same pairing.
                     building.Append("F 1 ");    // use non zero winding fill rule
                 }
@@ -494,14 +495,14 @@ namespace WebAlvetor.ABCpdf11.Internal {
                                     // When the radii were equal, no scale was folded into the
                                     // matrix, so the radius is applied here.
                                     if (rey == rex) {
-                                        diag_a1 *= rex;
-                                        diag_a2 *= rex;
+                                        diag_a1 *= rex * rex;
+                                        diag_a2 *= rex * rex;
                                     }
 
-                                    // Radii are taken as magnitudes. The values here are
-                                    // eigenvalues of the squared matrix, not their square roots.
-                                    diag_a1 = Math.Abs(diag_a1);
-                                    diag_a2 = Math.Abs(diag_a2);
+                                    // Radii are taken as magnitudes. The values here are the
+                                    // square roots of the eigenvalues of the squared matrix.
+                                    diag_a1 = Math.Sqrt(Math.Abs(diag_a1));
+                                    diag_a2 = Math.Sqrt(Math.Abs(diag_a2));
 
                                     if (width_smaller_than_height != xaxis_eigenval_big)
                                     {
