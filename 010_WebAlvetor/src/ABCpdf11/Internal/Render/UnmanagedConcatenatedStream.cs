@@ -546,7 +546,7 @@ namespace WebAlvetor.ABCpdf11.Internal.Render
 					return true;
 				// Checked after the name has been read and the array sized, so a failure still
 				// leaves outV0 at the right length.
-				if (operand0.TokenType != TokenType.Number)
+				if (operand.TokenType != TokenType.Number)
 					return false;
 				for (int i = 0; i < numberCount - 1; ++i)
 				{
