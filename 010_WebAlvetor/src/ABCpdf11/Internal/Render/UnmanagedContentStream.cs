@@ -269,7 +269,7 @@ namespace WebAlvetor.ABCpdf11.Internal.Render
 
         public void ClearOperands()
         {
-            for (int i = 0; i < _operandCount; i++)
+            for (int i = 0; i < Math.Min(_operandList.Length, _operandCount); i++)
             {
                 if (_operandList[i].Dict != null)
                 {
