@@ -33,7 +33,7 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Attributes {
             WebAlvetor.FlashEngine.MatrixD tfm = null;
             if (mValue == "none") {
                 // Stretches each axis independently, so the aspect ratio is lost.
-                tfm = new WebAlvetor.FlashEngine.MatrixD(bbox.Width / viewBox.Width, 0, 0, bbox.Height / viewBox.Height, -viewBox.Left, -viewBox.Bottom);
+                tfm = new WebAlvetor.FlashEngine.MatrixD(bbox.Width / viewBox.Width, 0, 0, bbox.Height / viewBox.Height, -viewBox.Left * (bbox.Width / viewBox.Width), -viewBox.Bottom * (bbox.Height / viewBox.Height));
             } else {
                 // The smaller ratio fits the whole viewBox inside bbox. Example: bbox 200x100,
                 // viewBox 100x100 gives scale 1, leaving 100 spare units in x.
