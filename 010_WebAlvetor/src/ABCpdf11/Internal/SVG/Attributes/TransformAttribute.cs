@@ -32,7 +32,7 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Attributes {
                     command = command.Trim();
                     // Removes commas allowed between list items, such as "translate(1) ,
                     // scale(2)".
-                    command = command.Replace(",", "");
+                    command = command.Replace(",", "").Trim();
                     string argument = s.Substring(left + 1, right - left - 1);
                     // Unknown names are ignored but still consume their argument.
                     switch (command) {
