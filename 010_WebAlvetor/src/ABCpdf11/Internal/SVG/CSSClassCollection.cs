@@ -105,7 +105,7 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG
         /// </summary>
         protected void ParseCSS(string cssString)
         {
-            Regex regEx = new Regex(@"/\*.*\*/");//remove comments
+            Regex regEx = new Regex(@"/\*.*?\*/", RegexOptions.Singleline);//remove comments
             cssString = regEx.Replace(cssString, "");
 
             Regex importsEx = new Regex(@"@import\s*"".*""\s*;");
