@@ -68,7 +68,7 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
 			sb.Append(">");
 
 			if (textStyle.Rotate == null)
-				sb.Append((text.Clone() as string).Replace(" ", "&nbsp;"));
+				sb.Append((text.Clone() as string).Replace("&", "&amp;").Replace("<", "&lt;").Replace(" ", "&nbsp;"));
 			else
 			{
 				string retString = "";
@@ -82,7 +82,7 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
 					if (i < textStyle.Rotate.Length)
 						rotate = textStyle.Rotate[i];
 					string cString = text.Substring(i, 1);
-					cString = cString.Replace(" ", "&nbsp;");
+					cString = cString.Replace("&", "&amp;").Replace("<", "&lt;").Replace(" ", "&nbsp;");
 					retString += "<StyleRun rotate=\"" + (-rotate).ToString(ni) + "\">" + cString + "</StyleRun>";
 				}
 				sb.Append(retString);
