@@ -10,6 +10,7 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
 		protected AttributesLevel mLevel;
 		protected string mParentGradientId;
 		protected bool mLoaded;
+		private bool mMerging;
 
 		protected MatrixD mGradientMatrix;
 		public MatrixD TransformMatrix { get { return mGradientMatrix; } }
@@ -236,9 +237,17 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
 					aParent = elm as Gradient;
 				}
 			}
-			if (aParent == null)
-				return aParent;
-			aParent.MergeWithParent();
+			if (aParent == null || mMerging)
+				return null;
+			mMerging = true;
+			try
+			{
+				aParent.MergeWithParent();
+			}
+			finally
+			{
+				mMerging = false;
+			}
 
 			ReparsedStyles rpStyles = ((ReparsedStyles)mRpStyles);
 			ReparsedStyles rpParentStyles = ((ReparsedStyles)aParent.mRpStyles);
