@@ -228,12 +228,15 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
 
         private void StyleChanged()
         {
-            if (!mVisible || IsTransparent())
+            if (!mOriginalVisible || IsTransparent())
             {
                 mVisible = false;
-                ReparsedStyles style = (ReparsedStyles)mRpStyles;
-                style.FillOpacity = 0;
-                style.StrokeOpacity = 0;
+                if (!mOriginalVisible)
+                {
+                    ReparsedStyles style = (ReparsedStyles)mRpStyles;
+                    style.FillOpacity = 0;
+                    style.StrokeOpacity = 0;
+                }
             }
             else
                 mVisible = mOriginalVisible;
