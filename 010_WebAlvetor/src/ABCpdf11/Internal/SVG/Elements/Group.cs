@@ -203,6 +203,7 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
 		AttributesLevel mLevel;
 		LengthAttribute mWidth, mHeight;
 		XRect mViewBox;
+		bool mHasViewBox;
 		PreserveAspectRatioAttribute mPreserveRatio = new PreserveAspectRatioAttribute();
 
 		ColorAttribute mViewPortFill = null;
@@ -254,6 +255,7 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
 				{
 					mViewBox.SetRect(viewBoxArr[0].ToPixels(defaultWidth), viewBoxArr[1].ToPixels(defaultHeight), viewBoxArr[2].ToPixels(defaultWidth), viewBoxArr[3].ToPixels(defaultHeight));
 					haveViewBox = true;
+					mHasViewBox = true;
 				}
 			}
 			if (!haveViewBox)
@@ -292,9 +294,10 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
 			{
 				XRect defaultDocRect = mDoc.SVGOptions.DefaultDocumentRect;
 				XRect docRect = new XRect();
-				// Percentages here resolve against the viewBox size, not against the defaults.
-				docRect.Width = (Width == null ? defaultDocWidth : Width.ToPixels((ViewBox != null ? ViewBox.Width : defaultDocWidth)));
-				docRect.Height = (Height == null ? defaultDocHeight : Height.ToPixels((ViewBox != null ? ViewBox.Height : defaultDocHeight)));
+				// Percentages here resolve against the viewBox size, or against the defaults when
+				// there is no viewBox attribute, as in ToPDF.
+				docRect.Width = (Width == null ? defaultDocWidth : Width.ToPixels((mHasViewBox ? ViewBox.Width : defaultDocWidth)));
+				docRect.Height = (Height == null ? defaultDocHeight : Height.ToPixels((mHasViewBox ? ViewBox.Height : defaultDocHeight)));
 				// Only the first SVGRoot read sets DocRect. Nested roots find it already set.
 				mDoc.DocRect = docRect;	//this is a bit arbitary as we can't actually know for sure that this is the root object
 			}
@@ -331,9 +334,10 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
 
 			SVGParams subParams = new SVGParams();
 			// For example, with a viewBox width of 100, width="50%" gives a 50 unit wide viewport.
-			// mViewBox is always set after Read, so the p.BBox fallback is not reached.
-			subParams.BBox.Width = mWidth.ToPixels(mViewBox != null ? mViewBox.Width : p.BBox.Width);
-			subParams.BBox.Height = mHeight.ToPixels(mViewBox != null ? mViewBox.Height : p.BBox.Height);
+			// Without a viewBox attribute, percentages resolve against the default document size,
+			// as the fallback viewBox does.
+			subParams.BBox.Width = mWidth.ToPixels(mHasViewBox ? mViewBox.Width : mDoc.SVGOptions.DefaultDocumentRect.Width);
+			subParams.BBox.Height = mHeight.ToPixels(mHasViewBox ? mViewBox.Height : mDoc.SVGOptions.DefaultDocumentRect.Height);
 
 			// The viewport fill is painted before the clip and the viewBox transform, so it covers
 			// the viewport in the parent's coordinates. Its own save/restore keeps the fill colour
@@ -360,11 +364,12 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
 				if (!(e is Graphics) || e.Visible || mDoc.SVGOptions.DrawInvisible)
 				{
 					// The clip and viewBox transform are set once, just before the first child
-					// that is drawn. No save/restore wraps them, so they stay in effect after this
-					// element returns.
+					// that is drawn. A save/restore wraps them, so they end when this element
+					// returns.
 					if (!been)
 					{
 						been = true;
+						content.SaveState();
 						content.Rect(0.0, 0.0, subParams.BBox.Width, subParams.BBox.Height);
 						content.Clip();
 
@@ -381,6 +386,8 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
 					e.ToPDF(content, subParams, attributes);
 				}
 			}
+			if (been)
+				content.RestoreState();
 
 			if (rpStyles != null)
 				UndoReparseStyle(rpStyles);
@@ -560,9 +567,9 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
 
 		public override sealed void ToPDF(PDFContent content, SVGParams p, AttributesCollection attributes)
 		{
-			// The offset is added to mMatrix itself, so each call to ToPDF moves the element by
-			// x,y again.
-			mMatrix.Translate(mX.ToPixels(p.BBox.Width), mY.ToPixels(p.BBox.Height));
+			// The offset is added to mMatrix for this call and taken off again at the end.
+			double dx = mX.ToPixels(p.BBox.Width), dy = mY.ToPixels(p.BBox.Height);
+			mMatrix.Translate(dx, dy);
 			if (mXLink != null)
 			{
 				// Removes every '#', not just a leading one, before the id is looked up.
@@ -587,6 +594,7 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
 						UndoReparseStyle(rpStyles);
 				}
 			}
+			mMatrix.Translate(-dx, -dy);
 		}
 	}
 }
