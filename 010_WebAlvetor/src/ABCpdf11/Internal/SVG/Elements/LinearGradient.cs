@@ -42,14 +42,14 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
             return null;
         }
 
-        private LengthAttribute mx1 = 0, my1 = 0, mx2 = 1, my2 = 0;
+        private LengthAttribute mx1 = null, my1 = null, mx2 = null, my2 = null;
         private double mScaledX1, mScaledY1, mScaledX2 = 1, mScaledY2;
 
         public override void Read()
         {
             SVGOptions svgOptions = SVGDoc.SVGOptions;
             string attValue;
-            // Only attributes that are present replace the field defaults of (0,0)-(1,0).
+            // Only attributes that are present are set; missing ones default to (0,0)-(1,0).
             attValue = mReader.GetAttribute("x1");
             if (attValue != null) mx1 = new LengthAttribute(attValue, svgOptions);
             attValue = mReader.GetAttribute("y1");
@@ -76,19 +76,19 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
             double scaledX1, scaledY1, scaledX2, scaledY2;
             if (UseBBoxUnits == true)
             {
-                scaledX1 = mx1.ToPixels(1.0);
-                scaledY1 = my1.ToPixels(1.0);
-                scaledX2 = mx2.ToPixels(1.0);
-                scaledY2 = my2.ToPixels(1.0);
+                scaledX1 = (mx1 ?? new LengthAttribute(0)).ToPixels(1.0);
+                scaledY1 = (my1 ?? new LengthAttribute(0)).ToPixels(1.0);
+                scaledX2 = (mx2 ?? new LengthAttribute(1)).ToPixels(1.0);
+                scaledY2 = (my2 ?? new LengthAttribute(0)).ToPixels(1.0);
                 // With a zero-length vector the distance is 0 and scale becomes infinite.
                 scale = 2.0 / Distance(scaledX1, scaledY1, scaledX2, scaledY2);
             }
             else
             {
-                scaledX1 = mx1.ToPixels(mDoc.DocRect.Width);
-                scaledY1 = my1.ToPixels(mDoc.DocRect.Height);
-                scaledX2 = mx2.ToPixels(mDoc.DocRect.Width);
-                scaledY2 = my2.ToPixels(mDoc.DocRect.Height);
+                scaledX1 = (mx1 ?? new LengthAttribute(0)).ToPixels(mDoc.DocRect.Width);
+                scaledY1 = (my1 ?? new LengthAttribute(0)).ToPixels(mDoc.DocRect.Height);
+                scaledX2 = (mx2 ?? new LengthAttribute(1)).ToPixels(mDoc.DocRect.Width);
+                scaledY2 = (my2 ?? new LengthAttribute(0)).ToPixels(mDoc.DocRect.Height);
                 XRect r = mDoc.DocRect;
                 // This is the diagonal of the document rectangle, so the extended vector is long
                 // enough to cover the whole drawing area.
