@@ -269,7 +269,7 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
         } // ReadDouble
 
         /// <summary>
-        /// Only the first move after the start or after a close records the subpath start point.
+        /// Records the subpath start point when a move has marked that a new subpath begins.
         /// </summary>
         private void SaveInitialPoint()
         {
@@ -298,6 +298,7 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
             mAbsY += ReadDouble();
             mContent.Move(mAbsX, mAbsY);
             mBbc.AddPoint(mAbsX, mAbsY);
+            mbInitialPoint = true;
             SaveInitialPoint();
         } // moveTo
 
@@ -307,6 +308,7 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
             mAbsY = ReadDouble();
             mContent.Move(mAbsX, mAbsY);
             mBbc.AddPoint(mAbsX, mAbsY);
+            mbInitialPoint = true;
             SaveInitialPoint();
         } // MoveTo
 
@@ -611,6 +613,12 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
         {
             rx = Math.Abs(rx);
             ry = Math.Abs(ry);
+            if (rx == 0 || ry == 0)
+            {
+                mContent.Line(x, y);
+                mBbc.AddPoint(x, y);
+                return;
+            }
             double sinPhi = Math.Sin(xAxisRotation * (Math.PI / 180));
             double cosPhi = Math.Cos(xAxisRotation * (Math.PI / 180));
             double c, s, r, f, g, h, i, j, k, l, cx, cy, m, n, p, q;
