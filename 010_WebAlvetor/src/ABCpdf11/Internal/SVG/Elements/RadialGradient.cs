@@ -33,18 +33,20 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
             if (parent != null)
             {
                 // A gap is filled from the parent gradient. If the parent also lacks the value,
-                // the fallback defaults here differ from those used in Read.
-                if (this.mcx == null) this.mcx = parent.mcx ?? new LengthAttribute(0);
-                if (this.mcy == null) this.mcy = parent.mcy ?? new LengthAttribute(0);
-                if (this.mfx == null) this.mfx = parent.mfx ?? new LengthAttribute(1);
-                if (this.mfy == null) this.mfy = parent.mfy ?? new LengthAttribute(0);
-                if (this.mr == null) this.mr = parent.mr ?? new LengthAttribute(0);
+                // the fallback defaults here differ from those used in Read. A focus that no
+                // gradient in the chain gives stays on this gradient's centre.
+                if (!mHasCX) this.mcx = parent.mcx ?? new LengthAttribute(0);
+                if (!mHasCY) this.mcy = parent.mcy ?? new LengthAttribute(0);
+                if (!mHasFX) { mHasFX = parent.mHasFX; this.mfx = mHasFX ? parent.mfx : this.mcx; }
+                if (!mHasFY) { mHasFY = parent.mHasFY; this.mfy = mHasFY ? parent.mfy : this.mcy; }
+                if (!mHasR) this.mr = parent.mr ?? new LengthAttribute(0);
             }
             mLoaded = true;
             return null;
         }
 
         private LengthAttribute mcx = 0, mcy = 0, mfx = 0, mfy = 0, mr = 1;
+        private bool mHasCX, mHasCY, mHasFX, mHasFY, mHasR;
         private double mScaledCX, mScaledCY, mScaledFX = 0, mScaledFY, mScaledR = 1;
 
         public override void Read()
@@ -52,20 +54,25 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
             SVGOptions svgOptions = SVGDoc.SVGOptions;
             string attValue;
             attValue = mReader.GetAttribute("cx");
+            mHasCX = attValue != null;
             // Missing cx, cy and r default to 0.5, the centre and radius as fractions. A missing
             // fx or fy shares the cx or cy object, so the focus coincides with the centre.
             if (attValue != null) mcx = LengthAttribute.Parse(attValue, svgOptions);
             else mcx = new LengthAttribute("0.5", svgOptions);
             attValue = mReader.GetAttribute("cy");
+            mHasCY = attValue != null;
             if (attValue != null) mcy = LengthAttribute.Parse(attValue, svgOptions);
             else mcy = new LengthAttribute("0.5", svgOptions);
             attValue = mReader.GetAttribute("fx");
+            mHasFX = attValue != null;
             if (attValue != null) mfx = LengthAttribute.Parse(attValue, svgOptions);
             else mfx = mcx;
             attValue = mReader.GetAttribute("fy");
+            mHasFY = attValue != null;
             if (attValue != null) mfy = LengthAttribute.Parse(attValue, svgOptions);
             else mfy = mcy;
             attValue = mReader.GetAttribute("r");
+            mHasR = attValue != null;
             if (attValue != null) mr = LengthAttribute.Parse(attValue, svgOptions);
             else mr = new LengthAttribute("0.5", svgOptions);
             base.Read();
