@@ -140,11 +140,11 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG.Elements
                         x, y + ry);
                     content.Line(x, y + height - ry);
                     content.Bezier(x, y + height - ry * MAGIC,
-                        x + rx * 0.552, y + height,
+                        x + rx * MAGIC, y + height,
                         x + rx, y + height);
                     content.Line(x + width - rx, y + height);
                     content.Bezier(x + width - rx * MAGIC, y + height,
-                        x + width, y + height - ry * 0.552,
+                        x + width, y + height - ry * MAGIC,
                         x + width, y + height - ry);
                     content.Line(x + width, y + ry);
                 }
