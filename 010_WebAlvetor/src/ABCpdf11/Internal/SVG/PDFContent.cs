@@ -509,6 +509,21 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG
 			}
 		}
 
+		private string GetNextPatternName()
+		{
+			int nextPattern = mResources.mPatternNumber;
+			for (; ; )
+			{
+				string patName = "sh" + nextPattern.ToString(FormatProvider);
+				if (mDoc.GetInfo(mDoc.Page, "/Resources*/Pattern*/" + patName) == "")
+				{
+					mResources.mPatternNumber = nextPattern + 1;
+					return patName;
+				}
+				nextPattern++;
+			}
+		}
+
 		public void SetRenderingIntent(string intent)
 		{
 			mContents.Append("/").Append(intent).Append(" ri\r\n");
@@ -672,8 +687,7 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG
 			}
 
 			Pattern pattern = new Pattern();
-			pattern.Name = "sh" + mResources.mPatternNumber.ToString(FormatProvider);
-			++mResources.mPatternNumber;
+			pattern.Name = GetNextPatternName();
 			pattern.PdfObject = patternDict;
 			mPatterns.Add(pattern);
 
@@ -707,7 +721,7 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG
 			MatrixD matrix = gradient.TransformMatrix;
 
 			StringBuilder patternDict = new StringBuilder();
-			patternDict.AppendFormat(FormatProvider, "<</Type Pattern /PatternType 2 /Matrix [{0:0.#####} {1:0.#####} {2:0.#####} {3:0.#####} {4:0.#####} {5:0.#####}] /Shading <</ColorSpace /DeviceRGB", matrix.Matrix00, matrix.Matrix01, matrix.Matrix10, matrix.Matrix11, matrix.Matrix20, matrix.Matrix21);
+			patternDict.AppendFormat(FormatProvider, "<</Type /Pattern /PatternType 2 /Matrix [{0:0.#####} {1:0.#####} {2:0.#####} {3:0.#####} {4:0.#####} {5:0.#####}] /Shading <</ColorSpace /DeviceRGB", matrix.Matrix00, matrix.Matrix01, matrix.Matrix10, matrix.Matrix11, matrix.Matrix20, matrix.Matrix21);
 			// The shading text from here to the Functions array is reused unchanged by the opacity
 			// pattern below.
 			int common = patternDict.Length;
@@ -727,25 +741,23 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG
 				return null;
 
 			patternDict.Append(" /Function <</Domain [0 1] /FunctionType 3 /Bounds [");
+			int boundsStart = patternDict.Length;
 			// Stops that share an offset yield no segment, and neither their bound nor their
 			// Encode pair is written, so Bounds keeps one entry fewer than Functions.
 			for (int index = 1; index < (stops.Count - 1); ++index)
 			{
-				if (index <= 1)
-					patternDict.Append(stops[index].Offset.ToString(FloatFormat, FormatProvider));
-				else if (stops[index].Offset > stops[index - 1].Offset)
+				if ((stops[index].Offset > stops[0].Offset) && (stops[index].Offset < stops[index + 1].Offset))
 				{
-					patternDict.Append(" ");
+					if (patternDict.Length > boundsStart)
+						patternDict.Append(" ");
 					patternDict.Append(stops[index].Offset.ToString(FloatFormat, FormatProvider));
 				}
 			}
 			patternDict.Append("] /Encode [");
 			for (int index = 0; index < (stops.Count - 1); ++index)
 			{
-				if (index <= 0)
-					patternDict.Append("0 1");
-				else if (stops[index].Offset < stops[index + 1].Offset)
-					patternDict.Append(" 0 1");
+				if (stops[index].Offset < stops[index + 1].Offset)
+					patternDict.Append((stops[index].Offset > stops[0].Offset) ? " 0 1" : "0 1");
 			}
 			patternDict.Append("] /Functions [");
 
@@ -785,7 +797,7 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG
 			patternDict.Length = 0;
 			// The mask pattern maps the unit square onto the target box, placing the shading in
 			// the form's own space.
-			patternDict.AppendFormat(FormatProvider, "<</Type Pattern /PatternType 2 /Matrix [{0:0.#####} 0 0 {1:0.#####} {2:0.#####} {3:0.#####}] /Shading <</ColorSpace /DeviceGray", bbox.Width, bbox.Height, bbox.Left, bbox.Bottom);
+			patternDict.AppendFormat(FormatProvider, "<</Type /Pattern /PatternType 2 /Matrix [{0:0.#####} 0 0 {1:0.#####} {2:0.#####} {3:0.#####}] /Shading <</ColorSpace /DeviceGray", bbox.Width, bbox.Height, bbox.Left, bbox.Bottom);
 			patternDict.Append(result, common, after - common);
 			for (int index = 0; index < (stops.Count - 1); ++index)
 			{
