@@ -153,6 +153,7 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG
 		{
 			XmlReaderSettings settings = new XmlReaderSettings();
 			settings.DtdProcessing = DtdProcessing.Parse;
+			settings.CloseInput = true;
 			if (skipDTDs)
 			{
 				settings.ValidationType = ValidationType.None;
