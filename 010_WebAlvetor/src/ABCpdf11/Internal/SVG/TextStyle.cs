@@ -88,8 +88,8 @@ namespace WebAlvetor.ABCpdf11.Internal.SVG
 				}
 
 				// The recursive call sees an absolute value, so it never loops again; if the
-				// search returns null, it falls through to int.Parse.
-				fontWeightVal = ParseFontWeight(fontWeight, parent, inherited);
+				// search returns null, the default weight is used.
+				fontWeightVal = (fontWeight == null) ? DefaultFontWeight : ParseFontWeight(fontWeight, parent, inherited);
 				fontWeightVal += change * 100;
 			}
 			else
