@@ -173,7 +173,12 @@ namespace WebAlvetor.ABCpdf11.Internal
             {
                 // After a timeout the caller's slot is put back, so a later WaitOne can remove it
                 // again.
-                Interlocked.Increment(ref _remainingWorkItems);
+                if (Interlocked.Increment(ref _remainingWorkItems) == 1)
+                {
+                    // The last item finished in between and sets the event; clear it once set.
+                    _done.WaitOne();
+                    _done.Reset();
+                }
             }
             return rv;
         }
