@@ -234,8 +234,9 @@ namespace WebAlvetor.ABCpdf11.Internal
                 {
                     State state = new State(new Uri(url));
 
-                    // A fresh pool for each call; the earlier one is not disposed here, so its
-                    // worker threads stay alive until Dispose.
+                    // A fresh pool for each call; the earlier one is disposed first, so its
+                    // worker threads are released.
+                    Dispose();
                     _pool = new ThreadPoolThrottle(_simultaneousThreadNumber, DownloadAttemptsNumber);
                     _pool.QueueUserWorkItem(Download, state);
                     // Blocks until every queued download, including links found while parsing, has
@@ -302,6 +303,7 @@ namespace WebAlvetor.ABCpdf11.Internal
                 {
                     State state = new State(new Uri(url));
 
+                    Dispose();
                     _pool = new ThreadPoolThrottle(_simultaneousThreadNumber, DownloadAttemptsNumber);
                     _pool.QueueUserWorkItem(Download, state);
                     _pool.WaitOne();
@@ -381,10 +383,11 @@ namespace WebAlvetor.ABCpdf11.Internal
                     // it.
                     Visited.Add(uri.AbsoluteUri, file);
 
+                    Dispose();
                     _pool = new ThreadPoolThrottle(_simultaneousThreadNumber, DownloadAttemptsNumber);
-                    // Queued as the Uri itself, not a State, at priority 0 (DownloadAttempts
+                    // Queued as a State, at priority 0 (DownloadAttempts
                     // starts at 1), and no path is passed on.
-                    _pool.QueueUserWorkItem(Download, uri, file.DownloadAttempts - 1);
+                    _pool.QueueUserWorkItem(Download, new State(uri), file.DownloadAttempts - 1);
                     _pool.WaitOne();
 
                     // The entry can be replaced under the same key if the download succeeds.
@@ -395,7 +398,7 @@ namespace WebAlvetor.ABCpdf11.Internal
                         {
                             // With a folder output path, ext is appended right after the title,
                             // for example "Home" + ".htm".
-                            file.LocalPath = Path.Combine(outputPath, _title) + ext;
+                            file.LocalPath = Path.Combine(outputPath, this.ValidateFilename(HtmlParser.ConvertNCR(_title))) + ext;
                         }
                         SaveToFile(file);
                     }
@@ -491,7 +494,7 @@ namespace WebAlvetor.ABCpdf11.Internal
             try
             {
                 // Determine whether the folder exists.
-                if (!Directory.Exists(folderPath))
+                if (!String.IsNullOrEmpty(folderPath) && !Directory.Exists(folderPath))
                 {
                     // Create the folder.
                     Directory.CreateDirectory(folderPath);
