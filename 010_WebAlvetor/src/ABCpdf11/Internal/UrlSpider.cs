@@ -79,7 +79,7 @@ namespace WebAlvetor.ABCpdf11.Internal
                             _explorer.StartPage = WebPage.AbsoluteUri;
                         // Save the downloaded html file to the hash table.
 
-                        _explorer.Visited.Add(WebPage.AbsoluteUri, file);
+                        _explorer.Visited[WebPage.AbsoluteUri] = file;
                     }
 
                     // If the downloaded file contains some HTML parent the html content to the Parser
@@ -116,6 +116,7 @@ namespace WebAlvetor.ABCpdf11.Internal
                             }
                         }
                     }
+                    err.Response.Close();
                 }
                 else
                 {
