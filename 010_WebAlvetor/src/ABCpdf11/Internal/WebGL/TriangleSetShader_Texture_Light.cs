@@ -163,7 +163,7 @@ namespace WebAlvetor.ABCpdf11.Internal.WebGL
 				.Append( indent.OpenBlock( 1, '{' ) )
 				.Append( indent.String ).Append( "if( !gl_FrontFacing && " ).Append( JS_UNIFORM_MATERIAL_INSTANCE ).Append( "." ).Append( JS_UNIFORM_MATERIAL_DOUBLESIDED ).Append( " == 0 )" ).Append( indent.LineDelimiter )
 				.Append( indent.More( 1 ) )
-				.Append( "return;" ).Append( indent.Less( 1, true ) )
+				.Append( "discard;" ).Append( indent.Less( 1, true ) )
 				.Append( indent.LineDelimiter )
 				.Append( indent.LineDelimiter )
 				.Append( indent.String ).Append( "currDiffuseColor = texture2D(texSampler2D, texCoord);" ).Append( indent.LineDelimiter )
