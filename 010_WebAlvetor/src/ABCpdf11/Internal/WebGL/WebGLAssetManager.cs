@@ -159,31 +159,33 @@ namespace WebAlvetor.ABCpdf11.Internal.WebGL {
                 float uvLeft = 0;
                 float uvRight = uvWidthMax;
                 // V runs upward from 1.0, so the image occupies the band from 1 - uvHeightMax up
-                // to 1. The clip adjustments below move these limits inward by the number of
-                // pixels trimmed from each side.
+                // to 1. The clip adjustments below move these limits inward by the fraction of
+                // the quad trimmed from each side.
                 float uvBottom = 1.0f - uvHeightMax;
                 float uvTop = 1.0f;
                 
                 // The quad is shrunk to the overlap between its bounding box and the clip box.
-                // Each trimmed page-space distance is divided by the padded texture size, which
-                // assumes one page unit maps to one texture pixel.
+                // Each trimmed page-space distance is taken as a fraction of the quad's original
+                // size and scaled to the used part of the texture.
+                double pWidth = pBounds.Width;
+                double pHeight = pBounds.Height;
                 if(clipRect.Left > pBounds.Left) {
-                    uvLeft += (float)(clipRect.Left - pBounds.Left) / pixelMap.Width;
+                    uvLeft += (float)((clipRect.Left - pBounds.Left) / pWidth) * uvWidthMax;
                     pBounds.Left = clipRect.Left;
                 }
                 if(clipRect.Right < pBounds.Right) {
-                    uvRight -= (float)(pBounds.Right - clipRect.Right) / pixelMap.Width;
+                    uvRight -= (float)((pBounds.Right - clipRect.Right) / pWidth) * uvWidthMax;
                     pBounds.Right = clipRect.Right;
                 }
                 // In this space Bottom is compared as the larger Y, so trimming from the bottom
                 // lowers uvTop and trimming from the top raises uvBottom. Keep this pairing
                 // together with the vertex order below.
                 if(clipRect.Bottom > pBounds.Bottom) {
-                    uvTop -= (float)(clipRect.Bottom - pBounds.Bottom) / pixelMap.Height;
+                    uvTop -= (float)((clipRect.Bottom - pBounds.Bottom) / pHeight) * uvHeightMax;
                     pBounds.Bottom = clipRect.Bottom;
                 }
                 if(clipRect.Top < pBounds.Top) {
-                    uvBottom += (float)(pBounds.Top - clipRect.Top) / pixelMap.Height;
+                    uvBottom += (float)((pBounds.Top - clipRect.Top) / pHeight) * uvHeightMax;
                     pBounds.Top = clipRect.Top;
                 }
                 
@@ -433,10 +435,11 @@ namespace WebAlvetor.ABCpdf11.Internal.WebGL {
             }
             
             // Line and point geometry is never given a new uniform colour through merging, but it
-            // does set CurrentGeometryMesh at the end. Consolidation can then append to a LineSet
-            // or a PointSet.
-            bool consolidate = mSettings.AllowMeshConsolidation && (pattern == null) &&
-                                CurrentGeometryMesh != null && ActiveColor != null && ActiveColor.IsSameColor(color);
+            // does set CurrentGeometryMesh at the end. Consolidation only appends triangles to an
+            // existing TriangleSet.
+            bool consolidate = mSettings.AllowMeshConsolidation && (pattern == null) && (inGeo.Type == PathObject.GeometryType.Triangles) &&
+                                CurrentGeometryMesh != null && ActiveColor != null && ActiveColor.IsSameColor(color) &&
+                                GeometryManager.GetObject(CurrentGeometryMesh.GeometryIndex).GeometryType == PathObject.GeometryType.Triangles;
                                 
             if(consolidate) {
                 // Merging stops before the merged index count would reach 65535, so that indices
@@ -457,7 +460,7 @@ namespace WebAlvetor.ABCpdf11.Internal.WebGL {
             double geoW = inGeo.Bounds.Width * pageTransform.Matrix.Elements[0];
             double geoH = inGeo.Bounds.Height * pageTransform.Matrix.Elements[3];
             double geoX = -(inGeo.Bounds.Left * pageTransform.Matrix.Elements[0] + pageTransform.Matrix.Elements[4]);
-            double geoY = -(inGeo.Bounds.Bottom * pageTransform.Matrix.Elements[3] + pageTransform.Matrix.Elements[5]);
+            double geoY = -((inGeo.Bounds.Bottom + pageOffset) * pageTransform.Matrix.Elements[3] + pageTransform.Matrix.Elements[5]);
             
             bool patternFill = pattern != null;
             int patternTextureIdx = -1;
@@ -487,10 +490,9 @@ namespace WebAlvetor.ABCpdf11.Internal.WebGL {
             List<int> geoIndices = new List<int>(inGeo.Indices.Length);
             
             if(consolidate) {
-                // New indices are shifted by the mesh's current index count, which assumes that
-                // count equals its vertex count. This holds as long as every mesh merged so far
-                // had one index per vertex.
-                int baseIdx = GeometryManager.GetObject(CurrentGeometryMesh.GeometryIndex).Indices.Count;
+                // New indices are shifted by the mesh's current vertex count, so they refer to the
+                // vertices appended below.
+                int baseIdx = GeometryManager.GetObject(CurrentGeometryMesh.GeometryIndex).Vertices.Count;
                 for(int i = 0; i < inGeo.Indices.Length; i++) {
                     geoIndices.Add(inGeo.Indices[i] + baseIdx);
                 }
