@@ -602,6 +602,11 @@ namespace WebAlvetor.ABCpdf11.Internal
                                         if (p == 1)
                                         {
                                             // Fields
+                                            if (avoid.ForBookmark == null)
+                                            {
+                                                avoid.ForBookmark = new CommandUriAdder.AvoidRangesT();
+                                                if (avoid.ForAll != null) avoid.ForBookmark.Ranges.AddRange(avoid.ForAll.Ranges);
+                                            }
                                             avoid.ForBookmark.Ranges.Add(tmpRange);
                                         }
                                         else
