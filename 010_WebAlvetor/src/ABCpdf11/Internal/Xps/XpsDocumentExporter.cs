@@ -901,7 +901,9 @@ namespace WebAlvetor.ABCpdf11.Internal.Xps
         private void AddElementToPageNoTransparency(Element element)
         {
             // apply to current clip if set
-            if (_graphicsStack.Clip != null)
+            if (_transparencyStack.Count > 0)
+                _transparencyStack.Peek ().Add (element);
+            else if (_graphicsStack.Clip != null)
             {
                 _graphicsStack.Clip.Elements.Add (element);
             }
@@ -1025,9 +1027,8 @@ namespace WebAlvetor.ABCpdf11.Internal.Xps
                     double unifiedWidthState = totalWidth / totalState;
 
                     // Only the glyphs before the one carrying the new offset are respread. The
-                    // loop stops at i - 1, so the last glyph of each group keeps its original
-                    // width.
-                    for (int j = prevState; j < i - 1; j++)
+                    // loop stops before i, so every glyph of the group is respread.
+                    for (int j = prevState; j < i; j++)
                         glyphs.Widths[j] = unifiedWidthState * scaledstates[j];
 
                     totalWidth = totalState = 0;
