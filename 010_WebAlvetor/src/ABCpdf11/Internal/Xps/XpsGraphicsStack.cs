@@ -45,11 +45,10 @@ namespace WebAlvetor.ABCpdf11.Internal.Xps
 		/// </summary>
 		public Markup.Canvas FinalRestore()
 		{
-			Restore();
+			Markup.Canvas final = Restore();
 			// Set before clearing so a later unmatched Restore returns null instead of popping an
 			// empty positions stack and throwing.
 			_finished = true;
-			Markup.Canvas final = null;
 			while (_clipStack.Count > 0)
 			{
 				final = _clipStack.Pop();
