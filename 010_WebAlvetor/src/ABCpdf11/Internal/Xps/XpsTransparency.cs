@@ -29,6 +29,7 @@ namespace WebAlvetor.ABCpdf11.Internal.Xps
 		private XpsGraphicsStack _graphicsStack = new XpsGraphicsStack();
 
 		private string m_imageName;
+		private static int m_imageCounter;
 
 		// "global" handling of bitmap sizes and resolutions (for softmasks)
 		private const double _xpsDpi = 96.0;
@@ -232,9 +233,9 @@ namespace WebAlvetor.ABCpdf11.Internal.Xps
 			//	create an opacity image masking for the given XpsGroup (as copy in this class)
 			PngBitmapEncoder pngbeOpacityMask = new PngBitmapEncoder();
 			pngbeOpacityMask.Frames.Add(BitmapFrame.Create(bmpsrcOpacityMask));
-			// The name comes from the soft mask ID, so groups that share a mask reuse one image
-			// part.
-			m_imageName = "LuminositySMask_ID_" + _pdfGroup.SoftMaskID.ToString();
+			// The name comes from the soft mask ID plus a running number, so each rendered mask
+			// gets its own image part.
+			m_imageName = "LuminositySMask_ID_" + _pdfGroup.SoftMaskID.ToString() + "_" + Interlocked.Increment(ref m_imageCounter).ToString(CultureInfo.InvariantCulture);
 
 			_documentExporter.Resources.AddImage(_documentExporter.FixedPageWriter, m_imageName, XpsImageType.PngImageType, pngbeOpacityMask);
 		}
