@@ -208,13 +208,17 @@ namespace WebAlvetor.ABCpdf11.Internal{
             else
             {
                 sb.Append(arg, lastI, arg.Length - lastI);
+                if (bsI >= 0)
+                {
+                    sb.Append(arg, bsI, arg.Length - bsI);
+                }
                 sb.Append(useCmd ? "^\"" : "\"");
                 return sb.ToString();
             }
 
-            // Plain quoting here can still leave trailing backslashes that escape the closing
+            // Trailing backslashes are written a second time so they do not escape the closing
             // quote.
-            return "\"" + arg + "\"";
+            return "\"" + arg + (bsI >= 0 ? arg.Substring(bsI) : "") + "\"";
         }
  
         // http://msdn.microsoft.com/en-us/library/cc704588.aspx
@@ -449,8 +453,10 @@ namespace WebAlvetor.ABCpdf11.Internal{
 		public static bool TryParseEnum<T> (string s, KeyValuePair<string, T>[] aliasList, ref T outV)
 			where T : struct, IConvertible
 		{
-			if (System.Enum.TryParse<T> (s, true, out outV))
+			T parsed;
+			if (System.Enum.TryParse<T> (s, true, out parsed))
 			{
+				outV = parsed;
 				return true;
 			}
 			if (aliasList != null)
@@ -878,7 +884,7 @@ namespace WebAlvetor.ABCpdf11.Internal{
 			{
 				for (int i = 0; i < buffer.Length; ++i)
 				{
-					buffer[i] = SafeUtils.Marshal_ReadByte (p, indexP);
+					buffer[i] = SafeUtils.Marshal_ReadByte (p, indexP++);
 					if (buffer[i] == 0)
 					{
 						if (i > 0)
