@@ -277,10 +277,14 @@ namespace WebAlvetor.ABCpdf11.Internal
                 // A transform that is the identity or close to singular is skipped rather than
                 // failing the render. Only a failed concatenation aborts.
                 if (!transformMatrix.IsIdentity && transformMatrix.IsVeryInvertible && !graphics.TryConcatenateMatrix (transformMatrix))
+                {
+                    graphics.Restore ();
                     return null;
+                }
             }
             if (!graphics.TryConcatenateMatrix (movieMatrix))
             {
+                graphics.Restore ();
                 return null;
             }
             graphics.SetExternalMatrix ();
@@ -310,6 +314,7 @@ namespace WebAlvetor.ABCpdf11.Internal
                 }
                 if (null == dictObj_asPage)
                 {
+                    graphics.Restore ();
                     return null;
                 }
                 // For a page target without a FormXObject, the drawing goes straight into the
@@ -331,6 +336,7 @@ namespace WebAlvetor.ABCpdf11.Internal
                     : IndirectObjectFactory.Create (streamObjHeader, null) as StreamObject;
                 if (null == newStreamObj)
                 {
+                    graphics.Restore ();
                     return null;
                 }
                 streamObj = null;
