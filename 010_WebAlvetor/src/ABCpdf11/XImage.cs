@@ -235,7 +235,7 @@ namespace WebAlvetor.ABCpdf11 {
 		internal void SetStream(Stream stream, XReadOptions options, bool currentPos) {
 			// Reading starts from the beginning unless currentPos is set, in which case it starts
 			// at the stream's current position.
-			if (!currentPos && stream.Position != 0) {
+			if (!currentPos && stream.CanSeek && stream.Position != 0) {
 				stream.Seek(0, SeekOrigin.Begin);
 			}
 			string error = null;
