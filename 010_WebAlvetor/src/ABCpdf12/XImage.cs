@@ -215,7 +215,7 @@ namespace WebAlvetor.ABCpdf12
         }
         internal void SetStream(System.IO.Stream stream, XReadOptions options, bool currentPos)
         {
-            if (!currentPos && stream.Position != 0)
+            if (!currentPos && stream.CanSeek && stream.Position != 0)
                 stream.Seek(0, System.IO.SeekOrigin.Begin);
 
             string error = null;
