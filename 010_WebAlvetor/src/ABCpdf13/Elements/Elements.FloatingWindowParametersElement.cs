@@ -137,8 +137,8 @@ namespace WebAlvetor.ABCpdf13.Elements
 				validation.Start( "Type" );
 				string tmpEntryType = EntryType;
 				// A missing Type is accepted, because the entry is optional. Only a present value
-				// other than FWPARAMS is reported.
-				if ( tmpEntryType != "FWPARAMS" && tmpEntryType != null ) validation.ReportIncorrectEntryValue( tmpEntryType );
+				// other than FWParams is reported.
+				if ( tmpEntryType != "FWParams" && tmpEntryType != null ) validation.ReportIncorrectEntryValue( tmpEntryType );
 				
 				//entry: D
 				validation.Start( "D" );
