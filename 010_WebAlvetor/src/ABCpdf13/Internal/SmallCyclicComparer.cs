@@ -28,9 +28,8 @@ namespace WebAlvetor.ABCpdf13.Internal
         }
         public override T Add(T v, int diff)
         {
-            // Unboxing an int to T succeeds only when T is int or an int-based enum; any other T
-            // throws InvalidCastException.
-            return (T)(object)(v.ToInt32(CultureInfo.InvariantCulture) + diff);
+            // Enum.ToObject converts the int sum to T, keeping the low bits that fit the width of T.
+            return (T)Enum.ToObject(typeof(T), v.ToInt32(CultureInfo.InvariantCulture) + diff);
         }
     }
 }
