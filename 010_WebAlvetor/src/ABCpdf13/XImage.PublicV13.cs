@@ -460,6 +460,8 @@ namespace WebAlvetor.ABCpdf13
 		{
 			// Clearing b first releases whatever b held before.
 			b.Clear();
+			if (b.mImageIsOwned && !b.mImage.IsNull)
+				b.mImage.Delete();
 			b.mImageIsOwned = a.mImageIsOwned;
 			b.mImage = a.mImage;
 			b.mReadOptions = a.mReadOptions;
