@@ -81,7 +81,7 @@ namespace WebAlvetor.ABCpdf13
 			// at least one exists, and the data whenever the array is non-null, even if it is
 			// empty.
 			if (name != null && name.Length > 0)
-				encoded.AppendFormat("/%v %s\n", name);
+				encoded.AppendFormat("/{0}\n", name);
 
 			if (colors != null)
 			{
@@ -90,18 +90,18 @@ namespace WebAlvetor.ABCpdf13
 				foreach (XColor color in colors)
 				{
 					num++;
-					strColor.AppendFormat("_%v %s\n", color.mColor.String.Replace(' ', '_'));
+					strColor.AppendFormat("_{0}\n", color.mColor.String.Replace(' ', '_'));
 				}
 				if (num > 0)
-					encoded.AppendFormat("/COLORS %d (\n%s)\n", num, strColor.ToString());
+					encoded.AppendFormat("/COLORS {0} (\n{1})\n", num, strColor.ToString());
 			}
 
 			if (data != null)
 			{
 				StringBuilder strData = new StringBuilder();
 				foreach (byte curByte in data)
-					strData.AppendFormat("_%v %s\n", curByte.ToString("x2"));
-				encoded.AppendFormat(";/DATA %d (\n%s)\n", data.Length, strData.ToString());
+					strData.AppendFormat("_{0}\n", curByte.ToString("x2"));
+				encoded.AppendFormat(";/DATA {0} (\n{1})\n", data.Length, strData.ToString());
 			}
 
 			// Only trailing spaces are trimmed. Trailing newlines remain.
