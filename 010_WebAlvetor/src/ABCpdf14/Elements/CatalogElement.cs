@@ -650,12 +650,12 @@ namespace WebAlvetor.ABCpdf14.Elements {
 					// the next read looks again.
 					Atom _a = Host.Resolve(a);
 					if(_a != null) {
-						// A resolved dictionary with a "D" key is read as an action; anything
-						// else, including an array or a dictionary without "D", is read as a
+						// A resolved dictionary with an "S" key is read as an action; anything
+						// else, including an array or a dictionary without "S", is read as a
 						// destination. Both reads use the autodetect factory, so the object built
 						// may be a more specific subtype.
 						if((_a as DictAtom) != null &&
-							(_a as DictAtom)["D"] != null) {
+							(_a as DictAtom)["S"] != null) {
 							mEntryOpenAction = GetElement<ActionElement>("OpenAction", false, ElementFactories.AutodetectFactory);
 						} else {
 							mEntryOpenAction = GetElement<DestinationElement>("OpenAction", false, ElementFactories.AutodetectFactory);
