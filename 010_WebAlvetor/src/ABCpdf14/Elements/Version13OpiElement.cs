@@ -124,7 +124,7 @@ namespace WebAlvetor.ABCpdf14.Elements {
 				// === Validate Entry 'Type' ===
                 validation.Start("Type");
                 string entryType = EntryType;
-                if (entryType != "Height" && entryType != null) { validation.ReportIncorrectEntryValue(entryType); }
+                if (entryType != "OPI" && entryType != null) { validation.ReportIncorrectEntryValue(entryType); }
 
                 // === 'Version' Entry ===
 				validation.Start("Version");
