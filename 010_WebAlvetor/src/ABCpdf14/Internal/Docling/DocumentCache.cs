@@ -213,7 +213,7 @@ internal sealed class DocumentCache : IDisposable
     /// _ModulePydantic.
     /// </summary>
     public BorrowedReference PathClass =>
-        BorrowRef("pydantic_core._pydantic_core", ref _ClassPath, "Path");
+        BorrowRef("pathlib", ref _ClassPath, "Path");
     public BorrowedReference AnyUrlClass =>
         DocumentClass(ref _ClassAnyUrl, "AnyUrl");
     public BorrowedReference DocItemLabelClass =>
