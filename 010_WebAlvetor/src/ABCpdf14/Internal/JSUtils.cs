@@ -1460,7 +1460,7 @@ namespace WebAlvetor.ABCpdf14.Internal
 							if (arrValues == null)
 							{
 								arrValues = new IntPtr[16];
-								arrValuesPtr = IntPtr.Add(_buffer, ArgOffset + IntPtrSize + Int32Size * 2);
+								arrValuesPtr = IntPtr.Add(_buffer, ArgOffset + IntPtrSize + Int32Size * 4);
 							}
 							arrValues[count] = GetJSValueInternal(inner, ref objList);
 							if (++count >= arrValues.Length)
