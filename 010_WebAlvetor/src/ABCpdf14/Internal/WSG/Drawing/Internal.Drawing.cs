@@ -52,7 +52,8 @@ namespace WebAlvetor.ABCpdf14.Internal.WSG.Drawing
         /// </summary>
         ~Bitmap()
         {
-            Dispose();
+            if(_v != null)
+                Dispose();
         }
 
         /// <summary>
@@ -128,7 +129,8 @@ namespace WebAlvetor.ABCpdf14.Internal.WSG.Drawing
             var myEncoderParameter = new global::System.Drawing.Imaging.EncoderParameter(global::System.Drawing.Imaging.Encoder.Quality, (long)qualityParamID);
             var myEncoderParameters = new global::System.Drawing.Imaging.EncoderParameters();
             myEncoderParameters.Param[0] = myEncoderParameter;
-            bitmap.Save(stm, global::System.Drawing.Imaging.ImageFormat.Jpeg);
+            var gdiCodec = Array.Find(global::System.Drawing.Imaging.ImageCodecInfo.GetImageEncoders(), e => e.FormatID == myEncoder.FormatID);
+            bitmap.Save(stm, gdiCodec, myEncoderParameters);
         }
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private System.Drawing.Bitmap bitmap;
