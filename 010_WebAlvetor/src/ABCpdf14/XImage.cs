@@ -775,6 +775,7 @@ namespace WebAlvetor.ABCpdf14
         private static void CopyPriv(XImage source, XImage target)
         {
             target.Clear();
+            if (target.mOutput && !target.mImage.IsNull) target.mImage.Delete();
             target.mOutput = source.mOutput;
             target.mImage = source.mImage;
             target.mReadOptions = source.mReadOptions;
