@@ -48,7 +48,7 @@ namespace WebAlvetor.ABCpdf6
         {
             if (mFiles.Contains(fileName)) return;
             mFiles.Add(fileName, true);
-            using (FileStream stm = new FileStream(fileName, FileMode.Open))
+            using (FileStream stm = new FileStream(fileName, FileMode.Open, FileAccess.Read))
             {
                 X509CertificateParser parser = new X509CertificateParser(stm);
                 while (true)
