@@ -273,6 +273,18 @@ internal class HtmlParser
 				{
 					sbResult.Append('?');
 				}
+				catch (IndexOutOfRangeException) 
+				{
+					sbResult.Append('?');
+				}
+				catch (ArgumentOutOfRangeException) 
+				{
+					sbResult.Append('?');
+				}
+				catch (OverflowException) 
+				{
+					sbResult.Append('?');
+				}
 
 				// Stepping past ';' starts the next search after this reference. The loop ends
 				// once the index reaches the end of the string.
@@ -429,7 +441,7 @@ namespace WebAlvetor.ABCpdf6.SVG
 						case "text":		element = new Text(curObject); break;
 						case "textArea":	element = new TextArea(curObject); break;						
 						case "use":			element = new Use(curObject); break;						
-						case "clipPath":	mReader.Skip(); break;
+						case "clipPath":	SkipToEndElement(); break;
 					}
 				
 					// Elements whose Displayed is false are not added. A style node adds CSS
@@ -438,6 +450,14 @@ namespace WebAlvetor.ABCpdf6.SVG
 						elements.Add(element); 					
 				}
 			}
+		}
+
+		private void SkipToEndElement()
+		{
+			if (mReader.IsEmptyElement)
+				return;
+			int depth = mReader.Depth;
+			while (mReader.Read() && (mReader.NodeType != XmlNodeType.EndElement || mReader.Depth != depth)) {}
 		}
 
 		/// <summary>
