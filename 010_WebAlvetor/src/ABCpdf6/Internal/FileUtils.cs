@@ -32,9 +32,13 @@ namespace WebAlvetor.ABCpdf6.Internal
 				{
 					inChunk = (int) inLen;
 				}
-				inSrc.Read(theData, 0, inChunk);
-				inDst.Write(theData, 0, inChunk);
-				inLen -= inChunk;
+				int theRead = inSrc.Read(theData, 0, inChunk);
+				if (theRead <= 0)
+				{
+					break;
+				}
+				inDst.Write(theData, 0, theRead);
+				inLen -= theRead;
 			}
 		}
 		#endregion
