@@ -208,7 +208,7 @@ namespace WebAlvetor.ABCpdf6.Internal
                             // Set default document
                             foreach (String defaultDocument in DefaultDocuments)
                             {
-                                if (Path.GetFileNameWithoutExtension(outputPath.ToLower()) == defaultDocument)
+                                if (PrimaryPart && Path.GetFileNameWithoutExtension(outputPath.ToLower()) == defaultDocument)
                                 {
                                     outputPath = Path.Combine(Path.GetDirectoryName(outputPath), htmFileName + ".htm");
                                     break;
@@ -305,14 +305,14 @@ namespace WebAlvetor.ABCpdf6.Internal
             
             internal CSSLinksEvaluator(string baseUrl, ArrayList skippedUrls)
             {
+                mSkippedUrls = skippedUrls;
                 try 
                 {
                     mBaseUri = new Uri(baseUrl);
-                    mSkippedUrls = skippedUrls;
                 }
                 catch (UriFormatException) 
                 {
-                    mBaseUri = new Uri("");
+                    mBaseUri = null;
                 }
             }
 
@@ -325,7 +325,7 @@ namespace WebAlvetor.ABCpdf6.Internal
 
                 string val = match.Groups["Href"].ToString();                    
 
-                if (mSkippedUrls.Contains(val))
+                if (mBaseUri == null || mSkippedUrls.Contains(val))
                     return input;
 
                 // Further test for files, skipping those system files
