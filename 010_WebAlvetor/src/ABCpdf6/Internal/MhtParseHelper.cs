@@ -80,7 +80,7 @@ namespace WebAlvetor.ABCpdf6.Internal
                 {
                     if (parts.Length > 1)
                         headers.Add(key, parts[1].Trim().Trim(new char[] { '\"' }));
-                    else
+                    else if (key.Length > 0)
                         headers["content-type"] = key;
                 }
             }
