@@ -95,7 +95,7 @@ namespace WebAlvetor.ABCpdf6.Internal
 							{
 								_explorer.StartPage = webPage.AbsoluteUri;
 							}
-							_explorer.visited.Add(webPage.AbsoluteUri, newEntry);
+							_explorer.visited[webPage.AbsoluteUri] = newEntry;
 						}
 
 						if (response.ContentType.IndexOf("text") != -1)
@@ -131,6 +131,7 @@ namespace WebAlvetor.ABCpdf6.Internal
 								}
 							}
 						}
+						webEx.Response.Close();
 					}
 					else
 					{
@@ -141,8 +142,8 @@ namespace WebAlvetor.ABCpdf6.Internal
 			}
 			finally
 			{
-				// Only OK responses are closed here.
-				if (response != null && response.StatusCode == HttpStatusCode.OK)
+				// Any response received is closed here.
+				if (response != null)
 				{
 					response.Close();
 					response = null;
