@@ -52,7 +52,7 @@ namespace WebAlvetor.ABCpdf6.SVG.Attributes
         {
             s = s.Trim();
             // parse the string                 
-            if( mParent != null && s == "currentColor" || s == "inherit")
+            if( mParent != null && (s == "currentColor" || s == "inherit"))
             {                
                 string val = null;
                 
