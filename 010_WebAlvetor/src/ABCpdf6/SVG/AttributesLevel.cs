@@ -112,7 +112,8 @@ namespace WebAlvetor.ABCpdf6.SVG
                         else
                         {
                             // Add the attribute and its value to the list
-                            mAttributes.Add(reader.LocalName, reader.Value);
+                            if (!mAttributes.Contains(reader.LocalName))
+                                mAttributes.Add(reader.LocalName, reader.Value);
                         }
                     }
                 }
