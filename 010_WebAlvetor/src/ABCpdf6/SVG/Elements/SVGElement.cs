@@ -224,9 +224,9 @@ namespace WebAlvetor.ABCpdf6.SVG.Elements
                         mAccMatrix = new Matrix();
                     if (Parent != null)
                     {
-                        // Prepending the parent makes this element's transform act first, then
+                        // Appending the parent makes this element's transform act first, then
                         // each ancestor's.
-                        mAccMatrix.Multiply(Parent.AccMatrix, MatrixOrder.Prepend);
+                        mAccMatrix.Multiply(Parent.AccMatrix, MatrixOrder.Append);
                     }
                 }
                 return mAccMatrix;
