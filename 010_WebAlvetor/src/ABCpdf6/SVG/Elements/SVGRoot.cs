@@ -24,6 +24,7 @@ namespace WebAlvetor.ABCpdf6.SVG.Elements {
 			}
 		}
 		protected XRect mViewBox;
+		protected bool mHasViewBox;
 		public XRect ViewBox {
 			get {
 				return mViewBox;
@@ -51,6 +52,7 @@ namespace WebAlvetor.ABCpdf6.SVG.Elements {
 					mViewBox.Width = viewBoxValues[2].ToPixels();
 					mViewBox.Height = viewBoxValues[3].ToPixels();
 					bViewBoxSet = true;
+					mHasViewBox = true;
 				}
 			}
 			
@@ -93,7 +95,7 @@ namespace WebAlvetor.ABCpdf6.SVG.Elements {
 			// existing DocRect alone.
 			if (mDoc.DocRect == null) {
 				XRect docRect = new XRect();
-				if (ViewBox == null) {
+				if (!mHasViewBox) {
 					docRect.Width = (Width == null) ? mDoc.SVGOptions.DefaultDocumentRect.Width : Width.ToPixels(mDoc.SVGOptions.DefaultDocumentRect.Width);
 					docRect.Height = (Height == null) ? mDoc.SVGOptions.DefaultDocumentRect.Height : Height.ToPixels(mDoc.SVGOptions.DefaultDocumentRect.Height);
 				} else {
@@ -113,7 +115,7 @@ namespace WebAlvetor.ABCpdf6.SVG.Elements {
 				mWidth = new LengthAttribute(p.BBox.Width);
 			if (mHeight == null)
 				mHeight = new LengthAttribute(p.BBox.Height);
-			if (mViewBox == null) {
+			if (!mHasViewBox) {
 				newParams.BBox.Width = mWidth.ToPixels(p.BBox.Width);
 				newParams.BBox.Height = mHeight.ToPixels(p.BBox.Height);
 			} else {
@@ -134,6 +136,7 @@ namespace WebAlvetor.ABCpdf6.SVG.Elements {
 				content.Fill();
 				content.RestoreState();
 			}
+			content.SaveState();
 			content.Rect(0, 0, newParams.BBox.Width, newParams.BBox.Height);
 			// The clip is set before the viewBox transform so that it stays in viewport units, not
 			// viewBox units.
@@ -150,6 +153,7 @@ namespace WebAlvetor.ABCpdf6.SVG.Elements {
 					elem.ToPDF(content, newParams);
 				}
 			}
+			content.RestoreState();
 		}
 
 	}
