@@ -54,7 +54,7 @@ namespace WebAlvetor.ABCpdf6.SVG.Elements
             string rect = content.Doc.Rect.String;
             XRect arectRect = new XRect();
             arectRect.Left = mX.ToPixels(p.BBox.Width);
-            arectRect.Bottom = mX.ToPixels(p.BBox.Height);
+            arectRect.Bottom = mY.ToPixels(p.BBox.Height);
             arectRect.Width = mWidth.ToPixels(p.BBox.Width);
             arectRect.Height = mHeight.ToPixels(p.BBox.Height);
             content.Doc.Rect.String = arectRect.String;
