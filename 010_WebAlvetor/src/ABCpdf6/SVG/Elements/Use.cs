@@ -34,8 +34,9 @@ namespace WebAlvetor.ABCpdf6.SVG.Elements
 
         public override void ToPDF(PDFContent content, SVGParams p)
         {
-            // Translates the stored matrix in place, so each call adds the offset again on top of
-            // earlier ones.
+            // Translates a copy of the stored matrix, so each call applies the offset only once.
+            Matrix baseMatrix = mMatrix;
+            mMatrix = baseMatrix.Clone();
             mMatrix.Translate((float)mX.ToPixels(p.BBox.Width), (float)mY.ToPixels(p.BBox.Height));
 
             if (mXLink != null)
@@ -65,6 +66,7 @@ namespace WebAlvetor.ABCpdf6.SVG.Elements
                 }
 
             }
+            mMatrix = baseMatrix;
 
         }
 
