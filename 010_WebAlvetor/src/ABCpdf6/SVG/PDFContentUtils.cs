@@ -17,7 +17,7 @@ namespace WebAlvetor.ABCpdf6.SVG
         { 
             StringBuilder sb = new StringBuilder();
             sb.Append("<< ");
-            sb.Append("/Type Pattern\n");
+            sb.Append("/Type /Pattern\n");
             sb.Append("/PatternType 2\n");
             sb.Append("/Matrix ").Append(WriteMatrix(content, gradient.TransformMatrix)).Append("\n");
             sb.Append("/Shading << ");
