@@ -44,7 +44,7 @@ namespace WebAlvetor.ABCpdf7.Internal {
 			string href = match.Groups["Href"].ToString();
 			if (elem.ToLower().Equals("base")) {
 				// Tweak the base url
-				_baseURI = new Uri(href);
+				_baseURI = new Uri(_baseURI, href);
 				return "";  // Remove it from the output
 			}
 			string filename = Path.GetFileName(href);
@@ -78,7 +78,7 @@ namespace WebAlvetor.ABCpdf7.Internal {
 					if (_explorer.Action==WebAlvetor.ABCpdf7.Internal.UrlExplorer.ActionType.Default) {
 						html = html.Replace(href, subLink.AbsoluteUri);
 					}
-					if (subLink.Scheme.Equals("http")) {
+					if (subLink.Scheme.Equals("http") || subLink.Scheme.Equals("https")) {
 						_explorer.GotAHREF(subLink, ConvertNCR(filename), _file.DownloadAttempts);
 					}
 				}
@@ -119,7 +119,7 @@ namespace WebAlvetor.ABCpdf7.Internal {
 			// Insert Web Mark of Authenticity (see http://support.microsoft.com/kb/q266022/)
 			StringBuilder str = new StringBuilder();
 			str.Append(Environment.NewLine);
-			str.Append("<!-- saved from url=(").Append(string.Format("{0:0000}",contentLength)).Append(")").Append(CurrentURI.AbsoluteUri).Append(" -->");
+			str.Append("<!-- saved from url=(").Append(string.Format("{0:0000}",CurrentURI.AbsoluteUri.Length)).Append(")").Append(CurrentURI.AbsoluteUri).Append(" -->");
 			str.Append(Environment.NewLine);
 			return HtmlRegex.Doctype.Replace(plainText, "${Doctype}" + str.ToString() + "${Html}", 1);
 		}
