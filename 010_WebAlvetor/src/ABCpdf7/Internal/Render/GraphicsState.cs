@@ -83,7 +83,7 @@ namespace WebAlvetor.ABCpdf7.Internal.Render
             _horzTextScale = 100.0;
             _textRender = TextRenderingMode.Fill;
             _lineWidth = 1.0;
-            _lineCap = LineCap.Square;
+            _lineCap = LineCap.Flat;
             _lineJoin = LineJoin.MiterClipped;
             _miterLimit = 10.0;
             _renderingIntent = RenderingIntent.RelativeColorimetric;
