@@ -31,8 +31,8 @@ namespace WebAlvetor.ABCpdf7.Internal.XpsWriter
         {
             // Closes the innermost save point, then drops any clips still open and returns the
             // bottom-most one, which is the root of the nested clip tree.
-            Restore();
-            return EmptyClipStack();
+            Canvas restoredClip = Restore();
+            return restoredClip ?? EmptyClipStack();
         }
 
         /// <summary>
