@@ -111,7 +111,7 @@ namespace WebAlvetor.ABCpdf7.SVG.Attributes
                 if (attrStr != null) s = attrStr;
                 else return;
             }
-            if (s[0] == '#')
+            if (s.Length > 0 && s[0] == '#')
             {
                 string l = s.Remove(0, 1);
                 l = l.Trim();
