@@ -101,7 +101,7 @@ namespace WebAlvetor.ABCpdf7.SVG
 		protected void ParseCSS(string cssString)
 		{
 
-			Regex comments=new Regex(@"/\*.*\*/");	// remove comments
+			Regex comments=new Regex(@"/\*.*?\*/",RegexOptions.Singleline);	// remove comments
 			cssString=comments.Replace(cssString,"");
 			Regex importStatements=new Regex("@import\\s*\".*\"\\s*;");	// remove import statements
 			cssString=importStatements.Replace(cssString,"");
