@@ -115,7 +115,7 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
 
             if (textStyle.Rotate == null)
             {
-                styleStr.Append((text.Clone() as string).Replace(" ", "&nbsp;"));
+                styleStr.Append((text.Clone() as string).Replace("&", "&amp;").Replace("<", "&lt;").Replace(" ", "&nbsp;"));
             }
             else
             {
@@ -136,7 +136,7 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
                     }
                     string s = text.Substring(i, 1);
 
-                    s = s.Replace(" ", "&nbsp;");
+                    s = s.Replace("&", "&amp;").Replace("<", "&lt;").Replace(" ", "&nbsp;");
                     // Each angle is negated, so rotate 30 is written as rotate="-30".
                     wordWithRotate += "<StyleRun rotate=\"" 
                         + (-curRotate).ToString(nfi)
