@@ -9,10 +9,11 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
     /// </summary>
     class LinearGradient : Gradient
     {
-        protected LengthAttribute mx1 = 0;
-        protected LengthAttribute my1 = 0;
-        protected LengthAttribute mx2 = 1;
-        protected LengthAttribute my2 = 0;
+        protected LengthAttribute mx1;
+        protected LengthAttribute my1;
+        protected LengthAttribute mx2;
+        protected LengthAttribute my2;
+        private bool mMerging;
         protected double mScaledX1;
         protected double mScaledY1;
         protected double mScaledX2 = 1;
@@ -34,14 +35,14 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
         }
 
         /// <summary>
-        /// Fills unset coordinates from the referenced gradient and appends its stops after this
-        /// gradient's own stops. mLoaded limits this to one run. The parent is merged first, so any
+        /// Fills unset coordinates from the referenced gradient and uses its stops when this
+        /// gradient has none of its own. mLoaded limits this to one run. The parent is merged first, so any
         /// values it inherits are already resolved. A parent that is not linear passes on only its
         /// stops.
         /// </summary>
         public override void MergeWithParent()
         {
-            if (mLoaded) return;
+            if (mLoaded || mMerging) return;
             Gradient parentGradient = null;
             SVGElement parent;
             if (mParentGradientId != null)
@@ -53,7 +54,15 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
             }
             if (parentGradient != null)
             {
-                parentGradient.MergeWithParent();
+                mMerging = true;
+                try
+                {
+                    parentGradient.MergeWithParent();
+                }
+                finally
+                {
+                    mMerging = false;
+                }
                 LinearGradient linearParent = parentGradient as LinearGradient;
                 if (mx1 == (LengthAttribute)null)
                 {
@@ -71,11 +80,16 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
                 {
                     my2 = (linearParent != null && linearParent.my2 != (LengthAttribute)null) ? linearParent.my2 : new LengthAttribute(0);
                 }
+                if (mStops.Count == 0)
                 for (int i = 0; i < parentGradient.mStops.Count; i++)
                 {
                     mStops.Add(parentGradient.mStops[i]);
                 }
             }
+            if (mx1 == (LengthAttribute)null) mx1 = new LengthAttribute(0);
+            if (my1 == (LengthAttribute)null) my1 = new LengthAttribute(0);
+            if (mx2 == (LengthAttribute)null) mx2 = new LengthAttribute(1);
+            if (my2 == (LengthAttribute)null) my2 = new LengthAttribute(0);
             mLoaded = true;
         }
 
