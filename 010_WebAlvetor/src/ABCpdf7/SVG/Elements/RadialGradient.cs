@@ -19,6 +19,8 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
         protected LengthAttribute mfy = new LengthAttribute(0);
         protected LengthAttribute mr = new LengthAttribute(1);
 
+        private bool mMerging;
+
         protected double mScaledCX = 0;
         protected double mScaledCY = 0;
         protected double mScaledFX = 0;
@@ -47,7 +49,7 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
         /// </summary>
         public override void MergeWithParent()
         {
-            if (mLoaded) return;
+            if (mLoaded || mMerging) return;
 
             Gradient parentGradient = null;
             SVGElement referencedElement = null;
@@ -61,7 +63,15 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
 
             if (parentGradient != null)
             {
-                parentGradient.MergeWithParent();
+                mMerging = true;
+                try
+                {
+                    parentGradient.MergeWithParent();
+                }
+                finally
+                {
+                    mMerging = false;
+                }
 
                 RadialGradient parentRadial = parentGradient as RadialGradient;
 
@@ -80,8 +90,9 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
                 if (mr == null)
                     mr = (parentRadial != null && parentRadial.mr != null) ? parentRadial.mr : new LengthAttribute(0);
 
-                // Parent stops are appended after this gradient's own stops. The same GradientStop
+                // Parent stops are used only when this gradient has none of its own. The same GradientStop
                 // instances are shared, not copied.
+                if (this.mStops.Count == 0)
                 for (int i = 0; i < parentGradient.mStops.Count; i++)
                 {
                     this.mStops.Add(parentGradient.mStops[i]);
@@ -232,7 +243,7 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
                 }
 
                 //add a dummy stop from 0 to offset 'dummyOffset' of lowest color
-                if (mStops.Count > 0 && mStops[0].Offset > 1.0)
+                if (mStops.Count > 0 && mStops[0].Offset > 0.0)
                 {
                     GradientStop dummy = mStops[0].ShallowCopy();
                     dummy.Offset = 0.0;
@@ -257,9 +268,9 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
 
                 if (distanceRatio > 1.0 && laststop != null)
                 {
-                    // Extends the last colour out to an offset equal to the enlarged radius, so
+                    // Extends the last colour out to the end offset 1, so
                     // the area past the scaled stops keeps that colour.
-                    GradientStop filler = new GradientStop(mScaledR, laststop.Color, mDoc);
+                    GradientStop filler = new GradientStop(1.0, laststop.Color, mDoc);
                     newStops.Add(filler);
                 }
 
