@@ -125,9 +125,9 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
                 content.Line(left + rx, bottom);
                 content.Bezier(left + rx * .448, bottom, left, bottom + ry * .448, left, bottom + ry);
                 content.Line(left, bottom + height - ry);
-                content.Bezier(left, bottom + height - ry * .448, left + rx * .552, bottom + height, left + rx, bottom + height);
+                content.Bezier(left, bottom + height - ry * .448, left + rx * .448, bottom + height, left + rx, bottom + height);
                 content.Line(left + width - rx, bottom + height);
-                content.Bezier(left + width - rx * .448, bottom + height, left + width, bottom + height - ry * .552, left + width, bottom + height - ry);
+                content.Bezier(left + width - rx * .448, bottom + height, left + width, bottom + height - ry * .448, left + width, bottom + height - ry);
                 content.Line(left + width, bottom + ry);
             }
 
