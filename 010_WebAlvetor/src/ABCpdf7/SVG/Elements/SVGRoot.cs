@@ -31,6 +31,7 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
 #region viewBox
 	 
 		protected XRect mViewBox;
+		protected bool mHasViewBox;
 		public XRect ViewBox
 		{
 			get { return mViewBox; }
@@ -64,6 +65,7 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
 					mViewBox.Width=lengths[2].ToPixels();
 					mViewBox.Height=lengths[3].ToPixels();
 					haveViewBox=true;
+					mHasViewBox=true;
 				}
 			}
 			attValue=mReader.GetAttribute("preserveAspectRatio");
@@ -108,7 +110,7 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
 			if (mDoc.DocRect==null)
 			{
 				XRect rect=new XRect();
-				if (ViewBox==null)
+				if (!mHasViewBox)
 				{
 					rect.Width=(Width==null) ? mDoc.SVGOptions.DefaultDocumentRect.Width : Width.ToPixels(mDoc.SVGOptions.DefaultDocumentRect.Width);
 					rect.Height=(Height==null) ? mDoc.SVGOptions.DefaultDocumentRect.Height : Height.ToPixels(mDoc.SVGOptions.DefaultDocumentRect.Height);
@@ -138,7 +140,7 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
 			}
 
 			SVGParams subParams=new SVGParams();
-			if (mViewBox==null)
+			if (!mHasViewBox)
 			{
 				subParams.BBox.Width=mWidth.ToPixels(p.BBox.Width);
 				subParams.BBox.Height=mHeight.ToPixels(p.BBox.Height);
@@ -169,6 +171,7 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
 					if (!firstItem)
 					{
 						firstItem=true;
+						content.SaveState();
 						content.Rect(0.0,0.0,subParams.BBox.Width,subParams.BBox.Height);
 						content.Clip();
 						if (mViewBox!=null)
@@ -183,6 +186,10 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
 					}
 					elem.ToPDF(content,subParams);
 				}
+			}
+			if (firstItem)
+			{
+				content.RestoreState();
 			}
 		}
 	}
