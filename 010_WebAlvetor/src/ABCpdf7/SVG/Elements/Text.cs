@@ -54,9 +54,10 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
 			// children.
 			mReader.MoveToElement();
 			mReader.MoveToContent();
+			bool isEmpty = mReader.IsEmptyElement;
 			// Stops at the first text end tag, so a nested text element would end this loop early;
 			// an empty element adds no contents.
-			while (mReader.Read() && !(mReader.LocalName == "text" && mReader.NodeType == XmlNodeType.EndElement))
+			while (!isEmpty && mReader.Read() && !(mReader.LocalName == "text" && mReader.NodeType == XmlNodeType.EndElement))
 			{
 				if (mReader.NodeType == XmlNodeType.CDATA || mReader.NodeType == XmlNodeType.Text)
 				{
