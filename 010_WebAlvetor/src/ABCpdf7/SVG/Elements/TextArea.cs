@@ -70,7 +70,7 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
             string rect = content.Doc.Rect.String;
             XRect doc = new XRect();
             doc.Left = mX.ToPixels(p.BBox.Width);
-            doc.Bottom = mX.ToPixels(p.BBox.Height);
+            doc.Bottom = mY.ToPixels(p.BBox.Height);
             doc.Width = mWidth.ToPixels(p.BBox.Width);
             doc.Height = mHeight.ToPixels(p.BBox.Height);
             content.Doc.Rect.String = doc.String;
