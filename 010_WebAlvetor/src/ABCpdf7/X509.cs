@@ -35,13 +35,15 @@ namespace WebAlvetor.ABCpdf7
 					else { continue; /* wrong char, skipped */ }
 
 					// If the last digit of the trailing group is absent, it's because the real number of digits is odd.
-					var lo = i + 1 == pdfString.Length - 1 ? '0' : pdfString[i + 1];
+					var j = i + 1;
+					while (j < pdfString.Length - 1 && Char.IsWhiteSpace(pdfString, j)) { j++; }
+					var lo = j == pdfString.Length - 1 ? '0' : pdfString[j];
 					if (lo >= 'a' && lo <= 'f') { lo = (char)(lo - ('a' - 10)); }
 					else if (lo >= '0' && lo <= '9') { lo = (char)(lo - '0'); }
 					else if (lo >= 'A' && lo <= 'F') { lo = (char)(lo - ('A' - 10)); }
 					else { continue; /* wrong char, skipped */ }
 
-					i++; // To skip the low digit in the pair.
+					i = j; // To skip the low digit in the pair.
 					// With hi 9 and lo 0 this writes 0x90. A single trailing digit in <901FA3 1>
 					// also gives 0x10.
 					data.WriteByte(Convert.ToByte(lo + 16 * hi));
@@ -195,7 +197,7 @@ namespace WebAlvetor.ABCpdf7
 							// A one-byte detached dummy content is signed only to measure the size
 							// of the CMS encoding.
 							var p = new SignedCms(new ContentInfo(new byte[1]), true);
-							p.ComputeSignature(Signer, false);
+							p.ComputeSignature(Signer, Silent);
 							_pkcsSigningTimeLength = p.Encode().Length;
 						}
 					}
