@@ -464,6 +464,7 @@ namespace WebAlvetor.ABCpdf9.Internal.Exporters.HTML
 				string fontFamilyName = string.Format("{0}_{1}_{2}", inFont.FamilyName, inFont.FontType.ToString(), TextUtils.MakeString(mEmbeddedFonts.Count));
 				fontFamilyName = fontFamilyName.Replace(' ', '_');
 				fontFamilyName = fontFamilyName.Replace('+', '_');
+				fontFamilyName = MakeFileName(fontFamilyName);
 				string filename = System.IO.Path.Combine(mFolder, fontFamilyName) + (inFont.FontType == PdfFont.TFontType.TrueType ? ".ttf" : ".otf");
 				using (System.IO.FileStream fileStream = new System.IO.FileStream(filename, System.IO.FileMode.Create, System.IO.FileAccess.Write))
 				{
