@@ -213,8 +213,8 @@ namespace WebAlvetor.ABCpdf9.Internal {
         byte ReadByteInternal() {
             var b = SafeUtils.Marshal_ReadByte(GetPtrForByte(), _j);
             // At int.MaxValue the offset cannot be incremented, so it is folded into _i first.
-            if (_j >= int.MaxValue) FlushPosition();
-            ++_j;
+            if (_j >= int.MaxValue) { FlushPosition(); ++_i; }
+            else ++_j;
             return b;
         }
 
