@@ -97,7 +97,7 @@ namespace WebAlvetor.ABCpdf9.Internal
 		public void CopyData( int dataIndex, byte[] data ) { CopyData( dataIndex, data, 0, data == null ? 0 : data.Length ); }
 		public void CopyData( int dataIndex, byte[] data, int index, int count ) { ObjectUtils.SetPropData( _obj, ObjectMethod.CopyData, dataIndex, data, index, count ); }
 		public void CopyData( int dataIndex, IntPtr data, int count ) { ObjectUtils.SetPropData( _obj, ObjectMethod.CopyData, dataIndex, data, count ); }
-		public void CopyDataTo( int dataIndex, byte[] data, int index, int count ) { ObjectUtils.GetPropData( _obj, ObjectMethod.Data, 0, data, index, count ); }
+		public void CopyDataTo( int dataIndex, byte[] data, int index, int count ) { ObjectUtils.GetPropData( _obj, ObjectMethod.Data, dataIndex, data, index, count ); }
 		/// <summary>
 		/// Reads and writes the same Data property as GetData and SetData, but as a string.
 		/// </summary>
