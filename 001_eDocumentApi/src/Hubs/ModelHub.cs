@@ -94,8 +94,9 @@ namespace eDocument.Api.Hubs
 			bool isNew = true;
 
 			// See if an instance with the autosaveId already exist (was partially persisted when timeout happened).
+			var autosaveGuid = new Guid(autosaveId);
 			using (var context = _dbFactory.CreateDbContext()) {
-				var existingInstance = context.Instances.FirstOrDefault(i => i.AutosaveId == new Guid(autosaveId));
+				var existingInstance = context.Instances.FirstOrDefault(i => i.AutosaveId == autosaveGuid);
 
 				if (existingInstance != null)
 				{
