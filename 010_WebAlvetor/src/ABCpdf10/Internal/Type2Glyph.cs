@@ -81,6 +81,7 @@ namespace WebAlvetor.ABCpdf10.Internal
                     }
                     if (op.Command == OpCommand.hintmask || op.Command == OpCommand.cntrmask) //hintmask or cntrmask
                     {
+                        nvstops += OperandStack.Count / 2;
                         int count = (nhstops + nvstops + 7) / 8;
                         for (int i = 0; i < count; i++)
                         {
