@@ -328,7 +328,12 @@ namespace WebAlvetor.ABCpdf10.Internal
 			{
 				// On timeout, the waiter's count is put back so that remaining items cannot reach
 				// zero and signal a wait that has ended.
-				Interlocked.Increment(ref _remainingWorkItems);
+				if (Interlocked.Increment(ref _remainingWorkItems) == 1)
+				{
+					// The last item finished in between and sets the event; clear it once set.
+					_done.WaitOne();
+					_done.Reset();
+				}
 			}
 
 			return result;
