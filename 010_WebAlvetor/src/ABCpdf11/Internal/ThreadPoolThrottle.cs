@@ -101,6 +101,12 @@ namespace WebAlvetor.ABCpdf11.Internal
                         thread.Abort("reset");
                     }
                 }
+                // Each aborted worker still runs its finally blocks, which use the throttle and the
+                // done event, so those are kept until every worker has ended.
+                foreach (Thread thread in _workerThreads)
+                {
+                    if (thread != null) thread.Join();
+                }
             }
             catch { }
 
@@ -165,8 +171,8 @@ namespace WebAlvetor.ABCpdf11.Internal
             bool rv = _done.WaitOne(millisecondsTimeout, exitContext);
             if (rv)
             {
-                // Resets the count to the caller's slot so the pool can be used for another batch.
-                _remainingWorkItems = 1;
+                // Puts the caller's slot back so the pool can be used for another batch.
+                Interlocked.Increment(ref _remainingWorkItems);
                 _done.Reset();
             }
             else
