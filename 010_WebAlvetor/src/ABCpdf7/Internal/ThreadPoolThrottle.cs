@@ -154,6 +154,12 @@ namespace WebAlvetor.ABCpdf7.Internal
                         t.Abort("reset");
                     }
                 }
+                // Each aborted worker still runs its finally blocks, which use the throttle and the
+                // done event, so those are kept until every worker has ended.
+                foreach (Thread t in _workerThreads)
+                {
+                    if (t != null) t.Join();
+                }
             }
             catch
             {
@@ -249,13 +255,18 @@ namespace WebAlvetor.ABCpdf7.Internal
             {
                 // After a successful wait, restores the placeholder so the pool can be reused for
                 // another batch.
-                _remainingWorkItems = 1;
+                Interlocked.Increment(ref _remainingWorkItems);
                 _done.Reset();
             }
             else
             {
                 // On timeout the placeholder is put back, so a later WaitOne can remove it again.
-                Interlocked.Increment(ref _remainingWorkItems);
+                if (Interlocked.Increment(ref _remainingWorkItems) == 1)
+                {
+                    // The last item finished in between and sets the event; clear it once set.
+                    _done.WaitOne();
+                    _done.Reset();
+                }
             }
 
             return result;
