@@ -101,7 +101,7 @@ namespace WebAlvetor.ABCpdf6.SVG.Attributes
                 }
                 return;
             }
-            if (s[0] == '#')
+            if (s.Length > 0 && s[0] == '#')
             {
                 // a hex string.
                 string digit = s.Remove(0, 1);
