@@ -47,10 +47,11 @@ namespace WebAlvetor.ABCpdf6.SVG.Elements
             mReader.MoveToElement();
             mReader.MoveToContent();
             string elementName = mReader.LocalName;
+            bool isEmpty = mReader.IsEmptyElement;
 
             // Reads until this element's closing tag, collecting text and CDATA as chunks and
             // displayed tspan children as spans in document order.
-            while (mReader.Read() && !(mReader.LocalName == elementName && mReader.NodeType == XmlNodeType.EndElement))
+            while (!isEmpty && mReader.Read() && !(mReader.LocalName == elementName && mReader.NodeType == XmlNodeType.EndElement))
             {
                 if (mReader.NodeType == XmlNodeType.CDATA)
                 {
