@@ -55,9 +55,10 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
 			mReader.MoveToElement();
 			mReader.MoveToContent();
 			bool isEmpty = mReader.IsEmptyElement;
-			// Stops at the first text end tag, so a nested text element would end this loop early;
-			// an empty element adds no contents.
-			while (!isEmpty && mReader.Read() && !(mReader.LocalName == "text" && mReader.NodeType == XmlNodeType.EndElement))
+			string elementName = mReader.LocalName;
+			// Stops at the first end tag with this element's name, so a nested element of the same
+			// name would end this loop early; an empty element adds no contents.
+			while (!isEmpty && mReader.Read() && !(mReader.LocalName == elementName && mReader.NodeType == XmlNodeType.EndElement))
 			{
 				if (mReader.NodeType == XmlNodeType.CDATA || mReader.NodeType == XmlNodeType.Text)
 				{
