@@ -44,8 +44,8 @@ internal class HtmlParser
 
 			fileContent = file.detectedEncoding.GetString(file.responseBytes);
 
-			// The mark is added before links are rewritten, and its count is the byte length as
-			// downloaded, not the length of the marked text.
+			// The mark is added before links are rewritten, and its count is the length of the
+			// page address.
 			if (_explorer.addWebMark)
 				fileContent = AddWebMark(fileContent, file.responseBytes.Length);
 			
@@ -83,7 +83,7 @@ internal class HtmlParser
 		// removed from the output.
 		if (element.ToLower().Equals("base")) 
 		{
-			_baseURI = new Uri(location);
+			_baseURI = new Uri(_baseURI, location);
 			
 			return string.Empty;
 		}
@@ -137,9 +137,9 @@ internal class HtmlParser
 				if (_explorer.action == UrlExplorer.ActionType.SaveWebPageOnly) 
 					tag = tag.Replace(location, newURI.AbsoluteUri);
             
-				// Only http links are queued. The queued name has its references converted, and
-				// the attempt count of the current file is passed on.
-				if (newURI.Scheme.Equals("http"))
+				// Only http and https links are queued. The queued name has its references
+				// converted, and the attempt count of the current file is passed on.
+				if (newURI.Scheme.Equals("http") || newURI.Scheme.Equals("https"))
 					_explorer.GotAHREF(newURI, HtmlParser.ConvertNCR(newFilename), file.downloadAttempts);
             }
 			catch(UriFormatException) 
@@ -208,7 +208,7 @@ internal class HtmlParser
 		// save from url=(0022)https://localhost/saved_resource/
 		StringBuilder stringBuilder = new StringBuilder();
 
-		stringBuilder.Append(Environment.NewLine).Append("<!-- saved from url=(").Append(string.Format("{0:0000}", contentLength)).Append(")")
+		stringBuilder.Append(Environment.NewLine).Append("<!-- saved from url=(").Append(string.Format("{0:0000}", currentURI.AbsoluteUri.Length)).Append(")")
 			.Append(currentURI.AbsoluteUri).Append(" -->").Append(Environment.NewLine);
 
 		return HtmlRegex.Doctype.Replace(plainText, @"${Doctype}" + stringBuilder.ToString() + "${Html}", 1);
