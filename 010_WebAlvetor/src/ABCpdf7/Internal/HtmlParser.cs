@@ -155,6 +155,15 @@ namespace WebAlvetor.ABCpdf7.Internal {
 					catch (FormatException) {
 						converted.Append('?');
 					}
+					catch (IndexOutOfRangeException) {
+						converted.Append('?');
+					}
+					catch (ArgumentOutOfRangeException) {
+						converted.Append('?');
+					}
+					catch (OverflowException) {
+						converted.Append('?');
+					}
 					end++;
 				}
 			}
