@@ -103,7 +103,7 @@ namespace WebAlvetor.ABCpdf6.SVG
         protected void ParseCSS(string cssString)
         {
             // Remove comments
-            Regex commentRemover = new Regex("/\\*.*\\*/");
+            Regex commentRemover = new Regex("/\\*.*?\\*/", RegexOptions.Singleline);
             cssString = commentRemover.Replace(cssString, "");
             Regex importRemover = new Regex("@import\\s*\".*\"\\s*;");
             cssString = importRemover.Replace(cssString, "");
