@@ -81,7 +81,7 @@ namespace WebAlvetor.ABCpdf6.SVG.Elements
             if (textStyle.Rotate == null)
             {
                 // Spaces become non-breaking so runs of spaces survive HTML layout.
-                sb.Append(((string)text.Clone()).Replace(" ", "&nbsp;"));
+                sb.Append(((string)text.Clone()).Replace("&", "&amp;").Replace("<", "&lt;").Replace(" ", "&nbsp;"));
             }
             else
             {
@@ -99,7 +99,7 @@ namespace WebAlvetor.ABCpdf6.SVG.Elements
                         curRotation = textStyle.Rotate[i];
                     }
                     string newLetter = text.Substring(i, 1);
-                    newLetter = newLetter.Replace(" ", "&nbsp;");
+                    newLetter = newLetter.Replace("&", "&amp;").Replace("<", "&lt;").Replace(" ", "&nbsp;");
                     // The angle is negated because the content is later flipped vertically, which
                     // reverses the sense of rotation.
                     newText += "<StyleRun rotate=\"" + (-curRotation).ToString(nfi) + "\">" + newLetter + "</StyleRun>";
