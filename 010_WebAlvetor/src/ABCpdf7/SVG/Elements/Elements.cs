@@ -36,7 +36,10 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements {
 		}
 
 		public override void ToPDF(PDFContent content, SVGParams p) {
-			// x resolves against the box width and y against its height.
+			// x resolves against the box width and y against its height. A copy of the stored
+			// matrix is translated, so each call applies the offset only once.
+			Matrix baseMatrix = mMatrix;
+			mMatrix = baseMatrix.Clone();
 			mMatrix.Translate((float)mX.ToPixels(p.BBox.Width), (float)mY.ToPixels(p.BBox.Height));
 
 			if (mXLink != null) {
@@ -53,6 +56,7 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements {
 					content.RestoreState();
 				}
 			}
+			mMatrix = baseMatrix;
 		}
 	}
 
