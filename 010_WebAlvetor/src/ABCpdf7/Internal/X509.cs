@@ -100,13 +100,15 @@ namespace WebAlvetor.ABCpdf7.Internal
 							{
 								// An odd final digit is paired with an implied trailing zero, so
 								// "<A>" decodes to 0xA0.
-								char c2 = (i + 1 == pdfString.Length - 1 ? '0' : pdfString[i + 1]);
+								int j = i + 1;
+								while (j < pdfString.Length - 1 && Char.IsWhiteSpace(pdfString[j])) j++;
+								char c2 = (j == pdfString.Length - 1 ? '0' : pdfString[j]);
 								if (c2 <= '9' || c2 >= 'A')
 								{
 									uint n2 = (uint)(c2 - (c2 >= 0x61 ? 'a' - 10 : c2 >= 0x41 ? 'A' - 10 : '0'));
 									if (n2 < 16U)
 									{
-										i++;
+										i = j;
 										stm.WriteByte((byte)(((byte)n2) + ((byte)(16 * n1))));
 									}
 								}
@@ -285,7 +287,7 @@ namespace WebAlvetor.ABCpdf7.Internal
 							byte[] dummyData = new byte[1];
 							ContentInfo contents = new ContentInfo(dummyData);
 							SignedCms pkcs = new SignedCms(contents, true);
-							pkcs.ComputeSignature(Signer, false);
+							pkcs.ComputeSignature(Signer, Silent);
 							_pkcsSigningTimeLength = pkcs.Encode().Length;
 						}
 					}
