@@ -35,10 +35,12 @@ namespace WebAlvetor.ABCpdf6
                     char c = pdfString[index];
                     uint high = (c >= '0' && c <= '9') ? (uint)(c - '0') : (uint)((c >= 'A' && c <= 'F') ? c - 'A' + 10 : c - 'a' + 10);
                     if (high >= 16) continue;
-                    char d1 = index + 1 == pdfString.Length - 1 ? '0' : pdfString[index + 1];
+                    int next = index + 1;
+                    while (next < pdfString.Length - 1 && char.IsWhiteSpace(pdfString, next)) next++;
+                    char d1 = next == pdfString.Length - 1 ? '0' : pdfString[next];
                     uint low = (d1 >= '0' && d1 <= '9') ? (uint)(d1 - '0') : (uint)((d1 >= 'A' && d1 <= 'F') ? d1 - 'A' + 10 : d1 - 'a' + 10);
                     if (low >= 16) continue;
-                    index++;
+                    index = next;
                     data.WriteByte((byte)((low) + 16 * (high)));
                 }
             }
