@@ -160,8 +160,8 @@ internal sealed class MemStream : Stream
 	{
 		byte retVal = SafeUtils.Marshal_ReadByte(GetPtrForByte(), _j);
 		// Flushes before ++_j would overflow Int32; the position carries on in _i.
-		if (_j >= Int32.MaxValue) { FlushPosition(); }
-		++_j;
+		if (_j >= Int32.MaxValue) { FlushPosition(); ++_i; }
+		else { ++_j; }
 		return retVal;
 	}
 
