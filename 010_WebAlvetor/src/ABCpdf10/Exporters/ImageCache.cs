@@ -103,7 +103,7 @@ namespace WebAlvetor.ABCpdf10.Exporters {
 			BitmapEncoder encoder = CreateEncoder();
 			double[] elements = mMatrix.Elements;
 			System.Windows.Media.MatrixTransform totalMatrix = new System.Windows.Media.MatrixTransform(elements[0], elements[1], elements[2], elements[3], elements[4], elements[5]);
-			System.Windows.Rect outline = totalMatrix.TransformBounds(new System.Windows.Rect(0, 0, mBitmap.Width, mBitmap.Height));
+			System.Windows.Rect outline = totalMatrix.TransformBounds(new System.Windows.Rect(0, 0, mBitmap.PixelWidth, mBitmap.PixelHeight));
 
 			System.Windows.Media.PathGeometry clip = null;
 			if (mStyle.Clip != null)
@@ -132,7 +132,7 @@ namespace WebAlvetor.ABCpdf10.Exporters {
 			{
 				// The matrix is moved so the outline starts at the origin. The clip is moved the
 				// same way and flipped when the output is flipped, so it stays aligned.
-				if (outline.Left != 0 || outline.Top != 0)
+				if (outline.Left != 0 || outline.Top != 0 || (mFlipHeight && clip != null))
 				{
 					System.Windows.Media.Matrix m3 = totalMatrix.Matrix;
 					m3.Translate(-outline.Left, -outline.Top);
