@@ -97,8 +97,10 @@ namespace WebAlvetor.MineVio11.Internal.Office
 		void SetTransform(XTransform pageMatrix, XRect pdfBox, double resScaleX, double resScaleY)
 		{
 			mTransform = new XTransform(resScaleX, 0, 0, resScaleY, 0, 0);
-            if (pdfBox.Width != mBox.Width || pdfBox.Height != mBox.Height)
-                mTransform.Magnify(mBox.Width/pdfBox.Width, mBox.Height/pdfBox.Height, 0.0, 0.0);
+            double srcWidth = mLandscape ? pdfBox.Height : pdfBox.Width;
+            double srcHeight = mLandscape ? pdfBox.Width : pdfBox.Height;
+            if (srcWidth != mBox.Width || srcHeight != mBox.Height)
+                mTransform.Magnify(mBox.Width/srcWidth, mBox.Height/srcHeight, 0.0, 0.0);
 
             // Copied before the page matrix is multiplied in, so ExternalTransform holds only the
             // resolution and size-cap scaling, while Transform also carries the page matrix.
