@@ -46,8 +46,8 @@ namespace WebAlvetor.ABCpdf11.Internal
 				PageBox.Magnify(scale, scale);
 			}
 			
-			// ScaleX is used for both axes; ScaleY is not used here.
-			Transform = new XTransform(ScaleX * scaleFactor, 0, 0, ScaleX * scaleFactor, 0, 0);
+			// The Y scale uses ScaleY.
+			Transform = new XTransform(ScaleX * scaleFactor, 0, 0, ScaleY * scaleFactor, 0, 0);
             if (oldWidth != PageBox.Width || oldHeight != PageBox.Height)
                 Transform.Magnify(PageBox.Width / oldWidth, PageBox.Height / oldHeight);
             ExternalTransform = new XTransform();
@@ -69,15 +69,15 @@ namespace WebAlvetor.ABCpdf11.Internal
 			double yDir = (v != 0) ? inPage.Matrix.Elements[5] / v : 0.0;
 			tr.Translate(xDir, yDir);
 			Transform.PostMultiply(tr);
-			// For 90 or 270 degree rotations width and height swap and the origin moves to the
-			// scaled bottom.
+			// For 90 or 270 degree rotations width and height swap and the origin corner
+			// coordinates swap; the box is already scaled.
 			bool rot90Mode = (page.Rotation == 90) || (page.Rotation == 270);
 			if(rot90Mode)
 			{
 				double oldBoxHeight = PageBox.Height;
 				double oldBoxWidth = PageBox.Width;
-				double oldLeft = PageBox.Left*scaleFactor;
-                PageBox.Left = PageBox.Bottom * scaleFactor;
+				double oldLeft = PageBox.Left;
+                PageBox.Left = PageBox.Bottom;
 				PageBox.Bottom = oldLeft;
 				PageBox.Right = PageBox.Left + oldBoxHeight;
 				PageBox.Top = PageBox.Bottom + oldBoxWidth;
