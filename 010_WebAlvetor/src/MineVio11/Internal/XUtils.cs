@@ -324,9 +324,8 @@ namespace WebAlvetor.MineVio11.Internal {
 			if( outErr != null ) {
 				throw PDFException.Create( outErr );
 			}
-			// Any output of 10 bytes or fewer is treated as empty; for example, 8 bytes from the
-			// native call give a zero-length array.
-			if( outLen <= 10 ) {
+			// A non-positive length yields an empty array.
+			if( outLen <= 0 ) {
 				outLen = 0;
 			}
 
@@ -358,7 +357,7 @@ namespace WebAlvetor.MineVio11.Internal {
 			if( outErr != null ) {
 				throw PDFException.Create( outErr );
 			}
-			if( outLen <= 10 ) {
+			if( outLen <= 0 ) {
 				outLen = 0;
 			}
 
@@ -1281,7 +1280,7 @@ namespace WebAlvetor.MineVio11.Internal {
 			if( data[be ? 3 : 2] != 0 ) {
 				return false;
 			}
-			byte marker = data[be ? 2 : 1];
+			byte marker = data[be ? 2 : 3];
 			return ( ( marker == 42 ) || ( marker == 43 ) ); // TIFF 6.0 or BigTIFF
 		}
 
