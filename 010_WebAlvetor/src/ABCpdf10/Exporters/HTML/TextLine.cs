@@ -349,7 +349,7 @@ namespace WebAlvetor.ABCpdf10.Exporters.HTML {
 				pitch += run.Left - mEndPos;
 			}
 			
-			if (pitch>0) AddSpaces(mEndPos,pitch,null);
+			if (pitch>0) AddSpaces((inIdx>0) ? mEndPos : run.Left,pitch,null);
 
 			// A span is needed for a different style or for a baseline that differs after rounding
 			// to 4 places.
