@@ -101,6 +101,7 @@ namespace WebAlvetor.ABCpdf10.Internal.MSOfficeDetails
             CopyFromChild(ref this._uri, child._uri);
             CopyFromChild(ref this.Annotations.FileLink, child.Annotations.FileLink);
             CopyFromChild(ref this.Annotations.Bookmark, child.Annotations.Bookmark);
+            CopyFromChild(ref this.Annotations.TextField, child.Annotations.TextField);
             if (child.Annotations.Comment != null)
                 this.Annotations.Comment = child.Annotations.Comment;
 
