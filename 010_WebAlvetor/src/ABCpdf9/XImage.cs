@@ -258,7 +258,7 @@ namespace WebAlvetor.ABCpdf9
         internal void SetStream(Stream stream, XReadOptions options, bool currentPos)
         {
             // Reads from the start unless the caller asks to keep the current position.
-            if (!currentPos && stream.Position != 0)
+            if (!currentPos && stream.CanSeek && stream.Position != 0)
             {
                 stream.Seek(0, SeekOrigin.Begin);
             }
