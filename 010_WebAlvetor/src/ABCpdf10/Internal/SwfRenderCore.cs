@@ -246,11 +246,13 @@ namespace WebAlvetor.ABCpdf10.Internal
 				// ignored rather than treated as a failure.
 				if (!extMatrix.IsIdentity && extMatrix.IsInvertible && !gs.TryConcatenateMatrix(extMatrix))
 				{
+					gs.Restore();
 					return null;
 				}
 			}
 			if (!gs.TryConcatenateMatrix(stageMatrix))
 			{
+				gs.Restore();
 				return null;
 			}
 
@@ -281,6 +283,7 @@ namespace WebAlvetor.ABCpdf10.Internal
 				}
 				if (page == null)
 				{
+					gs.Restore();
 					return null;
 				}
 				// For anything but a form XObject the drawing goes straight into the page, so the
@@ -298,6 +301,7 @@ namespace WebAlvetor.ABCpdf10.Internal
 				newObj = stm.IsNull ? null : IndirectObjectFactory.Create(stm, null) as StreamObject;
 				if (newObj == null)
 				{
+					gs.Restore();
 					return null;
 				}
 
