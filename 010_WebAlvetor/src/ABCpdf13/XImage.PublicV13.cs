@@ -218,8 +218,8 @@ namespace WebAlvetor.ABCpdf13
 			if (options == null)
 				options = new XReadOptions();
 			options.PreferFlashOverVectorSWFModule = true;
-			// Always reads from the start. Reading Position needs a stream that supports it.
-			if (stream.Position != 0)
+			// Reads from the start when the stream can seek.
+			if (stream.CanSeek && stream.Position != 0)
 				stream.Seek(0, SeekOrigin.Begin);
 			XImage image = XImage.FromStream(stream, options);
 			if (image != null)
@@ -228,7 +228,7 @@ namespace WebAlvetor.ABCpdf13
 		internal void SetStreamUnmanaged(Stream stream, XReadOptions options, bool currentPos)
 		{
 			// When currentPos is true, reading starts at the current position.
-			if (!currentPos && stream.Position != 0)
+			if (!currentPos && stream.CanSeek && stream.Position != 0)
 				stream.Seek(0, SeekOrigin.Begin);
 
             string err = null;
