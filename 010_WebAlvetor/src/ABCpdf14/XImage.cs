@@ -305,9 +305,9 @@ namespace WebAlvetor.ABCpdf14
         {
             Clear();
             XReadOptions options = null;
-            // Loading always starts from the beginning of the stream, whatever its position on
+            // Loading starts from the beginning of a seekable stream, whatever its position on
             // entry.
-            if (stream.Position != 0)
+            if (stream.CanSeek && stream.Position != 0)
             {
                 stream.Seek(0, SeekOrigin.Begin);
             }
@@ -320,7 +320,7 @@ namespace WebAlvetor.ABCpdf14
         {
             // When currentPos is true, reading starts at the stream's current position instead of
             // rewinding.
-            if (!currentPos && stream.Position != 0)
+            if (!currentPos && stream.CanSeek && stream.Position != 0)
             {
                 stream.Seek(0, SeekOrigin.Begin);
             }
