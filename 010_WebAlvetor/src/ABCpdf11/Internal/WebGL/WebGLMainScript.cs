@@ -388,6 +388,25 @@ namespace WebAlvetor.ABCpdf11.Internal.WebGL
                 .Append(this.mIndent.CloseBlock(2, '}'));
         }
 
+        // Where another mesh has started loading the image, its onload is chained, so this mesh gets the
+        // texture too once the image arrives.
+        private System.Text.StringBuilder AppendWaitForLoadingImage(System.Text.StringBuilder outstr, string meshField)
+        {
+            return outstr.Append(this.mIndent.String).Append("if( targetTex.image )\n")
+                .Append(this.mIndent.OpenBlock(1, '{'))
+                .Append(this.mIndent.String).Append("var prevOnload = targetTex.image.onload;\n")
+                .Append(this.mIndent.String).Append("targetTex.image.onload = function ()\n")
+                .Append(this.mIndent.OpenBlock(1, '{'))
+                .Append(this.mIndent.String).Append("prevOnload();\n")
+                .Append(this.mIndent.String).Append("meshObj.").Append(meshField).Append(" = targetTex.texture;\n")
+                .Append(this.mIndent.String).Append("if( allTexturesLoaded() )\n")
+                .Append(this.mIndent.More(1)).Append("renderScene();\n")
+                .Append(this.mIndent.Less(1, true))
+                .Append(this.mIndent.CloseBlock(1, '}'))
+                .Append(this.mIndent.String).Append("return;\n")
+                .Append(this.mIndent.CloseBlock(2, '}'));
+        }
+
         private void AddLoadTextureForMeshFunction(ref System.Text.StringBuilder outstr)
         {
             outstr.Append(this.mIndent.String).Append("function loadTextureForMesh(meshObj, texName)\n")
@@ -400,20 +419,8 @@ namespace WebAlvetor.ABCpdf11.Internal.WebGL
                 .Append(this.mIndent.OpenBlock(1, '{'))
                 .Append(this.mIndent.String).Append("meshObj.").Append(JSONUtils.GetJSONFieldName(JSONUtils.JSONDataField.DiffuseTexture)).Append(" = targetTex.texture;\n")
                 .Append(this.mIndent.String).Append("return;\n")
-                .Append(this.mIndent.CloseBlock(2, '}'))
-                .Append(this.mIndent.String).Append("if( targetTex.image )\n")
-                .Append(this.mIndent.OpenBlock(1, '{'))
-                .Append(this.mIndent.String).Append("var prevOnload = targetTex.image.onload;\n")
-                .Append(this.mIndent.String).Append("targetTex.image.onload = function ()\n")
-                .Append(this.mIndent.OpenBlock(1, '{'))
-                .Append(this.mIndent.String).Append("prevOnload();\n")
-                .Append(this.mIndent.String).Append("meshObj.").Append(JSONUtils.GetJSONFieldName(JSONUtils.JSONDataField.DiffuseTexture)).Append(" = targetTex.texture;\n")
-                .Append(this.mIndent.String).Append("if( allTexturesLoaded() )\n")
-                .Append(this.mIndent.More(1)).Append("renderScene();\n")
-                .Append(this.mIndent.Less(1, true))
-                .Append(this.mIndent.CloseBlock(1, '}'))
-                .Append(this.mIndent.String).Append("return;\n")
-                .Append(this.mIndent.CloseBlock(2, '}'))
+                .Append(this.mIndent.CloseBlock(2, '}'));
+            AppendWaitForLoadingImage(outstr, JSONUtils.GetJSONFieldName(JSONUtils.JSONDataField.DiffuseTexture))
                 .Append(this.mIndent.String).Append("targetTex.image = new Image();\n")
                 .Append(this.mIndent.String).Append("targetTex.image.onload = function ()\n")
                 .Append(this.mIndent.OpenBlock(1, '{'))
@@ -435,20 +442,8 @@ namespace WebAlvetor.ABCpdf11.Internal.WebGL
                 .Append(this.mIndent.OpenBlock(1, '{'))
                 .Append(this.mIndent.String).Append("meshObj.normalMap = targetTex.texture;\n")
                 .Append(this.mIndent.String).Append("return;\n")
-                .Append(this.mIndent.CloseBlock(2, '}'))
-                .Append(this.mIndent.String).Append("if( targetTex.image )\n")
-                .Append(this.mIndent.OpenBlock(1, '{'))
-                .Append(this.mIndent.String).Append("var prevOnload = targetTex.image.onload;\n")
-                .Append(this.mIndent.String).Append("targetTex.image.onload = function ()\n")
-                .Append(this.mIndent.OpenBlock(1, '{'))
-                .Append(this.mIndent.String).Append("prevOnload();\n")
-                .Append(this.mIndent.String).Append("meshObj.normalMap = targetTex.texture;\n")
-                .Append(this.mIndent.String).Append("if( allTexturesLoaded() )\n")
-                .Append(this.mIndent.More(1)).Append("renderScene();\n")
-                .Append(this.mIndent.Less(1, true))
-                .Append(this.mIndent.CloseBlock(1, '}'))
-                .Append(this.mIndent.String).Append("return;\n")
-                .Append(this.mIndent.CloseBlock(2, '}'))
+                .Append(this.mIndent.CloseBlock(2, '}'));
+            AppendWaitForLoadingImage(outstr, "normalMap")
                 .Append(this.mIndent.String).Append("targetTex.image = new Image();\n")
                 .Append(this.mIndent.String).Append("targetTex.image.onload = function ()\n")
                 .Append(this.mIndent.OpenBlock(1, '{'))
