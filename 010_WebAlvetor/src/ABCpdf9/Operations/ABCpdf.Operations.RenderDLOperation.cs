@@ -72,6 +72,7 @@ namespace WebAlvetor.ABCpdf9.Operations
             {
                 OperationSentry sentry = new OperationSentry();
                 sentry.RenderDisposeDL(mPage.mIndirectObject, mDL);
+                mDL = IntPtr.Zero;
             }
             // mPage is still needed above to release the display list, so it is cleared only after
             // that. It is cleared only on explicit disposal, not from the finalizer.
@@ -88,6 +89,11 @@ namespace WebAlvetor.ABCpdf9.Operations
             if (objectSoup == null)
                 throw PDFException.Create(@"Page does not exist within an ObjectSoup.");
             OperationSentry sentry = new OperationSentry();
+            if (mDL != IntPtr.Zero)
+            {
+                sentry.RenderDisposeDL(mPage.mIndirectObject, mDL);
+                mDL = IntPtr.Zero;
+            }
             mDL = sentry.RenderCaptureDL(mPage.mIndirectObject, mRenderOptions);
             GC.KeepAlive(mPage);
         }
