@@ -290,7 +290,7 @@ namespace WebAlvetor.FlashEngine
                     // so scripts can overwrite them.
                     prototype.AddProperty(ad.bjx(1461119164), this, PropertyAttributes.DontEnum);
                     AddProperty(ad.bjx(1461118598), new Double(double.MaxValue), PropertyAttributes.WritableEnumerated);
-                    AddProperty(ad.bjx(1461118326), new Double(double.MinValue), PropertyAttributes.WritableEnumerated);
+                    AddProperty(ad.bjx(1461118326), new Double(double.Epsilon), PropertyAttributes.WritableEnumerated);
                     AddProperty(ad.bjx(1461118310), Double.NaN, PropertyAttributes.WritableEnumerated);
                     AddProperty(ad.bjx(1461118300), Double.NegativeInfinity, PropertyAttributes.WritableEnumerated);
                     AddProperty(ad.bjx(1461118276), Double.PositiveInfinity, PropertyAttributes.WritableEnumerated);
