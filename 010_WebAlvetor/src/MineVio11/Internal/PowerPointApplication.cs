@@ -27,6 +27,7 @@ namespace WebAlvetor.MineVio11.Internal {
 			_hwnd = Helpers.FindHWndByCaptionPart(newCaption);
 
 			if (_hwnd == IntPtr.Zero) {
+				Quit();
 				throw PDFException.Create("Cannot find application window.");
 			}
 
@@ -34,6 +35,7 @@ namespace WebAlvetor.MineVio11.Internal {
 			// A zero PID means the window was found but its process could not be resolved.
 			SafePInvoke.GetWindowThreadProcessId(_hwnd, out appPid);
 			if (appPid == 0) {
+				Quit();
 				throw PDFException.Create("Could not determine process ID.");
 			}
 			this.Pid = (int)appPid;
