@@ -115,20 +115,26 @@ namespace WebAlvetor.TaskGarden
 			// Outside the lock the list is full, so turns go round-robin; e.g. _nextIndex 7 with 3
 			// instances gives index 1.
 			int num = Interlocked.Increment(ref _nextIndex);
-			instance = _droplets[num % _droplets.Count];
+			lock (this)
+			{
+				instance = _droplets[num % _droplets.Count];
+			}
 			return instance;
 		}
 
 		public void Recycle(Instance<TInterface> target)
 		{
-			// Matching is by reference, so an equal but distinct instance is rejected.
-			int num = (target == null) ? -1 : _droplets.FindIndex(new Predicate<Instance<TInterface>>(target.ReferenceEquals));
-			if (num == -1)
+			lock (this)
 			{
-				throw new ArgumentException("Object is not managed by the Pool.");
+				// Matching is by reference, so an equal but distinct instance is rejected.
+				int num = (target == null) ? -1 : _droplets.FindIndex(new Predicate<Instance<TInterface>>(target.ReferenceEquals));
+				if (num == -1)
+				{
+					throw new ArgumentException("Object is not managed by the Pool.");
+				}
+				// The replaced instance is not disposed here; the caller keeps responsibility for it.
+				_droplets[num] = new Instance<TInterface>(_type, _startInfo, _template);
 			}
-			// The replaced instance is not disposed here; the caller keeps responsibility for it.
-			_droplets[num] = new Instance<TInterface>(_type, _startInfo, _template);
 		}
 
 		public bool Contains(Instance<TInterface> instance)
