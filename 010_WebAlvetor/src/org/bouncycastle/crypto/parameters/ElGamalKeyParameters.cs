@@ -30,7 +30,7 @@ namespace org.bouncycastle.crypto.parameters
 
 			ElGamalKeyParameters other = (ElGamalKeyParameters)obj;
 
-			return this.parameters != null && !this.parameters.Equals(other.getParameters());
+			return (this.parameters == null) ? other.getParameters() == null : this.parameters.Equals(other.getParameters());
 		}
 
 		public override int GetHashCode()
