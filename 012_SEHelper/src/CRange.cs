@@ -69,9 +69,9 @@ namespace SEHelper
                 // 1 - 3 = 8.
                 nThisLast = nR2Last - (nLAST - nThisLast);
             }
-            r.m_nLast = (int)CMath.Minimum((object)nR2Last, (object)nThisLast);
-            // Null means first exceeds last, i.e. no shared item.
-            if (r.m_nFirst > r.m_nLast)
+            r.m_nLast = nR2Last < 0 ? nThisLast : (int)CMath.Minimum((object)nR2Last, (object)nThisLast);
+            // Null means first exceeds a definite last, i.e. no shared item.
+            if ((r.m_nLast >= 0 || nR2Last >= 0) && r.m_nFirst > r.m_nLast)
             {
                 IntersectionWith = null;
             }
