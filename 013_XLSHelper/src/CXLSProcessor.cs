@@ -350,18 +350,19 @@ namespace XLSHelper
                         // same length as LateCallArgs.
                         bool[] argsCopyBack = new bool[] { true, false, false, false, false, false, false, false, false, false, false, false, false,
                             false, false ,false, false, false};
+                        object nWBCountBefore = NewLateBinding.LateGet(itfWBs, null, "Count", new object[] { }, null, null, null);
                         NewLateBinding.LateCall(itfWBs, null, "OpenText", LateCallArgs, null, null, argsCopyBack, true);
                         if (argsCopyBack[0])
                         {
                             sCorrectedFile = (string)Conversions.ChangeType(LateCallArgs[0], typeof(string));
                         }
                         // OpenText returns no workbook, so success is judged by the Workbooks
-                        // count being above 0, and the first item is then taken as the loaded
-                        // file. This assumes this Excel instance had no other workbook open.
-                        bRetVal = Operators.ConditionalCompareObjectGreater(NewLateBinding.LateGet(NewLateBinding.LateGet(itfXLApp, null, "Workbooks", new object[] { }, null, null, null), null, "Count", new object[] { }, null, null, null), 0, false);
+                        // count having grown, and the active workbook is then taken as the loaded
+                        // file.
+                        bRetVal = Operators.ConditionalCompareObjectGreater(NewLateBinding.LateGet(NewLateBinding.LateGet(itfXLApp, null, "Workbooks", new object[] { }, null, null, null), null, "Count", new object[] { }, null, null, null), nWBCountBefore, false);
                         if (bRetVal)
                         {
-                            itfXLWB = NewLateBinding.LateGet(itfWBs, null, "Item", new object[] { 1 }, null, null, null);
+                            itfXLWB = NewLateBinding.LateGet(itfXLApp, null, "ActiveWorkbook", new object[] { }, null, null, null);
                         }
                         break;
                     default:
@@ -421,7 +422,8 @@ namespace XLSHelper
                     NewLateBinding.LateCall(itfXLWB, null, "Close", new object[] { false }, null, null, null, true);
                     if (Marshal.IsComObject(itfXLWB)) Marshal.FinalReleaseComObject(itfXLWB);
                     //+++++++++++++++++++++++=
-                    NewLateBinding.LateCall(itfWBs, null, "Close", new object[] { }, null, null, null, true);
+                    if (GetCOMServerCreationStatus() == iCOMServerCreationStatus.nCreateObject)
+                        NewLateBinding.LateCall(itfWBs, null, "Close", new object[] { }, null, null, null, true);
                     if (Marshal.IsComObject(itfWBs)) Marshal.FinalReleaseComObject(itfWBs);
                     // Call the garbage collector
 

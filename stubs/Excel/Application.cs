@@ -51,6 +51,11 @@ namespace Excel
 
         public Workbooks Workbooks { get; }
 
+        /// <summary>
+        /// The workbook opened last.
+        /// </summary>
+        public Workbook ActiveWorkbook => Workbooks.Count > 0 ? Workbooks.Item(Workbooks.Count) : null;
+
         public void Quit()
         {
             Workbooks.Close();
