@@ -102,6 +102,8 @@ namespace InventorHelper.Tests
 
             Assert.Equal(1, Run("InventorHelper.exe", "Inventor.dll", "print", Path.Combine(m_Dir, "none.idw"), "PDF", "1", "0", log, "0"));
             Assert.DoesNotContain("ProcessInventorFile() - 7", Log);
+            // Step 9 restores the silent flag and quits the instance the helper started.
+            Assert.Contains("ProcessInventorFile() - 9", Log);
             Assert.Contains("CloseApp(1)", Log);
 
             Assert.Equal(1, Run("InventorHelper.exe", "Inventor.dll", "print", Doc("odd.dat", "type=odd"), "PDF", "1", "0", log, "0"));

@@ -199,6 +199,7 @@ namespace InventorHelper {
                 bool tmpSilentOperation = app.SilentOperation;
                 app.SilentOperation = true;
                 MsgToLog("ProcessInventorFile() - 6");
+                try {
 
                 // -1 != 0 is true, so the document opens visible; SilentOperation set just before
                 // keeps dialogs from blocking the print.
@@ -212,6 +213,7 @@ namespace InventorHelper {
                 // so the source file is never written.
                 oInvDoc.Close(true);
                 oInvDoc = null;
+                } finally {
                 // Restores the silent flag read before opening, so an instance the user already
                 // had open keeps its own setting.
                 app.SilentOperation = tmpSilentOperation;
@@ -225,6 +227,7 @@ namespace InventorHelper {
                     // about 2147483 seconds, which the outer catch logs, leaving the result
                     // already set.
                     Thread.Sleep(checked(m_nTimeForAppCloseWaiting * 1000));
+                }
                 }
 
                 MsgToLog("ProcessInventorFile() - 10");
