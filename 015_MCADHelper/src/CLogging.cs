@@ -10,6 +10,7 @@ namespace MCADHelper
     public class CLogging
     {
         string m_sLogFilePath;
+        bool m_bLoggingFolderError;
 
         public CLogging()
         {
@@ -71,7 +72,23 @@ namespace MCADHelper
             }
             catch (Exception e)
             {
-                this.ErrorMsgToLog("CreateFolder('"+sFolderPath+"') FAILED! Exception message: '"+e.Message+"'");
+                string sError = "CreateFolder('"+sFolderPath+"') FAILED! Exception message: '"+e.Message+"'";
+                if (m_bLoggingFolderError)
+                {
+                    this.MsgToConsole(sError);
+                }
+                else
+                {
+                    m_bLoggingFolderError = true;
+                    try
+                    {
+                        this.ErrorMsgToLog(sError);
+                    }
+                    finally
+                    {
+                        m_bLoggingFolderError = false;
+                    }
+                }
             }
             return false;
         }

@@ -145,6 +145,20 @@ namespace Helpers.Tests
                 Assert.Equal(2, h.Printed("Default").Count(f => f.EndsWith(sJobExt)));
             }
         }
+
+        [Fact]
+        public void PrintsWhenTheLogFolderCannotBeMade()
+        {
+            using (HelperRun h = new HelperRun())
+            {
+                File.WriteAllText(h.File("sheet.xmcd"), "<worksheet/>");
+                // The log's folder would lie inside a file.
+                h.Run("MCADHelper", "-log", h.File("sheet.xmcd/logs/run.htm"), "-src", h.File("sheet.xmcd"));
+
+                Assert.Equal(0, h.ExitCode);
+                Assert.Single(h.Printed("Default"));
+            }
+        }
     }
 
     public class RefusedTests
