@@ -291,7 +291,8 @@ namespace CIVProcessor
             catch (SystemException ex)
             {
                 MsgToLog("Failed to create an instance of ApprenticeServerComponent. Exception message:" + ex.Message);
-                // On failure, InitializeComponent is skipped, so Form1_Load is never attached.
+                // On failure, the process exits with a failure code before InitializeComponent runs.
+                CloseApp(0, "new ApprenticeServerComponentClass() failed");
                 return;
             }
 
