@@ -60,7 +60,7 @@ namespace RenbeTra.SmartFieldPackEditor.DateTimePack
             // On a 12-hour format, 0 shows as 12 and 13 to 23 lose 12, so 0 becomes "12" and 15
             // becomes "3".
             if (this.CustomFormat == "h" ||
-                this.CustomFormat == "H" ||
+                this.CustomFormat == "%h" ||
                 this.CustomFormat == "hh")
             {
                 if (hour == 0)
