@@ -182,6 +182,39 @@ namespace RenbeTra.Tests
             }
         }
 
+        private static Point Find(MonthCalendar calendar, MonthCalendar.HitArea area)
+        {
+            for (int y = 0; y < calendar.Height; y++)
+                for (int x = 0; x < calendar.Width; x++)
+                    if (calendar.HitTest(new Point(x, y)).Hitarea == area)
+                        return new Point(x, y);
+            return Point.Empty;
+        }
+
+        [Fact]
+        public void TheTodayButtonSetsThePickerToToday()
+        {
+            using (var form = new Form())
+            using (var picker = IsoPicker())
+            {
+                form.Controls.Add(picker);
+                form.Show();
+                picker.ShowCalendarTodayButton = true;
+                picker.Value = new DateTime(2024, 3, 15);
+                MonthCalendarDropDown calendar = null;
+                picker.DropDown += (s, e) => calendar = (MonthCalendarDropDown)e.DropDownContainer.DropDownContent;
+
+                Key(picker, Keys.F4);
+                calendar.AutoUpdateDateTimePicker = false;
+                Point today = Find(calendar, MonthCalendar.HitArea.TodayButton);
+                Raise(calendar, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, today.X, today.Y, 0));
+                Raise(calendar, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, today.X, today.Y, 0));
+
+                Assert.Equal(DateTime.Today, picker.Value);
+                Assert.False(picker.IsDroppedDown);
+            }
+        }
+
         [Fact]
         public void TheLicenceProviderRefusesEveryRequest()
         {

@@ -132,10 +132,10 @@ namespace RenbeTra.SmartFieldPackEditor.DateTimePack
 		/// ------------------------------------------------------------
 		protected override void OnTodayButtonClicked()
 		{
-			if (this.ValueHasChanged(this.Value))
-				this.mFieldPack.Value = null;
-
 			base.OnTodayButtonClicked();
+
+			if (this.ValueHasChanged(this.Value))
+				this.mFieldPack.Value = this.Value;
 		}
 
 		/// ------------------------------------------------------------
