@@ -216,6 +216,31 @@ namespace RenbeTra.Tests
         }
 
         [Fact]
+        public void F4OnAnOpenDropDownKeepsItOpenOnce()
+        {
+            using (var form = new Form())
+            using (var picker = IsoPicker())
+            {
+                form.Controls.Add(picker);
+                form.Show();
+                picker.Value = new DateTime(2024, 3, 15);
+                MonthCalendar calendar = null;
+                int closed = 0;
+                picker.DropDown += (s, e) => calendar = (MonthCalendar)e.DropDownContainer.DropDownContent;
+                picker.CloseUp += (s, e) => closed++;
+
+                Key(picker, Keys.F4);
+                Key(picker, Keys.F4);
+                Assert.True(picker.IsDroppedDown);
+
+                Raise(calendar, "OnKeyDown", new KeyEventArgs(Keys.Escape));
+                Assert.Equal(1, closed);
+                Assert.False(picker.IsDroppedDown);
+                Assert.Equal(new DateTime(2024, 3, 15), picker.Value);
+            }
+        }
+
+        [Fact]
         public void TheLicenceProviderRefusesEveryRequest()
         {
             Assert.False(LicenseManager.IsValid(typeof(DateTimePicker)));

@@ -227,9 +227,9 @@ namespace RenbeTra.SmartFieldPackEditor
 		/// ***************************************************
 		public override void OnKeyDown(KeyEventArgs e)
 		{
-			// F4 and Alt+Down open the drop-down. They do not check whether it is already open.
-			if (e.KeyCode == Keys.F4 ||
-				(e.KeyCode == Keys.Down && e.Modifiers == Keys.Alt))
+			// F4 and Alt+Down open the drop-down when it is not already open.
+			if ((e.KeyCode == Keys.F4 ||
+				(e.KeyCode == Keys.Down && e.Modifiers == Keys.Alt)) && !this.IsDroppedDown())
 			{
 				this.RunButton();
 			}
