@@ -310,6 +310,24 @@ namespace RenbeTra.Tests
         }
 
         [Fact]
+        public void AnEmptyUnboundTimeSpanCellOpensAnEmptyEditor()
+        {
+            using (var form = new Form())
+            using (var grid = new DataGridView())
+            {
+                grid.Columns.Add(new TimeSpanEditorColumn());
+                grid.Rows.Add();
+                form.Controls.Add(grid);
+                form.Show();
+                Assert.Null(grid.Rows[0].Cells[0].Value);
+
+                grid.CurrentCell = grid.Rows[0].Cells[0];
+                Assert.True(grid.BeginEdit(true));
+                Assert.Null(((DataGridViewTimeSpanEditor)grid.EditingControl).Value);
+            }
+        }
+
+        [Fact]
         public void ALongitudeIsEnteredAndReadBack()
         {
             using (var editor = new LatLongEditor())

@@ -83,7 +83,7 @@ namespace RenbeTra.SmartFieldPackEditor.Duration
             DataGridViewTimeSpanEditor editingControl = (DataGridViewTimeSpanEditor)DataGridView.EditingControl;
 
             // A DBNull cell opens the editor with no value.
-            if (Value == DBNull.Value)
+            if (Value == DBNull.Value || Value == null)
             {
                 editingControl.Value = null;
                 //When we will get back the zero value (that correspond to null), we don't want the editor to think it is corresponding to an null value
