@@ -286,6 +286,19 @@ namespace RenbeTra.Tests
             Assert.Equal("25:03:07.050", pack.Text);
         }
 
+        private class DerivedTimeSpanCell : TimeSpanEditorCell
+        {
+        }
+
+        [Fact]
+        public void TheTimeSpanColumnTakesADerivedCellTemplateOnly()
+        {
+            var column = new TimeSpanEditorColumn();
+            column.CellTemplate = new DerivedTimeSpanCell();
+            Assert.IsType<DerivedTimeSpanCell>(column.CellTemplate);
+            Assert.Throws<InvalidCastException>(() => column.CellTemplate = new DataGridViewTextBoxCell());
+        }
+
         [Fact]
         public void TheTimeSpanColumnShowsAndEditsItsCellsInTheStyleFormat()
         {

@@ -62,7 +62,7 @@ namespace RenbeTra.SmartFieldPackEditor.Duration
                 if (value != null) //null is authorized in DataGridView.DataGridViewColumnCollection public methods
                 {
                     // Ensure that the cell used for the template is of a compatible type.
-                    if (!value.GetType().IsAssignableFrom(typeof(TimeSpanEditorCell)))
+                    if (!typeof(TimeSpanEditorCell).IsAssignableFrom(value.GetType()))
                     {
                         throw new InvalidCastException("Unexpected cell type: Cell should be of a TimeSpanEditorCell or a derived Type.");
                     }
