@@ -341,6 +341,32 @@ namespace RenbeTra.Tests
         }
 
         [Fact]
+        public void APackTakesItsSettingsBeforeItIsAddedAndTabCanBeTurnedOff()
+        {
+            var first = new TimeSpanFieldPack("H:mm", TimeSpan.Zero, TimeSpan.FromHours(24));
+            first.ForeColor = Color.Red;
+            first.BackColor = Color.White;
+            first.Font = SystemFonts.DefaultFont;
+            first.Anchored = true;
+            first.Anchored = false;
+            first.Tabable = false;
+            first.Value = TimeSpan.FromHours(1);
+            Assert.Equal(Color.Red, first.ForeColor);
+            Assert.False(first.Anchored);
+            Assert.False(first.Tabable);
+
+            using (var editor = new FieldPackEditor())
+            {
+                editor.AddFieldPack(first);
+                editor.AddFieldPack(new TimeSpanFieldPack("H:mm", TimeSpan.Zero, TimeSpan.FromHours(24)) { Value = TimeSpan.FromHours(2) });
+                editor.SelectFirstEditableField();
+                Assert.Same(first, editor.SelectedField.OwnerFieldPack);
+                Key(editor, Keys.Tab);
+                Assert.Same(first, editor.SelectedField.OwnerFieldPack);
+            }
+        }
+
+        [Fact]
         public void ALongitudeIsEnteredAndReadBack()
         {
             using (var editor = new LatLongEditor())

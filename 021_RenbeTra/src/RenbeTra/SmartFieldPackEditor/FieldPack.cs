@@ -118,9 +118,8 @@ namespace RenbeTra.SmartFieldPackEditor
         public virtual bool Anchored
         {
             get { return mAnchored; }
-            // Any assignment, including false, stores true, so this property can only be switched
-            // on.
-            set { mAnchored = true; }
+            // The assigned value is stored as given, so this property can be switched on and off.
+            set { mAnchored = value; }
         }
         bool mAnchored                              = false;
 
@@ -188,8 +187,8 @@ namespace RenbeTra.SmartFieldPackEditor
         public virtual bool Tabable
         {
             get { return this.mTabable;		}
-            // Any assignment stores true, so false can never be set through this property.
-            set { this.mTabable = true;		}
+            // The assigned value is stored as given, so false can be set through this property.
+            set { this.mTabable = value;		}
         }
         /// <summary>
         /// Fires this event when the NullString property is changed.
@@ -894,7 +893,10 @@ namespace RenbeTra.SmartFieldPackEditor
 
         public void OnVisualAttributeChanged()
         {
-            this.mOwnerEditor.Refresh();
+            if (this.mOwnerEditor != null)
+            {
+                this.mOwnerEditor.Refresh();
+            }
         }
 
         /// <summary>
@@ -966,7 +968,7 @@ namespace RenbeTra.SmartFieldPackEditor
             set
             {
                 this.mFont = value;
-                // The repaint uses the owner editor and throws when the pack is unowned.
+                // The repaint uses the owner editor and is skipped when the pack is unowned.
                 OnVisualAttributeChanged();
                 // FontChanged is raised both for this setter and for the owner editor's
                 // FontChanged, so listeners see both kinds of change.
