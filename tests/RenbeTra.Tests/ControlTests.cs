@@ -268,6 +268,23 @@ namespace RenbeTra.Tests
         }
 
         [Fact]
+        public void AnIpAddressTextOfNullOrWithAnOctetAbove255IsNoAddress()
+        {
+            using (var editor = new IpAddressEditor())
+            {
+                editor.Text = "10.0.0.1";
+                editor.Text = null;
+                Assert.Null(editor.Value);
+
+                editor.Text = "192.168.1.10";
+                Assert.Equal((object)0xC0A8010Au, editor.Value);
+
+                editor.Text = "10.0.0.256";
+                Assert.Null(editor.Value);
+            }
+        }
+
+        [Fact]
         public void TimeSpansAreParsedAndFormatted()
         {
             var converter = new SfpeTimeSpanConverter();

@@ -240,6 +240,11 @@ namespace RenbeTra.SmartFieldPackEditor.IpAddressPack
                     return;
                 }
 
+                if (value == null)
+                {
+                    value = "";
+                }
+
                 this.m_setTextInProgress = true;
 
                 // Empty or null-string text clears the value; it then still falls through to the
@@ -259,7 +264,7 @@ namespace RenbeTra.SmartFieldPackEditor.IpAddressPack
                 MatchCollection m = r.Matches(value);
 
                 // Exactly one dotted group is required; text with none or several becomes null.
-                if (m.Count == 1)
+                if (m.Count == 1 && OctetsInRange(m[0]))
                 {
                     uint user32Value = 0;
                     user32Value += Convert.ToUInt32(m[0].Groups[1].Value) << 24;
@@ -282,6 +287,19 @@ namespace RenbeTra.SmartFieldPackEditor.IpAddressPack
 
                 this.m_setTextInProgress = false;
             }
+        }
+
+        private static bool OctetsInRange(Match match)
+        {
+            for (int i = 1; i <= 4; i++)
+            {
+                if (Convert.ToUInt32(match.Groups[i].Value) > 255)
+                {
+                    return false;
+                }
+            }
+
+            return true;
         }
 
         /// <summary>
