@@ -209,7 +209,7 @@ namespace TaskLauncher
                 {
                     return ERetcode.NoAttachments;
                 }
-                return rc;
+                goto writeResult;
             }
 
             // Each copy is printed as its own one-copy job after its cover, so the ini copy count
@@ -259,6 +259,7 @@ namespace TaskLauncher
 
             // The ini is reused as the output: the query is wiped and replaced by the Result
             // section and one F_0, F_1 and so on section per printed file.
+            writeResult:
             ini.Clear();
             ini.SetInt("Result", "Retcode", (int)rc);
             ini.SetInt("Result", "PrintedFiles", stat.Count);
