@@ -398,7 +398,8 @@ namespace Trace.Clients.Tracker.Dashboard.DataAccess
 
             query += @"
                 GROUP BY [dt].[dimension]
-                ORDER BY [dt].[dimension];
+                ORDER BY [dt].[dimension]
+                OPTION (MAXRECURSION 0);
             ";
 
             using (var connection = GetOpenConnection())
