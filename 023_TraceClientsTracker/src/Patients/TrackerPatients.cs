@@ -135,7 +135,7 @@ namespace Trace.Clients.Tracker.Patients
                                 LinkPatientInfo = new IndexLinkedPatient
                                 {
                                     VisitId = visitID ?? hl7VisitID.Value, 
-                                    IsHl7 = hl7VisitID.HasValue
+                                    IsHl7 = !visitID.HasValue
                                 },
                                 UserId = userId,
                                 CustomFieldData = customFields.FieldList,
@@ -208,7 +208,7 @@ namespace Trace.Clients.Tracker.Patients
                                 LinkPatientInfo = new IndexLinkedPatient
                                 {
                                     VisitId = visitID ?? hl7VisitID.Value,
-                                    IsHl7 = hl7VisitID.HasValue
+                                    IsHl7 = !visitID.HasValue
                                 },
                                 UserId = userId,
                                 CustomFieldData = customFields.FieldList,
