@@ -57,6 +57,17 @@ namespace Trace.Clients.Tracker.Tests
         }
 
         [Fact]
+        public void TheTwoQuerySearchNarrowsToTheGivenTrackingNumber()
+        {
+            var query = new SearchQuery { UserID = "jdoe", TimeFrame = SearchRelativeTimeFrameEnum.LastWeek };
+            // No database is named, so the first step fails and reports the statement it ran.
+            var error = Assert.Throws<InvalidOperationException>(() =>
+                new SearchDataAccess(string.Empty, new TrackerConfiguration()).SetupAdvancedSearchTwoQueryTracker(query, 42, 1052));
+
+            Assert.Contains("AND uv.TrackNo = @TrackingNumber", error.Message);
+        }
+
+        [Fact]
         public void SearchRangeUsesTheGivenDatesOrCountsBackFromNow()
         {
             var fixedRange = new SearchQuery

@@ -121,7 +121,7 @@ COMMIT TRANSACTION;";
         /// <summary>
         /// This is the first phase of the two-query search. It replaces the rows in
         /// Tracker_SearchResults for traceUserId, which GetUnifiedSearchResultsQuery2 reads
-        /// afterwards. trackingNumber is accepted but not passed on, so Step1 always gets null.
+        /// afterwards. trackingNumber, when given, is passed on to Step1 to narrow the search.
         /// </summary>
         public void SetupAdvancedSearchTwoQueryTracker(SearchQuery searchParams,
             int traceUserId, int? trackingNumber = null)
@@ -130,7 +130,7 @@ COMMIT TRANSACTION;";
             SearchDateRange dates = ProcessSearchDateRange(searchParams);
 
             // ***** Run Phase 1 query
-            RunAdvancedSearchStep1Query(searchParams, traceUserId, dates.BeginDate, dates.EndDate);
+            RunAdvancedSearchStep1Query(searchParams, traceUserId, dates.BeginDate, dates.EndDate, trackingNumber);
         }
 
         /// <summary>
