@@ -68,6 +68,15 @@ namespace Trace.Clients.Tracker.Tests
         }
 
         [Fact]
+        public void TheHtmlFilterDescriptionShowsTheTypedTextAsText()
+        {
+            var filter = TextFilter(StandardSearchFieldTypeEnum.PatientLastName, FilterComparableOperatorEnum.Equal, "Smith & Jones");
+
+            Assert.EndsWith("&quot;<strong>Smith &amp; Jones</strong>&quot;", filter.GetFilterDescriptionHtml(null, null));
+            Assert.EndsWith("'Smith & Jones'", filter.GetFilterDescription(null, null));
+        }
+
+        [Fact]
         public void SearchRangeUsesTheGivenDatesOrCountsBackFromNow()
         {
             var fixedRange = new SearchQuery

@@ -147,7 +147,7 @@ namespace Trace.Clients.Tracker.Records
                     var textToShow = !string.IsNullOrEmpty(DisplayDetailValue) ? DisplayDetailValue : ComparisonStringValue;
 
                     if (!useHtml) return "'" + textToShow + "'";
-                    return "&quot;<strong>" + textToShow + "</strong>&quot;";
+                    return "&quot;<strong>" + System.Net.WebUtility.HtmlEncode(textToShow) + "</strong>&quot;";
 
                 case SearchFieldFormatEnum.Date:
                     var dateToShow = ComparisonDateValue.ToString("MM/dd/yyyy");
