@@ -249,11 +249,14 @@ ORDER BY TeamDescription", String.Join("],[", allDates.ToArray()), hospitalFilte
 		{
 			List<string> allDates = new List<string>();
 
-			// One label per 7-day step from beginDate. Each label pairs GetWeekOfYear of the step
+			// One label per 7-day step from beginDate, plus one for the week of endDate when no
+			// step falls in it. Each label pairs GetWeekOfYear of the step
 			// date with that date's calendar year, and must equal the "WeekOfYear-Year" text built
 			// from timedim, or that column counts nothing.
 			for (DateTime begin = beginDate; begin <= endDate; begin = begin.AddDays(7))
 				allDates.Add(GetWeekOfYear(begin) + "-" + begin.Year.ToString());
+			if (!allDates.Contains(GetWeekOfYear(endDate) + "-" + endDate.Year.ToString()))
+				allDates.Add(GetWeekOfYear(endDate) + "-" + endDate.Year.ToString());
 
 			var hospitalFilter = " and (@HospitalId IS NULL OR d.HospitalCode = @HospitalId)";
 			var transactionTypeFilter = transactionTypeId.HasValue ? " and f.TransactionTypeID = @TransactionTypeId" : String.Empty;
@@ -502,6 +505,8 @@ ORDER BY TeamDescription, LastName, FirstName", String.Join("],[", allDates.ToAr
 
 			for (DateTime begin = beginDate; begin <= endDate; begin = begin.AddDays(7))
 				allDates.Add(GetWeekOfYear(begin) + "-" + begin.Year.ToString());
+			if (!allDates.Contains(GetWeekOfYear(endDate) + "-" + endDate.Year.ToString()))
+				allDates.Add(GetWeekOfYear(endDate) + "-" + endDate.Year.ToString());
 
 			var hospitalFilter = " and (@HospitalId IS NULL OR d.HospitalCode = @HospitalId)";
 			var transactionTypeFilter = transactionTypeId.HasValue ? " and f.TransactionTypeID = @TransactionTypeId" : String.Empty;
@@ -687,6 +692,7 @@ FROM (
             ,'SC'
             ) {1} {2}
         AND a.DateChanged >= @BeginDate
+        AND a.DateChanged <= @EndDate
     GROUP BY a.TrackingNumber
         ,r.CalcFullName2
         ,tm.Description
