@@ -12,7 +12,8 @@ namespace Trace.Clients.Tracker.Reports.DataAccess
     {
         /// <summary>
         /// Builds a pivot of fax indexing counts with one row per team and user and one column per
-        /// 7-day step starting at beginDate. Columns whose week has no rows come back as DBNull.
+        /// 7-day step starting at beginDate, plus endDate's week when the steps miss it. Columns
+        /// whose week has no rows come back as DBNull.
         /// </summary>
         private DataTable GetUserFaxIndexingCountsByWeeks(DateTime beginDate, DateTime endDate, string hospitalID, int? transactionTypeID = null)
         {
@@ -25,6 +26,12 @@ namespace Trace.Clients.Tracker.Reports.DataAccess
                 // example "5-2024". The pivot drops rows whose week has no label here, and a label
                 // with no matching rows gives a column of nulls.
                 columns.Add(GetWeekOfYear(date) + "-" + date.Year);
+            }
+
+            string endWeekColumn = GetWeekOfYear(endDate) + "-" + endDate.Year;
+            if (!columns.Contains(endWeekColumn))
+            {
+                columns.Add(endWeekColumn);
             }
 
             // The hospital stays a bound parameter. A null @HospitalId makes the clause true for
@@ -174,11 +181,13 @@ ORDER BY IndexTeamName
             };
 
             // This check trims and ignores case. The private builders below compare faxDirection
-            // exactly and untrimmed.
+            // exactly, so the matching listed value is passed on.
             if (string.IsNullOrWhiteSpace(faxDirection) || !validFaxDirections.Contains(faxDirection.Trim()))
             {
                 return new DataTable();
             }
+
+            faxDirection = validFaxDirections.First(d => string.Equals(d, faxDirection.Trim(), StringComparison.OrdinalIgnoreCase));
 
             // Matching is exact and case-sensitive. "days" falls to the default branch and yields
             // an empty table.
@@ -333,12 +342,19 @@ ORDER BY HospitalDescription", string.Join("],[", columns.ToArray()), hospitalCl
         private DataTable GetHospitalFaxPageSumByWeeks(DateTime beginDate, DateTime endDate, string hospitalId, string faxDirection)
         {
             List<string> columns = new List<string>(); ;
-            // One column per 7-day step from beginDate. The label must match CAST(t.WeekOfYear) +
+            // One column per 7-day step from beginDate, plus endDate's week when the steps miss it.
+            // The label must match CAST(t.WeekOfYear) +
             // '-' + CAST(t.Year), so the week numbering from GetWeekOfYear and timedim.WeekOfYear
             // has to agree or the columns stay null.
             for (DateTime date = beginDate; date <= endDate; date = date.AddDays(7))
             {
                 columns.Add(GetWeekOfYear(date) + "-" + date.Year);
+            }
+
+            string endWeekColumn = GetWeekOfYear(endDate) + "-" + endDate.Year;
+            if (!columns.Contains(endWeekColumn))
+            {
+                columns.Add(endWeekColumn);
             }
 
             string hospitalClause = " and (@HospitalId IS NULL OR h.HospitalCode = @HospitalId)";
@@ -462,6 +478,8 @@ ORDER BY HospitalDescription", string.Join("],[", columns.ToArray()), hospitalCl
             {
                 return new DataTable();
             }
+
+            faxDirection = validFaxDirections.First(d => string.Equals(d, faxDirection.Trim(), StringComparison.OrdinalIgnoreCase));
 
             switch (timeSlice)
             {
@@ -618,6 +636,12 @@ ORDER BY GroupDescription", string.Join("],[", columns.ToArray()), hospitalClaus
                 columns.Add(GetWeekOfYear(date) + "-" + date.Year);
             }
 
+            string endWeekColumn = GetWeekOfYear(endDate) + "-" + endDate.Year;
+            if (!columns.Contains(endWeekColumn))
+            {
+                columns.Add(endWeekColumn);
+            }
+
             string hospitalClause = " and (@HospitalId IS NULL OR d.HospitalCode = @HospitalId)";
 
             string faxDirectionClause;
@@ -741,6 +765,8 @@ ORDER BY GroupDescription", string.Join("],[", columns.ToArray()), hospitalClaus
             {
                 return new DataTable();
             }
+
+            faxDirection = validFaxDirections.First(d => string.Equals(d, faxDirection.Trim(), StringComparison.OrdinalIgnoreCase));
 
             switch (timeSlice)
             {
