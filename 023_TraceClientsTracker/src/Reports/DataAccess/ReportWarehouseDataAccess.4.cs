@@ -186,11 +186,16 @@ ORDER BY TeamDescription", string.Join("],[", months.ToArray()), hospitalParamet
         {
             var weeks = new List<string>();
             // Stepping seven days gives one label for each week that beginDate's weekday falls in
-            // up to endDate. A week that starts after the last step but still contains dates up to
-            // endDate gets no column.
+            // up to endDate. The week that contains endDate is added when the last step didn't
+            // reach it.
             for (var dt = beginDate; dt <= endDate; dt = dt.AddDays(7))
             {
                 weeks.Add(GetWeekOfYear(dt) + "-" + dt.Year);
+            }
+            var lastWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
+            if (!weeks.Contains(lastWeek))
+            {
+                weeks.Add(lastWeek);
             }
 
             var hospitalParameters =
@@ -328,8 +333,8 @@ ORDER BY TeamDescription", string.Join("],[", teams.ToArray()), hospitalParamete
             string hospitalId, string faxDirection)
         {
             // An unknown or blank direction returns a table with no columns instead of raising an
-            // error. Values are trimmed and compared ignoring case only for this check; the
-            // original string is passed on unchanged.
+            // error. Values are trimmed and compared ignoring case; the matching listed value is
+            // passed on.
             var allowedFaxDirections = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
             {
                 "Inbound",
@@ -339,6 +344,14 @@ ORDER BY TeamDescription", string.Join("],[", teams.ToArray()), hospitalParamete
             if (string.IsNullOrWhiteSpace(faxDirection) || !allowedFaxDirections.Contains(faxDirection.Trim()))
             {
                 return new DataTable();
+            }
+            foreach (var allowed in allowedFaxDirections)
+            {
+                if (string.Equals(allowed, faxDirection.Trim(), StringComparison.OrdinalIgnoreCase))
+                {
+                    faxDirection = allowed;
+                    break;
+                }
             }
 
             // The time slice must match exactly, including case. Any other value gives an empty
@@ -525,6 +538,11 @@ ORDER BY TeamDescription, LastName, FirstName", string.Join("],[", months.ToArra
             for (var dt = beginDate; dt <= endDate; dt = dt.AddDays(7))
             {
                 weeks.Add(GetWeekOfYear(dt) + "-" + dt.Year);
+            }
+            var lastWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
+            if (!weeks.Contains(lastWeek))
+            {
+                weeks.Add(lastWeek);
             }
 
             var hospitalParameters =
