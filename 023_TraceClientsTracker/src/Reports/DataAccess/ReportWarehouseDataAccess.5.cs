@@ -192,14 +192,19 @@ ORDER BY HospitalDescription", string.Join("],[", dateParam.ToArray()), facility
         {
             List<string> dateParam = new List<string>();
             var currentDate = beginDate;
-            // Steps seven days from beginDate and includes the week that contains endDate when
-            // endDate falls on a step.
+            // Steps seven days from beginDate, then adds the week that contains endDate when no
+            // step reached it.
             while (currentDate <= endDate)
             {
                 // Each label must equal the warehouse t.WeekOfYear, "-" and t.Year text. Pages
                 // whose week label is not produced here are dropped by the pivot.
                 dateParam.Add(GetWeekOfYear(currentDate).ToString() + "-" + currentDate.Year.ToString());
                 currentDate = currentDate.AddDays(7);
+            }
+            var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
+            if (dateParam.Count > 0 && !dateParam.Contains(endWeek))
+            {
+                dateParam.Add(endWeek);
             }
 
             var facility = string.IsNullOrEmpty(hospitalId) ? string.Empty : " and h.HospitalCode=@HospitalId";
@@ -411,6 +416,11 @@ ORDER BY GroupDescription", string.Join("],[", dateParam.ToArray()), facility);
             {
                 dateParam.Add(GetWeekOfYear(currentDate).ToString() + "-" + currentDate.Year.ToString());
                 currentDate = currentDate.AddDays(7);
+            }
+            var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
+            if (dateParam.Count > 0 && !dateParam.Contains(endWeek))
+            {
+                dateParam.Add(endWeek);
             }
 
             var facility = string.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalId";
