@@ -17,12 +17,13 @@ namespace Trace.Clients.Tracker.Reports.DataAccess
         {
             var dateColumns = new List<string>();
 
-            for (DateTime weekStartDate = beginDate; weekStartDate <= endDate; weekStartDate = weekStartDate.AddDays(7))
+            for (DateTime date = beginDate.Date; date <= endDate; date = date.AddDays(1))
             {
                 // Each label must equal the SQL text WeekOfYear-Year from timedim, e.g. "7-2024",
-                // or its pivot column stays empty. There is one label per 7-day step from
-                // beginDate, and the year comes from that step's start date.
-                dateColumns.Add($"{GetWeekOfYear(weekStartDate)}-{weekStartDate.Year}");
+                // or its pivot column stays empty. There is one label per distinct week and year
+                // among the days from beginDate to endDate, and the year comes from that day.
+                var label = $"{GetWeekOfYear(date)}-{date.Year}";
+                if (!dateColumns.Contains(label)) dateColumns.Add(label);
             }
 
             var hospitalIdString = " and (@HospitalId IS NULL OR d.HospitalCode = @HospitalId)";
@@ -276,11 +277,12 @@ ORDER BY TeamDescription, LastName, FirstName";
         {
             var dateColumns = new List<string>();
 
-            for (DateTime weekStartDate = beginDate; weekStartDate <= endDate; weekStartDate = weekStartDate.AddDays(7))
+            for (DateTime date = beginDate.Date; date <= endDate; date = date.AddDays(1))
             {
                 // Follows the same label rule as the team weekly report, so column names line up
                 // with the SQL WeekOfYear-Year text.
-                dateColumns.Add($"{GetWeekOfYear(weekStartDate)}-{weekStartDate.Year}");
+                var label = $"{GetWeekOfYear(date)}-{date.Year}";
+                if (!dateColumns.Contains(label)) dateColumns.Add(label);
             }
 
             // The hospital condition is fixed text; the id itself only ever travels as the
