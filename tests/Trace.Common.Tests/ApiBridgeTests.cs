@@ -102,5 +102,19 @@ namespace Trace.Common.Tests
             var token = JsonConvert.DeserializeObject<UserToken>(AesEncryption.Decrypt256(requests[0].Headers["X-Trace-User-Token"]));
             Assert.Equal("wrong", token.PassPhrase);
         }
+
+        [Fact]
+        public void UserDataRetriesWaitTheGivenMilliseconds()
+        {
+            answer = request => (500, string.Empty);
+            var bridge = new ApiBridge(baseUri, apiProxySettings: null, serviceGuid: ServiceGuid);
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+
+            var user = bridge.GetUserData("jroe", ApplicationTypes.TVOD, retryCount: 2, retryDelay: 200);
+
+            Assert.Null(user);
+            Assert.Equal(3, requests.Count);
+            Assert.InRange(watch.ElapsedMilliseconds, 200, 10000);
+        }
     }
 }

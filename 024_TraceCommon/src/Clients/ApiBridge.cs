@@ -381,7 +381,7 @@ namespace Trace.Common.Clients
 				// The count is raised by one so it holds total attempts rather than retries. A
 				// retryCount of 2 allows three requests.
 				retryCount = retryCount + 1;
-				var sleepDelay = retryDelay * 1000;
+				var sleepDelay = retryDelay;
 
 				// Retry loop
 				do
