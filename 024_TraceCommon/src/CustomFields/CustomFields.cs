@@ -660,6 +660,7 @@ namespace Trace.Common.CustomFields
                 fieldEntry.SavedDateValue = null;
                 fieldEntry.SavedTextValue = null;
                 fieldEntry.SavedNumberValue = null;
+                fieldEntry.SavedDropDownValue = null;
                 fieldEntry.IsFieldBlank = true;
             }
 
@@ -893,10 +894,9 @@ namespace Trace.Common.CustomFields
             // the database and is never cached.
             if (HttpContext.Current != null && userId != null && HttpContext.Current.Cache[CUSTOM_FIELD_LISTING + userId] != null)
             {
-                // The cached object is this same list instance, not a copy, so any later change to
-                // internalFieldList also changes what other requests read from the cache until it
-                // expires.
-                this.internalFieldList = (List<CustomFieldEntry>)HttpContext.Current.Cache[CUSTOM_FIELD_LISTING + userId];
+                // Each entry is copied out of the cache, so later changes to internalFieldList do
+                // not alter what other requests read from the cache.
+                this.internalFieldList = ((List<CustomFieldEntry>)HttpContext.Current.Cache[CUSTOM_FIELD_LISTING + userId]).Select(e => e.DeepCopy()).ToList();
             }
             else
             {
@@ -930,7 +930,7 @@ namespace Trace.Common.CustomFields
                     // changes take up to a minute to show for a user.
                     HttpContext.Current.Cache.Add(
                         CUSTOM_FIELD_LISTING + userId,
-                        this.internalFieldList,
+                        this.internalFieldList.Select(e => e.DeepCopy()).ToList(),
                         null,
                         DateTime.Now.AddMinutes(CUSTOM_FIELD_CACHE_TIME_MINUTES),
                         System.Web.Caching.Cache.NoSlidingExpiration,
