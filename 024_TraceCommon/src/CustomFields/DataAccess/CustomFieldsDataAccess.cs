@@ -82,7 +82,7 @@ namespace Trace.Common.CustomFields.DataAccess
 			{
                 if (trans != null)
                 {
-                    return conn.Query<CustomFieldBooleanItem>("Custom.GetBoolValue", new { fieldId = fieldId, trackingNumber = trackingNumber, patientNumber = patientNumber }, trans, true, commandType: System.Data.CommandType.StoredProcedure).SingleOrDefault()?.BoolValue;
+                    return trans.Connection.Query<CustomFieldBooleanItem>("Custom.GetBoolValue", new { fieldId = fieldId, trackingNumber = trackingNumber, patientNumber = patientNumber }, trans, true, commandType: System.Data.CommandType.StoredProcedure).SingleOrDefault()?.BoolValue;
                 }
 
                 return conn.Query<CustomFieldBooleanItem>("Custom.GetBoolValue", new { fieldId = fieldId, trackingNumber = trackingNumber, patientNumber = patientNumber }, commandType: System.Data.CommandType.StoredProcedure).SingleOrDefault()?.BoolValue;
@@ -185,7 +185,7 @@ namespace Trace.Common.CustomFields.DataAccess
 			{
                 if (trans != null)
                 {
-                    return conn.Query<CustomFieldDropDownItem>("CustomSelectItems_GetCustomValues", new { fieldId = fieldId, teamId = teamId }, trans, true, commandType: System.Data.CommandType.StoredProcedure).ToList();
+                    return trans.Connection.Query<CustomFieldDropDownItem>("CustomSelectItems_GetCustomValues", new { fieldId = fieldId, teamId = teamId }, trans, true, commandType: System.Data.CommandType.StoredProcedure).ToList();
                 }
 
                 return conn.Query<CustomFieldDropDownItem>("CustomSelectItems_GetCustomValues", new { fieldId = fieldId, teamId = teamId }, commandType: System.Data.CommandType.StoredProcedure).ToList();
@@ -201,7 +201,7 @@ namespace Trace.Common.CustomFields.DataAccess
 			{
                 if (trans != null)
                 {
-                    return conn.Query<CustomFieldDateItem>("Custom.GetDateValue", new { fieldId = fieldId, trackingNumber = trackingNumber, patientNumber = patientNumber }, trans, true, commandType: System.Data.CommandType.StoredProcedure).SingleOrDefault()?.DateValue;
+                    return trans.Connection.Query<CustomFieldDateItem>("Custom.GetDateValue", new { fieldId = fieldId, trackingNumber = trackingNumber, patientNumber = patientNumber }, trans, true, commandType: System.Data.CommandType.StoredProcedure).SingleOrDefault()?.DateValue;
                 }
 
                 return conn.Query<CustomFieldDateItem>("Custom.GetDateValue", new { fieldId = fieldId, trackingNumber = trackingNumber, patientNumber = patientNumber }, commandType: System.Data.CommandType.StoredProcedure).SingleOrDefault()?.DateValue;
@@ -225,7 +225,7 @@ namespace Trace.Common.CustomFields.DataAccess
 			{
                 if (trans != null)
                 {
-                    return conn.Query<CustomFieldSelectItem>("Custom.GetSelectValue", new { fieldId = fieldId, trackingNumber = trackingNumber, patientNumber = patientNumber }, trans, true, commandType: System.Data.CommandType.StoredProcedure).SingleOrDefault()?.SelectValue;
+                    return trans.Connection.Query<CustomFieldSelectItem>("Custom.GetSelectValue", new { fieldId = fieldId, trackingNumber = trackingNumber, patientNumber = patientNumber }, trans, true, commandType: System.Data.CommandType.StoredProcedure).SingleOrDefault()?.SelectValue;
                 }
 
                 return conn.Query<CustomFieldSelectItem>("Custom.GetSelectValue", new { fieldId = fieldId, trackingNumber = trackingNumber, patientNumber = patientNumber }, commandType: System.Data.CommandType.StoredProcedure).SingleOrDefault()?.SelectValue;
@@ -342,7 +342,7 @@ namespace Trace.Common.CustomFields.DataAccess
 			{
                 if (trans != null)
                 {
-                    return conn.Query<CustomFieldNumberItem>("Custom.GetNumberValue", new { fieldId = fieldId, trackingNumber = trackingNumber, patientNumber = patientNumber }, trans, true, commandType: System.Data.CommandType.StoredProcedure).SingleOrDefault()?.NumberValue;
+                    return trans.Connection.Query<CustomFieldNumberItem>("Custom.GetNumberValue", new { fieldId = fieldId, trackingNumber = trackingNumber, patientNumber = patientNumber }, trans, true, commandType: System.Data.CommandType.StoredProcedure).SingleOrDefault()?.NumberValue;
                 }
 
                 return conn.Query<CustomFieldNumberItem>("Custom.GetNumberValue", new { fieldId = fieldId, trackingNumber = trackingNumber, patientNumber = patientNumber }, commandType: System.Data.CommandType.StoredProcedure).SingleOrDefault()?.NumberValue;
@@ -387,7 +387,7 @@ namespace Trace.Common.CustomFields.DataAccess
 			{
                 if (trans != null)
                 {
-                    return conn.Query<CustomFieldTextItem>("Custom.GetTextValue", new { fieldId = fieldId, trackingNumber = trackingNumber, patientNumber = patientNumber }, trans, true, commandType: System.Data.CommandType.StoredProcedure).SingleOrDefault()?.TextValue;
+                    return trans.Connection.Query<CustomFieldTextItem>("Custom.GetTextValue", new { fieldId = fieldId, trackingNumber = trackingNumber, patientNumber = patientNumber }, trans, true, commandType: System.Data.CommandType.StoredProcedure).SingleOrDefault()?.TextValue;
                 }
 
                 return conn.Query<CustomFieldTextItem>("Custom.GetTextValue", new { fieldId = fieldId, trackingNumber = trackingNumber, patientNumber = patientNumber }, commandType: System.Data.CommandType.StoredProcedure).SingleOrDefault()?.TextValue;
@@ -842,8 +842,9 @@ Values (@mappingTypeID, @fieldID,@isDimension)
                         // Team defaults are cleared outside the admin tool. In the admin tool they
                         // are cleared only when the CustomFieldTeamDefaultValues table exists, so
                         // older schemas are not touched.
-                        if ((!Change.ToBool(ConfigurationManager.AppSettings["IS_ADMIN_TOOL"]))
-                            || (Change.ToBool(ConfigurationManager.AppSettings["IS_ADMIN_TOOL"]) && SupportsCustomFieldTeamDefaults()))
+                        var handleTeamDefaults = (!Change.ToBool(ConfigurationManager.AppSettings["IS_ADMIN_TOOL"]))
+                            || (Change.ToBool(ConfigurationManager.AppSettings["IS_ADMIN_TOOL"]) && SupportsCustomFieldTeamDefaults());
+                        if (handleTeamDefaults)
                         {
                             conn.Execute("CustomFieldTeamDefaultValues_Delete", new
                             {
@@ -902,8 +903,7 @@ Values (@mappingTypeID, @fieldID,@isDimension)
 
                         // This uses the same condition as the delete above, so defaults are only
                         // re-inserted where they were first cleared.
-                        if ((!Change.ToBool(ConfigurationManager.AppSettings["IS_ADMIN_TOOL"]))
-                            || (Change.ToBool(ConfigurationManager.AppSettings["IS_ADMIN_TOOL"]) && SupportsCustomFieldTeamDefaults()))
+                        if (handleTeamDefaults)
                         {
                             if (item.TeamDefaultValues != null)
                             {
