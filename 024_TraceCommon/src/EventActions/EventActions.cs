@@ -76,7 +76,7 @@ namespace Trace.Common.EventActions
             // test is the real check.
             if (splitAddress?.Length < 2) { return false; }
 
-            return DataAccess.IsInTrustedDomain(splitAddress[1]);
+            return DataAccess.IsInTrustedDomain(splitAddress[splitAddress.Length - 1]);
         }
 
         public bool IsEventActionAvailable()
