@@ -228,6 +228,7 @@ namespace Trace.Common.Indexing.DataAccess
                            "Unable to create a new patient and save auditing", info.TrackingNumber, pciEx);
 
           transaction.Rollback();
+          throw;
         }
       }
     }
@@ -629,6 +630,7 @@ namespace Trace.Common.Indexing.DataAccess
           Log.LogException(ApplicationEnum.DotNetPortalGateway, "IndexingRepository.UpdatePatientData",
                            "Unable to update patient and save auditing", info.TrackingNumber, pciEx);
           transaction.Rollback();
+          throw;
         }
       }
     }
