@@ -20,12 +20,11 @@ namespace Trace.Common.Indexing
         /// </summary>
         private readonly IndexingRepository _indexingRepository;
         /// <summary>
-        /// Static fields are shared by all instances. _server is created once, but _team is
-        /// replaced by every constructor call, so the last connection string used wins for all
-        /// instances.
+        /// _server is static and shared by all instances, and is created once. _team is held per
+        /// instance, so each instance reads flags through its own connection string.
         /// </summary>
         private static Server _server;
-        private static Team _team;
+        private readonly Team _team;
 
         public IndexingService(string aldavoConnectionString)
         {
