@@ -272,6 +272,12 @@ namespace Trace.Common.Media
             }
 
             var transactionFolderPath = GetLocalTransactionFolderPath(trackingNumber);
+
+            if (!Directory.Exists(transactionFolderPath))
+            {
+                return false;
+            }
+
             var transactionFiles = Directory.GetFiles(transactionFolderPath,
                 $"*.{extensionToCheck}", SearchOption.TopDirectoryOnly);
             return transactionFiles.Any((transactionFile) =>
@@ -316,8 +322,9 @@ namespace Trace.Common.Media
                             Data = File.ReadAllBytes(cachedItem.GetFilePath())
                         };
 
-                        // A cache hit returns the whole file; the requested pages are not
-                        // extracted on this path.
+                        // A cache hit reads the whole file, then the requested pages are
+                        // extracted as on the other paths.
+                        RemovePagesIfNeeded(item, pages);
                         return item;
                     }
                 }
@@ -345,7 +352,7 @@ namespace Trace.Common.Media
                         OriginalFileName = item.FileNameWithExtension,
                         CachedFileName = newFileName,
                         CachedAudioFileNames = newFileName,
-                        AudioFileCount = item.IsAudio ? 1 : item.PageCount,
+                        AudioFileCount = item.IsImage ? item.PageCount : 1,
                         MediaType = item.MediaType
                     };
 
@@ -416,6 +423,7 @@ namespace Trace.Common.Media
                 if (isLocal)
                 {
                     item = GetMediaItemFromLocalPath(trackingNumber, trackingNumberExtension);
+                    RemovePagesIfNeeded(item, pages);
                     return item;
                 }
 
@@ -439,6 +447,7 @@ namespace Trace.Common.Media
                                 Data = File.ReadAllBytes(cachedItem.GetFilePath())
                             };
 
+                            RemovePagesIfNeeded(item, pages);
                             return item;
                         }
                         
@@ -469,7 +478,7 @@ namespace Trace.Common.Media
                         OriginalFileName = item.FileNameWithExtension,
                         CachedFileName = newFileName,
                         CachedAudioFileNames = newFileName,
-                        AudioFileCount = item.IsAudio ? 1 : item.PageCount,
+                        AudioFileCount = item.IsImage ? item.PageCount : 1,
                         MediaType = item.MediaType
                     };
                     CacheManager.Instance.AddCacheItem(newCacheItem);
@@ -518,8 +527,7 @@ namespace Trace.Common.Media
                     {
                         var mediaItem = GetMediaItemFromRemoteFilePath(file);
 
-                        // A failed download still yields an item with null data, so this check
-                        // does not drop it.
+                        // A failed download yields no item, so this check drops it.
                         if (mediaItem != null)
                         {
                             result.Add(mediaItem);
@@ -707,6 +715,12 @@ namespace Trace.Common.Media
         private MediaItem GetMediaItemFromRemoteFilePath(string remoteTransactionFile)
         {
             var transactionFileBytes = GetRemoteTransactionFileBytes(remoteTransactionFile);
+
+            if (transactionFileBytes == null)
+            {
+                return null;
+            }
+
             var fileName = Path.GetFileNameWithoutExtension(remoteTransactionFile);
             var extension = Path.GetExtension(remoteTransactionFile);
             var ext = NormalizeExtension(extension);
@@ -749,12 +763,13 @@ namespace Trace.Common.Media
         }
 
         /// <summary>
-        /// Does nothing for audio, empty ranges or any page outside 1..page count, leaving the
-        /// whole document. When every page is in range the data is replaced with only those pages.
+        /// Does nothing for files other than pdf and tif, empty ranges or any page outside 1..page
+        /// count, leaving the whole document. When every page is in range the data is replaced
+        /// with only those pages.
         /// </summary>
         private void RemovePagesIfNeeded(MediaItem item, string pages)
         {
-            if (item == null || item.IsAudio || string.IsNullOrWhiteSpace(pages))
+            if (item == null || !item.IsImage || string.IsNullOrWhiteSpace(pages))
             {
                 return;
             }
