@@ -524,7 +524,7 @@ ORDER BY UpdatedOnUtc DESC";
             public async Task<List<OrderRequestStatusChangeHistory>> GetOrderUpdateHistoryByTrackNoPatientNoAsync(SqlConnection connection, int trackingNumber, int patientNumber)
             {
                 const string sql = @"
-SELECT OrderRequestsStatusChangeHistoryId, orh.OrderRequestsStatusChangeId, orh.Status, PreviousStatus, orh.StatusDetailsJson, orh.OrderStatus, UpdatedOnUtc
+SELECT OrderRequestsStatusChangeHistoryId AS OrderRequestStatusChangeHistoryId, orh.OrderRequestsStatusChangeId, orh.Status, PreviousStatus, orh.StatusDetailsJson, orh.OrderStatus, UpdatedOnUtc
 FROM OrderRequestsStatusChangeHistory orh
 INNER JOIN OrderRequestsStatusChanges ord
   ON orh.OrderRequestsStatusChangeId = ord.OrderRequestsStatusChangeId
