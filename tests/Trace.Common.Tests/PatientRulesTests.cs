@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using Trace.Common.Patients.Models;
 using Trace.Common.Patients.Rules;
 using Xunit;
 
@@ -54,6 +56,18 @@ namespace Trace.Common.Tests
             Assert.Equal(1, processor.MissingFieldCount);
             // Rules of another application do not apply.
             Assert.Empty(processor.ProcessValidation(Fields("", "STAT"), "tracker"));
+        }
+
+        [Fact]
+        public void EqualPatientItemsAreOneHashSetEntry()
+        {
+            PatientItem Item(int visitId) => new PatientItem { VisitID = visitId, LastName = "Roe", FirstName = "Jane", AccountNumber = "A100",
+                MedicalRecordNumber = "M200", Dob = new DateTime(1980, 5, 1), Payer = "Medicare", InsuranceID = "I300" };
+
+            var items = new HashSet<PatientItem> { Item(1), Item(2) };
+
+            Assert.Single(items);
+            Assert.Contains(Item(3), items);
         }
     }
 }

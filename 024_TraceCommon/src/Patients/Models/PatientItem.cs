@@ -28,14 +28,18 @@ namespace Trace.Common.Patients.Models
         public bool IsValid { get; set; }
 
         /// <summary>
-        /// The hash uses only the visit ids while Equals compares names and other fields, so equal
-        /// items share a hash only when their visit ids also match.
+        /// The hash uses the same fields that CompareTo compares, so equal items share a hash.
         /// </summary>
         public override int GetHashCode()
         {
-            return string.Format("{0}|{1}",
-                VisitID ?? -1,
-                HL7VisitID ?? -1).GetHashCode();
+            return string.Format("{0}|{1}|{2}|{3}|{4}|{5}|{6}",
+                LastName,
+                FirstName,
+                AccountNumber,
+                MedicalRecordNumber,
+                Dob.HasValue ? Dob.Value.Ticks : -1L,
+                Payer,
+                InsuranceID).GetHashCode();
         }
 
         /// <summary>
