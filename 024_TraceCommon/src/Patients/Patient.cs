@@ -217,13 +217,19 @@ namespace Trace.Common.Patients
                     da.ChangeTeamForUser(traceUserId, trackingNumber);
                 }
 
-                var retVal = da.SearchPatients(query);
-
-                if (changeTransactionForUser)
+                List<PatientSearchMatchItem> retVal;
+                try
                 {
-                    // If the search throws, this restore is skipped and the catch below does not
-                    // call it, so the user stays on the switched team.
-                    da.RestoreTeamForUser(traceUserId);
+                    retVal = da.SearchPatients(query);
+                }
+                finally
+                {
+                    if (changeTransactionForUser)
+                    {
+                        // Runs whether or not the search throws, so the user is returned to the
+                        // original team.
+                        da.RestoreTeamForUser(traceUserId);
+                    }
                 }
 
                 return retVal;
