@@ -59,6 +59,15 @@ namespace Trace.Common.Tests
         }
 
         [Fact]
+        public void ValidationWithoutFieldListReportsNothing()
+        {
+            var processor = new RuleProcessor(@"{ ""applications"": [ { ""name"": ""Trace"",
+  ""validations"": [ { ""trigger"": { ""id"": ""13"", ""keywords"": [ ""STAT"" ] }, ""errorMessage"": ""Stat orders need a reason"" } ] } ] }");
+
+            Assert.Empty(processor.ProcessValidation(Fields("", "STAT")));
+        }
+
+        [Fact]
         public void EqualPatientItemsAreOneHashSetEntry()
         {
             PatientItem Item(int visitId) => new PatientItem { VisitID = visitId, LastName = "Roe", FirstName = "Jane", AccountNumber = "A100",

@@ -200,9 +200,8 @@ namespace Trace.Common.Patients.Rules
             foreach (var field in customFields)
             {
                 var fieldId = field.FieldId.ToString();
-                // This throws when fieldNamesToValidate is null, although the loop in the caller
-                // tolerates null.
-                if (fieldIdsToCheck.Contains(fieldId))
+                // A null fieldNamesToValidate matches no field, as in the loop in the caller.
+                if (fieldIdsToCheck != null && fieldIdsToCheck.Contains(fieldId))
                 {
                     var hasValue = !string.IsNullOrWhiteSpace(field.FieldValue);
                     statuses.Add(hasValue);
