@@ -328,6 +328,7 @@ WHERE HospitalID = @HospitalID";
                     catch (System.Exception)
                     {
                         tran.Rollback();
+                        throw;
                     }
                 }
             }
