@@ -44,9 +44,9 @@ namespace Trace.Common.Transactions
             var profile = LoadFromRow(row);
             if (profile != null)
             {
-                // This lookup receives the connection string as given, not passed through
+                // This lookup receives the connection string passed through
                 // SanitizeConnectionString.
-                profile.CustomFieldList = ConfirmationDataAccess.GetCustomFieldIDListForProfile(profile.ProfileID, connectionString);
+                profile.CustomFieldList = ConfirmationDataAccess.GetCustomFieldIDListForProfile(profile.ProfileID, connectionString.SanitizeConnectionString());
             }
             return profile;
         }
