@@ -37,9 +37,8 @@ namespace Trace.Common.Transactions.Faxes
                 pageCount = "ALL";
 
             var fax = new FaxDataAccess(connectionString.SanitizeConnectionString());
-            // The literal "FC-FORWARD" is passed, so the faxCommand argument has no effect on what
-            // is submitted.
-            return fax.SubmitFax(trackingNumber, faxNumbers, source, userId, pageCount, coverSheet, "FC-FORWARD");
+            // The faxCommand argument determines what is submitted.
+            return fax.SubmitFax(trackingNumber, faxNumbers, source, userId, pageCount, coverSheet, faxCommand);
         }
 
         public string GetRemoteId(int trackingNumber)
