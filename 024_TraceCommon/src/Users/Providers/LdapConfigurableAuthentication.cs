@@ -91,7 +91,7 @@ namespace Trace.Common.Users.Providers
                 // But, if the option boolean is set - continue to allow failover on bad password.
                 // Worst case multiple domains are set for failover and invalid credentials are for 2 different users.
                 // So, we would want to be sure we are processing it to the end of the enabledDomain list
-                if (loginResult.Success || ((ldapConfig.Configuration.AllowFailoverOnPasswordIncorrect == false) && loginResult.ErrorCode == UserLoginErrorCodes.InvalidCredentials))
+                if (loginResult.Success || authenticationResult == LdapAuthenticationResult.Authenticated || ((ldapConfig.Configuration.AllowFailoverOnPasswordIncorrect == false) && loginResult.ErrorCode == UserLoginErrorCodes.InvalidCredentials))
                 {
                     return loginResult;
                 }
