@@ -33,8 +33,8 @@ namespace Trace.Common.Vendors.Docubee
 			this.AccessToken = accessToken;
 			this.BaseApiUrl = baseApiUrl;
 
-			// The Authorization header is set only by the first instance constructed; later
-			// instances with a different token still send the first token.
+			// The Authorization header is set only by the first instance constructed; each
+			// request also carries this instance's token, which takes precedence over it.
 			if (!HttpClient.DefaultRequestHeaders.Contains("Authorization"))
 			{
 				HttpClient.DefaultRequestHeaders.Add("Authorization", this.AccessToken);
@@ -60,7 +60,7 @@ namespace Trace.Common.Vendors.Docubee
 			// Add call receives a null value.
 			content.Headers.Add("collection", request.Collection);
 
-			var httpResponse = await HttpClient.PostAsync(url, content);
+			var httpResponse = await SendAsync(HttpMethod.Post, url, content);
 
 			return await HandleJsonResponse<CreateDocumentResponse>(httpResponse, url);
 		}
@@ -71,7 +71,7 @@ namespace Trace.Common.Vendors.Docubee
 
 			var url = $"{this.BaseApiUrl}/api/v2/documents/{documentId}";
 
-			var responseMessage = await HttpClient.GetAsync(url);
+			var responseMessage = await SendAsync(HttpMethod.Get, url);
 
 			return await HandleBinaryResponse(responseMessage, url);
 		}
@@ -103,7 +103,7 @@ namespace Trace.Common.Vendors.Docubee
 
 			var stringContent = new StringContent(content, Encoding.UTF8, "application/json");
 
-			var httpResponse = await HttpClient.PostAsync(url, stringContent);
+			var httpResponse = await SendAsync(HttpMethod.Post, url, stringContent);
 
 			return await HandleJsonResponse<CreateEmbedResponse>(httpResponse, url, content);
 		}
@@ -132,7 +132,7 @@ namespace Trace.Common.Vendors.Docubee
 
 			var stringContent = new StringContent(content, Encoding.UTF8, "application/json");
 
-			var httpResponse = await HttpClient.PostAsync(url, stringContent);
+			var httpResponse = await SendAsync(HttpMethod.Post, url, stringContent);
 
 			return await HandleJsonResponse<CreateEmbedResponse>(httpResponse, url, content);
 		}
@@ -205,7 +205,7 @@ namespace Trace.Common.Vendors.Docubee
 
 			var stringContent = new StringContent(content, Encoding.UTF8, "application/json");
 
-			var httpResponse = await HttpClient.PostAsync(url, stringContent);
+			var httpResponse = await SendAsync(HttpMethod.Post, url, stringContent);
 
 			return await HandleJsonResponse<SignatureProcessResponse>(httpResponse, url, content);
 		}
@@ -214,7 +214,7 @@ namespace Trace.Common.Vendors.Docubee
 		{
 			var url = $"{this.BaseApiUrl}/api/v2/signatures/{processId}/status";
 
-			var httpResponse = await HttpClient.GetAsync(url);
+			var httpResponse = await SendAsync(HttpMethod.Get, url);
 
 			return await HandleJsonResponse<SignatureProcessResponse>(httpResponse, url);
 		}
@@ -224,7 +224,7 @@ namespace Trace.Common.Vendors.Docubee
 			var url = $"{this.BaseApiUrl}/api/v2/signatures/{processId}";
 
 			// The response is not checked, so a failed delete raises no exception.
-			await HttpClient.DeleteAsync(url);
+			await SendAsync(HttpMethod.Delete, url);
 		}
 
 		public async Task<SignatureProcessResponse> StartAdhocSignatureProcess(StartAdhocSignatureProcessRequest request, bool fromTemplate = false)
@@ -301,9 +301,16 @@ namespace Trace.Common.Vendors.Docubee
 
 			var stringContent = new StringContent(content, Encoding.UTF8, "application/json");
 
-			var httpResponse = await HttpClient.PostAsync(url, stringContent);
+			var httpResponse = await SendAsync(HttpMethod.Post, url, stringContent);
 
 			return await HandleJsonResponse<SignatureProcessResponse>(httpResponse, url, content);
+		}
+
+		private Task<HttpResponseMessage> SendAsync(HttpMethod method, string url, HttpContent content = null)
+		{
+			var request = new HttpRequestMessage(method, url) { Content = content };
+			request.Headers.Add("Authorization", this.AccessToken);
+			return HttpClient.SendAsync(request);
 		}
 
 		private async Task<T> HandleJsonResponse<T>(HttpResponseMessage responseMessage, string url, string requestContent = null)
