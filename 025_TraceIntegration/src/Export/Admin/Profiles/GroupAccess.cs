@@ -31,8 +31,7 @@ namespace Trace.Integration.Export.Admin.Profiles
         }
 
         /// <summary>
-        /// Returns only users whose Active flag is not 'T', ordered by last name and then first
-        /// name.
+        /// Returns only users whose Active flag is 'Y', ordered by last name and then first name.
         /// </summary>
         public List<TransferGroupPermissionUserItem> GetActiveGroupUsers(Guid transferProfileID)
         {

@@ -69,7 +69,7 @@ SELECT DISTINCT
 			ON S.SecGroupID = P.SecGroupID
 		LEFT JOIN RHA R
 			ON R.RHA_ID = S.RHA_ID
-	WHERE P.TransferProfileID = @TransferProfileID AND R.Active <> 'T'
+	WHERE P.TransferProfileID = @TransferProfileID AND R.Active = 'Y'
 	ORDER BY R.LastName, R.FirstName";
             using (var connection = new SqlConnection(ConnectionString))
             {
