@@ -357,7 +357,7 @@ namespace Trace.Integration.Export.Client
                 return patientData.Where(item => !item.VisitID.HasValue).ToList();
 
             // only inpatient included
-            return patientData.Where(item => !item.HL7_VisitID.HasValue).ToList();
+            return patientData.Where(item => item.VisitID.HasValue).ToList();
         }
     }
 }
