@@ -285,12 +285,12 @@ namespace Trace.Integration.Export.ExportTools
             }
 
             var output = sb.ToString();
-            // StringWriter declares utf-16 in the XML header. Only the declared name is replaced
-            // here; File.WriteAllText still writes UTF-8.
+            // StringWriter declares utf-16 in the XML header. The declared name is replaced
+            // here, and File.WriteAllText writes the file in that same encoding.
             output = output.Replace("utf-16", "Windows-1252");
 
             Log.LogDetail(ApplicationEnum.Exports, "FileExporter.CreateTagFile", $"File: Attempting to create tag index file created at [{tagFileOutputPath}]");
-            File.WriteAllText(tagFileOutputPath, output);
+            File.WriteAllText(tagFileOutputPath, output, Encoding.GetEncoding("Windows-1252"));
             Log.LogDetail(ApplicationEnum.Exports, "FileExporter.CreateTagFile", $"File: Tag index file created at [{tagFileOutputPath}]");
         }
 
