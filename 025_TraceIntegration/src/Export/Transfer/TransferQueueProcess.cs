@@ -70,8 +70,21 @@ namespace Trace.Integration.Export.Transfer
         private bool IsTimeToProcess()
         {
             // This shares the fill interval setting, and unlike the fill loop it has no fallback,
-            // so a failed read throws and ends the processing loop.
-            Int32 configValueInMinutes = Config.TransferQueueFillProcessingIntervalInMinutes;
+            // so a failed read is logged and the check is tried again on the next pass.
+            Int32 configValueInMinutes;
+            try
+            {
+                configValueInMinutes = Config.TransferQueueFillProcessingIntervalInMinutes;
+            }
+            catch (Exception e)
+            {
+                try
+                {
+                    Log.LogException(ApplicationEnum.ExportService, "TransferQueueProcess.IsTimeToProcess", "Error reading the processing interval setting", e);
+                }
+                catch { }
+                return false;
+            }
             var minutes = (DateTime.Now - this._lastProcessed).TotalMinutes;
             var response = (minutes >= configValueInMinutes);
             return response;
