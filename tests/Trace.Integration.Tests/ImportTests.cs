@@ -48,6 +48,7 @@ namespace Trace.Integration.Tests
                 Assert.Equal(new Guid("E6E17FCA-1BF6-4A68-936D-5A0DBABF1C0B"), info.ProfileID);
                 Assert.Equal("doc1.xml", info.InfoFileName);
                 Assert.Equal("doc1.pdf", info.ImageFileName);
+                Assert.Equal(ImportImageFileTypes.PDF, info.ImageFileType);
                 Assert.Equal(new DateTime(2024, 3, 15, 14, 30, 0), info.TransactionDate);
                 Assert.Equal(42, info.RecordingDuration);
                 Assert.Equal(777, info.RelatedTrackingNumber);
@@ -93,7 +94,7 @@ namespace Trace.Integration.Tests
         [Theory]
         [InlineData("scan.Pdf", ImportImageFileTypes.PDF)]
         [InlineData("scan.tif", ImportImageFileTypes.TIFF)]
-        [InlineData("scan.TIFF", ImportImageFileTypes.AV)]
+        [InlineData("scan.TIFF", ImportImageFileTypes.TIFF)]
         [InlineData("call.cca", ImportImageFileTypes.CCA)]
         public void User_profile_takes_the_file_itself_and_assigns_its_user(string fileName, ImportImageFileTypes type)
         {

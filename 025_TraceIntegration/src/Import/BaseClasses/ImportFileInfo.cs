@@ -219,9 +219,10 @@ namespace Trace.Integration.Import.BaseClasses
                     ImageFileType = ImportImageFileTypes.PDF;
                     break;
                 case ".TIF":
+                case ".TIFF":
                     ImageFileType = ImportImageFileTypes.TIFF;
                     break;
-                // ".TIFF" (four letters) does not match this case and falls through to AV.
+                // ".TIFF" (four letters) maps to TIFF as well.
                 case ".CCA":
                     ImageFileType = ImportImageFileTypes.CCA;
                     break;
@@ -395,7 +396,7 @@ namespace Trace.Integration.Import.BaseClasses
                 if (string.IsNullOrWhiteSpace(imageFileName))
                     throw new InvalidOperationException("No image file name found in metadata file.");
                 //返回需要发送的影像名
-                ImageFileName = Path.GetFileName(imageFileName);
+                SetImageFilePath(imageFileName);
             }
             //查找TransactionDate节点
             var transactionDateElement = x.Root.Elements("TransactionDate").Select(code => code).ToList();
