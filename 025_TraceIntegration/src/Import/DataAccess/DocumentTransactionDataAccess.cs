@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Linq;
 
 using LandaRen.Core.Utilities;
@@ -250,9 +251,11 @@ namespace Trace.Integration.Import.DataAccess
                     break;
                 
                 case FieldTypeEnum.Number:
-                    // The text is converted to an int before widening to double, so the stored
-                    // number is always whole.
-                    customFieldEntry.SavedNumberValue = new double?((double)Change.ToInt(fieldStringValue));
+                    // The text is parsed as an invariant double so any fractional part is kept;
+                    // text that cannot be read is stored as zero.
+                    double numberValue;
+                    double.TryParse(fieldStringValue, NumberStyles.Float, CultureInfo.InvariantCulture, out numberValue);
+                    customFieldEntry.SavedNumberValue = new double?(numberValue);
                     break;
                 
                 case FieldTypeEnum.Date:
