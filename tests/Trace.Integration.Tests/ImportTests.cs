@@ -109,6 +109,17 @@ namespace Trace.Integration.Tests
             Assert.Empty(info.PatientList);
         }
 
+        [Theory]
+        [InlineData("X_Doe_Jane_2001-02-03.pdf", 0)]
+        [InlineData("X_Doe_Jane_2001-02-03_1.pdf", 1)]
+        public void Name_profile_adds_a_patient_only_for_a_date_in_the_fourth_part(string fileName, int patients)
+        {
+            var info = new ImportFileInfo210();
+
+            Assert.True(info.Parse("/share/in/" + fileName, TempFolder.Server, new ImportConfiguration()), info.LastException?.ToString());
+            Assert.Equal(patients, info.PatientList.Count);
+        }
+
         [Fact]
         public void Alert_profile_reads_the_namespaced_metadata()
         {

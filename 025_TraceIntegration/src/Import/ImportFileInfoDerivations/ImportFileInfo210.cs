@@ -25,8 +25,9 @@ namespace Trace.Integration.Import.ImportFileInfoDerivations
             // Expected form is prefix_Last_First_Date...; for example "X_Doe_Jane_2001-02-03"
             // gives Doe, Jane.
             var sections = this.ImageFileName.Split('_');
+            DateTime dob;
             // With four or fewer parts... with three or fewer parts, no patient is added.
-            if (sections.Length > 3)
+            if (sections.Length > 3 && DateTime.TryParse(sections[3], out dob))
             {
                 var pat = new ImportPatient
                 {
@@ -35,7 +36,7 @@ namespace Trace.Integration.Import.ImportFileInfoDerivations
                     LastName = sections[1],
                     MedicalRecordNumber = String.Empty,
                     PrimaryPatientID = String.Empty,
-                    DOB = DateTime.Parse(sections[3])
+                    DOB = dob
                 };
 
                 this.PatientList.Add(pat);
