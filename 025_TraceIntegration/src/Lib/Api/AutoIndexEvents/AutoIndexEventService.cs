@@ -13,8 +13,7 @@ namespace Trace.Integration.Lib.Api.AutoIndexEvents
         }
         
         /// <summary>
-        /// Any failure while storing is swallowed by the repository, so this completes even when
-        /// nothing was saved.
+        /// A failure while storing is passed on to the caller.
         /// </summary>
         public async Task Create(AutoIndexEvent newEventData)
         {

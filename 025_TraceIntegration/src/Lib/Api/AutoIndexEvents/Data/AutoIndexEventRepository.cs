@@ -35,7 +35,7 @@ namespace Trace.Integration.Lib.Api.AutoIndexEvents.Data
                     curEventDateTzAdjusted = curEventDateTzAdjusted.Add(utcOffset);
                     
                     // Replace the string coming from the AIE client app with a value calculated here that better honors the local timezone of this server.
-                    indexEvent.DateStamp = curEventDateTzAdjusted.ToString(CultureInfo.InvariantCulture);
+                    indexEvent.DateStamp = curEventDateTzAdjusted.ToString("o", CultureInfo.InvariantCulture);
                 }
             }
             try
@@ -44,8 +44,8 @@ namespace Trace.Integration.Lib.Api.AutoIndexEvents.Data
                 // offset is dropped.
                 var eventDate = DateTimeOffset.Parse(indexEvent.DateStamp, null);
                 var newEventId = ServerDataAccess.CreateRecord(indexEvent.UserName, indexEvent.Mrn, indexEvent.AccountNumber, indexEvent.UserId, eventDate.DateTime, aldavoDb);
-                // A null CustomFields throws after the event row exists, and the catch hides that,
-                // leaving an event without its fields.
+                // A null CustomFields throws after the event row exists, leaving an event without
+                // its fields.
                 foreach (var customField in indexEvent.CustomFields)
                 {
                     customField.AutoIndexEventId = newEventId;
@@ -61,6 +61,7 @@ namespace Trace.Integration.Lib.Api.AutoIndexEvents.Data
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }
