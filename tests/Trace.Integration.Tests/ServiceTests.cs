@@ -115,6 +115,16 @@ namespace Trace.Integration.Tests
         }
 
         [Fact]
+        public async Task Relational_select_item_leaves_an_unset_name_part_empty()
+        {
+            var tables = new Tables { Relation = new CustomRelationalSelect { FieldId = 40, DisplayColumns = "[\"LastName\",\"MiddleName\"]" } };
+            await tables.CreatePhysicianAsync(Smith("Akron"));
+
+            Assert.Equal(1, await new CustomFieldsService(tables, tables).UpsertCustomSelectRelationalItem(40, 1));
+            Assert.Equal("Smith, ", tables.Items.Single().SelectValue);
+        }
+
+        [Fact]
         public void Engage_manager_needs_the_connection_string_and_address_settings()
         {
             var monitor = new ServiceMonitor(1, TempFolder.Server.AldavoDb);

@@ -148,8 +148,8 @@ namespace Trace.Integration.Lib.Api.CustomFields
 
         string GetPropertyValueAsString(object obj, string propName)
         {
-            // Throws if the name is not a public property of Physician or the value is null.
-            return obj.GetType().GetProperty(propName).GetValue(obj, null).ToString();
+            // Throws if the name is not a public property of Physician; a null value gives an empty string.
+            return Convert.ToString(obj.GetType().GetProperty(propName).GetValue(obj, null));
         }
 
     }
