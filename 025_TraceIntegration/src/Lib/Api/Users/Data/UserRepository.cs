@@ -29,8 +29,8 @@ namespace Trace.Integration.Lib.Api.Users.Data {
         /// <returns></returns>
         public async Task<string> LookupUserIdFromIdentifier(string userIdentifier) {
             using (SqlConnection conn = new SqlConnection(this.Configuration.Server.AldavoDb)) {
-                // Lookups run in a fixed order: exact RHA_ID, then a DomainLogon ending in the
-                // value, then an exact DomainLogon, then EmailAddr. The first match wins and null
+                // Lookups run in a fixed order: exact RHA_ID, then an exact DomainLogon or else the
+                // only DomainLogon ending in the value, then EmailAddr. The first match wins and null
                 // is returned when nothing matches.
                 string query = @"
                 DECLARE @FoundUserID VARCHAR(7) = NULL;
@@ -42,7 +42,9 @@ namespace Trace.Integration.Lib.Api.Users.Data {
                     RETURN;
                 END
 
-                SET @FoundUserID = (SELECT r.RHA_ID FROM vctweb.dbo.RHA r WHERE r.DomainLogon LIKE '%' + @UserId)
+                SET @FoundUserID = COALESCE(
+                    (SELECT r.RHA_ID FROM vctweb.dbo.RHA r WHERE r.DomainLogon = @UserId),
+                    (SELECT MIN(r.RHA_ID) FROM vctweb.dbo.RHA r WHERE r.DomainLogon LIKE '%' + @UserId HAVING COUNT(*) = 1))
 
                 IF @FoundUserID IS NOT NULL BEGIN  
                     SELECT @FoundUserID;
