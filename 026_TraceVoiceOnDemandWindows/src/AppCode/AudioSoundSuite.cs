@@ -444,7 +444,7 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
                 // The first device whose description contains the name is used. If the name is
                 // empty, Contains matches every description, so device 0 is chosen without
                 // DefaultedToInputDeviceZero being set.
-                if ( RecorderControl.GetInputDeviceDesc( i ).Contains( RecordingDeviceProductName ) ) {
+                if ( RecordingDeviceProductName != null && RecorderControl.GetInputDeviceDesc( i ).Contains( RecordingDeviceProductName ) ) {
                     recordingDeviceId = i;
                     break;
                 }
