@@ -55,12 +55,14 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
             };
 
             // Each call creates its own tray icon. Hiding and disposing it when the balloon closes
-            // keeps icons from piling up in the tray.
-            ni.BalloonTipClosed += (sender, e) => {
+            // or is clicked keeps icons from piling up in the tray.
+            System.EventHandler hideIcon = (sender, e) => {
                 var thisIcon = (NotifyIcon)sender;
                 thisIcon.Visible = false;
                 thisIcon.Dispose();
             };
+            ni.BalloonTipClosed += hideIcon;
+            ni.BalloonTipClicked += hideIcon;
 
             ni.ShowBalloonTip(durationMs);
         }
