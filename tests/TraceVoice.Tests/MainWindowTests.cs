@@ -212,5 +212,28 @@ namespace TraceVoice.Tests
                 .Select(line => line.Split('\t')).Where(line => line[0] == recording.TrackingNumber.ToString()).Select(line => line[2]);
             Assert.Equal(new[] { "Start", "Stop" }, blackouts);
         }
+
+        [Fact]
+        public void A_recording_whose_audio_the_server_does_not_take_is_not_reported_as_sent()
+        {
+            StartRecording("record");
+            Thread.Sleep(1000);
+            var recording = StopRecording();
+            main.Index();
+            // A folder in the place of the audio file makes the server answer the upload with an error.
+            var blocked = Path.Combine(server.Server.Data.RecordingsFolder, AudioName(recording) + ".enc");
+            Directory.CreateDirectory(blocked);
+            try
+            {
+                main.Click("submit");
+                main.WaitUntil(() => main.Text("message").Contains("could not be sent"));
+                Assert.False(File.Exists(Path.Combine(server.Server.Data.RecordingsFolder, recording.TrackingNumber + "_data.enc")));
+                Assert.False(ReadTransaction(Path.Combine(WorkingFolder, AudioName(recording) + "_data.enc")).Succeeded);
+            }
+            finally
+            {
+                Directory.Delete(blocked);
+            }
+        }
     }
 }

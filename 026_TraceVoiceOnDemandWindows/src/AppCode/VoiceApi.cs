@@ -111,11 +111,11 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
                     break;
             }
 
-            var proxy = proxyServer.Length > 0 ? new WebProxy(proxyServer, true) : (WebProxy)WebRequest.DefaultWebProxy;
+            var proxy = proxyServer.Length > 0 ? new WebProxy(proxyServer, true) : WebRequest.DefaultWebProxy as WebProxy;
             NetworkCredential credential = proxyUserName.Length > 0 && proxyPassword.Length > 0
                 ? new NetworkCredential(proxyUserName, proxyPassword)
                 : (NetworkCredential)CredentialCache.DefaultCredentials;
-            if (credential != null)
+            if (credential != null && proxy != null)
             {
                 proxy.Credentials = credential;
             }
@@ -159,6 +159,7 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
                 {
                     DiagnosticLog.AddToDiagnosticLog("UploadFileCompleteCallback", "Error",
                         response.ReasonPhrase);
+                    return false;
                 }
 
                 return true;
