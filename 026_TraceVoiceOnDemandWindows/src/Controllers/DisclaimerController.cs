@@ -22,10 +22,10 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
             string fn = Path.Combine(LandaRen.TraceVoice.Lib.TraceDirectories.DisclaimerDirectory.FullName, "disclaimer.wav");
             string mp3 = Path.Combine(System.Windows.Forms.Application.StartupPath, "disclaimer.wav");
 
-            if (!File.Exists(fn))
+            if (!File.Exists(fn) && File.Exists(mp3))
             {
                 // Copies only when missing, so an existing recording is kept; a missing install
-                // copy makes File.Copy throw.
+                // copy is skipped and IsValid reports false.
                 File.Copy(mp3, fn);
             }
 
