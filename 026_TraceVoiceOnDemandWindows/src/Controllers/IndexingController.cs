@@ -225,6 +225,7 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                         // that into an empty string, so it counts as missing.
                         return Convert.ToString(((DateTimePicker)cachedControl).Value);
                     case CUSTOM_LARGE_LIST:
+                        return ((ComboBox)cachedControl).Text;
                     case CUSTOM_DROPDOWN_LIST:
                         return Convert.ToString(((ComboBox)cachedControl).SelectedItem);
                     case CUSTOM_TEXT:
@@ -239,6 +240,7 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                 case CUSTOM_DATETIME:
                     return Convert.ToString(((DateTimePicker)container.Controls.Find(controlName, true)[0]).Value);
                 case CUSTOM_LARGE_LIST:
+                    return ((ComboBox)container.Controls.Find(controlName, true)[0]).Text;
                 case CUSTOM_DROPDOWN_LIST:
                     return Convert.ToString(((ComboBox)container.Controls.Find(controlName, true)[0]).SelectedItem);
                 case CUSTOM_TEXT:
@@ -303,9 +305,8 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                             }
                             else
                             {
-                                // The parse has to accept both the current-culture form and the
-                                // invariant-culture form that GetStandardFieldValue returns for a
-                                // future DOB.
+                                // The parse accepts the current-culture form that
+                                // GetStandardFieldValue returns, including for a future DOB.
                                 var standardDate = DateTime.Parse(field.SavedValue);
                                 if (standardDate < new DateTime(1901, 1, 1))
                                     standardFields.MissingRequiredFields = true;
@@ -337,10 +338,10 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                     return StandardMrn.Text;
                 case StandardFieldEnum.DateOfBirth:
                     // A DOB more than one day ahead of now is replaced by the current time in
-                    // invariant culture. For example, with now = 2 March, a picked 10 March is
+                    // the current culture. For example, with now = 2 March, a picked 10 March is
                     // replaced, but a picked 2 March is kept.
                     return Convert.ToDateTime(StandardDob.Value) > DateTime.Now.AddDays(1)
-                        ? Convert.ToString(DateTime.Now, CultureInfo.InvariantCulture)
+                        ? Convert.ToString(DateTime.Now)
                         : Convert.ToString(StandardDob.Value);
                 case StandardFieldEnum.Payer:
                     return Convert.ToString(StandardPayers.SelectedItem);
@@ -802,9 +803,9 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
 
             if (field.ComboItems?.Count > 0)
             {
-                // Puts a blank entry at index 0 of the field's own ComboItems list, so a blank
-                // choice is available and the blank is part of that list afterwards.
-                field.ComboItems.Insert(0, string.Empty);
+                // Puts a blank entry at index 0 of the combobox items, so a blank choice is
+                // available.
+                comboBox.Items.Add(string.Empty);
                 foreach (var item in field.ComboItems)
                 {
                     comboBox.Items.Add(item);
