@@ -235,5 +235,37 @@ namespace TraceVoice.Tests
                 Directory.Delete(blocked);
             }
         }
+
+        [Fact]
+        public void Cleanup_archives_a_sent_recording_and_keeps_a_saved_one_whose_number_contains_its_number()
+        {
+            var serverId = GlobalVar.Instance.CurrentTraceServer.ServerID;
+            var sent = "9" + DateTime.Now.Ticks % 100000;
+            var saved = "1" + sent;
+            SavedRecording Recording(string trackNo, bool succeeded) =>
+                new SavedRecording { RecordingData = new RecordingData { TrackNo = trackNo, ServerID = serverId, Succeeded = succeeded } };
+            var names = new[] { sent, saved }.SelectMany(n => new[] { $"{n}_{serverId}_data.enc", $"{n}_{serverId}.enc" }).ToArray();
+            var archive = UserManager5.GetUserArchiveFolder().FullName;
+            try
+            {
+                foreach (var name in names)
+                {
+                    File.WriteAllBytes(Path.Combine(WorkingFolder, name), new byte[] { 1 });
+                }
+
+                RecordingsController.Instance.CleanupAudioFilesOnDisk(new[] { Recording(sent, true), Recording(saved, false) }.ToList());
+
+                Assert.All(names.Take(2), name => Assert.True(File.Exists(Path.Combine(archive, name)) && !File.Exists(Path.Combine(WorkingFolder, name))));
+                Assert.All(names.Skip(2), name => Assert.True(File.Exists(Path.Combine(WorkingFolder, name))));
+            }
+            finally
+            {
+                foreach (var name in names)
+                {
+                    File.Delete(Path.Combine(WorkingFolder, name));
+                    File.Delete(Path.Combine(archive, name));
+                }
+            }
+        }
     }
 }

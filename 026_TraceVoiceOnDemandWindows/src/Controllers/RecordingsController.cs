@@ -95,7 +95,7 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
             {
                 previouslyRecordedList.SuspendLayout();
 
-                foreach (Control control in previouslyRecordedList.Controls)
+                foreach (Control control in previouslyRecordedList.Controls.Cast<Control>().ToList())
                 {
                     if (control is SavedRecordingItem item)
                     {
@@ -370,9 +370,9 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
             {
                 if (transaction.RecordingData.Succeeded) // a copy of this is saved in the database and needs to be removed
                 {
-                    // The wildcard matches any file whose name contains TrackNo. Track number 12
-                    // would also match files for 112 or 1203, and all of those would be moved.
-                    var wordPlayFile = userWorkingFolder.GetFiles("*" + transaction.RecordingData.TrackNo + "*");
+                    // The wildcard matches any file whose name contains TrackNo. Only files where
+                    // TrackNo is not part of a longer number are kept, so 12 does not match 112 or 1203.
+                    var wordPlayFile = userWorkingFolder.GetFiles("*" + transaction.RecordingData.TrackNo + "*").Where(fi => NameContainsTrackNo(fi.Name, transaction.RecordingData.TrackNo)).ToArray();
                     if (wordPlayFile.Length > 0)
                     {
                         foreach (var fi in wordPlayFile)
@@ -408,7 +408,7 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                             var firstUnderscore = recording.Name.IndexOf("_", StringComparison.Ordinal);
                             if (firstUnderscore > 0)
                             {
-                                var words = userWorkingFolder.GetFiles("*" + recording.Name.Substring(0, firstUnderscore) + "*");
+                                var words = userWorkingFolder.GetFiles("*" + recording.Name.Substring(0, firstUnderscore) + "*").Where(fi => NameContainsTrackNo(fi.Name, recording.Name.Substring(0, firstUnderscore)));
                                 foreach (var fi in words)
                                 {
                                     try
@@ -486,15 +486,14 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
 
         private void ProcessStrandedFiles(List<SavedRecording> savedTransactions, string userId)
         {
-            // Nothing is done when the list is empty. With an empty list, Any() would never match
-            // and no file would be selected anyway.
+            // Nothing is done when the list is empty. With an empty list, every old file would
+            // be selected.
             if (savedTransactions?.Count > 0)
             {
                 var files = UserManager5.GetUserWorkingEncryptedTransactionFiles(GlobalVar.Instance.CurrentTraceServer.ServerID);
                 // A file is selected when it is older than 30 days and its name does not contain
-                // the track number of at least one saved transaction. With two or more saved
-                // transactions, nearly every old file passes this test.
-                foreach (var dataFile in files.Select(file => file).Where(file => savedTransactions.Any(row => !file.Name.Contains(row.RecordingData.TrackNo) && file.CreationTime < DateTime.Today.AddDays(-30))))
+                // the track number of any saved transaction.
+                foreach (var dataFile in files.Select(file => file).Where(file => file.CreationTime < DateTime.Today.AddDays(-30) && !savedTransactions.Any(row => file.Name.Contains(row.RecordingData.TrackNo))))
                 {
                     var di = Path.Combine(UserManager5.GetUserArchiveFolder().FullName, dataFile.Name);
                     // If a file of the same name is already in the archive, the working copy is
@@ -510,6 +509,21 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                     }
                 }
             }
+        }
+
+        private static bool NameContainsTrackNo(string name, string trackNo)
+        {
+            var i = name.IndexOf(trackNo, StringComparison.Ordinal);
+            while (i >= 0)
+            {
+                var end = i + trackNo.Length;
+                if ((i == 0 || !char.IsDigit(name[i - 1])) && (end == name.Length || !char.IsDigit(name[end])))
+                {
+                    return true;
+                }
+                i = i < name.Length ? name.IndexOf(trackNo, i + 1, StringComparison.Ordinal) : -1;
+            }
+            return false;
         }
            
         
