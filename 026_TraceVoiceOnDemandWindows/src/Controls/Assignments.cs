@@ -193,8 +193,8 @@ namespace Trace.VoiceOnDemand.Windows.Controls
                 }
             }
 
-            // With nothing checked, SelectedAssignments keeps its earlier value; only Reset sets
-            // it to null.
+            // With nothing checked, SelectedAssignments is set to null, as Reset does.
+            this.SelectedAssignments = null;
             if (assignments.Count > 0)
             {
                 var cnt = 0;
