@@ -56,8 +56,10 @@ namespace Trace.VoiceOnDemand.Windows.Forms
                 }
             };
 
-            // The wait cursor covers the search; both branches below restore it.
+            // The wait cursor covers the search; every branch below restores it.
             Cursor = Cursors.WaitCursor;
+            try
+            {
             var patients =
                 await
                     VoiceApi.Instance.PatientSearchAsync(SearchItem.LastName, SearchItem.FirstName,
@@ -95,6 +97,12 @@ namespace Trace.VoiceOnDemand.Windows.Forms
                 patientResultsGrid.DataSource = new BindingSource(patientList, null);
 
                 patientResultsGrid.AutoSizeRowsMode = DataGridViewAutoSizeRowsMode.DisplayedCellsExceptHeaders;
+            }
+            }
+            catch (Exception)
+            {
+                Cursor = Cursors.Default;
+                messages.Text = "The patient search could not be completed";
             }
         }
 
