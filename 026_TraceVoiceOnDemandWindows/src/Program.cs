@@ -215,9 +215,28 @@ namespace Trace.VoiceOnDemand.Windows
             {
                 // Add splash screen threaded process
                 splashScreen = new SplashScreen();
-                var t = new Thread(() => Application.Run(splashScreen));
+                var splash = splashScreen;
+                var splashReady = new ManualResetEvent(false);
+                splash.HandleCreated += delegate (object sender, EventArgs args)
+                {
+                    splashReady.Set();
+                };
+                var t = new Thread(() =>
+                {
+                    try
+                    {
+                        Application.Run(splash);
+                    }
+                    finally
+                    {
+                        splashReady.Set();
+                    }
+                });
                 t.SetApartmentState(ApartmentState.STA);
                 t.Start();
+
+                // Wait until the splash screen handle exists so it can be closed on its own thread
+                splashReady.WaitOne();
 
                 // Launch TVOD main window
                 mainTraceVoiceWindow = new MainWindow()
