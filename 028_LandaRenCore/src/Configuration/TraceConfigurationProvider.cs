@@ -29,7 +29,7 @@ namespace LandaRen.Core.Configuration
             {
                 if (Data.ContainsKey(setting.SettingName))
                 {
-                    throw new InvalidOperationException("Setting '" + setting.SettingName + "' with value '" + setting.SettingValue + "' is being loaded twice.");
+                    throw new InvalidOperationException("Setting '" + setting.SettingName + "' is being loaded twice.");
                 }
                 Data.Add(setting.SettingName, setting.SettingValue);
             }
