@@ -13,7 +13,7 @@ namespace LandaRen.Core.Configuration
         /// </summary>
         public override void Load()
         {
-            Data = new Dictionary<string, string>();
+            Data = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             foreach (var key in ConfigurationManager.AppSettings.AllKeys)
             {
                 if (Data.ContainsKey(key))
