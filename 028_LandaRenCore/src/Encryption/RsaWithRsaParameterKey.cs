@@ -4,8 +4,7 @@ using System.Security.Cryptography;
 namespace LandaRen.Core.Encryption
 {
     /// <summary>
-    /// This class implements the RSA asymmetric encryption with a 2048 bit key. Encryption uses OAEP padding; decryption falls back
-    /// to PKCS#1 v1.5 padding when OAEP decryption fails.
+    /// This class implements the RSA asymmetric encryption with a 2048 bit key. Encryption and decryption use OAEP padding.
     /// </summary>
     public class RsaWithRsaParameterKey
     {
@@ -51,15 +50,7 @@ namespace LandaRen.Core.Encryption
             {
                 rsa.PersistKeyInCsp = false;
                 rsa.ImportParameters(PrivateKey);
-                try
-                {
-                    return rsa.Decrypt(dataToDecrypt, true);
-                }
-                catch (Exception)
-                {
-                    // OAEP decryption failed; fall back to PKCS#1 v1.5 padding.
-                    return rsa.Decrypt(dataToDecrypt, false);
-                }
+                return rsa.Decrypt(dataToDecrypt, true);
             }
         }
 
@@ -74,15 +65,7 @@ namespace LandaRen.Core.Encryption
             {
                 rsa.PersistKeyInCsp = false;
                 rsa.ImportParameters(keyToUse);
-                try
-                {
-                    return rsa.Decrypt(dataToDecrypt, true);
-                }
-                catch (Exception)
-                {
-                    // OAEP decryption failed; fall back to PKCS#1 v1.5 padding.
-                    return rsa.Decrypt(dataToDecrypt, false);
-                }
+                return rsa.Decrypt(dataToDecrypt, true);
             }
         }
 
