@@ -85,9 +85,9 @@ namespace LandaRen.TraceVoice.Lib
 
         public static FileSystemInfo[] GetUserWorkingEncryptedTransactionFiles(string userID, int serverID)
         {
-            // This matches any .enc file whose name contains the digits of serverID anywhere,
-            // including data files and other servers with longer IDs.
-            return GetUserWorkingFolder(userID).GetFileSystemInfos($"*{serverID}*.enc");
+            // This matches .enc files whose name ends in "_<serverID>.enc"; data files and other
+            // servers do not match.
+            return GetUserWorkingFolder(userID).GetFileSystemInfos($"*_{serverID}.enc");
         }
         public static FileInfo GetUserWorkingEncryptedData(string userID, string trackingNumber, int serverID)
         {
@@ -97,9 +97,9 @@ namespace LandaRen.TraceVoice.Lib
 
         public static FileSystemInfo[] GetUserWorkingEncryptedDataFiles(string userID, int serverID)
         {
-            // The pattern requires the name to end in "<serverID>_data.enc". A server ID that ends
-            // with the same digits, such as 13 for 3, still matches.
-            var files = GetUserWorkingFolder(userID).GetFileSystemInfos($"*{serverID}_data.enc").OrderByDescending(fi => fi.CreationTime).ToArray();
+            // The pattern requires the name to end in "_<serverID>_data.enc", so other servers do
+            // not match.
+            var files = GetUserWorkingFolder(userID).GetFileSystemInfos($"*_{serverID}_data.enc").OrderByDescending(fi => fi.CreationTime).ToArray();
 
             return files;
         }
@@ -108,7 +108,7 @@ namespace LandaRen.TraceVoice.Lib
         {
             // Take keeps only the newest numberToDisplay files after the descending sort by
             // creation time.
-            var files = GetUserWorkingFolder(userID).GetFileSystemInfos($"*{serverID}_data.enc")
+            var files = GetUserWorkingFolder(userID).GetFileSystemInfos($"*_{serverID}_data.enc")
                 .OrderByDescending(fi => fi.CreationTime)
                 .Take(numberToDisplay)
                 .ToArray();
