@@ -74,9 +74,9 @@ namespace LandaRen.TraceVoice.Lib
 
         public static FileSystemInfo[] GetUserWorkingEncryptedTransactionFiles(int serverID)
         {
-            // The wildcard also matches longer IDs that contain serverID; for example, ID 1
-            // matches "5_12.enc". It also matches the "_data.enc" files.
-            return GetUserWorkingFolder().GetFileSystemInfos($"*{serverID}*.enc");
+            // The wildcard matches only names that end in "_{serverID}.enc", so longer IDs and
+            // the "_data.enc" files are not included.
+            return GetUserWorkingFolder().GetFileSystemInfos($"*_{serverID}.enc");
         }
 
         public static FileInfo GetUserWorkingEncryptedData(string trackingNumber, int serverID)
@@ -89,7 +89,7 @@ namespace LandaRen.TraceVoice.Lib
         {
             // Newest files come first. CreationTime can stay the same when a file is copied over
             // an existing one.
-            var files = GetUserWorkingFolder().GetFileSystemInfos($"*{serverID}_data.enc").OrderByDescending(fi => fi.CreationTime).ToArray();
+            var files = GetUserWorkingFolder().GetFileSystemInfos($"*_{serverID}_data.enc").OrderByDescending(fi => fi.CreationTime).ToArray();
 
             return files;
         }
@@ -98,7 +98,7 @@ namespace LandaRen.TraceVoice.Lib
         {
             // Take with zero or a negative count gives an empty array, and a count larger than the
             // file count returns all files.
-            var files = GetUserWorkingFolder().GetFileSystemInfos($"*{serverID}_data.enc")
+            var files = GetUserWorkingFolder().GetFileSystemInfos($"*_{serverID}_data.enc")
                 .OrderByDescending(fi => fi.CreationTime)
                 .Take(numberToDisplay)
                 .ToArray();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using LandaRen.TraceVoice.Lib;
 using Xunit;
 
@@ -66,6 +67,19 @@ namespace Trace.Tests
 
             var userFile = File.ReadAllText(Path.Combine(SettingsManager5.LocalTraceVoiceDirectory.FullName, "ApplicationSettings.xml"));
             Assert.Contains("<SilenceTimeoutThreshold>25</SilenceTimeoutThreshold>", userFile);
+        }
+
+        [Fact]
+        public void Working_folder_searches_return_only_the_files_of_the_server_asked_for()
+        {
+            foreach (var name in new[] { "1042_3.enc", "1042_3_data.enc", "1043_13.enc", "1043_13_data.enc", "1044_31.enc" })
+            {
+                File.WriteAllText(Path.Combine(UserManager5.GetUserWorkingFolder().FullName, name), name);
+            }
+
+            Assert.Equal(new[] { "1042_3.enc" }, UserManager5.GetUserWorkingEncryptedTransactionFiles(3).Select(fi => fi.Name));
+            Assert.Equal(new[] { "1042_3_data.enc" }, UserManager5.GetUserWorkingEncryptedDataFiles(3).Select(fi => fi.Name));
+            Assert.Equal(new[] { "1042_3_data.enc" }, UserManager5.GetUserWorkingEncryptedDataFiles(3, 5).Select(fi => fi.Name));
         }
     }
 }
