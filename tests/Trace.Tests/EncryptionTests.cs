@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 using LandaRen.Core.Flags.DataAccess;
@@ -59,6 +60,32 @@ namespace Trace.Tests
             Assert.NotEqual("jdoe", cipher);
             Assert.Equal("jdoe", Encryption.DecryptString(cipher));
             Assert.Equal(string.Empty, Encryption.EncryptString(string.Empty));
+        }
+
+        [Fact]
+        public void TraceVoice_Encryption_reads_a_file_saved_over_a_longer_one()
+        {
+            var clear = Path.GetTempFileName();
+            var saved = Path.GetTempFileName();
+            try
+            {
+                Encryption.EncryptFile(new byte[100], saved);
+                Encryption.EncryptFile(Encoding.UTF8.GetBytes("dictation 1042"), saved);
+                Assert.Equal("dictation 1042", Encoding.UTF8.GetString(Encryption.DecryptFile(saved)));
+
+                File.WriteAllBytes(clear, new byte[100]);
+                Encryption.DecryptFile(saved, clear);
+                Assert.Equal("dictation 1042", File.ReadAllText(clear));
+
+                File.WriteAllBytes(clear, new byte[8]);
+                Encryption.EncryptFile(clear, saved);
+                Assert.Equal(new byte[8], Encryption.DecryptFile(saved));
+            }
+            finally
+            {
+                File.Delete(clear);
+                File.Delete(saved);
+            }
         }
 
         [Fact]

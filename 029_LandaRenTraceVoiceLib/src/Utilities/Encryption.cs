@@ -62,7 +62,7 @@ namespace LandaRen.TraceVoice.Lib.Utilities
         {
             using (var inputStream = new FileStream(fileIn, FileMode.Open, FileAccess.Read))
             {
-                using (var outputStream = new FileStream(fileOut, FileMode.OpenOrCreate, FileAccess.Write))
+                using (var outputStream = new FileStream(fileOut, FileMode.Create, FileAccess.Write))
                 {
                     using (var cryptoProvider = new AesCryptoServiceProvider())
                     {
@@ -97,7 +97,7 @@ namespace LandaRen.TraceVoice.Lib.Utilities
         {
             using (var inputStream = new MemoryStream(toEncrypt))
             {
-                using (var outputStream = new FileStream(fileOut, FileMode.OpenOrCreate, FileAccess.Write))
+                using (var outputStream = new FileStream(fileOut, FileMode.Create, FileAccess.Write))
                 {
                     using (var cryptoProvider = new AesCryptoServiceProvider())
                     {
@@ -166,7 +166,7 @@ namespace LandaRen.TraceVoice.Lib.Utilities
         {
             using (var inputStream = new FileStream(fileIn, FileMode.Open, FileAccess.Read))
             {
-                using (var outputStream = new FileStream(fileOut, FileMode.OpenOrCreate, FileAccess.Write))
+                using (var outputStream = new FileStream(fileOut, FileMode.Create, FileAccess.Write))
                 {
                     using (var cryptoProvider = new AesCryptoServiceProvider())
                     {
