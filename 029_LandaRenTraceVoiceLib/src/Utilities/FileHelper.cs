@@ -42,7 +42,7 @@ namespace LandaRen.TraceVoice.Lib.Utilities
                 return new byte[] { };
             }
 
-            using (Stream stream = new FileStream(filePath, FileMode.Open))
+            using (Stream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 int length = (int)stream.Length;
                 var fileBytes = new byte[length];
