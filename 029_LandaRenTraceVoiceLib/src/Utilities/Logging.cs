@@ -118,13 +118,13 @@ namespace LandaRen.TraceVoice.Lib.Utilities
 
         public void AddToDiagnosticLog(string method, Exception ex)
         {
-            var msg = ExceptionHelper.ExceptionAsText(ex).Replace("\\", "\\\\");
+            var msg = ExceptionHelper.ExceptionAsText(ex).Replace("\\", "\\\\").Replace("\"", "\\\"");
                 
             var logString = string.Format(
                 "{{\"time\": \"{0}\", \"method\": \"{1}\", \"action\": \"EXCEPTION\", \"data\": {{\"exception\": \"{2}\" , \"exceptionType\": \"{3}\" , \"fullException\": \"{4}\"}}}}",
                 DateTime.Now,
-                method,
-                ex.Message,
+                method.Replace("\\", "\\\\").Replace("\"", "\\\""),
+                ex.Message.Replace("\\", "\\\\").Replace("\"", "\\\""),
                 ex.GetType(),
                 msg);
 
