@@ -30,11 +30,11 @@ namespace WebAlvetor.ABCpdf10.Internal
             string caption = Guid.NewGuid().ToString();
             _app.SetProp("Caption", caption);
 			_hwnd = Helpers.FindHWndByCaptionPart(caption);
-			if (_hwnd == IntPtr.Zero) { throw PDFException.Create("Cannot find application window."); }
+			if (_hwnd == IntPtr.Zero) { Quit(); throw PDFException.Create("Cannot find application window."); }
 
 			uint pid = 0;
 			SafePInvoke.GetWindowThreadProcessId(_hwnd, out pid);
-			if (pid == 0) { throw PDFException.Create("Could not determine process ID."); }
+			if (pid == 0) { Quit(); throw PDFException.Create("Could not determine process ID."); }
 			this.Pid = (int)pid;
 
             // The constructor boots the application silently, hides it unless in diagnostic mode,
