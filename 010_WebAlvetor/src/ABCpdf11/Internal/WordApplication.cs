@@ -45,6 +45,7 @@ namespace WebAlvetor.ABCpdf11.Internal
             {
                 // Without the window handle the popup watcher (SmoothRide) cannot be tied to this
                 // instance, so construction stops here and does not go on half set up.
+                Quit();
                 throw PDFException.Create("Cannot find application window.");
             }
             System.UInt32 processId = 0;
@@ -54,6 +55,7 @@ namespace WebAlvetor.ABCpdf11.Internal
             // process for the base class to track it.
             if (processId == 0)
             {
+                Quit();
                 throw PDFException.Create("Could not determine process ID.");
             }
             this.Pid = (int)processId;
