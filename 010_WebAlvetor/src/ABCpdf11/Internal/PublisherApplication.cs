@@ -34,11 +34,17 @@ namespace WebAlvetor.ABCpdf11.Internal
             activeWindow.SetProp("Caption", captionStr);
             _hwnd = Helpers.FindHWndByCaptionPart(captionStr);
             if (_hwnd == IntPtr.Zero)
+            {
+                Quit();
                 throw PDFException.Create("Cannot find application window.");
+            }
             uint pid;
             SafePInvoke.GetWindowThreadProcessId(_hwnd, out pid);
             if (pid == 0)
+            {
+                Quit();
                 throw PDFException.Create("Could not determine process ID.");
+            }
             Pid = (int)pid;
             // In diagnostic mode the window stays visible for inspection.
             if (!Settings.IsDiagnosticMode)
