@@ -31,6 +31,7 @@ namespace WebAlvetor.ABCpdf14.Internal {
             waiter.SetProp(ad.bjx(1460772251), id);
             hwnd = Helpers.FindHWndByCaptionPart(id);
             if(hwnd == IntPtr.Zero) {
+                Quit();
                 throw PDFException.Create(ad.bjx(1461142790));
             }
 
@@ -39,6 +40,7 @@ namespace WebAlvetor.ABCpdf14.Internal {
             // A zero process id means the window vanished or the lookup failed; Pid must be valid
             // for later process control.
             if(pid2 == 0) {
+                Quit();
                 throw PDFException.Create(ad.bjx(1460923360));
             }
             Pid = (int)pid2;
