@@ -13,6 +13,7 @@ namespace SEHelper
 	{
         
         private string m_sLogFilePath;
+        private bool m_bLoggingFolderError;
 
         
 		public CLogging() : base()
@@ -80,7 +81,23 @@ namespace SEHelper
             catch (Exception ex)
             {
 
-                ErrorMsgToLog("CreateFolder('" + sFolderPath + "') FAILED! Exception message: '" + ex.Message + "'");
+                string sError = "CreateFolder('" + sFolderPath + "') FAILED! Exception message: '" + ex.Message + "'";
+                if (m_bLoggingFolderError)
+                {
+                    MsgToConsole(sError);
+                }
+                else
+                {
+                    m_bLoggingFolderError = true;
+                    try
+                    {
+                        ErrorMsgToLog(sError);
+                    }
+                    finally
+                    {
+                        m_bLoggingFolderError = false;
+                    }
+                }
             }
             CreateFolder = false;
             return CreateFolder;
