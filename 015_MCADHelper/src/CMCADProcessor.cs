@@ -166,7 +166,17 @@ namespace MCADHelper
             {
                 oMathCad = Interaction.CreateObject("MathcadPrime.Application");
 
-                object doc = NewLateBinding.LateGet(oMathCad, null, "Open", new object[1] { m_sSrcFile }, null, null, null);
+                object doc;
+                try
+                {
+                    doc = NewLateBinding.LateGet(oMathCad, null, "Open", new object[1] { m_sSrcFile }, null, null, null);
+                }
+                catch
+                {
+                    // The application started above is quit before the failure is logged.
+                    NewLateBinding.LateCall(oMathCad, null, "Quit", new Object[] { 2 }, null, null, null, true);
+                    throw;
+                }
                 string sXPS;
 
                 sXPS = CombinePath(GetHelperFolderPath(), GetFileName(ref m_sSrcFile) + ".xps");
