@@ -249,14 +249,12 @@ ORDER BY TeamDescription", String.Join("],[", allDates.ToArray()), hospitalFilte
 		{
 			List<string> allDates = new List<string>();
 
-			// One label per 7-day step from beginDate, plus one for the week of endDate when no
-			// step falls in it. Each label pairs GetWeekOfYear of the step
-			// date with that date's calendar year, and must equal the "WeekOfYear-Year" text built
-			// from timedim, or that column counts nothing.
-			for (DateTime begin = beginDate; begin <= endDate; begin = begin.AddDays(7))
-				allDates.Add(GetWeekOfYear(begin) + "-" + begin.Year.ToString());
-			if (!allDates.Contains(GetWeekOfYear(endDate) + "-" + endDate.Year.ToString()))
-				allDates.Add(GetWeekOfYear(endDate) + "-" + endDate.Year.ToString());
+			// One label per distinct week among the days from beginDate to endDate. Each label pairs
+			// GetWeekOfYear of the day with that day's calendar year, and must equal the
+			// "WeekOfYear-Year" text built from timedim, or that column counts nothing.
+			for (DateTime begin = beginDate.Date; begin <= endDate; begin = begin.AddDays(1))
+				if (!allDates.Contains(GetWeekOfYear(begin) + "-" + begin.Year.ToString()))
+					allDates.Add(GetWeekOfYear(begin) + "-" + begin.Year.ToString());
 
 			var hospitalFilter = " and (@HospitalId IS NULL OR d.HospitalCode = @HospitalId)";
 			var transactionTypeFilter = transactionTypeId.HasValue ? " and f.TransactionTypeID = @TransactionTypeId" : String.Empty;
@@ -503,10 +501,9 @@ ORDER BY TeamDescription, LastName, FirstName", String.Join("],[", allDates.ToAr
 		{
 			List<string> allDates = new List<string>();
 
-			for (DateTime begin = beginDate; begin <= endDate; begin = begin.AddDays(7))
-				allDates.Add(GetWeekOfYear(begin) + "-" + begin.Year.ToString());
-			if (!allDates.Contains(GetWeekOfYear(endDate) + "-" + endDate.Year.ToString()))
-				allDates.Add(GetWeekOfYear(endDate) + "-" + endDate.Year.ToString());
+			for (DateTime begin = beginDate.Date; begin <= endDate; begin = begin.AddDays(1))
+				if (!allDates.Contains(GetWeekOfYear(begin) + "-" + begin.Year.ToString()))
+					allDates.Add(GetWeekOfYear(begin) + "-" + begin.Year.ToString());
 
 			var hospitalFilter = " and (@HospitalId IS NULL OR d.HospitalCode = @HospitalId)";
 			var transactionTypeFilter = transactionTypeId.HasValue ? " and f.TransactionTypeID = @TransactionTypeId" : String.Empty;
