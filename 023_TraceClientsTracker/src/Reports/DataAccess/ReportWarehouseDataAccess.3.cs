@@ -12,26 +12,24 @@ namespace Trace.Clients.Tracker.Reports.DataAccess
     {
         /// <summary>
         /// Builds a pivot of fax indexing counts with one row per team and user and one column per
-        /// 7-day step starting at beginDate, plus endDate's week when the steps miss it. Columns
-        /// whose week has no rows come back as DBNull.
+        /// week among the days from beginDate to endDate. Columns whose week has no rows come back
+        /// as DBNull.
         /// </summary>
         private DataTable GetUserFaxIndexingCountsByWeeks(DateTime beginDate, DateTime endDate, string hospitalID, int? transactionTypeID = null)
         {
             List<string> columns = new List<string>(); ;
 
             //Timeslices need to be grouped together with the year for week #1 so it doesn't conflict with weeks in years before.
-            for (DateTime date = beginDate; date <= endDate; date = date.AddDays(7))
+            for (DateTime date = beginDate.Date; date <= endDate; date = date.AddDays(1))
             {
                 // This label must match the text the query builds from DATEPART(wk) and YEAR, for
                 // example "5-2024". The pivot drops rows whose week has no label here, and a label
                 // with no matching rows gives a column of nulls.
-                columns.Add(GetWeekOfYear(date) + "-" + date.Year);
-            }
-
-            string endWeekColumn = GetWeekOfYear(endDate) + "-" + endDate.Year;
-            if (!columns.Contains(endWeekColumn))
-            {
-                columns.Add(endWeekColumn);
+                string column = GetWeekOfYear(date) + "-" + date.Year;
+                if (!columns.Contains(column))
+                {
+                    columns.Add(column);
+                }
             }
 
             // The hospital stays a bound parameter. A null @HospitalId makes the clause true for
@@ -342,19 +340,16 @@ ORDER BY HospitalDescription", string.Join("],[", columns.ToArray()), hospitalCl
         private DataTable GetHospitalFaxPageSumByWeeks(DateTime beginDate, DateTime endDate, string hospitalId, string faxDirection)
         {
             List<string> columns = new List<string>(); ;
-            // One column per 7-day step from beginDate, plus endDate's week when the steps miss it.
-            // The label must match CAST(t.WeekOfYear) +
-            // '-' + CAST(t.Year), so the week numbering from GetWeekOfYear and timedim.WeekOfYear
-            // has to agree or the columns stay null.
-            for (DateTime date = beginDate; date <= endDate; date = date.AddDays(7))
+            // One column per week among the days from beginDate to endDate. The label must match
+            // CAST(t.WeekOfYear) + '-' + CAST(t.Year), so the week numbering from GetWeekOfYear and
+            // timedim.WeekOfYear has to agree or the columns stay null.
+            for (DateTime date = beginDate.Date; date <= endDate; date = date.AddDays(1))
             {
-                columns.Add(GetWeekOfYear(date) + "-" + date.Year);
-            }
-
-            string endWeekColumn = GetWeekOfYear(endDate) + "-" + endDate.Year;
-            if (!columns.Contains(endWeekColumn))
-            {
-                columns.Add(endWeekColumn);
+                string column = GetWeekOfYear(date) + "-" + date.Year;
+                if (!columns.Contains(column))
+                {
+                    columns.Add(column);
+                }
             }
 
             string hospitalClause = " and (@HospitalId IS NULL OR h.HospitalCode = @HospitalId)";
@@ -629,17 +624,15 @@ ORDER BY GroupDescription", string.Join("],[", columns.ToArray()), hospitalClaus
         {
             List<string> columns = new List<string>(); ;
 
-            // Steps of 7 days from beginDate. Each label must match the query's WeekOfYear-Year
-            // text for its column to fill.
-            for (DateTime date = beginDate; date <= endDate; date = date.AddDays(7))
+            // One label per week among the days from beginDate to endDate. Each label must match
+            // the query's WeekOfYear-Year text for its column to fill.
+            for (DateTime date = beginDate.Date; date <= endDate; date = date.AddDays(1))
             {
-                columns.Add(GetWeekOfYear(date) + "-" + date.Year);
-            }
-
-            string endWeekColumn = GetWeekOfYear(endDate) + "-" + endDate.Year;
-            if (!columns.Contains(endWeekColumn))
-            {
-                columns.Add(endWeekColumn);
+                string column = GetWeekOfYear(date) + "-" + date.Year;
+                if (!columns.Contains(column))
+                {
+                    columns.Add(column);
+                }
             }
 
             string hospitalClause = " and (@HospitalId IS NULL OR d.HospitalCode = @HospitalId)";
