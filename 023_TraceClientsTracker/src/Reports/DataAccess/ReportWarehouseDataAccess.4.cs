@@ -185,17 +185,15 @@ ORDER BY TeamDescription", string.Join("],[", months.ToArray()), hospitalParamet
         private DataTable GetTeamFaxPageSumByWeeks(DateTime beginDate, DateTime endDate, string hospitalId, string faxDirection)
         {
             var weeks = new List<string>();
-            // Stepping seven days gives one label for each week that beginDate's weekday falls in
-            // up to endDate. The week that contains endDate is added when the last step didn't
-            // reach it.
-            for (var dt = beginDate; dt <= endDate; dt = dt.AddDays(7))
+            // Stepping one day gives one label for each week among the days from beginDate to
+            // endDate.
+            for (var dt = beginDate.Date; dt <= endDate; dt = dt.AddDays(1))
             {
-                weeks.Add(GetWeekOfYear(dt) + "-" + dt.Year);
-            }
-            var lastWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
-            if (!weeks.Contains(lastWeek))
-            {
-                weeks.Add(lastWeek);
+                var week = GetWeekOfYear(dt) + "-" + dt.Year;
+                if (!weeks.Contains(week))
+                {
+                    weeks.Add(week);
+                }
             }
 
             var hospitalParameters =
@@ -535,14 +533,13 @@ ORDER BY TeamDescription, LastName, FirstName", string.Join("],[", months.ToArra
         private DataTable GetUserFaxPageSumByWeeks(DateTime beginDate, DateTime endDate, string hospitalId, string faxDirection)
         {
             var weeks = new List<string>();
-            for (var dt = beginDate; dt <= endDate; dt = dt.AddDays(7))
+            for (var dt = beginDate.Date; dt <= endDate; dt = dt.AddDays(1))
             {
-                weeks.Add(GetWeekOfYear(dt) + "-" + dt.Year);
-            }
-            var lastWeek = GetWeekOfYear(endDate) + "-" + endDate.Year;
-            if (!weeks.Contains(lastWeek))
-            {
-                weeks.Add(lastWeek);
+                var week = GetWeekOfYear(dt) + "-" + dt.Year;
+                if (!weeks.Contains(week))
+                {
+                    weeks.Add(week);
+                }
             }
 
             var hospitalParameters =
