@@ -191,20 +191,19 @@ ORDER BY HospitalDescription", string.Join("],[", dateParam.ToArray()), facility
         private DataTable GetHospitalGaltaTecPageSumByWeeks(DateTime beginDate, DateTime endDate, string hospitalId)
         {
             List<string> dateParam = new List<string>();
-            var currentDate = beginDate;
-            // Steps seven days from beginDate, then adds the week that contains endDate when no
-            // step reached it.
+            var currentDate = beginDate.Date;
+            // Steps one day from beginDate, so every week among the days up to endDate gets its
+            // label once.
             while (currentDate <= endDate)
             {
                 // Each label must equal the warehouse t.WeekOfYear, "-" and t.Year text. Pages
                 // whose week label is not produced here are dropped by the pivot.
-                dateParam.Add(GetWeekOfYear(currentDate).ToString() + "-" + currentDate.Year.ToString());
-                currentDate = currentDate.AddDays(7);
-            }
-            var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
-            if (dateParam.Count > 0 && !dateParam.Contains(endWeek))
-            {
-                dateParam.Add(endWeek);
+                var week = GetWeekOfYear(currentDate).ToString() + "-" + currentDate.Year.ToString();
+                if (!dateParam.Contains(week))
+                {
+                    dateParam.Add(week);
+                }
+                currentDate = currentDate.AddDays(1);
             }
 
             var facility = string.IsNullOrEmpty(hospitalId) ? string.Empty : " and h.HospitalCode=@HospitalId";
@@ -411,16 +410,15 @@ ORDER BY GroupDescription", string.Join("],[", dateParam.ToArray()), facility);
         private DataTable GetGroupGaltaTecPageSumByWeeks(DateTime beginDate, DateTime endDate, string hospitalId)
         {
             List<string> dateParam = new List<string>();
-            var currentDate = beginDate;
+            var currentDate = beginDate.Date;
             while (currentDate <= endDate)
             {
-                dateParam.Add(GetWeekOfYear(currentDate).ToString() + "-" + currentDate.Year.ToString());
-                currentDate = currentDate.AddDays(7);
-            }
-            var endWeek = GetWeekOfYear(endDate).ToString() + "-" + endDate.Year.ToString();
-            if (dateParam.Count > 0 && !dateParam.Contains(endWeek))
-            {
-                dateParam.Add(endWeek);
+                var week = GetWeekOfYear(currentDate).ToString() + "-" + currentDate.Year.ToString();
+                if (!dateParam.Contains(week))
+                {
+                    dateParam.Add(week);
+                }
+                currentDate = currentDate.AddDays(1);
             }
 
             var facility = string.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalId";
