@@ -22,9 +22,13 @@ namespace Trace.Clients.Tracker.Reports.DataAccess
 		private DataTable GetUserNotificationSentCountsByWeeks(DateTime beginDate, DateTime endDate)
 		{
 			var dates = new List<string>();
-			for (var dt = beginDate; dt <= endDate; dt = dt.AddDays(7))
+			for (var dt = beginDate.Date; dt <= endDate; dt = dt.AddDays(1))
 			{
-				dates.Add(GetWeekOfYear(dt) + "-" + dt.Year);
+				var week = GetWeekOfYear(dt) + "-" + dt.Year;
+				if (!dates.Contains(week))
+				{
+					dates.Add(week);
+				}
 			}
 
 			return GetUserNotificationSentCounts(dates,
