@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using Dapper;
@@ -1144,7 +1145,9 @@ namespace Trace.Common.Indexing.DataAccess
           break;
 
         case FieldTypeEnum.Number:
-          customFieldEntry.SavedNumberValue = fieldStringValue.ToInt();
+          double numberValue;
+          double.TryParse(fieldStringValue, NumberStyles.Float, CultureInfo.InvariantCulture, out numberValue);
+          customFieldEntry.SavedNumberValue = numberValue;
           break;
 
         case FieldTypeEnum.Date:
