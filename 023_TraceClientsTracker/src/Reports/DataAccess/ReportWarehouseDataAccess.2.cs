@@ -247,14 +247,9 @@ ORDER BY TeamDescription", String.Join("],[", allDates.ToArray()), hospitalFilte
 		/// <returns>The transaction counts</returns>
 		private DataTable GetTeamTransactionCountsByWeeks(DateTime beginDate, DateTime endDate, string hospitalId, int? transactionTypeId = null)
 		{
-			List<string> allDates = new List<string>();
-
-			// One label per distinct week among the days from beginDate to endDate. Each label pairs
-			// GetWeekOfYear of the day with that day's calendar year, and must equal the
-			// "WeekOfYear-Year" text built from timedim, or that column counts nothing.
-			for (DateTime begin = beginDate.Date; begin <= endDate; begin = begin.AddDays(1))
-				if (!allDates.Contains(GetWeekOfYear(begin) + "-" + begin.Year.ToString()))
-					allDates.Add(GetWeekOfYear(begin) + "-" + begin.Year.ToString());
+			// Each label must equal the "WeekOfYear-Year" text built from timedim, or that column
+			// counts nothing.
+			List<string> allDates = GetWeekLabels(beginDate, endDate);
 
 			var hospitalFilter = " and (@HospitalId IS NULL OR d.HospitalCode = @HospitalId)";
 			var transactionTypeFilter = transactionTypeId.HasValue ? " and f.TransactionTypeID = @TransactionTypeId" : String.Empty;
@@ -499,11 +494,7 @@ ORDER BY TeamDescription, LastName, FirstName", String.Join("],[", allDates.ToAr
 		/// <param name="transactionTypeId">Optional transaction type identifier.</param>		/// <returns>The transaction counts</returns>
 		private DataTable GetUserTransactionCountsByWeeks(DateTime beginDate, DateTime endDate, string hospitalId, int? transactionTypeId = null)
 		{
-			List<string> allDates = new List<string>();
-
-			for (DateTime begin = beginDate.Date; begin <= endDate; begin = begin.AddDays(1))
-				if (!allDates.Contains(GetWeekOfYear(begin) + "-" + begin.Year.ToString()))
-					allDates.Add(GetWeekOfYear(begin) + "-" + begin.Year.ToString());
+			List<string> allDates = GetWeekLabels(beginDate, endDate);
 
 			var hospitalFilter = " and (@HospitalId IS NULL OR d.HospitalCode = @HospitalId)";
 			var transactionTypeFilter = transactionTypeId.HasValue ? " and f.TransactionTypeID = @TransactionTypeId" : String.Empty;

@@ -17,20 +17,11 @@ namespace Trace.Clients.Tracker.Reports.DataAccess
         /// </summary>
         private DataTable GetUserFaxIndexingCountsByWeeks(DateTime beginDate, DateTime endDate, string hospitalID, int? transactionTypeID = null)
         {
-            List<string> columns = new List<string>(); ;
-
             //Timeslices need to be grouped together with the year for week #1 so it doesn't conflict with weeks in years before.
-            for (DateTime date = beginDate.Date; date <= endDate; date = date.AddDays(1))
-            {
-                // This label must match the text the query builds from DATEPART(wk) and YEAR, for
-                // example "5-2024". The pivot drops rows whose week has no label here, and a label
-                // with no matching rows gives a column of nulls.
-                string column = GetWeekOfYear(date) + "-" + date.Year;
-                if (!columns.Contains(column))
-                {
-                    columns.Add(column);
-                }
-            }
+            // Each label must match the text the query builds from DATEPART(wk) and YEAR, for
+            // example "5-2024". The pivot drops rows whose week has no label here, and a label
+            // with no matching rows gives a column of nulls.
+            List<string> columns = GetWeekLabels(beginDate, endDate);
 
             // The hospital stays a bound parameter. A null @HospitalId makes the clause true for
             // every row, which switches the filter off.
@@ -185,7 +176,7 @@ ORDER BY IndexTeamName
                 return new DataTable();
             }
 
-            faxDirection = validFaxDirections.First(d => string.Equals(d, faxDirection.Trim(), StringComparison.OrdinalIgnoreCase));
+            validFaxDirections.TryGetValue(faxDirection.Trim(), out faxDirection);
 
             // Matching is exact and case-sensitive. "days" falls to the default branch and yields
             // an empty table.
@@ -339,18 +330,9 @@ ORDER BY HospitalDescription", string.Join("],[", columns.ToArray()), hospitalCl
 
         private DataTable GetHospitalFaxPageSumByWeeks(DateTime beginDate, DateTime endDate, string hospitalId, string faxDirection)
         {
-            List<string> columns = new List<string>(); ;
-            // One column per week among the days from beginDate to endDate. The label must match
-            // CAST(t.WeekOfYear) + '-' + CAST(t.Year), so the week numbering from GetWeekOfYear and
-            // timedim.WeekOfYear has to agree or the columns stay null.
-            for (DateTime date = beginDate.Date; date <= endDate; date = date.AddDays(1))
-            {
-                string column = GetWeekOfYear(date) + "-" + date.Year;
-                if (!columns.Contains(column))
-                {
-                    columns.Add(column);
-                }
-            }
+            // The label must match CAST(t.WeekOfYear) + '-' + CAST(t.Year), so the week numbering
+            // from GetWeekOfYear and timedim.WeekOfYear has to agree or the columns stay null.
+            List<string> columns = GetWeekLabels(beginDate, endDate);
 
             string hospitalClause = " and (@HospitalId IS NULL OR h.HospitalCode = @HospitalId)";
 
@@ -474,7 +456,7 @@ ORDER BY HospitalDescription", string.Join("],[", columns.ToArray()), hospitalCl
                 return new DataTable();
             }
 
-            faxDirection = validFaxDirections.First(d => string.Equals(d, faxDirection.Trim(), StringComparison.OrdinalIgnoreCase));
+            validFaxDirections.TryGetValue(faxDirection.Trim(), out faxDirection);
 
             switch (timeSlice)
             {
@@ -622,18 +604,8 @@ ORDER BY GroupDescription", string.Join("],[", columns.ToArray()), hospitalClaus
 
         private DataTable GetGroupFaxPageSumByWeeks(DateTime beginDate, DateTime endDate, string hospitalId, string faxDirection)
         {
-            List<string> columns = new List<string>(); ;
-
-            // One label per week among the days from beginDate to endDate. Each label must match
-            // the query's WeekOfYear-Year text for its column to fill.
-            for (DateTime date = beginDate.Date; date <= endDate; date = date.AddDays(1))
-            {
-                string column = GetWeekOfYear(date) + "-" + date.Year;
-                if (!columns.Contains(column))
-                {
-                    columns.Add(column);
-                }
-            }
+            // Each label must match the query's WeekOfYear-Year text for its column to fill.
+            List<string> columns = GetWeekLabels(beginDate, endDate);
 
             string hospitalClause = " and (@HospitalId IS NULL OR d.HospitalCode = @HospitalId)";
 
@@ -759,7 +731,7 @@ ORDER BY GroupDescription", string.Join("],[", columns.ToArray()), hospitalClaus
                 return new DataTable();
             }
 
-            faxDirection = validFaxDirections.First(d => string.Equals(d, faxDirection.Trim(), StringComparison.OrdinalIgnoreCase));
+            validFaxDirections.TryGetValue(faxDirection.Trim(), out faxDirection);
 
             switch (timeSlice)
             {

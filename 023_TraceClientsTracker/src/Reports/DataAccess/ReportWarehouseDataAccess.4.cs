@@ -184,17 +184,7 @@ ORDER BY TeamDescription", string.Join("],[", months.ToArray()), hospitalParamet
         /// <param name="faxDirection">fax direction (i.e. Inbound, Outbound, Both)</param>
         private DataTable GetTeamFaxPageSumByWeeks(DateTime beginDate, DateTime endDate, string hospitalId, string faxDirection)
         {
-            var weeks = new List<string>();
-            // Stepping one day gives one label for each week among the days from beginDate to
-            // endDate.
-            for (var dt = beginDate.Date; dt <= endDate; dt = dt.AddDays(1))
-            {
-                var week = GetWeekOfYear(dt) + "-" + dt.Year;
-                if (!weeks.Contains(week))
-                {
-                    weeks.Add(week);
-                }
-            }
+            var weeks = GetWeekLabels(beginDate, endDate);
 
             var hospitalParameters =
                 " and (@HospitalId IS NULL OR d.HospitalCode = @HospitalId)";
@@ -343,14 +333,7 @@ ORDER BY TeamDescription", string.Join("],[", teams.ToArray()), hospitalParamete
             {
                 return new DataTable();
             }
-            foreach (var allowed in allowedFaxDirections)
-            {
-                if (string.Equals(allowed, faxDirection.Trim(), StringComparison.OrdinalIgnoreCase))
-                {
-                    faxDirection = allowed;
-                    break;
-                }
-            }
+            allowedFaxDirections.TryGetValue(faxDirection.Trim(), out faxDirection);
 
             // The time slice must match exactly, including case. Any other value gives an empty
             // table with no columns.
@@ -532,15 +515,7 @@ ORDER BY TeamDescription, LastName, FirstName", string.Join("],[", months.ToArra
         /// <param name="faxDirection">fax direction (i.e. Inbound, Outbound, Both)</param>
         private DataTable GetUserFaxPageSumByWeeks(DateTime beginDate, DateTime endDate, string hospitalId, string faxDirection)
         {
-            var weeks = new List<string>();
-            for (var dt = beginDate.Date; dt <= endDate; dt = dt.AddDays(1))
-            {
-                var week = GetWeekOfYear(dt) + "-" + dt.Year;
-                if (!weeks.Contains(week))
-                {
-                    weeks.Add(week);
-                }
-            }
+            var weeks = GetWeekLabels(beginDate, endDate);
 
             var hospitalParameters =
                 " and (@HospitalId IS NULL OR d.HospitalCode = @HospitalId)";

@@ -190,21 +190,9 @@ ORDER BY HospitalDescription", string.Join("],[", dateParam.ToArray()), facility
 
         private DataTable GetHospitalGaltaTecPageSumByWeeks(DateTime beginDate, DateTime endDate, string hospitalId)
         {
-            List<string> dateParam = new List<string>();
-            var currentDate = beginDate.Date;
-            // Steps one day from beginDate, so every week among the days up to endDate gets its
-            // label once.
-            while (currentDate <= endDate)
-            {
-                // Each label must equal the warehouse t.WeekOfYear, "-" and t.Year text. Pages
-                // whose week label is not produced here are dropped by the pivot.
-                var week = GetWeekOfYear(currentDate).ToString() + "-" + currentDate.Year.ToString();
-                if (!dateParam.Contains(week))
-                {
-                    dateParam.Add(week);
-                }
-                currentDate = currentDate.AddDays(1);
-            }
+            // Each label must equal the warehouse t.WeekOfYear, "-" and t.Year text. Pages whose
+            // week label is not produced here are dropped by the pivot.
+            List<string> dateParam = GetWeekLabels(beginDate, endDate);
 
             var facility = string.IsNullOrEmpty(hospitalId) ? string.Empty : " and h.HospitalCode=@HospitalId";
 
@@ -409,17 +397,7 @@ ORDER BY GroupDescription", string.Join("],[", dateParam.ToArray()), facility);
 
         private DataTable GetGroupGaltaTecPageSumByWeeks(DateTime beginDate, DateTime endDate, string hospitalId)
         {
-            List<string> dateParam = new List<string>();
-            var currentDate = beginDate.Date;
-            while (currentDate <= endDate)
-            {
-                var week = GetWeekOfYear(currentDate).ToString() + "-" + currentDate.Year.ToString();
-                if (!dateParam.Contains(week))
-                {
-                    dateParam.Add(week);
-                }
-                currentDate = currentDate.AddDays(1);
-            }
+            List<string> dateParam = GetWeekLabels(beginDate, endDate);
 
             var facility = string.IsNullOrEmpty(hospitalId) ? string.Empty : " and d.HospitalCode=@HospitalId";
 

@@ -15,16 +15,9 @@ namespace Trace.Clients.Tracker.Reports.DataAccess
         /// </summary>
         private DataTable GetTeamGaltaTecPageSumByWeeks(DateTime beginDate, DateTime endDate, string hospitalId)
         {
-            var dateColumns = new List<string>();
-
-            for (DateTime date = beginDate.Date; date <= endDate; date = date.AddDays(1))
-            {
-                // Each label must equal the SQL text WeekOfYear-Year from timedim, e.g. "7-2024",
-                // or its pivot column stays empty. There is one label per distinct week and year
-                // among the days from beginDate to endDate, and the year comes from that day.
-                var label = $"{GetWeekOfYear(date)}-{date.Year}";
-                if (!dateColumns.Contains(label)) dateColumns.Add(label);
-            }
+            // Each label must equal the SQL text WeekOfYear-Year from timedim, e.g. "7-2024", or its
+            // pivot column stays empty.
+            var dateColumns = GetWeekLabels(beginDate, endDate);
 
             var hospitalIdString = " and (@HospitalId IS NULL OR d.HospitalCode = @HospitalId)";
             // If beginDate is after endDate the list is empty, and the pivot then names an empty
@@ -275,15 +268,9 @@ ORDER BY TeamDescription, LastName, FirstName";
         /// </summary>
         private DataTable GetUserGaltaTecPageSumByWeeks(DateTime beginDate, DateTime endDate, string hospitalId)
         {
-            var dateColumns = new List<string>();
-
-            for (DateTime date = beginDate.Date; date <= endDate; date = date.AddDays(1))
-            {
-                // Follows the same label rule as the team weekly report, so column names line up
-                // with the SQL WeekOfYear-Year text.
-                var label = $"{GetWeekOfYear(date)}-{date.Year}";
-                if (!dateColumns.Contains(label)) dateColumns.Add(label);
-            }
+            // Follows the same label rule as the team weekly report, so column names line up
+            // with the SQL WeekOfYear-Year text.
+            var dateColumns = GetWeekLabels(beginDate, endDate);
 
             // The hospital condition is fixed text; the id itself only ever travels as the
             // @HospitalId parameter.

@@ -21,17 +21,7 @@ namespace Trace.Clients.Tracker.Reports.DataAccess
 		/// </remarks>
 		private DataTable GetUserNotificationSentCountsByWeeks(DateTime beginDate, DateTime endDate)
 		{
-			var dates = new List<string>();
-			for (var dt = beginDate.Date; dt <= endDate; dt = dt.AddDays(1))
-			{
-				var week = GetWeekOfYear(dt) + "-" + dt.Year;
-				if (!dates.Contains(week))
-				{
-					dates.Add(week);
-				}
-			}
-
-			return GetUserNotificationSentCounts(dates,
+			return GetUserNotificationSentCounts(GetWeekLabels(beginDate, endDate),
 				"CAST(t.WeekOfYear as varchar(4)) + '-' + CAST(t.Year as varchar(4))",
 				"t.Date >= @BeginDate and t.Date <= @EndDate",
 				new { BeginDate = beginDate, EndDate = endDate });

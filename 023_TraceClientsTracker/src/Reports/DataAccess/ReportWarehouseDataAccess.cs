@@ -412,6 +412,25 @@ ORDER BY Team
 		}
 
 		/// <summary>
+		/// One "WeekOfYear-Year" label per distinct week among the days from beginDate to endDate,
+		/// in order; the year is the day's calendar year, so 30 Dec 2024 gives "53-2024" and
+		/// 1 Jan 2025 gives "1-2025".
+		/// </summary>
+		private List<string> GetWeekLabels(DateTime beginDate, DateTime endDate)
+		{
+			var labels = new List<string>();
+			for (var day = beginDate.Date; day <= endDate; day = day.AddDays(1))
+			{
+				var label = GetWeekOfYear(day) + "-" + day.Year;
+				if (!labels.Contains(label))
+				{
+					labels.Add(label);
+				}
+			}
+			return labels;
+		}
+
+		/// <summary>
 		/// Gets the call duration and lengths.
 		/// </summary>
 		/// <param name="isAllVoiceTypes">if set to true, get all voice types</param>
