@@ -32,13 +32,6 @@ namespace Trace.Common.Vendors.Docubee
 
 			this.AccessToken = accessToken;
 			this.BaseApiUrl = baseApiUrl;
-
-			// The Authorization header is set only by the first instance constructed; each
-			// request also carries this instance's token, which takes precedence over it.
-			if (!HttpClient.DefaultRequestHeaders.Contains("Authorization"))
-			{
-				HttpClient.DefaultRequestHeaders.Add("Authorization", this.AccessToken);
-			}
 		}
 
 		public async Task<CreateDocumentResponse> CreateDocument(CreateDocumentRequest request)
@@ -306,6 +299,10 @@ namespace Trace.Common.Vendors.Docubee
 			return await HandleJsonResponse<SignatureProcessResponse>(httpResponse, url, content);
 		}
 
+		/// <summary>
+		/// Each request carries this instance's token, so instances with different tokens can share
+		/// the HttpClient.
+		/// </summary>
 		private Task<HttpResponseMessage> SendAsync(HttpMethod method, string url, HttpContent content = null)
 		{
 			var request = new HttpRequestMessage(method, url) { Content = content };
