@@ -78,11 +78,7 @@ namespace Trace.Integration.Export.Transfer
             }
             catch (Exception e)
             {
-                try
-                {
-                    Log.LogException(ApplicationEnum.ExportService, "TransferQueueProcess.IsTimeToProcess", "Error reading the processing interval setting", e);
-                }
-                catch { }
+                Log.LogException(ApplicationEnum.ExportService, "TransferQueueProcess.IsTimeToProcess", "Error reading the processing interval setting", e);
                 return false;
             }
             var minutes = (DateTime.Now - this._lastProcessed).TotalMinutes;
