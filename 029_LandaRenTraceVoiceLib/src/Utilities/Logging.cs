@@ -118,17 +118,22 @@ namespace LandaRen.TraceVoice.Lib.Utilities
 
         public void AddToDiagnosticLog(string method, Exception ex)
         {
-            var msg = ExceptionHelper.ExceptionAsText(ex).Replace("\\", "\\\\").Replace("\"", "\\\"");
+            var msg = EscapeJsonText(ExceptionHelper.ExceptionAsText(ex));
                 
             var logString = string.Format(
                 "{{\"time\": \"{0}\", \"method\": \"{1}\", \"action\": \"EXCEPTION\", \"data\": {{\"exception\": \"{2}\" , \"exceptionType\": \"{3}\" , \"fullException\": \"{4}\"}}}}",
                 DateTime.Now,
-                method.Replace("\\", "\\\\").Replace("\"", "\\\""),
-                ex.Message.Replace("\\", "\\\\").Replace("\"", "\\\""),
+                EscapeJsonText(method),
+                EscapeJsonText(ex.Message),
                 ex.GetType(),
                 msg);
 
             this.AddJsonToDiagnosticLog(logString);
+        }
+
+        private static string EscapeJsonText(string text)
+        {
+            return text.Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
     }
 }
