@@ -6,9 +6,10 @@ using Org.BouncyCastle.Pkcs;
 
 namespace CertificateSelector {
 	/// <summary>
-	/// Store access of CertificateSelectorForm. r() is the store type (0 user store, 1 machine store,
-	/// 2 PFX file), Y() the store (store name or file path as bytes) and Z() its password. S() opens
-	/// the store; wE() then reports its certificates to the sink, wY() and wa() report the store names.
+	/// Store access of CertificateSelectorForm. GetStoreType() is the store type (0 user store, 1 machine
+	/// store, 2 PFX file), GetStore() the store (store name or file path as bytes) and GetPassword() its
+	/// password. OpenStore() opens the store; ListStoreCertificates() then reports its certificates to
+	/// the sink, ListUserStores() and ListMachineStores() report the store names.
 	/// </summary>
 	internal class CertificateManager {
 		/// <summary>
@@ -28,29 +29,29 @@ namespace CertificateSelector {
 			events = (ICertificateEvents)sink;
 		}
 
-		public int r() { return storeType; }
+		public int GetStoreType() { return storeType; }
 
-		public void r(int storeType) { this.storeType = storeType; }
+		public void SetStoreType(int storeType) { this.storeType = storeType; }
 
-		public byte[] Y() { return store; }
+		public byte[] GetStore() { return store; }
 
-		public void Y(string password) { this.password = password; }
+		public void SetPassword(string password) { this.password = password; }
 
-		public string Z() { return password; }
+		public string GetPassword() { return password; }
 
 		/// <summary>
 		/// Opens the store; a PFX file with a wrong password throws.
 		/// </summary>
-		public void S(byte[] store) {
+		public void OpenStore(byte[] store) {
 			certificates = ReadStore(storeType, store, password);
 			this.store = store;
 		}
 
-		public void wY() { foreach (string name in storeNames) events.FireStoreList(name); }
+		public void ListUserStores() { foreach (string name in storeNames) events.FireStoreList(name); }
 
-		public void wa() { foreach (string name in storeNames) events.FireStoreList(name); }
+		public void ListMachineStores() { foreach (string name in storeNames) events.FireStoreList(name); }
 
-		public void wE() {
+		public void ListStoreCertificates() {
 			listing = this;
 			try {
 				foreach ((X509Certificate2 Certificate, bool HasKey, AsymmetricKeyParameter Key) entry in certificates) {
@@ -63,11 +64,11 @@ namespace CertificateSelector {
 			}
 		}
 
-		public void K(CertificateItem cert) { selected = cert; }
+		public void SelectCertificate(CertificateItem cert) { selected = cert; }
 
 		/// <summary>
-		/// The certificates of a store: for the store that wE() is listing (the form makes an item of
-		/// each certificate it reports), the ones it lists, else read from the store.
+		/// The certificates of a store: for the store that ListStoreCertificates() is listing (the form
+		/// makes an item of each certificate it reports), the ones it lists, else read from the store.
 		/// </summary>
 		internal static List<(X509Certificate2 Certificate, bool HasKey, AsymmetricKeyParameter Key)> Certificates(int storeType, byte[] store, string password) {
 			CertificateManager open = listing;

@@ -982,7 +982,7 @@ namespace CertificateSelector {
 			// In private-key mode, certificates without a private key are dropped. The item is
 			// built from the manager's current values plus the reported subject.
 			if (!privateKeyMode || hasPrivateKey) {
-				certificates.Add(new CertificateItem(certificateManager.r(), certificateManager.Y(), certificateManager.Z(), certSubject));
+				certificates.Add(new CertificateItem(certificateManager.GetStoreType(), certificateManager.GetStore(), certificateManager.GetPassword(), certSubject));
 			}
 		}
 		void ICertificateEvents.FireKeyList(string keyContainer, int keyType, string algId, int keyLen) {
@@ -1085,16 +1085,16 @@ namespace CertificateSelector {
 		/// SelectedIndex to 0 raises SelectedIndexChanged, which opens and lists that store. With
 		/// no stores the combo stays empty and no store is opened.
 		/// </summary>
-		void LoadStores(int storeType, ComboBox storeComboBox) { storeNames.Clear(); storeComboBox.Items.Clear(); certificateManager.r(storeType); switch (storeType) { case 0: certificateManager.wY(); break; case 1: certificateManager.wa(); break; } foreach (string storeName in storeNames) { storeComboBox.Items.Add(storeName); } if (storeComboBox.Items.Count > 0) { storeComboBox.SelectedIndex = 0; } storeNames.Clear(); }
-		void OpenStore(int storeType, string store, string password) { certificateManager.r(storeType); certificateManager.Y(password); certificateManager.S(Base64Helper.gc(store)); }
+		void LoadStores(int storeType, ComboBox storeComboBox) { storeNames.Clear(); storeComboBox.Items.Clear(); certificateManager.SetStoreType(storeType); switch (storeType) { case 0: certificateManager.ListUserStores(); break; case 1: certificateManager.ListMachineStores(); break; } foreach (string storeName in storeNames) { storeComboBox.Items.Add(storeName); } if (storeComboBox.Items.Count > 0) { storeComboBox.SelectedIndex = 0; } storeNames.Clear(); }
+		void OpenStore(int storeType, string store, string password) { certificateManager.SetStoreType(storeType); certificateManager.SetPassword(password); certificateManager.OpenStore(Base64Helper.gc(store)); }
 		void UserStoreComboBox_SelectedIndexChanged(object sender, System.EventArgs args) { OpenStore(0, (string)((ComboBox)sender).SelectedItem, ""); ListCertificates(userCertList); }
 		void SystemStoreComboBox_SelectedIndexChanged(object sender, System.EventArgs args) { OpenStore(1, (string)((ComboBox)sender).SelectedItem, ""); ListCertificates(systemCertList); }
 		/// <summary>
-		/// certificates is filled by FireCertList during wE and cleared afterwards. The first row
-		/// is auto-selected, which enables OK.
+		/// certificates is filled by FireCertList during ListStoreCertificates and cleared afterwards.
+		/// The first row is auto-selected, which enables OK.
 		/// </summary>
-		void ListCertificates(ListView certList) { certList.Items.Clear(); certList.Focus(); certificates.Clear(); certificateManager.wE(); foreach (CertificateItem cert in certificates) { ListViewItem item = new ListViewItem(); item.Text = cert.Wx(); item.SubItems.Add(cert.Wo()); item.SubItems.Add(FormatDate(cert.Wt())); item.Tag = cert; certList.Items.Add(item); } certificates.Clear(); if (certList.Items.Count > 0) { SelectCertificateInList(certList, ((CertificateItem)certList.Items[0].Tag)); } }
-		void CertList_Click(object sender, System.EventArgs args) { ListView certList = sender as ListView; if (certList != null && certList.SelectedItems.Count > 0) { selectedCertificate = (CertificateItem)certList.SelectedItems[0].Tag; certificateManager.K(selectedCertificate); clearButton.Enabled = okButton.Enabled = true; } }
+		void ListCertificates(ListView certList) { certList.Items.Clear(); certList.Focus(); certificates.Clear(); certificateManager.ListStoreCertificates(); foreach (CertificateItem cert in certificates) { ListViewItem item = new ListViewItem(); item.Text = cert.Wx(); item.SubItems.Add(cert.Wo()); item.SubItems.Add(FormatDate(cert.Wt())); item.Tag = cert; certList.Items.Add(item); } certificates.Clear(); if (certList.Items.Count > 0) { SelectCertificateInList(certList, ((CertificateItem)certList.Items[0].Tag)); } }
+		void CertList_Click(object sender, System.EventArgs args) { ListView certList = sender as ListView; if (certList != null && certList.SelectedItems.Count > 0) { selectedCertificate = (CertificateItem)certList.SelectedItems[0].Tag; certificateManager.SelectCertificate(selectedCertificate); clearButton.Enabled = okButton.Enabled = true; } }
 		/// <summary>
 		/// Matches on the Wx value, which is also the Issued To column. Because MultiSelect is off,
 		/// the last match stays selected and becomes selectedCertificate. With no match the

@@ -1,7 +1,8 @@
 namespace CertificateSelector {
 	/// <summary>
-	/// Callbacks of CertificateManager: wY() and wa() report each store name through FireStoreList,
-	/// wE() reports each certificate of the open store through FireCertList.
+	/// Callbacks of CertificateManager: ListUserStores() and ListMachineStores() report each store name
+	/// through FireStoreList, ListStoreCertificates() reports each certificate of the open store through
+	/// FireCertList.
 	/// </summary>
 	internal interface ICertificateEvents {
 		void FireCertChain(byte[] certEncoded, string certSubject, string certIssuer, string certSerialNumber, int trustStatus, int trustInfo);
