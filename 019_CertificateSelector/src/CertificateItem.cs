@@ -18,11 +18,12 @@ using BcCertificate = Org.BouncyCastle.X509.X509Certificate;
 
 namespace CertificateSelector {
 	/// <summary>
-	/// One certificate or key picked in CertificateSelectorForm, read when it is made. Kinds (L()):
-	/// 0 user store, 1 machine store, 2 PFX file, 6 PEM key file, 8 certificate or public key file,
-	/// 9 certificate or public key data, 10 SSH public key data, 13 SSH public key file, 14 PuTTY
-	/// (PPK) key file. B() is the store name, file path or data as bytes, J() its password. The
-	/// subject "*" takes the first certificate of a store, or stands for a key without certificate.
+	/// One certificate or key picked in CertificateSelectorForm, read when it is made. Kinds
+	/// (GetKind()): 0 user store, 1 machine store, 2 PFX file, 6 PEM key file, 8 certificate or public
+	/// key file, 9 certificate or public key data, 10 SSH public key data, 13 SSH public key file, 14
+	/// PuTTY (PPK) key file. GetStore() is the store name, file path or data as bytes, GetPassword()
+	/// its password. The subject "*" takes the first certificate of a store, or stands for a key
+	/// without certificate.
 	/// </summary>
 	public class CertificateItem {
 		private int kind;
@@ -83,31 +84,31 @@ namespace CertificateSelector {
 		public CertificateItem(string file) : this(8, file, "", "*") {
 		}
 
-		public int L() { return kind; }
+		public int GetKind() { return kind; }
 
-		public byte[] B() { return store; }
+		public byte[] GetStore() { return store; }
 
-		public string J() { return password; }
+		public string GetPassword() { return password; }
 
 		/// <summary>
 		/// The private key as PEM text, empty when the source holds none.
 		/// </summary>
-		public string WJ() { return privateKey; }
+		public string GetPrivateKey() { return privateKey; }
 
 		/// <summary>
 		/// The public key as text bytes: PEM for certificates and PEM keys, an OpenSSH line for SSH and
 		/// PPK keys.
 		/// </summary>
-		public byte[] WW() { return publicKey; }
+		public byte[] GetPublicKey() { return publicKey; }
 
-		public string Wx() { return subject; }
+		public string GetSubject() { return subject; }
 
-		public string Wo() { return issuer; }
+		public string GetIssuer() { return issuer; }
 
 		/// <summary>
 		/// The expiry date as "dd-MMM-yyyy HH:mm:ss" (invariant culture), empty for a key.
 		/// </summary>
-		public string Wt() { return expiry; }
+		public string GetExpiry() { return expiry; }
 
 		private void SetCertificate(BcCertificate cert) {
 			X509Certificate2 certificate = new X509Certificate2(cert.GetEncoded());

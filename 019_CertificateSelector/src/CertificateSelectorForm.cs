@@ -1007,7 +1007,7 @@ namespace CertificateSelector {
 			try {
 				bool isNull = (cert == null);
 				if (!isNull) {
-					switch (cert.L()) {
+					switch (cert.GetKind()) {
 						case 0:
 							certificateTabs.SelectedTab = userStoreTab;
 							break;
@@ -1043,7 +1043,7 @@ namespace CertificateSelector {
 				CertificateTabs_SelectedIndexChanged(null, null);
 				isNull = (cert == null);
 				if (!isNull) {
-					switch (cert.L()) {
+					switch (cert.GetKind()) {
 						case 0:
 							SelectCertificateInList(userCertList, cert);
 							break;
@@ -1051,8 +1051,8 @@ namespace CertificateSelector {
 							SelectCertificateInList(systemCertList, cert);
 							break;
 						case 2:
-							pfxPathText.Text = Base64Helper.gq(cert.B());
-							pfxPasswordText.Text = cert.J();
+							pfxPathText.Text = Base64Helper.gq(cert.GetStore());
+							pfxPasswordText.Text = cert.GetPassword();
 							// The PFX file is reopened with the saved password before its list can
 							// be searched.
 							OpenStore(2, pfxPathText.Text, pfxPasswordText.Text);
@@ -1093,14 +1093,14 @@ namespace CertificateSelector {
 		/// certificates is filled by FireCertList during ListStoreCertificates and cleared afterwards.
 		/// The first row is auto-selected, which enables OK.
 		/// </summary>
-		void ListCertificates(ListView certList) { certList.Items.Clear(); certList.Focus(); certificates.Clear(); certificateManager.ListStoreCertificates(); foreach (CertificateItem cert in certificates) { ListViewItem item = new ListViewItem(); item.Text = cert.Wx(); item.SubItems.Add(cert.Wo()); item.SubItems.Add(FormatDate(cert.Wt())); item.Tag = cert; certList.Items.Add(item); } certificates.Clear(); if (certList.Items.Count > 0) { SelectCertificateInList(certList, ((CertificateItem)certList.Items[0].Tag)); } }
+		void ListCertificates(ListView certList) { certList.Items.Clear(); certList.Focus(); certificates.Clear(); certificateManager.ListStoreCertificates(); foreach (CertificateItem cert in certificates) { ListViewItem item = new ListViewItem(); item.Text = cert.GetSubject(); item.SubItems.Add(cert.GetIssuer()); item.SubItems.Add(FormatDate(cert.GetExpiry())); item.Tag = cert; certList.Items.Add(item); } certificates.Clear(); if (certList.Items.Count > 0) { SelectCertificateInList(certList, ((CertificateItem)certList.Items[0].Tag)); } }
 		void CertList_Click(object sender, System.EventArgs args) { ListView certList = sender as ListView; if (certList != null && certList.SelectedItems.Count > 0) { selectedCertificate = (CertificateItem)certList.SelectedItems[0].Tag; certificateManager.SelectCertificate(selectedCertificate); clearButton.Enabled = okButton.Enabled = true; } }
 		/// <summary>
-		/// Matches on the Wx value, which is also the Issued To column. Because MultiSelect is off,
+		/// Matches on the GetSubject value, which is also the Issued To column. Because MultiSelect is off,
 		/// the last match stays selected and becomes selectedCertificate. With no match the
 		/// previous selection is kept.
 		/// </summary>
-		void SelectCertificateInList(ListView certList, CertificateItem cert) { certList.SelectedItems.Clear(); certList.Focus(); foreach (ListViewItem item in certList.Items) { CertificateItem itemCert = (CertificateItem)item.Tag; if (Base64Helper.n(cert.Wx(), itemCert.Wx())) { item.Selected = true; item.Focused = true; selectedCertificate = itemCert; clearButton.Enabled = okButton.Enabled = true; } } }
+		void SelectCertificateInList(ListView certList, CertificateItem cert) { certList.SelectedItems.Clear(); certList.Focus(); foreach (ListViewItem item in certList.Items) { CertificateItem itemCert = (CertificateItem)item.Tag; if (Base64Helper.n(cert.GetSubject(), itemCert.GetSubject())) { item.Selected = true; item.Focused = true; selectedCertificate = itemCert; clearButton.Enabled = okButton.Enabled = true; } } }
 		/// <summary>
 		/// pfxOpenButton is wired here, not to OpenButton_Click. A PFX file is opened as soon as it
 		/// is chosen, and any failure leads to the password prompt. The final branch serves
@@ -1119,8 +1119,8 @@ namespace CertificateSelector {
 		/// <summary>
 		/// A non-empty public part is appended on its own line after the private key text.
 		/// </summary>
-		void ShowPemKey(CertificateItem cert) { pemPathText.Text = Base64Helper.gq(cert.B()); pemPasswordText.Text = cert.J(); pemKeyText.Text = cert.WJ(); string publicKey = Base64Helper.gq(cert.WW()); if (publicKey.Length > 0) { pemKeyText.Text = pemKeyText.Text + "\r\n" + publicKey; } selectedCertificate = cert; clearButton.Enabled = okButton.Enabled = true; }
-		void ShowPpkKey(CertificateItem cert) { ppkPathText.Text = Base64Helper.gq(cert.B()); ppkPasswordText.Text = cert.J(); ppkKeyText.Text = cert.WJ(); string publicKey = Base64Helper.gq(cert.WW()); if (publicKey.Length > 0) { ppkKeyText.Text = ppkKeyText.Text + "\r\n" + publicKey; } selectedCertificate = cert; clearButton.Enabled = okButton.Enabled = true; }
+		void ShowPemKey(CertificateItem cert) { pemPathText.Text = Base64Helper.gq(cert.GetStore()); pemPasswordText.Text = cert.GetPassword(); pemKeyText.Text = cert.GetPrivateKey(); string publicKey = Base64Helper.gq(cert.GetPublicKey()); if (publicKey.Length > 0) { pemKeyText.Text = pemKeyText.Text + "\r\n" + publicKey; } selectedCertificate = cert; clearButton.Enabled = okButton.Enabled = true; }
+		void ShowPpkKey(CertificateItem cert) { ppkPathText.Text = Base64Helper.gq(cert.GetStore()); ppkPasswordText.Text = cert.GetPassword(); ppkKeyText.Text = cert.GetPrivateKey(); string publicKey = Base64Helper.gq(cert.GetPublicKey()); if (publicKey.Length > 0) { ppkKeyText.Text = ppkKeyText.Text + "\r\n" + publicKey; } selectedCertificate = cert; clearButton.Enabled = okButton.Enabled = true; }
 		void PublicKeyDataText_ModifiedChanged(object sender, System.EventArgs args) {
 			bool modified = publicKeyDataText.Modified;
 			// Only a user edit (Modified true) is parsed. Empty text clears the selection, and
@@ -1145,15 +1145,15 @@ namespace CertificateSelector {
 			bool check = (cert != null), enabled;
 			if (check) {
 				// Kind 8 keeps its file path and shows the derived public key. Other kinds show
-				// their B value as the data and clear the path.
-				check = (cert.L() == 8);
+				// their GetStore value as the data and clear the path.
+				check = (cert.GetKind() == 8);
 				if (check) {
-					publicKeyPathText.Text = Base64Helper.gq(cert.B());
-					publicKeyDataText.Text = Base64Helper.gq(cert.WW());
+					publicKeyPathText.Text = Base64Helper.gq(cert.GetStore());
+					publicKeyDataText.Text = Base64Helper.gq(cert.GetPublicKey());
 				}
 				else {
 					publicKeyPathText.Text = "";
-					publicKeyDataText.Text = Base64Helper.gq(cert.B());
+					publicKeyDataText.Text = Base64Helper.gq(cert.GetStore());
 				}
 				clearButton.Enabled = okButton.Enabled = enabled = true;
 			}
@@ -1188,7 +1188,7 @@ namespace CertificateSelector {
 		void ShowSshKey(CertificateItem cert) {
 			bool enabled;
 			if (cert != null) {
-				sshKeyDataText.Text = Base64Helper.gq(cert.WW());
+				sshKeyDataText.Text = Base64Helper.gq(cert.GetPublicKey());
 				clearButton.Enabled = okButton.Enabled = enabled = true;
 			}
 			else {

@@ -79,7 +79,7 @@ public class CertificateSelectorTests : IDisposable {
 			ListViewItem row = Assert.Single(form.PfxList.Items.Cast<ListViewItem>());
 			Assert.Equal("CN=Selector", row.Text);
 			Assert.Equal(new X509Certificate2(cert).NotAfter.ToShortDateString(), row.SubItems[2].Text);
-			Assert.Equal("CN=Selector", form.GetSelectedCertificate().Wx());
+			Assert.Equal("CN=Selector", form.GetSelectedCertificate().GetSubject());
 		}
 		Assert.ThrowsAny<Exception>(() => new CertificateItem(2, pfx, "wrong", "*"));
 	}
@@ -96,14 +96,14 @@ public class CertificateSelectorTests : IDisposable {
 		using (Selector form = new Selector(privateKeyOnly)) {
 			Assert.Null(form.Select(new CertificateItem(2, pfx, "secret", "CN=Keyed")));
 			CertificateItem picked = form.GetSelectedCertificate();
-			Assert.Equal("CN=Keyed", picked.Wx());
-			Assert.Equal(pem.WJ(), picked.WJ());
-			Assert.Equal(pem.WW(), picked.WW());
+			Assert.Equal("CN=Keyed", picked.GetSubject());
+			Assert.Equal(pem.GetPrivateKey(), picked.GetPrivateKey());
+			Assert.Equal(pem.GetPublicKey(), picked.GetPublicKey());
 			// The entry without a key is listed in the normal mode only, and carries none.
 			Assert.Equal(privateKeyOnly ? 1 : 2, form.PfxList.Items.Count);
 			if (!privateKeyOnly) {
 				Assert.Null(form.Select(new CertificateItem(2, pfx, "secret", "CN=Plain")));
-				Assert.Equal("", form.GetSelectedCertificate().WJ());
+				Assert.Equal("", form.GetSelectedCertificate().GetPrivateKey());
 			}
 		}
 	}
@@ -126,9 +126,9 @@ public class CertificateSelectorTests : IDisposable {
 		string ppk = Path.Combine(dir, "key.ppk");
 		File.WriteAllText(ppk, ppkText);
 		CertificateItem item = new CertificateItem(14, ppk, "pw", "*");
-		object read = new PemReader(new StringReader(item.WJ())).ReadObject();
+		object read = new PemReader(new StringReader(item.GetPrivateKey())).ReadObject();
 		AsymmetricKeyParameter key = read as AsymmetricKeyParameter ?? ((AsymmetricCipherKeyPair)read).Private;
-		string[] line = Encoding.UTF8.GetString(item.WW()).Split(new[] { ' ' }, 3);
+		string[] line = Encoding.UTF8.GetString(item.GetPublicKey()).Split(new[] { ' ' }, 3);
 		Assert.Equal(ppkText.Split('\n')[2].Substring(9), line[2]);
 		// A signature made with the decrypted private key checks out with the file's public key.
 		byte[] data = Encoding.ASCII.GetBytes("data");
@@ -145,7 +145,7 @@ public class CertificateSelectorTests : IDisposable {
 	[Fact]
 	public void SshKeyLineIsCheckedAgainstItsType() {
 		string line = "ssh-ed25519 AAAAC3NzaC1lZDI1NTE5AAAAIBNursJtzHlV66/VH0/LjP+Se7ddREWiAQvMle8VFrxc me@host";
-		Assert.Equal(line, Encoding.UTF8.GetString(new CertificateItem(10, Encoding.UTF8.GetBytes(line + "\n"), "", "*").WW()));
+		Assert.Equal(line, Encoding.UTF8.GetString(new CertificateItem(10, Encoding.UTF8.GetBytes(line + "\n"), "", "*").GetPublicKey()));
 		Assert.ThrowsAny<Exception>(() => new CertificateItem(10, Encoding.UTF8.GetBytes(line.Replace("ssh-ed25519", "ssh-rsa")), "", "*"));
 	}
 }
