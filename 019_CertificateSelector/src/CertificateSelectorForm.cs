@@ -1231,14 +1231,14 @@ namespace CertificateSelector {
 				UserChangeDialog dialog = new UserChangeDialog();
 				dialog.n(GetResourceManager());
 				if (dialog.ShowDialog(this) == System.Windows.Forms.DialogResult.OK) {
-					userStore.J(dialog.Q(), dialog.S());
+					userStore.Impersonate(dialog.Q(), dialog.S());
 					LoadUserStores();
 				}
 			}
 			catch (System.Exception ex) {
-				// userStore.t() runs on any failure, including one raised by LoadUserStores after
-				// J has succeeded.
-				userStore.t();
+				// userStore.RevertToSelf() runs on any failure, including one raised by LoadUserStores
+				// after Impersonate has succeeded.
+				userStore.RevertToSelf();
 				System.Windows.Forms.MessageBox.Show(this, ex.Message, "Failed User Change", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
 			}
 		}
