@@ -1111,7 +1111,7 @@ namespace CertificateSelector {
 		/// Keeps asking until the store opens or the user cancels. The password is copied back to
 		/// the text box only after a successful open.
 		/// </summary>
-		void PromptForPfxPassword() { PassphraseDialog dialog = new PassphraseDialog(); bool opened = false; while (!opened) { try { if (System.Windows.Forms.DialogResult.OK == dialog.ShowDialog(this)) { OpenStore(2, pfxPathText.Text, dialog.S()); ListCertificates(pfxCertList); opened = true; } else break; } catch { opened = false; } } if (opened) pfxPasswordText.Text = dialog.S(); dialog.Dispose(); }
+		void PromptForPfxPassword() { PassphraseDialog dialog = new PassphraseDialog(); bool opened = false; while (!opened) { try { if (System.Windows.Forms.DialogResult.OK == dialog.ShowDialog(this)) { OpenStore(2, pfxPathText.Text, dialog.GetPassword()); ListCertificates(pfxCertList); opened = true; } else break; } catch { opened = false; } } if (opened) pfxPasswordText.Text = dialog.GetPassword(); dialog.Dispose(); }
 		/// <summary>
 		/// "All Files" is always appended as the last filter choice.
 		/// </summary>
@@ -1229,9 +1229,9 @@ namespace CertificateSelector {
 		void ChangeUserButton_Click(object sender, System.EventArgs args) {
 			try {
 				UserChangeDialog dialog = new UserChangeDialog();
-				dialog.n(GetResourceManager());
+				dialog.ApplyResources(GetResourceManager());
 				if (dialog.ShowDialog(this) == System.Windows.Forms.DialogResult.OK) {
-					userStore.Impersonate(dialog.Q(), dialog.S());
+					userStore.Impersonate(dialog.GetUserName(), dialog.GetPassword());
 					LoadUserStores();
 				}
 			}

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace CertificateSelector {
 	/// <summary>
-	/// Asks for the password of a PFX file; S() gives what was typed.
+	/// Asks for the password of a PFX file; GetPassword() gives what was typed.
 	/// </summary>
 	internal class PassphraseDialog : Form {
 		private TextBox passphraseText = new TextBox();
@@ -35,6 +35,6 @@ namespace CertificateSelector {
 			Text = "Enter Password";
 		}
 
-		public string S() { return passphraseText.Text; }
+		public string GetPassword() { return passphraseText.Text; }
 	}
 }

@@ -4,8 +4,8 @@ using System.Windows.Forms;
 
 namespace CertificateSelector {
 	/// <summary>
-	/// Asks for the user account whose stores the form should open: Q() gives the user name
-	/// (DOMAIN\user or user), S() the password.
+	/// Asks for the user account whose stores the form should open: GetUserName() gives the user name
+	/// (DOMAIN\user or user), GetPassword() the password.
 	/// </summary>
 	internal class UserChangeDialog : Form {
 		private TextBox userText = new TextBox();
@@ -51,7 +51,7 @@ namespace CertificateSelector {
 		/// <summary>
 		/// Takes the captions from the caller's resources, by control name, where they hold one.
 		/// </summary>
-		public void n(ResourceManager resources) {
+		public void ApplyResources(ResourceManager resources) {
 			if (resources == null) {
 				return;
 			}
@@ -61,8 +61,8 @@ namespace CertificateSelector {
 			Text = resources.GetString(Name) ?? Text;
 		}
 
-		public string Q() { return userText.Text; }
+		public string GetUserName() { return userText.Text; }
 
-		public string S() { return passwordText.Text; }
+		public string GetPassword() { return passwordText.Text; }
 	}
 }
