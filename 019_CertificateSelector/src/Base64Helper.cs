@@ -7,15 +7,15 @@ namespace CertificateSelector {
 	/// as UTF-8 bytes.
 	/// </summary>
 	internal static class Base64Helper {
-		public static byte[] gc(string text) { return text == null ? new byte[0] : Encoding.UTF8.GetBytes(text); }
+		public static byte[] GetBytes(string text) { return text == null ? new byte[0] : Encoding.UTF8.GetBytes(text); }
 
-		public static string gq(byte[] data) { return data == null ? "" : Encoding.UTF8.GetString(data); }
+		public static string GetString(byte[] data) { return data == null ? "" : Encoding.UTF8.GetString(data); }
 
-		public static bool n(string first, string second) { return string.Equals(first, second, StringComparison.Ordinal); }
+		public static bool OrdinalEquals(string first, string second) { return string.Equals(first, second, StringComparison.Ordinal); }
 
 		/// <summary>
 		/// A copy of the array, so the caller's later changes do not reach the stored bytes.
 		/// </summary>
-		public static byte[] D(byte[] data) { return data == null ? null : (byte[])data.Clone(); }
+		public static byte[] Copy(byte[] data) { return data == null ? null : (byte[])data.Clone(); }
 	}
 }

@@ -29,8 +29,8 @@ namespace CertificateSelector {
 
         public void SetData(byte[] data)
         {
-            // Unlike the constructor, stores Base64Helper.D's result, not the array passed in.
-            this.data = Base64Helper.D(data);
+            // Unlike the constructor, stores Base64Helper.Copy's result, not the array passed in.
+            this.data = Base64Helper.Copy(data);
         }
 
         public override object Clone()

@@ -45,7 +45,7 @@ namespace CertificateSelector {
 				case 1:
 				case 2:
 					foreach ((X509Certificate2 Certificate, bool HasKey, AsymmetricKeyParameter Key) entry in CertificateManager.Certificates(kind, store, password)) {
-						if (subject == "*" || Base64Helper.n(entry.Certificate.Subject, subject)) {
+						if (subject == "*" || Base64Helper.OrdinalEquals(entry.Certificate.Subject, subject)) {
 							SetCertificate(new X509CertificateParser().ReadCertificate(entry.Certificate.RawData));
 							if (entry.Key != null) {
 								privateKey = PemText(entry.Key);
@@ -55,27 +55,27 @@ namespace CertificateSelector {
 					}
 					throw new CryptographicException("Certificate not found: " + subject);
 				case 6:
-					ReadPem(File.ReadAllText(Base64Helper.gq(store)));
+					ReadPem(File.ReadAllText(Base64Helper.GetString(store)));
 					break;
 				case 8:
-					ReadPublic(File.ReadAllBytes(Base64Helper.gq(store)));
+					ReadPublic(File.ReadAllBytes(Base64Helper.GetString(store)));
 					break;
 				case 9:
 					ReadPublic(store);
 					break;
 				case 10:
-					ReadSsh(Base64Helper.gq(store));
+					ReadSsh(Base64Helper.GetString(store));
 					break;
 				case 13:
-					ReadSsh(File.ReadAllText(Base64Helper.gq(store)));
+					ReadSsh(File.ReadAllText(Base64Helper.GetString(store)));
 					break;
 				case 14:
-					ReadPpk(File.ReadAllLines(Base64Helper.gq(store)));
+					ReadPpk(File.ReadAllLines(Base64Helper.GetString(store)));
 					break;
 			}
 		}
 
-		public CertificateItem(int kind, string store, string password, string subject) : this(kind, Base64Helper.gc(store), password, subject) {
+		public CertificateItem(int kind, string store, string password, string subject) : this(kind, Base64Helper.GetBytes(store), password, subject) {
 		}
 
 		public CertificateItem(byte[] encoded) : this(9, encoded, "", "*") {
@@ -115,21 +115,21 @@ namespace CertificateSelector {
 			subject = certificate.Subject;
 			issuer = certificate.Issuer;
 			expiry = certificate.NotAfter.ToString("dd-MMM-yyyy HH:mm:ss", CultureInfo.InvariantCulture);
-			publicKey = Base64Helper.gc(PemText(cert.GetPublicKey()));
+			publicKey = Base64Helper.GetBytes(PemText(cert.GetPublicKey()));
 		}
 
 		/// <summary>
 		/// A certificate (PEM, DER or Base64 text) or a PEM public key.
 		/// </summary>
 		private void ReadPublic(byte[] data) {
-			string text = Base64Helper.gq(data);
+			string text = Base64Helper.GetString(data);
 			object found = text.Contains("-----BEGIN") ? new PemReader(new StringReader(text)).ReadObject()
 				: new X509CertificateParser().ReadCertificate(data.Length > 0 && data[0] == 0x30 ? data : Convert.FromBase64String(text));
 			if (found is BcCertificate) {
 				SetCertificate((BcCertificate)found);
 			}
 			else if (found is AsymmetricKeyParameter && !((AsymmetricKeyParameter)found).IsPrivate) {
-				publicKey = Base64Helper.gc(PemText(found));
+				publicKey = Base64Helper.GetBytes(PemText(found));
 			}
 			else {
 				throw new CryptographicException("No certificate or public key found.");
@@ -144,13 +144,13 @@ namespace CertificateSelector {
 			object found = new PemReader(new StringReader(text), new Passphrase(password)).ReadObject();
 			AsymmetricKeyParameter key = found is AsymmetricCipherKeyPair ? ((AsymmetricCipherKeyPair)found).Private : found as AsymmetricKeyParameter;
 			if (key == null || !key.IsPrivate) {
-				ReadPublic(Base64Helper.gc(text));
+				ReadPublic(Base64Helper.GetBytes(text));
 				return;
 			}
 			privateKey = PemText(key);
 			AsymmetricKeyParameter pub = found is AsymmetricCipherKeyPair ? ((AsymmetricCipherKeyPair)found).Public : PublicOf(key);
 			if (pub != null) {
-				publicKey = Base64Helper.gc(PemText(pub));
+				publicKey = Base64Helper.GetBytes(PemText(pub));
 			}
 		}
 
@@ -164,11 +164,11 @@ namespace CertificateSelector {
 			}
 			byte[] blob = Convert.FromBase64String(fields[1]);
 			int offset = 0;
-			if (Base64Helper.gq(SshString(blob, ref offset)) != fields[0]) {
+			if (Base64Helper.GetString(SshString(blob, ref offset)) != fields[0]) {
 				throw new FormatException("The SSH key type does not match its data.");
 			}
 			OpenSshPublicKeyUtilities.ParsePublicKey(blob);
-			publicKey = Base64Helper.gc(string.Join(" ", fields));
+			publicKey = Base64Helper.GetBytes(string.Join(" ", fields));
 		}
 
 		/// <summary>
@@ -232,7 +232,7 @@ namespace CertificateSelector {
 				}
 			}
 			MemoryStream macData = new MemoryStream();
-			foreach (byte[] part in new byte[][] { Base64Helper.gc(algorithm), Base64Helper.gc(fields["Encryption"]), Base64Helper.gc(fields["Comment"]), publicBlob, privateBlob }) {
+			foreach (byte[] part in new byte[][] { Base64Helper.GetBytes(algorithm), Base64Helper.GetBytes(fields["Encryption"]), Base64Helper.GetBytes(fields["Comment"]), publicBlob, privateBlob }) {
 				macData.Write(new byte[] { (byte)(part.Length >> 24), (byte)(part.Length >> 16), (byte)(part.Length >> 8), (byte)part.Length }, 0, 4);
 				macData.Write(part, 0, part.Length);
 			}
@@ -259,7 +259,7 @@ namespace CertificateSelector {
 				throw new NotSupportedException("Unsupported PuTTY key type: " + algorithm);
 			}
 			privateKey = PemText(key);
-			publicKey = Base64Helper.gc(algorithm + " " + Convert.ToBase64String(publicBlob) + " " + fields["Comment"]);
+			publicKey = Base64Helper.GetBytes(algorithm + " " + Convert.ToBase64String(publicBlob) + " " + fields["Comment"]);
 		}
 
 		/// <summary>

@@ -87,7 +87,7 @@ namespace CertificateSelector {
 			List<(X509Certificate2 Certificate, bool HasKey, AsymmetricKeyParameter Key)> found = new List<(X509Certificate2 Certificate, bool HasKey, AsymmetricKeyParameter Key)>();
 			if (storeType == 2) {
 				Pkcs12Store pfx = new Pkcs12StoreBuilder().Build();
-				using (Stream file = File.OpenRead(Base64Helper.gq(store))) {
+				using (Stream file = File.OpenRead(Base64Helper.GetString(store))) {
 					pfx.Load(file, password.ToCharArray());
 				}
 				foreach (string alias in pfx.Aliases) {
@@ -99,7 +99,7 @@ namespace CertificateSelector {
 				}
 			}
 			else {
-				using (X509Store certStore = new X509Store(Base64Helper.gq(store), storeType == 1 ? StoreLocation.LocalMachine : StoreLocation.CurrentUser)) {
+				using (X509Store certStore = new X509Store(Base64Helper.GetString(store), storeType == 1 ? StoreLocation.LocalMachine : StoreLocation.CurrentUser)) {
 					certStore.Open(OpenFlags.ReadOnly);
 					foreach (X509Certificate2 cert in certStore.Certificates) {
 						found.Add((cert, cert.HasPrivateKey, null));

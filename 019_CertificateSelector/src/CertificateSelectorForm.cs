@@ -1051,7 +1051,7 @@ namespace CertificateSelector {
 							SelectCertificateInList(systemCertList, cert);
 							break;
 						case 2:
-							pfxPathText.Text = Base64Helper.gq(cert.GetStore());
+							pfxPathText.Text = Base64Helper.GetString(cert.GetStore());
 							pfxPasswordText.Text = cert.GetPassword();
 							// The PFX file is reopened with the saved password before its list can
 							// be searched.
@@ -1086,7 +1086,7 @@ namespace CertificateSelector {
 		/// no stores the combo stays empty and no store is opened.
 		/// </summary>
 		void LoadStores(int storeType, ComboBox storeComboBox) { storeNames.Clear(); storeComboBox.Items.Clear(); certificateManager.SetStoreType(storeType); switch (storeType) { case 0: certificateManager.ListUserStores(); break; case 1: certificateManager.ListMachineStores(); break; } foreach (string storeName in storeNames) { storeComboBox.Items.Add(storeName); } if (storeComboBox.Items.Count > 0) { storeComboBox.SelectedIndex = 0; } storeNames.Clear(); }
-		void OpenStore(int storeType, string store, string password) { certificateManager.SetStoreType(storeType); certificateManager.SetPassword(password); certificateManager.OpenStore(Base64Helper.gc(store)); }
+		void OpenStore(int storeType, string store, string password) { certificateManager.SetStoreType(storeType); certificateManager.SetPassword(password); certificateManager.OpenStore(Base64Helper.GetBytes(store)); }
 		void UserStoreComboBox_SelectedIndexChanged(object sender, System.EventArgs args) { OpenStore(0, (string)((ComboBox)sender).SelectedItem, ""); ListCertificates(userCertList); }
 		void SystemStoreComboBox_SelectedIndexChanged(object sender, System.EventArgs args) { OpenStore(1, (string)((ComboBox)sender).SelectedItem, ""); ListCertificates(systemCertList); }
 		/// <summary>
@@ -1100,7 +1100,7 @@ namespace CertificateSelector {
 		/// the last match stays selected and becomes selectedCertificate. With no match the
 		/// previous selection is kept.
 		/// </summary>
-		void SelectCertificateInList(ListView certList, CertificateItem cert) { certList.SelectedItems.Clear(); certList.Focus(); foreach (ListViewItem item in certList.Items) { CertificateItem itemCert = (CertificateItem)item.Tag; if (Base64Helper.n(cert.GetSubject(), itemCert.GetSubject())) { item.Selected = true; item.Focused = true; selectedCertificate = itemCert; clearButton.Enabled = okButton.Enabled = true; } } }
+		void SelectCertificateInList(ListView certList, CertificateItem cert) { certList.SelectedItems.Clear(); certList.Focus(); foreach (ListViewItem item in certList.Items) { CertificateItem itemCert = (CertificateItem)item.Tag; if (Base64Helper.OrdinalEquals(cert.GetSubject(), itemCert.GetSubject())) { item.Selected = true; item.Focused = true; selectedCertificate = itemCert; clearButton.Enabled = okButton.Enabled = true; } } }
 		/// <summary>
 		/// pfxOpenButton is wired here, not to OpenButton_Click. A PFX file is opened as soon as it
 		/// is chosen, and any failure leads to the password prompt. The final branch serves
@@ -1119,8 +1119,8 @@ namespace CertificateSelector {
 		/// <summary>
 		/// A non-empty public part is appended on its own line after the private key text.
 		/// </summary>
-		void ShowPemKey(CertificateItem cert) { pemPathText.Text = Base64Helper.gq(cert.GetStore()); pemPasswordText.Text = cert.GetPassword(); pemKeyText.Text = cert.GetPrivateKey(); string publicKey = Base64Helper.gq(cert.GetPublicKey()); if (publicKey.Length > 0) { pemKeyText.Text = pemKeyText.Text + "\r\n" + publicKey; } selectedCertificate = cert; clearButton.Enabled = okButton.Enabled = true; }
-		void ShowPpkKey(CertificateItem cert) { ppkPathText.Text = Base64Helper.gq(cert.GetStore()); ppkPasswordText.Text = cert.GetPassword(); ppkKeyText.Text = cert.GetPrivateKey(); string publicKey = Base64Helper.gq(cert.GetPublicKey()); if (publicKey.Length > 0) { ppkKeyText.Text = ppkKeyText.Text + "\r\n" + publicKey; } selectedCertificate = cert; clearButton.Enabled = okButton.Enabled = true; }
+		void ShowPemKey(CertificateItem cert) { pemPathText.Text = Base64Helper.GetString(cert.GetStore()); pemPasswordText.Text = cert.GetPassword(); pemKeyText.Text = cert.GetPrivateKey(); string publicKey = Base64Helper.GetString(cert.GetPublicKey()); if (publicKey.Length > 0) { pemKeyText.Text = pemKeyText.Text + "\r\n" + publicKey; } selectedCertificate = cert; clearButton.Enabled = okButton.Enabled = true; }
+		void ShowPpkKey(CertificateItem cert) { ppkPathText.Text = Base64Helper.GetString(cert.GetStore()); ppkPasswordText.Text = cert.GetPassword(); ppkKeyText.Text = cert.GetPrivateKey(); string publicKey = Base64Helper.GetString(cert.GetPublicKey()); if (publicKey.Length > 0) { ppkKeyText.Text = ppkKeyText.Text + "\r\n" + publicKey; } selectedCertificate = cert; clearButton.Enabled = okButton.Enabled = true; }
 		void PublicKeyDataText_ModifiedChanged(object sender, System.EventArgs args) {
 			bool modified = publicKeyDataText.Modified;
 			// Only a user edit (Modified true) is parsed. Empty text clears the selection, and
@@ -1133,7 +1133,7 @@ namespace CertificateSelector {
 						ShowPublicKey(null);
 					}
 					else {
-						ShowPublicKey(new CertificateItem(Base64Helper.gc(data)));
+						ShowPublicKey(new CertificateItem(Base64Helper.GetBytes(data)));
 					}
 				}
 				catch (System.Exception ex) {
@@ -1148,12 +1148,12 @@ namespace CertificateSelector {
 				// their GetStore value as the data and clear the path.
 				check = (cert.GetKind() == 8);
 				if (check) {
-					publicKeyPathText.Text = Base64Helper.gq(cert.GetStore());
-					publicKeyDataText.Text = Base64Helper.gq(cert.GetPublicKey());
+					publicKeyPathText.Text = Base64Helper.GetString(cert.GetStore());
+					publicKeyDataText.Text = Base64Helper.GetString(cert.GetPublicKey());
 				}
 				else {
 					publicKeyPathText.Text = "";
-					publicKeyDataText.Text = Base64Helper.gq(cert.GetStore());
+					publicKeyDataText.Text = Base64Helper.GetString(cert.GetStore());
 				}
 				clearButton.Enabled = okButton.Enabled = enabled = true;
 			}
@@ -1177,7 +1177,7 @@ namespace CertificateSelector {
 					else {
 						// Pasted SSH text becomes kind 10; a file opened with the SSH Open button
 						// is kind 13.
-						ShowSshKey(new CertificateItem(10, Base64Helper.gc(data), "", "*"));
+						ShowSshKey(new CertificateItem(10, Base64Helper.GetBytes(data), "", "*"));
 					}
 				}
 				catch (System.Exception ex) {
@@ -1188,7 +1188,7 @@ namespace CertificateSelector {
 		void ShowSshKey(CertificateItem cert) {
 			bool enabled;
 			if (cert != null) {
-				sshKeyDataText.Text = Base64Helper.gq(cert.GetPublicKey());
+				sshKeyDataText.Text = Base64Helper.GetString(cert.GetPublicKey());
 				clearButton.Enabled = okButton.Enabled = enabled = true;
 			}
 			else {
