@@ -3,8 +3,9 @@ using System.Text.RegularExpressions;
 
 namespace CertificateSelector {
 	/// <summary>
-	/// The matches of a PatternMatcher in one text. L() tells whether anything matched; A() gives the
-	/// text with every match replaced ($1 and the other substitutions apply, as in Regex.Replace).
+	/// The matches of a PatternMatcher in one text. HasMatches() tells whether anything matched;
+	/// ReplaceAll() gives the text with every match replaced ($1 and the other substitutions apply, as
+	/// in Regex.Replace).
 	/// </summary>
 	internal sealed class MatchResult {
 		private string text;
@@ -15,9 +16,9 @@ namespace CertificateSelector {
 			this.matches = matches;
 		}
 
-		public bool L() { return matches.Count > 0; }
+		public bool HasMatches() { return matches.Count > 0; }
 
-		public string A(string replacement) {
+		public string ReplaceAll(string replacement) {
 			StringBuilder result = new StringBuilder();
 			int last = 0;
 			foreach (Match match in matches) {

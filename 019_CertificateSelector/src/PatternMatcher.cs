@@ -57,10 +57,10 @@ namespace CertificateSelector {
 			MatchResult m;
 
 			m = re.Matches(replaceinp);
-			if (!(m.L()))
+			if (!(m.HasMatches()))
 				return replaceinp;
 			else
-				return m.A(matchinp);
+				return m.ReplaceAll(matchinp);
 		}
 	}
 }
