@@ -107,7 +107,7 @@ namespace CertificateSelector {
 		public CertificateSelectorForm(bool privateKeyOnly) {
 			privateKeyMode = privateKeyOnly;
 			InitializeComponent();
-			certificateManager = new CertificateManager((object)this, (object)this);
+			certificateManager = new CertificateManager(this, this);
 			userStore = new UserStore();
 			if (privateKeyMode) {
 				this.Name = "PrivateKeySelectorForm";
