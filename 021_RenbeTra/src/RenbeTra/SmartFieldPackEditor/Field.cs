@@ -46,7 +46,7 @@ namespace RenbeTra.SmartFieldPackEditor
             set { m_rectCurrentlyDisplayedAt = value; }
         }
         /// <summary>Gets the edition buffer of the field.</summary>
-        public char[] EditionBuffer { get { return m_ab; } }
+        public char[] EditionBuffer { get { return m_editionBuffer; } }
         /// <summary>Gets or sets the owner FieldPack.</summary>
         public virtual FieldPack OwnerFieldPack
         {
@@ -381,7 +381,7 @@ namespace RenbeTra.SmartFieldPackEditor
                 m_iMaxChars = value;
                 // Setting MaxChars replaces the buffer with a new empty one, so anything typed so
                 // far is discarded.
-                m_ab = new char[m_iMaxChars];
+                m_editionBuffer = new char[m_iMaxChars];
             }
         }
         /// <summary>Manage notification of field font changed.</summary>
@@ -476,7 +476,7 @@ namespace RenbeTra.SmartFieldPackEditor
             // Colour priority: selected in an enabled pack uses the highlight text colour;
             // otherwise a disabled editor or pack uses the disabled colour, a read-only field uses
             // the read-only colour, and only then the field's own ForeColor.
-            Color ca = (selected && this.OwnerFieldPack.Enabled) ? SystemColors.HighlightText : ((this.OwnerFieldPack.OwnerEditor.Enabled && this.OwnerFieldPack.Enabled) ? (this.ReadOnly ? this.OwnerFieldPack.OwnerEditor.ReadonlyForeColor : this.ForeColor) : this.OwnerFieldPack.OwnerEditor.DisabledForeColor);
+            Color textColor = (selected && this.OwnerFieldPack.Enabled) ? SystemColors.HighlightText : ((this.OwnerFieldPack.OwnerEditor.Enabled && this.OwnerFieldPack.Enabled) ? (this.ReadOnly ? this.OwnerFieldPack.OwnerEditor.ReadonlyForeColor : this.ForeColor) : this.OwnerFieldPack.OwnerEditor.DisabledForeColor);
 
             // Center maps to 1, Left to 0, and Right to 2. In right-to-left layout Left and Right
             // are swapped so alignment follows the reading direction, while center stays 1.
@@ -491,7 +491,7 @@ namespace RenbeTra.SmartFieldPackEditor
             Rectangle textRect = this.TranformRectIfRTL(rect);
 			// The alignment code is combined with the extra flags 32 and 4, plus 131072 only in
 			// right-to-left layout.
-			int count = Win32Calls.DrawText(graphics, this.Text, ref textRect, this.Font, ca, format | 32 | 4 | (this.OwnerFieldPack.OwnerEditor.IsRightToLeft ? 131072 : 0));
+			int count = Win32Calls.DrawText(graphics, this.Text, ref textRect, this.Font, textColor, format | 32 | 4 | (this.OwnerFieldPack.OwnerEditor.IsRightToLeft ? 131072 : 0));
 		}
         /// <summary>Determine the bounds rectangle (width & height) of the field.</summary>
         /// <param name="graphics">GDI+. Graphics to use to draw the field.</param>
@@ -637,7 +637,7 @@ namespace RenbeTra.SmartFieldPackEditor
         private int m_iIndex;
         private Rectangle m_rectCurrentlyDisplayedAt = System.Drawing.Rectangle.Empty;
         private int m_iSeparatorWidth = 1;
-        private char[] m_ab;
+        private char[] m_editionBuffer;
         private int m_iMaxChars;
         private FieldPack m_oxOwnerFieldPack;
         private System.Windows.Forms.ControlBindingsCollection m_oxDataBindings;
