@@ -491,7 +491,7 @@ namespace RenbeTra.SmartFieldPackEditor
             Rectangle textRect = this.TranformRectIfRTL(rect);
 			// The alignment code is combined with the extra flags 32 and 4, plus 131072 only in
 			// right-to-left layout.
-			int count = Win32Calls.DrawText(graphics, this.Text, ref textRect, this.Font, textColor, format | 32 | 4 | (this.OwnerFieldPack.OwnerEditor.IsRightToLeft ? 131072 : 0));
+			Win32Calls.DrawText(graphics, this.Text, ref textRect, this.Font, textColor, format | 32 | 4 | (this.OwnerFieldPack.OwnerEditor.IsRightToLeft ? 131072 : 0));
 		}
         /// <summary>Determine the bounds rectangle (width & height) of the field.</summary>
         /// <param name="graphics">GDI+. Graphics to use to draw the field.</param>

@@ -664,7 +664,7 @@ namespace RenbeTra.SmartFieldPackEditor
                     this.OwnerEditor.CalculateHorizontalOffset();
                     this.OwnerEditor.RecalcLayout();
                     // RDW_INVALIDATE | RDW_UPDATENOW
-                    int iCode = Win32Calls.RedrawWindow(this.OwnerEditor.Handle,
+                    Win32Calls.RedrawWindow(this.OwnerEditor.Handle,
                                                         IntPtr.Zero, IntPtr.Zero,
                                                         0x0001 | 0x0100);
                     

@@ -61,8 +61,8 @@ namespace RenbeTra.SmartFieldPackEditor.Duration
                 if (prevCodeIsInEditMode == false)
                 {
                     IntPtr lParam = (IntPtr)Win32Calls.MakeLong(e.Location.X, e.Location.Y);
-                    IntPtr lResult = Win32Calls.SendMessage(DataGridView.EditingControl.Handle, Win32Calls.WM_LBUTTONDOWN, System.IntPtr.Zero, lParam);
-                    lResult = Win32Calls.SendMessage(DataGridView.EditingControl.Handle, Win32Calls.WM_LBUTTONUP, System.IntPtr.Zero, lParam);
+                    Win32Calls.SendMessage(DataGridView.EditingControl.Handle, Win32Calls.WM_LBUTTONDOWN, System.IntPtr.Zero, lParam);
+                    Win32Calls.SendMessage(DataGridView.EditingControl.Handle, Win32Calls.WM_LBUTTONUP, System.IntPtr.Zero, lParam);
                 }
             }
         }
@@ -180,8 +180,7 @@ namespace RenbeTra.SmartFieldPackEditor.Duration
 
             if (ValueType == typeof(double))
             {
-                TimeSpan ts = (TimeSpan)editingControl.Value;
-                return ts.TotalSeconds;
+                return ((TimeSpan)editingControl.Value).TotalSeconds;
             }
             else if (ValueType == typeof(long))
                 return ((TimeSpan)editingControl.Value).Ticks;
