@@ -478,20 +478,20 @@ namespace RenbeTra.SmartFieldPackEditor
             // the read-only colour, and only then the field's own ForeColor.
             Color textColor = (selected && this.OwnerFieldPack.Enabled) ? SystemColors.HighlightText : ((this.OwnerFieldPack.OwnerEditor.Enabled && this.OwnerFieldPack.Enabled) ? (this.ReadOnly ? this.OwnerFieldPack.OwnerEditor.ReadonlyForeColor : this.ForeColor) : this.OwnerFieldPack.OwnerEditor.DisabledForeColor);
 
-            // Center maps to 1, Left to 0, and Right to 2. In right-to-left layout Left and Right
-            // are swapped so alignment follows the reading direction, while center stays 1.
-            int format = this.TextAlignment == TextAlignments.Center ? 1 : this.TextAlignment == TextAlignments.Left ? 0 : 2;
+            // Center maps to DT_CENTER, Left to 0, and Right to DT_RIGHT. In right-to-left layout Left and Right
+            // are swapped so alignment follows the reading direction, while center stays DT_CENTER.
+            int format = this.TextAlignment == TextAlignments.Center ? Win32Calls.DT_CENTER : this.TextAlignment == TextAlignments.Left ? 0 : Win32Calls.DT_RIGHT;
             if (this.OwnerFieldPack.OwnerEditor.IsRightToLeft)
             {
                 if (format == 0)
-                    format = 2;
-                else if (format == 2)
+                    format = Win32Calls.DT_RIGHT;
+                else if (format == Win32Calls.DT_RIGHT)
                     format = 0;
             }
             Rectangle textRect = this.TranformRectIfRTL(rect);
-			// The alignment code is combined with the extra flags 32 and 4, plus 131072 only in
-			// right-to-left layout.
-			Win32Calls.DrawText(graphics, this.Text, ref textRect, this.Font, textColor, format | 32 | 4 | (this.OwnerFieldPack.OwnerEditor.IsRightToLeft ? 131072 : 0));
+			// The alignment code is combined with the extra flags DT_SINGLELINE and DT_VCENTER, plus
+			// DT_RTLREADING only in right-to-left layout.
+			Win32Calls.DrawText(graphics, this.Text, ref textRect, this.Font, textColor, format | Win32Calls.DT_SINGLELINE | Win32Calls.DT_VCENTER | (this.OwnerFieldPack.OwnerEditor.IsRightToLeft ? Win32Calls.DT_RTLREADING : 0));
 		}
         /// <summary>Determine the bounds rectangle (width & height) of the field.</summary>
         /// <param name="graphics">GDI+. Graphics to use to draw the field.</param>

@@ -666,7 +666,7 @@ namespace RenbeTra.SmartFieldPackEditor
                     // RDW_INVALIDATE | RDW_UPDATENOW
                     Win32Calls.RedrawWindow(this.OwnerEditor.Handle,
                                                         IntPtr.Zero, IntPtr.Zero,
-                                                        0x0001 | 0x0100);
+                                                        0x0001 | Win32Calls.RDW_UPDATENOW);
                     
                     Field selectedField = this.OwnerEditor.SelectedField;
                     // Once the pack holds a value, a field must be selected. Once it becomes null,

@@ -14,13 +14,13 @@ namespace RenbeTra.SmartFieldPackEditor
         public const int WM_LBUTTONDOWN = 0x0201;
         public const int WM_LBUTTONUP = 0x0202;
 
-        private const int DT_CENTER = 0x0001;
-        private const int DT_RIGHT = 0x0002;
-        private const int DT_VCENTER = 0x0004;
-        private const int DT_SINGLELINE = 0x0020;
+        public const int DT_CENTER = 0x0001;
+        public const int DT_RIGHT = 0x0002;
+        public const int DT_VCENTER = 0x0004;
+        public const int DT_SINGLELINE = 0x0020;
         private const int DT_NOPREFIX = 0x0800;
-        private const int DT_RTLREADING = 0x20000;
-        private const int RDW_UPDATENOW = 0x0100;
+        public const int DT_RTLREADING = 0x20000;
+        public const int RDW_UPDATENOW = 0x0100;
 
         private static readonly MethodInfo s_wndProc = typeof(Control).GetMethod("WndProc",
             BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { typeof(Message).MakeByRefType() }, null);
