@@ -26,7 +26,7 @@ namespace RenbeTra.SmartFieldPackEditor.DateTimePack
 		/// Value of the edited picker when the editor was assigned. Escape restores it.
 		/// </summary>
 		private object mPreviousValue = null;
-		private DateTimePicker mFieldPack = null;
+		private DateTimePicker mDateTimePicker = null;
 		private bool mAutoUpdateDateTimePicker = true;
 
 		#endregion Private members
@@ -96,17 +96,17 @@ namespace RenbeTra.SmartFieldPackEditor.DateTimePack
 		private bool ValueHasChanged(object valueToCompare)
 		{
 			// With no picker assigned there is nothing to compare, so no change is ever reported.
-			if (this.mFieldPack == null)
+			if (this.mDateTimePicker == null)
 				return false;
 			else
 			{
 				// Two null values count as equal, and a null paired with a non-null value counts
 				// as a change. Otherwise the check uses Equals.
-				if (this.mFieldPack.Value == null && valueToCompare != null ||
-					this.mFieldPack.Value != null && valueToCompare == null)
+				if (this.mDateTimePicker.Value == null && valueToCompare != null ||
+					this.mDateTimePicker.Value != null && valueToCompare == null)
 					return true;
-				else if (this.mFieldPack.Value != null && valueToCompare != null)
-					return !this.mFieldPack.Value.Equals(valueToCompare);
+				else if (this.mDateTimePicker.Value != null && valueToCompare != null)
+					return !this.mDateTimePicker.Value.Equals(valueToCompare);
 				else
 					return false;
 			}
@@ -120,7 +120,7 @@ namespace RenbeTra.SmartFieldPackEditor.DateTimePack
 		protected override void OnClearButtonClicked()
 		{
 			if (this.ValueHasChanged(this.Value))
-				this.mFieldPack.Value = this.Value;
+				this.mDateTimePicker.Value = this.Value;
 
 			base.OnClearButtonClicked();
 		}
@@ -135,7 +135,7 @@ namespace RenbeTra.SmartFieldPackEditor.DateTimePack
 			base.OnTodayButtonClicked();
 
 			if (this.ValueHasChanged(this.Value))
-				this.mFieldPack.Value = this.Value;
+				this.mDateTimePicker.Value = this.Value;
 		}
 
 		/// ------------------------------------------------------------
@@ -152,10 +152,10 @@ namespace RenbeTra.SmartFieldPackEditor.DateTimePack
 			{
 				// This check is separate from ValueHasChanged because that method already returns
 				// false when no picker is set.
-				if (this.mFieldPack != null)
+				if (this.mDateTimePicker != null)
 				{
 					if (this.ValueHasChanged(this.Value))
-						this.mFieldPack.Value = this.Value;
+						this.mDateTimePicker.Value = this.Value;
 				}
 			}
 
@@ -182,7 +182,7 @@ namespace RenbeTra.SmartFieldPackEditor.DateTimePack
 				{
 					// The picker is notified before the base class, so the picker sees the new
 					// value first.
-					this.mFieldPack.OnValueChanging(sender, e);
+					this.mDateTimePicker.OnValueChanging(sender, e);
 					base.OnValueChanging(sender, e);
 				}
 			}
@@ -193,10 +193,10 @@ namespace RenbeTra.SmartFieldPackEditor.DateTimePack
 			// The picker's value is null, so ValueHasChanged may not report the change. The value
 			// is copied here before closing.
 			if (this.MouseClickArea.Hitarea == HitArea.TodayButton &&
-				this.mFieldPack.Value == null
+				this.mDateTimePicker.Value == null
 				)
 			{
-				this.mFieldPack.Value = this.Value;
+				this.mDateTimePicker.Value = this.Value;
 			}
 
 			if (this.MouseClickArea.Hitarea == HitArea.DayNumber ||
@@ -274,8 +274,8 @@ namespace RenbeTra.SmartFieldPackEditor.DateTimePack
 			{
 				// The editor must be a DateTimePicker. Any other editor gives null here, and the
 				// next line throws.
-				this.mFieldPack = value as DateTimePicker;
-				this.mPreviousValue = this.mFieldPack.Value;
+				this.mDateTimePicker = value as DateTimePicker;
+				this.mPreviousValue = this.mDateTimePicker.Value;
 			}
 		}
 
