@@ -50,7 +50,7 @@ namespace RenbeTra.SmartFieldPackEditor.Duration
         {
             // The edit state is read before the base call, because the click itself can enter edit
             // mode.
-            bool prevCodeIsInEditMode = IsInEditMode;
+            bool wasInEditMode = IsInEditMode;
 
             base.OnMouseClick(e);
 
@@ -58,7 +58,7 @@ namespace RenbeTra.SmartFieldPackEditor.Duration
             {
                 // On the click that opened the editor, a mouse down and up are sent to the new
                 // control, so the same click also acts inside it at those coordinates.
-                if (prevCodeIsInEditMode == false)
+                if (wasInEditMode == false)
                 {
                     IntPtr lParam = (IntPtr)Win32Calls.MakeLong(e.Location.X, e.Location.Y);
                     Win32Calls.SendMessage(DataGridView.EditingControl.Handle, Win32Calls.WM_LBUTTONDOWN, System.IntPtr.Zero, lParam);
