@@ -374,31 +374,31 @@ namespace RenbeTra.SmartFieldPackEditor.Duration
             this.BeginUpdateFields();
             if (!this.IsNull)
             {
-                TimeSpan theDateTime = (TimeSpan)this.m_Value;
+                TimeSpan theTimeSpan = (TimeSpan)this.m_Value;
                 foreach (Field field in this)
                 {
                     if (field.Name == TimeSpanDayField.FieldName)
-                        field.Value = theDateTime.Days;
+                        field.Value = theTimeSpan.Days;
                     else if (field.Name == TimeSpanHourField.FieldName)
                     {
                         if (this.HourIsMostSignificantField)
-                            field.Value = (int)theDateTime.TotalHours;
+                            field.Value = (int)theTimeSpan.TotalHours;
                         else
-                            field.Value = theDateTime.Hours;
+                            field.Value = theTimeSpan.Hours;
                     }
                     else if (field.Name == TimeSpanMinuteField.FieldName)
                     {
                         if (this.MinuteIsMostSignificantField)
-                            field.Value = (int)theDateTime.TotalMinutes;
+                            field.Value = (int)theTimeSpan.TotalMinutes;
                         else
-                            field.Value = theDateTime.Minutes;
+                            field.Value = theTimeSpan.Minutes;
                     }
                     else if (field.Name == TimeSpanSecondField.FieldName)
                     {
                         if (this.SecondIsMostSignificantField)
-                            field.Value = (int)theDateTime.TotalSeconds;
+                            field.Value = (int)theTimeSpan.TotalSeconds;
                         else
-                            field.Value = theDateTime.Seconds;
+                            field.Value = theTimeSpan.Seconds;
 
                     }
                     else if (field.Name == TimeSpanPrecisionField.FieldName)
@@ -407,14 +407,14 @@ namespace RenbeTra.SmartFieldPackEditor.Duration
                         // Reduce to ticks within the second and scale to the field width. For
                         // example, 1,234,567 ticks with 3 characters becomes 1,234,567 / 10^4,
                         // which truncates to 123.
-                        long totalTicks = theDateTime.Ticks % TimeSpan.TicksPerDay;
+                        long totalTicks = theTimeSpan.Ticks % TimeSpan.TicksPerDay;
                         int tickInSecondAmount = (int)(totalTicks % TimeSpan.TicksPerSecond);
                         field.Value = (int)((decimal)tickInSecondAmount / (decimal)Math.Pow(10, 7 - precisionField.MaxChars));
                     }
                     else if (field.Name == TimeSpanFrameField.FieldName)
                     {
                         TimeSpanFrameField frameField = field as TimeSpanFrameField;
-                        long totalTicks = theDateTime.Ticks % TimeSpan.TicksPerDay;
+                        long totalTicks = theTimeSpan.Ticks % TimeSpan.TicksPerDay;
                         int tickInSecondAmount = (int)(totalTicks % TimeSpan.TicksPerSecond);
                         // Sub-second ticks are converted to a frame number and rounded. For
                         // example, 5,000,000 ticks at 25 fps is 12.5, which Math.Round (to even)
