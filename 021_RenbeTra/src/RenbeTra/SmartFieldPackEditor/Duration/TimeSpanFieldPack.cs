@@ -457,30 +457,30 @@ namespace RenbeTra.SmartFieldPackEditor.Duration
                     // As the most significant field, seconds hold the total, so the value is
                     // rebuilt from zero rather than from the days, hours and minutes.
                     if (this.SecondIsMostSignificantField)
-                        this.Value = new TimeSpan(0, 0, (int)value) + TimeSpan.FromTicks((long)tickInSecondAmount);
+                        this.Value = new TimeSpan(0, 0, (int)value) + TimeSpan.FromTicks(tickInSecondAmount);
                     else
-                        this.Value = new TimeSpan(theTimeSpan.Days, theTimeSpan.Hours, theTimeSpan.Minutes, (int)value) + TimeSpan.FromTicks((long)tickInSecondAmount);
+                        this.Value = new TimeSpan(theTimeSpan.Days, theTimeSpan.Hours, theTimeSpan.Minutes, (int)value) + TimeSpan.FromTicks(tickInSecondAmount);
                 }
                 else if (editedField is TimeSpanMinuteField)
                 {
                     // The minute value may exceed 59 here, and the TimeSpan constructor carries
                     // the excess into hours.
                     if (this.MinuteIsMostSignificantField)
-                        this.Value = new TimeSpan(0, (int)value, theTimeSpan.Seconds) + TimeSpan.FromTicks((long)tickInSecondAmount);
+                        this.Value = new TimeSpan(0, (int)value, theTimeSpan.Seconds) + TimeSpan.FromTicks(tickInSecondAmount);
                     else
-                        this.Value = new TimeSpan(theTimeSpan.Days, theTimeSpan.Hours, (int)value, theTimeSpan.Seconds) + TimeSpan.FromTicks((long)tickInSecondAmount);
+                        this.Value = new TimeSpan(theTimeSpan.Days, theTimeSpan.Hours, (int)value, theTimeSpan.Seconds) + TimeSpan.FromTicks(tickInSecondAmount);
                 }
                 else if (editedField is TimeSpanHourField)
                 {
                     // The hour value may exceed 23 here, and it carries into days.
                     if (this.HourIsMostSignificantField)
-                        this.Value = new TimeSpan((int)value, theTimeSpan.Minutes, theTimeSpan.Seconds) + TimeSpan.FromTicks((long)tickInSecondAmount);
+                        this.Value = new TimeSpan((int)value, theTimeSpan.Minutes, theTimeSpan.Seconds) + TimeSpan.FromTicks(tickInSecondAmount);
                     else
-                        this.Value = new TimeSpan(theTimeSpan.Days, (int)value, theTimeSpan.Minutes, theTimeSpan.Seconds) + TimeSpan.FromTicks((long)tickInSecondAmount);
+                        this.Value = new TimeSpan(theTimeSpan.Days, (int)value, theTimeSpan.Minutes, theTimeSpan.Seconds) + TimeSpan.FromTicks(tickInSecondAmount);
                 }
                 else if (editedField is TimeSpanDayField)
                 {
-                    this.Value = new TimeSpan((int)value, theTimeSpan.Hours, theTimeSpan.Minutes, theTimeSpan.Seconds) + TimeSpan.FromTicks((long)tickInSecondAmount);
+                    this.Value = new TimeSpan((int)value, theTimeSpan.Hours, theTimeSpan.Minutes, theTimeSpan.Seconds) + TimeSpan.FromTicks(tickInSecondAmount);
                 }
             }
             catch
