@@ -18,7 +18,7 @@ namespace RenbeTra.SmartFieldPackEditor.LatitudeLongitude
             Name = FieldPackName;
         }
 
-        static char[] char_s_ = { 'E', 'W' };
+        static char[] s_signChars = { 'E', 'W' };
 
         /// <summary>
         /// BeginUpdate and EndUpdate bracket the rebuild so the editor does not redraw while fields
@@ -97,7 +97,7 @@ namespace RenbeTra.SmartFieldPackEditor.LatitudeLongitude
         {
             get
             {
-                return char_s_;
+                return s_signChars;
             }
         }
     }
