@@ -266,13 +266,13 @@ namespace RenbeTra.SmartFieldPackEditor.IpAddressPack
                 // Exactly one dotted group is required; text with none or several becomes null.
                 if (m.Count == 1 && OctetsInRange(m[0]))
                 {
-                    uint user32Value = 0;
-                    user32Value += Convert.ToUInt32(m[0].Groups[1].Value) << 24;
-                    user32Value += Convert.ToUInt32(m[0].Groups[2].Value) << 16;
-                    user32Value += Convert.ToUInt32(m[0].Groups[3].Value) << 8;
-                    user32Value += Convert.ToUInt32(m[0].Groups[4].Value);
+                    uint address = 0;
+                    address += Convert.ToUInt32(m[0].Groups[1].Value) << 24;
+                    address += Convert.ToUInt32(m[0].Groups[2].Value) << 16;
+                    address += Convert.ToUInt32(m[0].Groups[3].Value) << 8;
+                    address += Convert.ToUInt32(m[0].Groups[4].Value);
 
-                    this.Value = user32Value;
+                    this.Value = address;
                     base.Text = value;
                 }
                 else
@@ -327,14 +327,14 @@ namespace RenbeTra.SmartFieldPackEditor.IpAddressPack
         /// </summary>
         public void SetAddress(byte field0, byte field1, byte field2, byte field3)
         {
-            uint user32Value = 0;
+            uint address = 0;
             // field0 is the most significant byte: 10, 0, 0, 1 gives 0x0A000001.
-            user32Value += ((uint)field0) << 24;
-            user32Value += ((uint)field1) << 16;
-            user32Value += ((uint)field2) << 8;
-            user32Value += (uint)field3;
+            address += ((uint)field0) << 24;
+            address += ((uint)field1) << 16;
+            address += ((uint)field2) << 8;
+            address += (uint)field3;
 
-            SetAddress(user32Value);
+            SetAddress(address);
         }
 
         /// <summary>
