@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using Cryptography;
 
 namespace RenbeTra.SmartFieldPackEditor.IpAddressPack
 {

@@ -1,9 +1,9 @@
-namespace Cryptography
+namespace RenbeTra.SmartFieldPackEditor.IpAddressPack
 {
     /// <summary>
     /// One IPv4 octet: up to three digits, limited to 0..255, always centered.
     /// </summary>
-    internal class OctetField : RenbeTra.SmartFieldPackEditor.NumericField
+    internal class OctetField : NumericField
     {
         /// <summary>
         /// Field names are this prefix followed by a 1-based number, which is the form
@@ -16,7 +16,7 @@ namespace Cryptography
         {
         }
 
-        public override RenbeTra.SmartFieldPackEditor.Field.TextAlignments TextAlignment
+        public override Field.TextAlignments TextAlignment
         {
             get
             {
