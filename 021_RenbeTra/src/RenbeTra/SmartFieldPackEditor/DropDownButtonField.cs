@@ -369,7 +369,7 @@ namespace RenbeTra.SmartFieldPackEditor
 
 		#region Events
 
-		private void mDropDownContainer_MustBeClosed(object sender, Cryptography.MustBeClosedEventArgs e)
+		private void mDropDownContainer_MustBeClosed(object sender, MustBeClosedEventArgs e)
 		{
 			this.CloseDropDown(e.ValidateValue);
 		}

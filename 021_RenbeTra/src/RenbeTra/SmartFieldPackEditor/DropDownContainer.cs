@@ -12,7 +12,7 @@ namespace RenbeTra.SmartFieldPackEditor
     [ToolboxItem(false)]
     public class DropDownContainer : Form
     {
-        public delegate void MustBeClosedEventHandler(object sender, Cryptography.MustBeClosedEventArgs e);
+        public delegate void MustBeClosedEventHandler(object sender, MustBeClosedEventArgs e);
 
         private readonly DropDownButtonField m_ownerField;
         private IDropDownContent m_content;
@@ -69,7 +69,7 @@ namespace RenbeTra.SmartFieldPackEditor
         public void FireMustBeClosedEvent(bool validateValue)
         {
             if (MustBeClosed != null)
-                MustBeClosed(this, new Cryptography.MustBeClosedEventArgs(validateValue));
+                MustBeClosed(this, new MustBeClosedEventArgs(validateValue));
         }
 
         protected override void SetVisibleCore(bool value)

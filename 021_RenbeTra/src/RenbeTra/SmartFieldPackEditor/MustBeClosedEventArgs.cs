@@ -1,6 +1,6 @@
 using System;
 
-namespace Cryptography
+namespace RenbeTra.SmartFieldPackEditor
 {
     /// <summary>
     /// For the DropDownContainer.MustBeClosed event: whether the edited pack takes the value of the drop-down
