@@ -236,7 +236,7 @@ namespace Trace.Common.Patients
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.Common, "Patient.SearchPatients", f: $@"Error searching patients, returning empty list instead of error. Query: {JsonConvert.SerializeObject(query)}", ex);
+                Log.LogException(ApplicationEnum.Common, "Patient.SearchPatients", message: $@"Error searching patients, returning empty list instead of error. Query: {JsonConvert.SerializeObject(query)}", ex);
                 return new List<PatientSearchMatchItem>();
             }
             

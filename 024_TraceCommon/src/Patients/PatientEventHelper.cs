@@ -105,7 +105,7 @@ namespace Trace.Common.Patients
                     }
                     else
                     {
-                        Log.LogDetail(ApplicationEnum.TranscriptionDocuments, "PatientEventHelper.ProcessPatientIndexEvents", f: $@"Rules validation failed for HL7 patient. Skipping queue processing. TrackNo: {trackingNumber}, PatientNo: {patientNumber}", trackingNumber: trackingNumber);
+                        Log.LogDetail(ApplicationEnum.TranscriptionDocuments, "PatientEventHelper.ProcessPatientIndexEvents", message: $@"Rules validation failed for HL7 patient. Skipping queue processing. TrackNo: {trackingNumber}, PatientNo: {patientNumber}", trackingNumber: trackingNumber);
                     }
                 }
                 else
@@ -186,7 +186,7 @@ namespace Trace.Common.Patients
             try
             {
                 Log.LogDetail(ApplicationEnum.TranscriptionDocuments, "PatientEventHelper.ProcessPatientIndexEventsForAllPatientsWithTrackingNumber",
-                    f: $"Running patient index events for all patients on Tracking Number {trackingNumber}",
+                    message: $"Running patient index events for all patients on Tracking Number {trackingNumber}",
                     trackingNumber: trackingNumber);
 
                 var tran = new Transaction(currentServer);
@@ -227,19 +227,19 @@ namespace Trace.Common.Patients
                     }
                     else
                     {
-                        Log.LogException(ApplicationEnum.TranscriptionDocuments, "PatientEventHelper.ProcessPatientIndexEventsForAllPatientsWithTrackingNumber", f: $"Deadlock retry limit reached. Unable to process events for all patients",
+                        Log.LogException(ApplicationEnum.TranscriptionDocuments, "PatientEventHelper.ProcessPatientIndexEventsForAllPatientsWithTrackingNumber", message: $"Deadlock retry limit reached. Unable to process events for all patients",
                             trackingNumber: trackingNumber, ex: sql_ex);
                     }
                 }
                 else
                 {
-                    Log.LogException(ApplicationEnum.TranscriptionDocuments, "PatientEventHelper.ProcessPatientIndexEventsForAllPatientsWithTrackingNumber", f: $"Unable to process events for all patients",
+                    Log.LogException(ApplicationEnum.TranscriptionDocuments, "PatientEventHelper.ProcessPatientIndexEventsForAllPatientsWithTrackingNumber", message: $"Unable to process events for all patients",
                         trackingNumber: trackingNumber, ex: sql_ex);
                 }
             }
             catch (Exception ex)
             {
-                Log.LogException(ApplicationEnum.TranscriptionDocuments, "PatientEventHelper.ProcessPatientIndexEventsForAllPatientsWithTrackingNumber", f: $"Unable to process events for all patients", trackingNumber: trackingNumber, ex: ex);
+                Log.LogException(ApplicationEnum.TranscriptionDocuments, "PatientEventHelper.ProcessPatientIndexEventsForAllPatientsWithTrackingNumber", message: $"Unable to process events for all patients", trackingNumber: trackingNumber, ex: ex);
             }
         }
 

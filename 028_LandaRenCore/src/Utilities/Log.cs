@@ -13,19 +13,19 @@ namespace LandaRen.Core.Utilities
     {
         private static readonly TraceSource Source = new TraceSource("LandaRen", SourceLevels.Information);
 
-        public static void LogDetail(ApplicationEnum application, string methodName, string f, int? trackingNumber = null, TraceEventType eventType = TraceEventType.Information)
+        public static void LogDetail(ApplicationEnum application, string methodName, string message, int? trackingNumber = null, TraceEventType eventType = TraceEventType.Information)
         {
-            Write(application, methodName, f, trackingNumber, null, eventType);
+            Write(application, methodName, message, trackingNumber, null, eventType);
         }
 
-        public static void LogException(ApplicationEnum application, string methodName, string f, Exception ex, TraceEventType eventType = TraceEventType.Error)
+        public static void LogException(ApplicationEnum application, string methodName, string message, Exception ex, TraceEventType eventType = TraceEventType.Error)
         {
-            Write(application, methodName, f, null, ex, eventType);
+            Write(application, methodName, message, null, ex, eventType);
         }
 
-        public static void LogException(ApplicationEnum application, string methodName, string f, int? trackingNumber, Exception ex, TraceEventType eventType = TraceEventType.Error)
+        public static void LogException(ApplicationEnum application, string methodName, string message, int? trackingNumber, Exception ex, TraceEventType eventType = TraceEventType.Error)
         {
-            Write(application, methodName, f, trackingNumber, ex, eventType);
+            Write(application, methodName, message, trackingNumber, ex, eventType);
         }
 
         private static void Write(ApplicationEnum application, string methodName, string message, int? trackingNumber, Exception ex, TraceEventType eventType)
