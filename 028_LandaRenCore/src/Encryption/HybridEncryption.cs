@@ -27,9 +27,9 @@ namespace LandaRen.Core.Encryption
             encryptedPacket.EncryptedData = aes.Encrypt(original, sessionKey, encryptedPacket.Iv);
             encryptedPacket.EncryptedSessionKey = rsaParams.EncryptData(sessionKey);
 
-            using (var hmacsha512 = new HMACSHA256(sessionKey))
+            using (var hmacSha256 = new HMACSHA256(sessionKey))
             {
-                encryptedPacket.Hmac = hmacsha512.ComputeHash(encryptedPacket.EncryptedData);
+                encryptedPacket.Hmac = hmacSha256.ComputeHash(encryptedPacket.EncryptedData);
             }
 
             encryptedPacket.Signature = digitalSignature.SignData(encryptedPacket.Hmac);
@@ -47,9 +47,9 @@ namespace LandaRen.Core.Encryption
         public byte[] DecryptData(EncryptedPacket encryptedPacket, RsaWithRsaParameterKey rsaParams, DigitalSignature digitalSignature)
         {
             var sessionKey = rsaParams.DecryptData(encryptedPacket.EncryptedSessionKey);
-            using (var hmacsha512 = new HMACSHA256(sessionKey))
+            using (var hmacSha256 = new HMACSHA256(sessionKey))
             {
-                var hmac = hmacsha512.ComputeHash(encryptedPacket.EncryptedData);
+                var hmac = hmacSha256.ComputeHash(encryptedPacket.EncryptedData);
                 if (!Compare(encryptedPacket.Hmac, hmac))
                 {
                     throw new CryptographicException("HMAC for decryption does not match encrypted packet.");

@@ -88,9 +88,9 @@ namespace LandaRen.Core.Encryption
             var aesParams = new AesEncryption();
 
             byte[] hashedByteArray;
-            using (var hmacsha512 = new HMACSHA256(aesParams.GenerateRandomNumber(32)))
+            using (var hmacSha256 = new HMACSHA256(aesParams.GenerateRandomNumber(32)))
             {
-                hashedByteArray = hmacsha512.ComputeHash(unhashedByteArray);
+                hashedByteArray = hmacSha256.ComputeHash(unhashedByteArray);
             }
 
             var forClient = new DigitalSignature();
