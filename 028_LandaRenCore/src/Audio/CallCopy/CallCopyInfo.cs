@@ -113,11 +113,11 @@ namespace LandaRen.Core.Audio.CallCopy {
 
             // Runs after the CallCopy search, so an active Numonix device always takes precedence
             // over any CallCopy match.
-            var index = this.GetActiveNumonixDevicesForUser(userId, this.AldavoConnectionString);
+            var numonixDevices = this.GetActiveNumonixDevicesForUser(userId, this.AldavoConnectionString);
 
-            if (index.Any())
+            if (numonixDevices.Any())
             {
-                if (index.Count > 1)
+                if (numonixDevices.Count > 1)
                 {
                     Log.LogDetail(
                         ApplicationEnum.CoreLibrary,
@@ -127,7 +127,7 @@ namespace LandaRen.Core.Audio.CallCopy {
                         TraceEventType.Warning);
                 }
 
-                var device = index.First();
+                var device = numonixDevices.First();
                 // Single throws if no Numonix collector, or more than one, has this ID; that
                 // exception is not caught here.
                 var collector = collectors.Single(c => c.CollectorID == device.Item2 && c.CollectorType == "Numonix");
