@@ -23,19 +23,19 @@ namespace Trace.Common.Queues
 			// Zero or negative means "not given", so the queue defaults are used; e.g. timeToHide
 			// 0 with TimeToHide 30 gives 30.
 			var hidePeriod = timeToHide < 1 ? TimeToHide : timeToHide;
-			var tll = timeToLive < 1 ? TimeToLive : timeToLive;
+			var livePeriod = timeToLive < 1 ? TimeToLive : timeToLive;
 
-			MessagingDataAccess.InsertMessageQueueItem(message, hidePeriod, tll, MessageQueueId, ConnectionString);
+			MessagingDataAccess.InsertMessageQueueItem(message, hidePeriod, livePeriod, MessageQueueId, ConnectionString);
 		}
 
 		public void SendMessageInTransaction(string message, int timeToHide = 0, int timeToLive = 0, SqlTransaction transaction = null)
 		{
 			var hidePeriod = timeToHide < 1 ? TimeToHide : timeToHide;
-			var tll = timeToLive < 1 ? TimeToLive : timeToLive;
+			var livePeriod = timeToLive < 1 ? TimeToLive : timeToLive;
 
 			// Uses the caller's transaction, so the insert commits or rolls back with the caller's
 			// other work.
-			MessagingDataAccess.InsertMessageQueueItem(message, hidePeriod, tll, MessageQueueId, transaction);
+			MessagingDataAccess.InsertMessageQueueItem(message, hidePeriod, livePeriod, MessageQueueId, transaction);
 		}
 
 		public Message ReceiveMessage()
