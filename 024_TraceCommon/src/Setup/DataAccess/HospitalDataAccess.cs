@@ -316,13 +316,13 @@ WHERE HospitalID = @HospitalID";
                 {
                     try
                     {
-                        const string sqlq = @"DELETE FROM HospitalMaster WHERE HospitalID = @HospitalID";
-                        con.Execute(sqlq, new { HospitalID = hospitalId }, tran, commandType: CommandType.Text);
+                        const string deleteHospitalSql = @"DELETE FROM HospitalMaster WHERE HospitalID = @HospitalID";
+                        con.Execute(deleteHospitalSql, new { HospitalID = hospitalId }, tran, commandType: CommandType.Text);
 
                         // Teams of the deleted hospital are detached rather than deleted;
                         // departments and flags for that ID are not touched here.
-                        const string dlq = "UPDATE TeamMaster SET HospitalID = null, LastUpdate = getdate() WHERE HospitalID = @HospitalID";
-                        con.Execute(dlq, new { HospitalID = hospitalId }, tran, commandType: CommandType.Text);
+                        const string detachTeamsSql = "UPDATE TeamMaster SET HospitalID = null, LastUpdate = getdate() WHERE HospitalID = @HospitalID";
+                        con.Execute(detachTeamsSql, new { HospitalID = hospitalId }, tran, commandType: CommandType.Text);
                         tran.Commit();
                     }
                     catch (System.Exception)
