@@ -128,10 +128,10 @@ namespace Trace.Common.Patients
             if (visitId != null) {return null;}
             if (hl7VisitId == null) { return null; }
 
-            var retVal = new PatientDataAccess(currentServer.AldavoDb);
+            var da = new PatientDataAccess(currentServer.AldavoDb);
             // The cast is safe because the null check above has already returned for a missing
             // hl7VisitId.
-            return retVal.GetPatientDischargeDate((int)hl7VisitId);
+            return da.GetPatientDischargeDate((int)hl7VisitId);
         }
 
         public List<PatientSummaryItem> GetPatientSummaryData(int trackingNumber)
