@@ -32,7 +32,7 @@ namespace Trace.Common.Patients
             // Send to the queues
             var q = MessageQueue.GetMessageQueue("orderrequeststatuschanges", connectionString);
 
-            var q2 = new OrderRequestStatusChange
+            var statusChange = new OrderRequestStatusChange
             {
                 TrackingNumber = trackingNumber,
                 PatientNumber = patientNumber,
@@ -43,7 +43,7 @@ namespace Trace.Common.Patients
             // No null check on the queue here, unlike
             // CreatePatientForInternalTranscriptionProcess's sibling CreatePatientInEmr; a missing
             // queue surfaces as an exception to the caller.
-            q.SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(q2));
+            q.SendMessage(Newtonsoft.Json.JsonConvert.SerializeObject(statusChange));
         }
 
         /// <summary>
