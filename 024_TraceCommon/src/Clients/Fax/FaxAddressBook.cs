@@ -24,21 +24,21 @@ namespace Trace.Common.Clients.Fax {
         public static List<FaxAddressBook> GetFaxDestinations(string hospitalId, string connectionString) {
             // Dial-table destinations come first, then single address book entries, each entry
             // becoming its own item. Duplicates are not merged.
-            var fds = new List<FaxAddressBook>();
+            var faxDestinations = new List<FaxAddressBook>();
 
             foreach (var row in ClientDataAccess.GetFaxAddressBook(hospitalId, connectionString)) {
                 // Looks up numbers for each dial row, so there is one extra query per destination.
-                fds.Add(new FaxAddressBook { FaxDestination = row.FaxDestination, FaxNumbers = FaxAddressBook.GetFaxNumbersForDialId(row.DialID, hospitalId, connectionString) });
+                faxDestinations.Add(new FaxAddressBook { FaxDestination = row.FaxDestination, FaxNumbers = FaxAddressBook.GetFaxNumbersForDialId(row.DialID, hospitalId, connectionString) });
             }
 
             foreach (var row in ClientDataAccess.GetFaxAddressBookEntries(hospitalId, connectionString)) {
-                fds.Add(new FaxAddressBook {
+                faxDestinations.Add(new FaxAddressBook {
                                         FaxDestination = row.FaxDestination,
                                         FaxNumbers = new List<string> { string.IsNullOrWhiteSpace(row.FaxNumber) ? "BAD NUMBER" : row.FaxNumber }
                                     });
             }
 
-            return fds;
+            return faxDestinations;
         }
 
 
