@@ -381,7 +381,6 @@ namespace Trace.Common.Clients
 				// The count is raised by one so it holds total attempts rather than retries. A
 				// retryCount of 2 allows three requests.
 				retryCount = retryCount + 1;
-				var sleepDelay = retryDelay;
 
 				// Retry loop
 				do
@@ -429,7 +428,7 @@ namespace Trace.Common.Clients
 						Log.LogException(ApplicationEnum.Transaction, "ApiBridge.GetUserData", string.Empty, wex, System.Diagnostics.TraceEventType.Error);
 						if (retryCount > 1)
 						{
-							System.Threading.Thread.Sleep((int)sleepDelay);
+							System.Threading.Thread.Sleep(retryDelay);
 						}
 					}
 				}
