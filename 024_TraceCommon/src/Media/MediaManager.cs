@@ -1048,7 +1048,7 @@ namespace Trace.Common.Media
         /// </summary>
         private string GetTransactionGroupFolder(int trackingNumber)
         {
-            var groupingNumber = (int)(trackingNumber / 1000);
+            var groupingNumber = trackingNumber / 1000;
             return $"{groupingNumber}000";
         }
 
