@@ -99,21 +99,17 @@ namespace LandaRen.TraceVoice.Lib
         {
             // The pattern requires the name to end in "_<serverID>_data.enc", so other servers do
             // not match.
-            var files = GetUserWorkingFolder(userID).GetFileSystemInfos($"*_{serverID}_data.enc").OrderByDescending(fi => fi.CreationTime).ToArray();
-
-            return files;
+            return GetUserWorkingFolder(userID).GetFileSystemInfos($"*_{serverID}_data.enc").OrderByDescending(fi => fi.CreationTime).ToArray();
         }
 
         public static FileSystemInfo[] GetUserWorkingEncryptedDataFiles(string userID, int serverID, int numberToDisplay)
         {
             // Take keeps only the newest numberToDisplay files after the descending sort by
             // creation time.
-            var files = GetUserWorkingFolder(userID).GetFileSystemInfos($"*_{serverID}_data.enc")
+            return GetUserWorkingFolder(userID).GetFileSystemInfos($"*_{serverID}_data.enc")
                 .OrderByDescending(fi => fi.CreationTime)
                 .Take(numberToDisplay)
                 .ToArray();
-
-            return files;
         }
 
         public static FileInfo GetUserWorkingAppendedTransaction(string userID, string trackingNumber, int serverID)

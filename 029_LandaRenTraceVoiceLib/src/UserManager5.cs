@@ -89,21 +89,17 @@ namespace LandaRen.TraceVoice.Lib
         {
             // Newest files come first. CreationTime can stay the same when a file is copied over
             // an existing one.
-            var files = GetUserWorkingFolder().GetFileSystemInfos($"*_{serverID}_data.enc").OrderByDescending(fi => fi.CreationTime).ToArray();
-
-            return files;
+            return GetUserWorkingFolder().GetFileSystemInfos($"*_{serverID}_data.enc").OrderByDescending(fi => fi.CreationTime).ToArray();
         }
 
         public static FileSystemInfo[] GetUserWorkingEncryptedDataFiles(int serverID, int numberToDisplay)
         {
             // Take with zero or a negative count gives an empty array, and a count larger than the
             // file count returns all files.
-            var files = GetUserWorkingFolder().GetFileSystemInfos($"*_{serverID}_data.enc")
+            return GetUserWorkingFolder().GetFileSystemInfos($"*_{serverID}_data.enc")
                 .OrderByDescending(fi => fi.CreationTime)
                 .Take(numberToDisplay)
                 .ToArray();
-
-            return files;
         }
 
         public static FileInfo GetUserWorkingAppendedTransaction(string trackingNumber, int serverID)
