@@ -157,8 +157,7 @@ namespace Trace.Common.OrderRequests
         {
             using (var connection = new SqlConnection(_connectionString))
             {
-                var orderRequests = await _orderRequestDataAccess.GetTop100Async(connection);
-                return orderRequests;
+                return await _orderRequestDataAccess.GetTop100Async(connection);
             }
         }
 
@@ -166,8 +165,7 @@ namespace Trace.Common.OrderRequests
         {
             using (var connection = new SqlConnection(_connectionString))
             {
-                var orderRequest = await _orderRequestDataAccess.GetOrderRequestByIdAsync(connection, orderRequestId);
-                return orderRequest;
+                return await _orderRequestDataAccess.GetOrderRequestByIdAsync(connection, orderRequestId);
             }
         }
 
@@ -175,8 +173,7 @@ namespace Trace.Common.OrderRequests
         {
             using (var connection = new SqlConnection(_connectionString))
             {
-                var orderRequest = await _orderRequestDataAccess.GetOrderRequestStatusChangeByIdAsync(connection, orderRequestStatusChangeId);
-                return orderRequest;
+                return await _orderRequestDataAccess.GetOrderRequestStatusChangeByIdAsync(connection, orderRequestStatusChangeId);
             }
         }
 
@@ -184,8 +181,7 @@ namespace Trace.Common.OrderRequests
         {
             using (var connection = new SqlConnection(_connectionString))
             {
-                var orderRequest = await _orderRequestDataAccess.GetOrderRequestByTrackingNumberPatientNumberAsync(connection, trackingNumber, patientNumber);
-                return orderRequest;
+                return await _orderRequestDataAccess.GetOrderRequestByTrackingNumberPatientNumberAsync(connection, trackingNumber, patientNumber);
             }
         }
 
@@ -193,8 +189,7 @@ namespace Trace.Common.OrderRequests
         {
             using (var connection = new SqlConnection(_connectionString))
             {
-                var orderRequestHistory = await _orderRequestHistoryDataAccess.GetHistoryByTrackNoPatientNoAsync(connection, trackingNumber, patientNumber);
-                return orderRequestHistory;
+                return await _orderRequestHistoryDataAccess.GetHistoryByTrackNoPatientNoAsync(connection, trackingNumber, patientNumber);
             }
         }
 
@@ -202,8 +197,7 @@ namespace Trace.Common.OrderRequests
         {
             using (var connection = new SqlConnection(_connectionString))
             {
-                var orderRequestHistory = await _orderRequestHistoryDataAccess.GetOrderUpdateHistoryByTrackNoPatientNoAsync(connection, trackingNumber, patientNumber);
-                return orderRequestHistory;
+                return await _orderRequestHistoryDataAccess.GetOrderUpdateHistoryByTrackNoPatientNoAsync(connection, trackingNumber, patientNumber);
             }
         }
 
