@@ -30,15 +30,13 @@ namespace Trace.Common.Patients
         public async Task<PatientFullVisitData> GetFullPatientVisitDetail(int visitId)
         {
             var da = new PatientDataAccess(currentServer.AldavoDb);
-            var result = await da.GetFullPatientVisitDetail(visitId);
-            return result;
+            return await da.GetFullPatientVisitDetail(visitId);
         }
 
         public async Task<List<PatientFullMasterData>> GetFullPatientMasterDetail(string primaryPatId)
         {
             var da = new PatientDataAccess(currentServer.AldavoDb);
-            var result = await da.GetFullPatientMasterDetail(primaryPatId);
-            return result;
+            return await da.GetFullPatientMasterDetail(primaryPatId);
         }
 
 
