@@ -320,9 +320,7 @@ namespace Trace.Common.Vendors.Docubee
 			{
 				try
 				{
-					var response = JsonConvert.DeserializeObject<T>(content);
-
-					return response;
+					return JsonConvert.DeserializeObject<T>(content);
 				}
 				catch (Exception ex)
 				{
