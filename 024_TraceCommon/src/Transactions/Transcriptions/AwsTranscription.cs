@@ -84,9 +84,7 @@ namespace Trace.Common.Transactions.Transcriptions
             try
             {
                 var transResult = JsonConvert.DeserializeObject<AmazonTranscription>(jsonJob);
-                var html = this.ProcessTranscription(transResult);
-
-                return html;
+                return this.ProcessTranscription(transResult);
             }
             catch (Exception ex)
             {
