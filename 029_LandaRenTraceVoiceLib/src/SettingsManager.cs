@@ -309,7 +309,7 @@ namespace LandaRen.TraceVoice.Lib
         {
             if (!File.Exists(appSettingsPath))
             {
-                this.SaveSetting(ApplicationSettingsEnum.ProxyType, 2);
+                this.SaveSetting(ApplicationSettingsEnum.ProxyType, (int)ProxyEnum.Default);
                 this.SaveSetting(ApplicationSettingsEnum.ProxyServerName, string.Empty);
                 this.SaveSetting(ApplicationSettingsEnum.ProxyUserName, string.Empty);
                 this.SaveSetting(ApplicationSettingsEnum.ProxyPassword, string.Empty);
