@@ -67,7 +67,7 @@ namespace Trace.Common.Patients.Models
                 return 1;
 
             // Ordinal Comparison standardizes the sorting between 
-            // different cultures - APP-1255
+            // different cultures.
 
             var intLastName = string.Compare(LastName, other.LastName, StringComparison.Ordinal);
             if (intLastName != 0)
@@ -86,7 +86,7 @@ namespace Trace.Common.Patients.Models
                 return intMedicalRecordNumber;
 
             // DateTime DOB comparison kept as nullable is 
-            // preferred than using Ordinal Comparison. - APP-1255
+            // preferred than using Ordinal Comparison.
 
             var intDob = Nullable.Compare(Dob, other.Dob);
             if (intDob != 0)
