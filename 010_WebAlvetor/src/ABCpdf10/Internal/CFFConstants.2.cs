@@ -1,6 +1,0 @@
-namespace WebAlvetor.ABCpdf10.Internal
-{
-    internal sealed partial class CFFConstants
-    {
-    }
-}
