@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Text.RegularExpressions;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
+using PdfSharp.Pdf.AcroForms;
 using PdfSharp.Pdf.Advanced;
 using WebAlvetor.ABCpdf12.Internal;
 using WebAlvetor.ABCpdf12.Objects;
@@ -103,7 +104,7 @@ namespace WebAlvetor.ABCpdf12
 						continue;
 					double size = FontSize(field.mDict, t - b);
 					PdfItem flags = Inherited(field.mDict, "/Ff");
-					bool multiLine = flags is PdfInteger && (((PdfInteger)flags).Value & (1 << 12)) != 0;
+					bool multiLine = flags is PdfInteger && (((PdfInteger)flags).Value & (int)PdfAcroFieldFlags.Multiline) != 0;
 					PdfItem q = Inherited(field.mDict, "/Q") ?? acro.Elements["/Q"];
 					double hpos = q is PdfInteger ? ((PdfInteger)q).Value / 2.0 : 0;
 					string text = multiLine ? value : Regex.Replace(value, "\r\n|\r|\n", " ");
