@@ -81,16 +81,16 @@ namespace WebAlvetor.ABCpdf12
 				{
 					widgets.Add(widget);
 					PdfPage page = PageOf(widget);
-					PdfArray r = widget.Elements.GetArray("/Rect");
-					if (page == null || r == null || r.Elements.Count != 4)
+					PdfArray rect = widget.Elements.GetArray("/Rect");
+					if (page == null || rect == null || rect.Elements.Count != 4)
 						continue;
-					double x1 = r.Elements.GetReal(0), y1 = r.Elements.GetReal(1), x2 = r.Elements.GetReal(2), y2 = r.Elements.GetReal(3);
-					double l = Math.Min(x1, x2), b = Math.Min(y1, y2), rt = Math.Max(x1, x2), t = Math.Max(y1, y2);
+					double x1 = rect.Elements.GetReal(0), y1 = rect.Elements.GetReal(1), x2 = rect.Elements.GetReal(2), y2 = rect.Elements.GetReal(3);
+					double l = Math.Min(x1, x2), b = Math.Min(y1, y2), r = Math.Max(x1, x2), t = Math.Max(y1, y2);
 					if (button)
 					{
 						string state = widget.Elements.GetName("/AS");
 						if (state.Length > 0 && state != "/Off")
-							Doc.DrawOnPage(page, l, b, rt, t, (g, area) =>
+							Doc.DrawOnPage(page, l, b, r, t, (g, area) =>
 							{
 								XPen pen = new XPen(XColors.Black, Math.Max(0.5, area.Height / 10));
 								PdfXRect box = area;
@@ -108,7 +108,7 @@ namespace WebAlvetor.ABCpdf12
 					PdfItem q = Inherited(field.mDict, "/Q") ?? acro.Elements["/Q"];
 					double hpos = q is PdfInteger ? ((PdfInteger)q).Value / 2.0 : 0;
 					string text = multiLine ? value : Regex.Replace(value, "\r\n|\r|\n", " ");
-					Doc.DrawOnPage(page, l + 2, b + 1, rt - 2, t - 1, (g, area) =>
+					Doc.DrawOnPage(page, l + 2, b + 1, r - 2, t - 1, (g, area) =>
 						TextLayout.Draw(g, area, TextLayout.Plain(text, size, false), hpos, multiLine ? 0 : 0.5, XBrushes.Black));
 				}
 			}
