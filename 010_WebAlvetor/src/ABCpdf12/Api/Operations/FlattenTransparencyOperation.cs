@@ -29,25 +29,25 @@ namespace WebAlvetor.ABCpdf12.Operations
 				return;
 			}
 
-			XRendering r = doc.Rendering;
-			double dpi = r.DotsPerInch;
-			ColorSpaceType cs = r.ColorSpace;
-			bool autoRotate = r.AutoRotate;
+			XRendering rendering = doc.Rendering;
+			double dpi = rendering.DotsPerInch;
+			ColorSpaceType cs = rendering.ColorSpace;
+			bool autoRotate = rendering.AutoRotate;
 			string rect = doc.Rect.String;
 			byte[] png;
 			try
 			{
-				r.DotsPerInch = DotsPerInch;
-				r.ColorSpace = ColorSpace;
-				r.AutoRotate = false;
+				rendering.DotsPerInch = DotsPerInch;
+				rendering.ColorSpace = ColorSpace;
+				rendering.AutoRotate = false;
 				doc.Rect.SetRect(doc.MediaBox);
-				png = r.Prepare().Png();
+				png = rendering.Prepare().Png();
 			}
 			finally
 			{
-				r.DotsPerInch = dpi;
-				r.ColorSpace = cs;
-				r.AutoRotate = autoRotate;
+				rendering.DotsPerInch = dpi;
+				rendering.ColorSpace = cs;
+				rendering.AutoRotate = autoRotate;
 			}
 
 			doc.Modified();
