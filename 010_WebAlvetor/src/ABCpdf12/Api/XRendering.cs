@@ -71,12 +71,11 @@ namespace WebAlvetor.ABCpdf12
 			PdfPage page = mDoc.CurrentPage;
 			if (page == null)
 				throw PDFException.Create("The document has no page to render");
-			int number = mDoc.PageNumber;
 			XRect box = mDoc.MediaBox, rect = mDoc.Rect;
 			Job job = new Job
 			{
 				Dpi = DotsPerInch,
-				Page = number,
+				Page = mDoc.PageNumber,
 				Rotate = ((page.Rotate % 360) + 360) % 360,
 				AutoRotate = AutoRotate,
 				Gray = ColorSpace == ColorSpaceType.DeviceGray,
