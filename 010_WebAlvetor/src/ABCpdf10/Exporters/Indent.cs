@@ -106,8 +106,7 @@ namespace WebAlvetor.ABCpdf10.Exporters
         {
             // The block text is indented one level deeper and should end with its own newline, as
             // it is followed directly by the closing delimiter.
-            string outstr = OpenBlock( 1, blockDelimiterOpen ) + mCurrentIndent + blockText + CloseBlock( numNewlinesAfterBlock, blockDelimiterClose );
-            return outstr;
+            return OpenBlock( 1, blockDelimiterOpen ) + mCurrentIndent + blockText + CloseBlock( numNewlinesAfterBlock, blockDelimiterClose );
         }
 
         #endregion
