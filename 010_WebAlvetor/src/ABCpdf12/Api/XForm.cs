@@ -207,7 +207,7 @@ namespace WebAlvetor.ABCpdf12
 				bool hasFieldKids = false;
 				if (children != null)
 					foreach (PdfItem child in children.Elements)
-						if (Resolve(child) is PdfDictionary && ((PdfDictionary)Resolve(child)).Elements.ContainsKey("/T"))
+						if (Resolve(child) is PdfDictionary kid && kid.Elements.ContainsKey("/T"))
 							hasFieldKids = true;
 				if (hasFieldKids)
 					Collect(children, name, fields);
@@ -224,8 +224,8 @@ namespace WebAlvetor.ABCpdf12
 			PdfArray kids = field.Elements.GetArray("/Kids");
 			if (kids != null)
 				foreach (PdfItem kid in kids.Elements)
-					if (Resolve(kid) is PdfDictionary)
-						widgets.Add((PdfDictionary)Resolve(kid));
+					if (Resolve(kid) is PdfDictionary widget)
+						widgets.Add(widget);
 			return widgets;
 		}
 
