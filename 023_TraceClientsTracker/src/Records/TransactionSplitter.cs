@@ -158,7 +158,6 @@ namespace Trace.Clients.Tracker.Records
                 {
                     //set index date from the source table in PACS into the new pacs app access data record so that its accurate because some reports use this date
                     //and also delete from the pacs app access table the now archived tracking number so that we don't see it anymore
-                    //otherwise see CS-60829
                     var processingTimes = new ProcessingTimes(CurrentServer, Config);
                     // SetIndexDateFromSource takes a Collection, so the list is wrapped.
                     processingTimes.SetIndexDateFromSource(new Collection<int>(newTrackingNumbers), trackingNumber);
@@ -304,7 +303,6 @@ namespace Trace.Clients.Tracker.Records
                     {
                         //set index date from the source table in PACS into the new pacs app access data record so that its accurate because some reports use this date
                         //and also delete from the pacs app access table the now archived tracking number so that we don't see it anymore
-                        //otherwise see CS-60829
                         var processingTimes = new ProcessingTimes(CurrentServer, Config);
                         processingTimes.SetIndexDateFromSource(new Collection<int>(newTrackingNumbersForProcessingTimeCleanup), request.TrackingNumber);
                         processingTimes.DeleteTrackingNumber(request.TrackingNumber);

@@ -144,7 +144,6 @@ COMMIT TRANSACTION;";
             // First build our date parameters, determining the date range, if any
             SearchDateRange dates = new SearchDateRange();
 
-            // SC #24721 - Review/Adjust Times in UTCDate/AutoTime Calculation (DST not applied when searching )
             // Use current time instead of 23:59:59 on the selected end date (more accurate to latest record up to this very time)
             DateTime ClientCurrentTime = DateTime.Now.AddHours(timezoneOffset);
             // This is the fallback when TimeFrame matches no case below, because the switch has no
@@ -635,7 +634,6 @@ COMMIT TRANSACTION";
         {
             //The arguments are used to calculate accurate UTCDate for any search results root (UnifiedView or Tracker_SearchResults tables)
 
-            //SC #24721 - Review/Adjust Times in UTCDate/AutoTime Calculation (DST not applied when searching )
             // Use current time instead of 23:59:59 on the selected end date (more accurate to latest record up to this very time)
             DateTime endSearchDate = DateTime.Now.AddHours(timeZoneOffsetHours);
             DateTime beginSearchDate;
