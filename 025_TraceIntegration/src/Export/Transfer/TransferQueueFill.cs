@@ -151,8 +151,7 @@ namespace Trace.Integration.Export.Transfer
                 configValue = DEFAULT_TIMER_MINUTES;
             }
             var minutes = (DateTime.Now - this.lastProcessed).TotalMinutes;
-            var response = (minutes >= configValue);
-            return response;
+            return minutes >= configValue;
         }
     }
 }

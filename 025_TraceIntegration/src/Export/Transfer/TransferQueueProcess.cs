@@ -82,8 +82,7 @@ namespace Trace.Integration.Export.Transfer
                 return false;
             }
             var minutes = (DateTime.Now - this._lastProcessed).TotalMinutes;
-            var response = (minutes >= configValueInMinutes);
-            return response;
+            return minutes >= configValueInMinutes;
         }
 
 

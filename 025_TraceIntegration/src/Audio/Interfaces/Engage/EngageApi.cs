@@ -72,8 +72,7 @@ namespace Trace.Integration.Audio.Interfaces.Engage {
 
                 var factory = new ChannelFactory<IDownloadService>(serverBinding);
                 var serverEndpoint = new EndpointAddress(serviceUrl);
-                var result = factory.CreateChannel(serverEndpoint);
-                return result;
+                return factory.CreateChannel(serverEndpoint);
             }
             catch (Exception e) {
                 Log.LogException(LandaRen.Core.ApplicationEnum.Integration, "EngageApi.GetDownloadClient", $"Engage Uri: {serviceUrl};", e, System.Diagnostics.TraceEventType.Error);

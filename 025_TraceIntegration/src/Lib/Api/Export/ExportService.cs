@@ -96,8 +96,7 @@ namespace Trace.Integration.Lib.Api.Export
         /// </summary>
         public int ExportItem(int traceUserId, int trackingNumber, int? patientNumber, Guid transferProfileId)
         {
-            var transferQueueId = _transferQueue.ExportItem(traceUserId, trackingNumber, patientNumber, transferProfileId);
-            return transferQueueId;
+            return _transferQueue.ExportItem(traceUserId, trackingNumber, patientNumber, transferProfileId);
         }
 
         #endregion PublicMethods

@@ -40,27 +40,23 @@ namespace Trace.Integration.Lib.Api.Patients
         public List<PatientSearchMatchItem> SearchForPatient(PatientQuery patientSearch)
         {
             // The last two arguments are passed as -1; their meaning lies in SearchPatients.
-            var results = _patientAccess.SearchPatients(patientSearch, false, -1, -1);
-            return results;
+            return _patientAccess.SearchPatients(patientSearch, false, -1, -1);
         }
 
         public async Task<PatientDataItemSimple> GetPatientAsync(int hl7VisitId)
         {
             // Passed by name because the callee takes the visit id as a named argument.
-            var results = await _patientAccess.GetPatientCoreDataAsync(visitId: null, hl7VisitId: hl7VisitId);
-            return results;
+            return await _patientAccess.GetPatientCoreDataAsync(visitId: null, hl7VisitId: hl7VisitId);
         }
 
         public async Task<PatientFullVisitData> GetFullPatientVisitDetail(int visitId)
         {
-            var results = await _patientAccess.GetFullPatientVisitDetail(visitId);
-            return results;
+            return await _patientAccess.GetFullPatientVisitDetail(visitId);
         }
 
         public async Task<List<PatientFullMasterData>> GetFullPatientMasterDetail(string primaryPatId)
         {
-            var results = await _patientAccess.GetFullPatientMasterDetail(primaryPatId);
-            return results;
+            return await _patientAccess.GetFullPatientMasterDetail(primaryPatId);
         }
 
         /// <summary>

@@ -30,19 +30,16 @@ namespace Trace.Integration.Lib.Api.Physicians
             // instead of adding a duplicate.
             var foundPhysician = await GetPhysicianByExternalIdAndFacilityCodeAsync(physician);
 
-            int newId;
             if (foundPhysician != null) //update the previously inserted physician
             {
                 // Copies the stored id onto the incoming record so the update targets the existing
                 // row.
                 physician.PhysicianId = foundPhysician.PhysicianId;
-                newId = await _physiciansData.UpdatePhysicianAsync(physician);
-                return newId;
+                return await _physiciansData.UpdatePhysicianAsync(physician);
             }
 
             //create new
-            newId = await _physiciansData.CreatePhysicianAsync(physician);
-            return newId;
+            return await _physiciansData.CreatePhysicianAsync(physician);
         }
 
         public async Task<Physician> GetPhysicianAsync(int physicianId)
