@@ -533,8 +533,7 @@ ORDER BY u.LastName
 					// Errors are logged and not rethrown. The caller gets an empty table with no
 					// columns.
 					Log.LogException(ApplicationEnum.Tracker, "ReportDataWarehouseDataAccess.GetManagersProductivityReport", "Error running manager productivity report", ex, System.Diagnostics.TraceEventType.Error);
-					var dt = new DataTable();
-					return dt;
+					return new DataTable();
 				}
 			}
 		}
