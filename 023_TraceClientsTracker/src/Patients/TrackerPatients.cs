@@ -399,7 +399,7 @@ namespace Trace.Clients.Tracker.Patients
                         {
                             // Range values are used as page numbers without a check against
                             // workingDoc.PageCount.
-                            workingDoc.PageNumber = (int)pageNumber;
+                            workingDoc.PageNumber = pageNumber;
                             Doc imageDoc = new WebAlvetor.ABCpdf12.Doc();
                             imageDoc.MediaBox.String = workingDoc.MediaBox.String;
                             imageDoc.Rect.String = imageDoc.MediaBox.String;

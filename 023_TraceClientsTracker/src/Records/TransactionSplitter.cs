@@ -136,8 +136,8 @@ namespace Trace.Clients.Tracker.Records
                 // visit number and DRId come back through out parameters and may be null.
                 patient.TryGetPatientVisit(trackingNumber, patientList[i].PatientNumber ?? -1, out visitNumber, out DRId);
                 // The parent and child history entries both carry the element's PageRange.
-                tracker.TransactionSplitToChildWithPatient(userId, trackingNumber, newTrackingNumber, patientList[i].PatientNumber ?? -1, visitNumber, DRId, ((PatientPrintElement)patientList[i]).PageRange);
-                tracker.TransactionCreatedFromSplitWithPatient(userId, trackingNumber, newTrackingNumber, patientList[i].PatientNumber ?? -1, visitNumber, DRId, ((PatientPrintElement)patientList[i]).PageRange);
+                tracker.TransactionSplitToChildWithPatient(userId, trackingNumber, newTrackingNumber, patientList[i].PatientNumber ?? -1, visitNumber, DRId, patientList[i].PageRange);
+                tracker.TransactionCreatedFromSplitWithPatient(userId, trackingNumber, newTrackingNumber, patientList[i].PatientNumber ?? -1, visitNumber, DRId, patientList[i].PageRange);
 
                 //now call the WELTAVIK (and their usual way of getting document pages) to BuildNewTransactionFile
                 //which will put the document pages onto the filesystem for the new document

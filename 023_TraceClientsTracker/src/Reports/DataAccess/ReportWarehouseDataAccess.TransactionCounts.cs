@@ -78,7 +78,7 @@ ORDER BY GroupDescription", String.Join("],[", allDates.ToArray()), hospitalFilt
 			// properties, and Dapper's parameter names, are BeginDate, EndDate, HospitalId and
 			// TransactionTypeId. The command timeout is 360 seconds.
 			using (var connection = new SqlConnection(ConnectionString))
-			using (var reader = connection.ExecuteReader(sql, new { @BeginDate = beginDate, @EndDate = endDate, @HospitalId = (String.IsNullOrEmpty(hospitalId) ? (string)null : hospitalId), @TransactionTypeId = transactionTypeId }, commandTimeout: 360, commandType: CommandType.Text))
+			using (var reader = connection.ExecuteReader(sql, new { @BeginDate = beginDate, @EndDate = endDate, @HospitalId = (String.IsNullOrEmpty(hospitalId) ? null : hospitalId), @TransactionTypeId = transactionTypeId }, commandTimeout: 360, commandType: CommandType.Text))
 			{
 				DataTable allTransactions = new DataTable();
 				// Load reads every row before the reader and connection are disposed, so the
@@ -172,7 +172,7 @@ ORDER BY TeamDescription", String.Join("],[", allDates), hospitalFilter, transac
 
 			// Only the year of beginDate is sent, and no EndDate parameter is passed.
 			using (var connection = new SqlConnection(ConnectionString))
-			using (var reader = connection.ExecuteReader(sql, new { @BeginDate = beginDate.Year, @HospitalId = (String.IsNullOrEmpty(hospitalId) ? (string)null : hospitalId), @TransactionTypeId = transactionTypeId }, commandTimeout: 360, commandType: CommandType.Text))
+			using (var reader = connection.ExecuteReader(sql, new { @BeginDate = beginDate.Year, @HospitalId = (String.IsNullOrEmpty(hospitalId) ? null : hospitalId), @TransactionTypeId = transactionTypeId }, commandTimeout: 360, commandType: CommandType.Text))
 			{
 				DataTable allTransactions = new DataTable();
 				allTransactions.Load(reader);
@@ -228,7 +228,7 @@ pivot(COUNT(TranCount) FOR [CombinedDate] IN (
 ORDER BY TeamDescription", String.Join("],[", allDates.ToArray()), hospitalFilter, transactionTypeFilter);
 
 			using (var connection = new SqlConnection(ConnectionString))
-			using (var reader = connection.ExecuteReader(sql, new { @BeginDate = beginDate, @EndDate = endDate, @HospitalId = (String.IsNullOrEmpty(hospitalId) ? (string)null : hospitalId), @TransactionTypeId = transactionTypeId }, commandTimeout: 360, commandType: CommandType.Text))
+			using (var reader = connection.ExecuteReader(sql, new { @BeginDate = beginDate, @EndDate = endDate, @HospitalId = (String.IsNullOrEmpty(hospitalId) ? null : hospitalId), @TransactionTypeId = transactionTypeId }, commandTimeout: 360, commandType: CommandType.Text))
 			{
 				DataTable allTransactions = new DataTable();
 				allTransactions.Load(reader);
@@ -279,7 +279,7 @@ ORDER BY TeamDescription", String.Join("],[", allDates.ToArray()), hospitalFilte
 			// HospitalId without the @ is the same property name as @HospitalId elsewhere, so it
 			// binds to the same SQL parameter.
 			using (var connection = new SqlConnection(ConnectionString))
-			using (var reader = connection.ExecuteReader(sql, new { @BeginDate = beginDate, @EndDate = endDate, HospitalId = (String.IsNullOrEmpty(hospitalId) ? (string)null : hospitalId), @TransactionTypeId = transactionTypeId }, commandTimeout: 360, commandType: CommandType.Text))
+			using (var reader = connection.ExecuteReader(sql, new { @BeginDate = beginDate, @EndDate = endDate, HospitalId = (String.IsNullOrEmpty(hospitalId) ? null : hospitalId), @TransactionTypeId = transactionTypeId }, commandTimeout: 360, commandType: CommandType.Text))
 			{
 				DataTable allTransactions = new DataTable();
 				allTransactions.Load(reader);
@@ -329,7 +329,7 @@ pivot(COUNT(TranCount) FOR [CombinedDate] IN (
 ORDER BY TeamDescription", String.Join("],[", allDates), hospitalFilter, transactionTypeFilter);
 
 			using (var connection = new SqlConnection(ConnectionString))
-			using (var reader = connection.ExecuteReader(sql, new { @BeginDate = beginDate, @EndDate = endDate, @HospitalId = (String.IsNullOrEmpty(hospitalId) ? (string)null : hospitalId), @TransactionTypeId = transactionTypeId }, commandTimeout: 360, commandType: CommandType.Text))
+			using (var reader = connection.ExecuteReader(sql, new { @BeginDate = beginDate, @EndDate = endDate, @HospitalId = (String.IsNullOrEmpty(hospitalId) ? null : hospitalId), @TransactionTypeId = transactionTypeId }, commandTimeout: 360, commandType: CommandType.Text))
 			{
 				DataTable allTransactions = new DataTable();
 				allTransactions.Load(reader);
@@ -422,7 +422,7 @@ pivot(COUNT(TranCount) FOR Year IN (
 ORDER BY TeamDescription, LastName, FirstName", String.Join("],[", allDates), hospitalFilter, transactionTypeFilter);
 
 			using (var connection = new SqlConnection(ConnectionString))
-			using (var reader = connection.ExecuteReader(sql, new { @BeginDate = beginDate.Year, @HospitalId = (String.IsNullOrEmpty(hospitalId) ? (string)null : hospitalId), @TransactionTypeId = transactionTypeId }, commandTimeout: 360, commandType: CommandType.Text))
+			using (var reader = connection.ExecuteReader(sql, new { @BeginDate = beginDate.Year, @HospitalId = (String.IsNullOrEmpty(hospitalId) ? null : hospitalId), @TransactionTypeId = transactionTypeId }, commandTimeout: 360, commandType: CommandType.Text))
 			{
 				DataTable allTransactions = new DataTable();
 				allTransactions.Load(reader);
@@ -476,7 +476,7 @@ pivot(COUNT(TranCount) FOR [CombinedDate] IN (
 ORDER BY TeamDescription, LastName, FirstName", String.Join("],[", allDates.ToArray()), hospitalFilter, transactionTypeFilter);
 
 			using (var connection = new SqlConnection(ConnectionString))
-			using (var reader = connection.ExecuteReader(sql, new { @BeginDate = beginDate, @EndDate = endDate, @HospitalId = (String.IsNullOrEmpty(hospitalId) ? (string)null : hospitalId), @TransactionTypeId = transactionTypeId }, commandTimeout: 360, commandType: CommandType.Text))
+			using (var reader = connection.ExecuteReader(sql, new { @BeginDate = beginDate, @EndDate = endDate, @HospitalId = (String.IsNullOrEmpty(hospitalId) ? null : hospitalId), @TransactionTypeId = transactionTypeId }, commandTimeout: 360, commandType: CommandType.Text))
 			{
 				DataTable allTransactions = new DataTable();
 				allTransactions.Load(reader);
@@ -526,7 +526,7 @@ pivot(COUNT(TranCount) FOR [CombinedDate] IN (
 ORDER BY TeamDescription, LastName, FirstName", String.Join("],[", allDates.ToArray()), hospitalFilter, transactionTypeFilter);
 
 			using (var connection = new SqlConnection(ConnectionString))
-			using (var reader = connection.ExecuteReader(sql, new { @BeginDate = beginDate, @EndDate = endDate, @HospitalId = (String.IsNullOrEmpty(hospitalId) ? (string)null : hospitalId), @TransactionTypeId = transactionTypeId }, commandTimeout: 360, commandType: CommandType.Text))
+			using (var reader = connection.ExecuteReader(sql, new { @BeginDate = beginDate, @EndDate = endDate, @HospitalId = (String.IsNullOrEmpty(hospitalId) ? null : hospitalId), @TransactionTypeId = transactionTypeId }, commandTimeout: 360, commandType: CommandType.Text))
 			{
 				DataTable allTransactions = new DataTable();
 				allTransactions.Load(reader);
@@ -580,7 +580,7 @@ pivot(COUNT(TranCount) FOR [CombinedDate] IN (
 ORDER BY TeamDescription, LastName, FirstName", String.Join("],[", allDates.ToArray()), hospitalFilter, transactionTypeFilter);
 
 			using (var connection = new SqlConnection(ConnectionString))
-			using (var reader = connection.ExecuteReader(sql, new { @BeginDate = beginDate, @EndDate = endDate, @HospitalId = (String.IsNullOrEmpty(hospitalId) ? (string)null : hospitalId), @TransactionTypeId = transactionTypeId }, commandTimeout: 360, commandType: CommandType.Text))
+			using (var reader = connection.ExecuteReader(sql, new { @BeginDate = beginDate, @EndDate = endDate, @HospitalId = (String.IsNullOrEmpty(hospitalId) ? null : hospitalId), @TransactionTypeId = transactionTypeId }, commandTimeout: 360, commandType: CommandType.Text))
 			{
 				DataTable allTransactions = new DataTable();
 				allTransactions.Load(reader);
@@ -699,7 +699,7 @@ ORDER BY IndexTeamName
 						{
 							@BeginDate = beginDate,
 							@EndDate = endDate,
-							@HospitalId = (string.IsNullOrEmpty(hospitalID) ? (string)null : hospitalID)
+							@HospitalId = (string.IsNullOrEmpty(hospitalID) ? null : hospitalID)
 						},
 						commandTimeout: 360,
 						commandType: CommandType.Text))
@@ -785,7 +785,7 @@ ORDER BY IndexTeamName
 						{
 							@BeginDate = beginDate,
 							@EndDate = endDate,
-							@HospitalId = (string.IsNullOrEmpty(hospitalID) ? (string)null : hospitalID)
+							@HospitalId = (string.IsNullOrEmpty(hospitalID) ? null : hospitalID)
 						},
 						commandTimeout: 360,
 						commandType: CommandType.Text))

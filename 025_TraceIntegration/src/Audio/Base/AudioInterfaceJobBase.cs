@@ -242,7 +242,7 @@ namespace Trace.Integration.Audio.Base {
             var extension = Path.GetExtension(downloadedAudioFile);
             var data = File.ReadAllBytes(downloadedAudioFile);
 
-            var mediaManager = new MediaManager(this.CurrentServer, (string)null);
+            var mediaManager = new MediaManager(this.CurrentServer, null);
             mediaManager.WriteTransactionFile(data, this.TrackingNumber, extension);
         }
 
