@@ -181,7 +181,7 @@ namespace Trace.Integration.Export.Transfer
             Log.LogDetail(ApplicationEnum.ExportService, "TransferQueueProcess.GetExportSettings", $@"Profile outputPath [{outputPath}], Profile selectedStyleSheetName [{selectedStyleSheetName}], Profile tagFileNamingPattern [{tagFileNamingPattern}], Profile imageNamingPattern [{imageNamingPattern}]");
 
             // A missing or unparseable transfer method falls back to 1.
-            var transferMethod = (TransferMethodEnum)Change.ToInt(transferProfileSettingsRow.TransferMethod, 1);
+            var transferMethod = (TransferMethodEnum)Change.ToInt(transferProfileSettingsRow.TransferMethod, (int)TransferMethodEnum.Folder);
 
             var ftpParams = new FtpParameters();
             if (transferMethod == TransferMethodEnum.Ftp)

@@ -15,7 +15,7 @@ namespace Trace.Integration.Lib.Api.Export
 
         private readonly int[] ValidStatuses = new int[]
         {
-            2, 3, 4,
+            (int)TransferQueueStatus.Completed, (int)TransferQueueStatus.Error, (int)TransferQueueStatus.Rejected,
         };
 
         #endregion Properties
@@ -46,15 +46,15 @@ namespace Trace.Integration.Lib.Api.Export
             {
                 // Status 2 fills the second date argument while 3 and 4 fill the first, so the two
                 // timestamp slots must not be swapped when adding a status.
-                case 2:
+                case (int)TransferQueueStatus.Completed:
                     _transferQueue.UpdateTransferQueueEntry(TransferQueueStatus.Completed, transferQueueId,
                         null, DateTime.Now, null, failureReason, transferNotes);
                     return true;
-                case 3:
+                case (int)TransferQueueStatus.Error:
                     _transferQueue.UpdateTransferQueueEntry(TransferQueueStatus.Error, transferQueueId,
                         DateTime.Now, null, null, failureReason, transferNotes);
                     return true;
-                case 4:
+                case (int)TransferQueueStatus.Rejected:
                     _transferQueue.UpdateTransferQueueEntry(TransferQueueStatus.Rejected, transferQueueId,
                         DateTime.Now, null, null, failureReason, transferNotes);
                     return true;
