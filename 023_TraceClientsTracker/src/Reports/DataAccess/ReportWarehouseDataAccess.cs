@@ -51,7 +51,6 @@ ELSE
 		/// <returns></returns>
 		public int GetTransactionTypeDimForTranType(string tranType, string subTranType)
 		{
-			int retVal;
 			using (var cn = new SqlConnection(ConnectionString))
 			{
 				// A null @SubTranType matches every sub type of the transaction type.
@@ -59,9 +58,8 @@ ELSE
 				var parameters = new {TranType = tranType, SubTranType = subTranType};
 				// Single throws when no row matches, or when more than one matches, as can happen
 				// with a null subTranType.
-				retVal = cn.Query<int>(sql, parameters, commandType: CommandType.Text).Single();
+				return cn.Query<int>(sql, parameters, commandType: CommandType.Text).Single();
 			}
-			return retVal;
 		}
 
 		public List<InboundFaxSevenDayTrendItem> GetInboundFaxTrendByHospital(string hospitalId)
