@@ -162,7 +162,7 @@ namespace Trace.Integration.Export.ExportTools
             // For the remaining pages, save them to the same file
             for (; stepsMade < pageImages.Length; stepsMade++)
             {
-                var myEncoderParameters2 = new EncoderParameters(2)
+                var addPageEncoderParameters = new EncoderParameters(2)
                 {
                     Param =
                     {
@@ -170,7 +170,7 @@ namespace Trace.Integration.Export.ExportTools
                         [1] = new EncoderParameter(System.Drawing.Imaging.Encoder.SaveFlag, (long) EncoderValue.FrameDimensionPage)
                     }
                 };
-                firstPageInSeries.SaveAdd(pageImages[stepsMade], myEncoderParameters2);
+                firstPageInSeries.SaveAdd(pageImages[stepsMade], addPageEncoderParameters);
                 pageImages[stepsMade].Dispose();
             }
 

@@ -75,7 +75,7 @@ namespace Trace.Integration.Import.DataAccess
 
                 q = "Aldavo.dbo.AssignPermissions";
 
-                var param2 = new
+                var permissionsParam = new
                 {
                     @trackno = trackingNumber,
                     @teamid = fileInfo.AssignmentTeamID,
@@ -83,7 +83,7 @@ namespace Trace.Integration.Import.DataAccess
                 };
                 // Permissions are always granted under the fixed DX app code, whatever
                 // TraceApplicationCode the transaction itself was created with.
-                conn.Execute(q, param2, commandType: CommandType.StoredProcedure);
+                conn.Execute(q, permissionsParam, commandType: CommandType.StoredProcedure);
 
 
             }
