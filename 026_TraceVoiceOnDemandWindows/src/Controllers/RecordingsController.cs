@@ -343,10 +343,10 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
             var currentUserId = GlobalVar.Instance.CurrentTraceUser.UserID;
             var userWorkingFolder = UserManager5.GetUserWorkingFolder();
 
-            var wavFiles = userWorkingFolder.GetFiles("*.wma");
-            if (wavFiles.Length > 0)
+            var wmaFiles = userWorkingFolder.GetFiles("*.wma");
+            if (wmaFiles.Length > 0)
             {
-                foreach (var fi in wavFiles)
+                foreach (var fi in wmaFiles)
                 {
                     try
                     {
@@ -372,10 +372,10 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                 {
                     // The wildcard matches any file whose name contains TrackNo. Only files where
                     // TrackNo is not part of a longer number are kept, so 12 does not match 112 or 1203.
-                    var wordPlayFile = userWorkingFolder.GetFiles("*" + transaction.RecordingData.TrackNo + "*").Where(fi => NameContainsTrackNo(fi.Name, transaction.RecordingData.TrackNo)).ToArray();
-                    if (wordPlayFile.Length > 0)
+                    var transactionFiles = userWorkingFolder.GetFiles("*" + transaction.RecordingData.TrackNo + "*").Where(fi => NameContainsTrackNo(fi.Name, transaction.RecordingData.TrackNo)).ToArray();
+                    if (transactionFiles.Length > 0)
                     {
-                        foreach (var fi in wordPlayFile)
+                        foreach (var fi in transactionFiles)
                         {
                             try
                             {
@@ -399,8 +399,8 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                 {
                     try
                     {
-                        var r = (RecordingData)Encryption.DeserializeObject(Encryption.DecryptFile(recording.FullName));
-                        if (r.SavedToServer)  // a copy of this is saved in the database and needs to be removed
+                        var recordingData = (RecordingData)Encryption.DeserializeObject(Encryption.DecryptFile(recording.FullName));
+                        if (recordingData.SavedToServer)  // a copy of this is saved in the database and needs to be removed
                         {
                             // The track number is the part of the name before the first
                             // underscore. A name that starts with "_" or has no underscore is
@@ -408,8 +408,8 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                             var firstUnderscore = recording.Name.IndexOf("_", StringComparison.Ordinal);
                             if (firstUnderscore > 0)
                             {
-                                var words = userWorkingFolder.GetFiles("*" + recording.Name.Substring(0, firstUnderscore) + "*").Where(fi => NameContainsTrackNo(fi.Name, recording.Name.Substring(0, firstUnderscore)));
-                                foreach (var fi in words)
+                                var transactionFiles = userWorkingFolder.GetFiles("*" + recording.Name.Substring(0, firstUnderscore) + "*").Where(fi => NameContainsTrackNo(fi.Name, recording.Name.Substring(0, firstUnderscore)));
+                                foreach (var fi in transactionFiles)
                                 {
                                     try
                                     {
@@ -495,11 +495,11 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                 // the track number of any saved transaction.
                 foreach (var dataFile in files.Select(file => file).Where(file => file.CreationTime < DateTime.Today.AddDays(-30) && !savedTransactions.Any(row => file.Name.Contains(row.RecordingData.TrackNo))))
                 {
-                    var di = Path.Combine(UserManager5.GetUserArchiveFolder().FullName, dataFile.Name);
+                    var archivePath = Path.Combine(UserManager5.GetUserArchiveFolder().FullName, dataFile.Name);
                     // If a file of the same name is already in the archive, the working copy is
                     // deleted rather than moved. Unlike the loops above, a failure here is not
                     // caught.
-                    if (!File.Exists(di))
+                    if (!File.Exists(archivePath))
                     {
                         File.Move(dataFile.FullName, Path.Combine(UserManager5.GetUserArchiveFolder().FullName, dataFile.Name));
                     }
