@@ -99,8 +99,8 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                 {
                     if (control is SavedRecordingItem item)
                     {
-                        item.EditTransaction -= OnItemOnEditTransaction;
-                        item.ClearEditTransaction -= OnItemOnClearEditTransaction;
+                        item.EditTransaction -= OnItemEditTransaction;
+                        item.ClearEditTransaction -= OnItemClearEditTransaction;
                         item.EditCommand -= OnItemEditCommand;
                     }
 
@@ -126,8 +126,8 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                 {
                     var savedRow = new SavedRecordingItem();
                     savedRow.SetData(item);
-                    savedRow.EditTransaction += OnItemOnEditTransaction;
-                    savedRow.ClearEditTransaction += OnItemOnClearEditTransaction;
+                    savedRow.EditTransaction += OnItemEditTransaction;
+                    savedRow.ClearEditTransaction += OnItemClearEditTransaction;
                     savedRow.EditCommand += OnItemEditCommand;
 
                     previouslyRecordedList.Controls.Add(savedRow);
@@ -155,7 +155,7 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
         /// recorded, or while another transaction is already being edited. Each case shows a dialog
         /// and leaves the current state as it was.
         /// </summary>
-        private void OnItemOnEditTransaction(object sender, string trackingNumber)
+        private void OnItemEditTransaction(object sender, string trackingNumber)
         {
             if (AudioMode != AudioMode.Stopped)
             {
@@ -254,7 +254,7 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
             CancelEdit();
         }
 
-        private void OnItemOnClearEditTransaction(object sender, string trackingNumber)
+        private void OnItemClearEditTransaction(object sender, string trackingNumber)
         {
             ClearEditState();
         }
