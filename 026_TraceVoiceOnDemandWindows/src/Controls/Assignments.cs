@@ -55,18 +55,18 @@ namespace Trace.VoiceOnDemand.Windows.Controls
 
             if (this.assignmentList != null)
             {
-                foreach (TreeNode node0 in this.assignmentList.Nodes)
+                foreach (TreeNode node in this.assignmentList.Nodes)
                 {
-                    if (node0.Checked)
+                    if (node.Checked)
                     {
-                        node0.Checked = false;
+                        node.Checked = false;
                     }
 
-                    foreach (TreeNode node1 in node0.Nodes)
+                    foreach (TreeNode childNode in node.Nodes)
                     {
-                        if (node1.Checked)
+                        if (childNode.Checked)
                         {
-                            node1.Checked = false;
+                            childNode.Checked = false;
                         }
                     }
                 }
@@ -142,19 +142,19 @@ namespace Trace.VoiceOnDemand.Windows.Controls
 
                 foreach (TreeNode node in this.assignmentList.Nodes)
                 {
-                    var aItem = (NotificationItem)node.Tag;
+                    var notificationItem = (NotificationItem)node.Tag;
 
                     switch (type)
                     {
                         case "S":
-                            if (aItem.SecGroupID == id)
+                            if (notificationItem.SecGroupID == id)
                             {
                                 node.Checked = true;
                             }
 
                             break;
                         case "R":
-                            if (aItem.UserID == id)
+                            if (notificationItem.UserID == id)
                             {
                                 node.Checked = true;
                             }
@@ -179,16 +179,16 @@ namespace Trace.VoiceOnDemand.Windows.Controls
 
                 if (node.Checked)
                 {
-                    var aItem = (NotificationItem)node.Tag;
-                    assignments.Add(aItem);
+                    var notificationItem = (NotificationItem)node.Tag;
+                    assignments.Add(notificationItem);
                 }
                 for (var k = 0; k < node.Nodes.Count; k++)
                 {
-                    var node1 = node.Nodes[k];
-                    if (node1.Checked)
+                    var childNode = node.Nodes[k];
+                    if (childNode.Checked)
                     {
-                        var aItem = (NotificationItem)node1.Tag;
-                        assignments.Add(aItem);
+                        var notificationItem = (NotificationItem)childNode.Tag;
+                        assignments.Add(notificationItem);
                     }
                 }
             }
@@ -197,25 +197,25 @@ namespace Trace.VoiceOnDemand.Windows.Controls
             this.SelectedAssignments = null;
             if (assignments.Count > 0)
             {
-                var cnt = 0;
+                var index = 0;
                 var items = new string[assignments.Count];
-                foreach (var a in assignments)
+                foreach (var assignment in assignments)
                 {
                     string item;
                     // An item with a SecGroupID is saved as a group, for example "12|S". Otherwise
                     // it is saved by its UserID, for example "7|R". LoadSelectedAssignments reads
                     // this same format back.
-                    if (!string.IsNullOrEmpty(a.SecGroupID))
+                    if (!string.IsNullOrEmpty(assignment.SecGroupID))
                     {
-                        item = a.SecGroupID + "|S";
+                        item = assignment.SecGroupID + "|S";
                     }
                     else
                     {
-                        item = a.UserID + "|R";
+                        item = assignment.UserID + "|R";
                     }
 
-                    items[cnt] = item;
-                    cnt++;
+                    items[index] = item;
+                    index++;
                 }
 
                 this.SelectedAssignments = items;
