@@ -114,18 +114,18 @@ namespace Trace.VoiceOnDemand.Windows.Controls
 
             // MRN is the default. MRN "12345" gives LookupPatient("UNASSIGNED", "12345"), while
             // Account Number "A99" gives LookupPatient("A99", null).
-            var i = value;
+            var mrn = value;
             var accountNumber = "UNASSIGNED";
             var typeName = "MRN";
 
             if (identifierType == QuickIndexTypes.AccountNumber)
             {
-                i = null;
+                mrn = null;
                 accountNumber = value;
                 typeName = "Account Number";
             }
 
-            var success = await IndexingController.Instance.LookupPatient(accountNumber, i);
+            var success = await IndexingController.Instance.LookupPatient(accountNumber, mrn);
 
             this.messageLabel.Text = success
                 ? "Match found for " + typeName + " and set for this recording."
