@@ -49,7 +49,7 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
 
         #region Web service section
         
-        public ProxyEnum WebServiceProxy => (ProxyEnum)_settingsManager.GetApplicationSetting( ApplicationSettingsEnum.ProxyAvailability, 1 );
+        public ProxyEnum WebServiceProxy => (ProxyEnum)_settingsManager.GetApplicationSetting( ApplicationSettingsEnum.ProxyAvailability, (int)ProxyEnum.None );
 
         public string WebServiceProxyName => _settingsManager.GetApplicationSetting( ApplicationSettingsEnum.ProxyName, string.Empty );
 
@@ -68,7 +68,7 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
 
         public ViewMode ApplicationViewMode
         {
-            get => (ViewMode)_settingsManager.GetApplicationSetting( ApplicationSettingsEnum.ViewMode, 0 );
+            get => (ViewMode)_settingsManager.GetApplicationSetting( ApplicationSettingsEnum.ViewMode, (int)ViewMode.FullMode );
             set => _settingsManager.SaveApplicationSetting( ApplicationSettingsEnum.ViewMode, (int)value );
         }
 

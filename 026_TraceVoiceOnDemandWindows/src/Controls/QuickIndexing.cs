@@ -54,14 +54,13 @@ namespace Trace.VoiceOnDemand.Windows.Controls
                                                              new QuickIndexComboItem
                                                                  {
                                                                      // The Ids are read back as QuickIndexTypes in
-                                                                     // QuickIndexSearch, so 2 has to equal its
-                                                                     // AccountNumber value.
-                                                                     Id = 1, 
+                                                                     // QuickIndexSearch.
+                                                                     Id = (int)QuickIndexTypes.Mrn, 
                                                                      Text = "MRN"
                                                                  }, 
                                                              new QuickIndexComboItem
                                                                  {
-                                                                     Id = 2, 
+                                                                     Id = (int)QuickIndexTypes.AccountNumber, 
                                                                      Text = "Account Number"
                                                                  }
                                                          };

@@ -133,16 +133,14 @@ namespace Trace.VoiceOnDemand.Windows.Controls
 
             // Read all standard field values.
             var fields = transaction.RecordingData.StandardFieldsList.Fields;
-            // Field IDs map to patient fields as used here: 1 is last name, 2 is first name, 3 is
-            // account and 5 is date of birth. A missing field gives null through the
-            // null-conditional operator.
-            var firstName = fields.Find(e => e.FieldID == 2)?.SavedValue;
-            var lastName = fields.Find(e => e.FieldID == 1)?.SavedValue;
+            // A missing field gives null through the null-conditional operator.
+            var firstName = fields.Find(e => e.FieldID == (int)StandardFieldEnum.FirstName)?.SavedValue;
+            var lastName = fields.Find(e => e.FieldID == (int)StandardFieldEnum.LastName)?.SavedValue;
             patientName.Text = GetFormattedName(firstName, lastName);
 
-            accountNumber.Text = fields.Find(e => e.FieldID == 3)?.SavedValue;
+            accountNumber.Text = fields.Find(e => e.FieldID == (int)StandardFieldEnum.Account)?.SavedValue;
 
-            var dobValue = fields.Find(e => e.FieldID == 5)?.SavedValue;
+            var dobValue = fields.Find(e => e.FieldID == (int)StandardFieldEnum.DateOfBirth)?.SavedValue;
 
             // Joins the two name parts as "Last, First" only when both are non-blank; with one
             // part blank the other is shown alone, and with both blank the label is emptied, so no
