@@ -31,7 +31,7 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
         /// <summary>
         /// The timeout is stored in the setting file in seconds, but the function uses milliseconds.
         /// </summary>
-        public int SilenceTimeoutThresholdSeconds => Convert.ToInt32(_settingsManager.GetUserSetting(UserSettingsEnum.SilenceTimeoutThreshold, 15)*1000);
+        public int SilenceTimeoutThresholdSeconds => _settingsManager.GetUserSetting(UserSettingsEnum.SilenceTimeoutThreshold, 15)*1000;
 
         public short SilenceThresholdLevel => Convert.ToInt16(_settingsManager.GetUserSetting(UserSettingsEnum.SilenceThresholdLevel, 6000));
 

@@ -434,7 +434,7 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
             // The product name set by the caller takes precedence; the app.config value is read
             // only when it is null or empty.
             if ( string.IsNullOrEmpty( RecordingDeviceProductName ) ) {
-                RecordingDeviceProductName = Convert.ToString( ConfigurationManager.AppSettings["USBTelephoneDeviceName"] );
+                RecordingDeviceProductName = ConfigurationManager.AppSettings["USBTelephoneDeviceName"];
             }
 
             short recordingDeviceId = -1;
@@ -489,7 +489,7 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
             // system device at index 0. Only that last fallback is written back to user settings.
             AudioOutputDeviceProductName = GlobalVar.Instance.AppSettings.AudioOutputSource;
             if ( string.IsNullOrEmpty( AudioOutputDeviceProductName ) ) {
-                AudioOutputDeviceProductName = Convert.ToString( ConfigurationManager.AppSettings["PlaybackDeviceName"] );
+                AudioOutputDeviceProductName = ConfigurationManager.AppSettings["PlaybackDeviceName"];
             }
 
             if ( string.IsNullOrEmpty( AudioOutputDeviceProductName ) ) {
@@ -570,7 +570,7 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
                         nameof(GetRecordingDuration),
                         $@"{{""recordingDurationFailed"": ""{RecorderControl.LastError}""}}" );
                 }
-                recDuration = TimeSpan.FromMilliseconds( (double)recordingDuration );
+                recDuration = TimeSpan.FromMilliseconds( recordingDuration );
             }
 
             return recDuration;

@@ -469,7 +469,7 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                 AudioSoundSuite.Instance.InitializeSoundSystem();
 
                 AudioSoundSuite.Instance.MasterControl.SetPlayerVolume(0, GlobalVar.Instance.AppSettings.DisclaimerVolume);
-                AudioSoundSuite.Instance.PlaybackControl.OutputVolumeSet((float)GlobalVar.Instance.AppSettings.DisclaimerVolume, enumVolumeScales.VOLSCALE_NORMALIZED);
+                AudioSoundSuite.Instance.PlaybackControl.OutputVolumeSet(GlobalVar.Instance.AppSettings.DisclaimerVolume, enumVolumeScales.VOLSCALE_NORMALIZED);
 
                 AudioSoundSuite.Instance.PlaybackControl.PlaySound();
             }
