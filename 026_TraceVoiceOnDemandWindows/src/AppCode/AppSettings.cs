@@ -42,8 +42,7 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
         {
             get
             {
-                var productName = _settingsManager.GetUserSetting( UserSettingsEnum.InternalMicrophoneName, string.Empty );
-                return productName;
+                return _settingsManager.GetUserSetting( UserSettingsEnum.InternalMicrophoneName, string.Empty );
             }
         }
 

@@ -169,8 +169,7 @@ namespace Trace.VoiceOnDemand.Windows.Controls
                 // DateTime.Parse uses the current culture and throws FormatException on text it
                 // cannot read; the value is then shown as month/day/year, e.g. "1980-01-31"
                 // becomes "01/31/1980" whatever the input format was.
-                var formattedDob = DateTime.Parse(dobValue);
-                dob.Text = formattedDob.ToString("MM/dd/yyyy");
+                dob.Text = DateTime.Parse(dobValue).ToString("MM/dd/yyyy");
             }
 
             // A recording that succeeded is read-only: the link is disabled so clicks do not start
@@ -258,8 +257,7 @@ namespace Trace.VoiceOnDemand.Windows.Controls
                 Text = "This action cannot be performed as you are currently recording an addition to this transaction.",
                 Icon = TaskDialogStandardIcon.Error
             };
-            var errorForm = new TaskDialog(page);
-            errorForm.Show();
+            new TaskDialog(page).Show();
         }
 
         #region Commands
