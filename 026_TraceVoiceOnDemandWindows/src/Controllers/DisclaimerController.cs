@@ -19,17 +19,17 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
 
         private void Initialize()
         {
-            string fn = Path.Combine(LandaRen.TraceVoice.Lib.TraceDirectories.DisclaimerDirectory.FullName, "disclaimer.wav");
-            string mp3 = Path.Combine(System.Windows.Forms.Application.StartupPath, "disclaimer.wav");
+            string disclaimerFile = Path.Combine(LandaRen.TraceVoice.Lib.TraceDirectories.DisclaimerDirectory.FullName, "disclaimer.wav");
+            string installedDisclaimerFile = Path.Combine(System.Windows.Forms.Application.StartupPath, "disclaimer.wav");
 
-            if (!File.Exists(fn) && File.Exists(mp3))
+            if (!File.Exists(disclaimerFile) && File.Exists(installedDisclaimerFile))
             {
                 // Copies only when missing, so an existing recording is kept; a missing install
                 // copy is skipped and IsValid reports false.
-                File.Copy(mp3, fn);
+                File.Copy(installedDisclaimerFile, disclaimerFile);
             }
 
-            FileName = fn;
+            FileName = disclaimerFile;
         }
     }
 }
