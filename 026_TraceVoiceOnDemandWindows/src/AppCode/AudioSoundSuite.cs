@@ -325,19 +325,19 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
             // (Skip, if you don't need to remove scrollbars, rulers, etc. and 
             // don't need stereo-look)
             //------------------------------------------------------------------
-            var generalSettings = new WANALYZER_WAVEFORM_SETTINGS();
+            var waveformSettings = new WANALYZER_WAVEFORM_SETTINGS();
             var scrollbars = new WANALYZER_SCROLLBARS_SETTINGS();
             var rulers = new WANALYZER_RULERS_SETTINGS();
             Font rulersFont = null;
             // The current settings are read first so that only the fields changed below differ
             // from what the analyzer already had.
-            PlaybackControl.DisplayWaveformAnalyzer?.SettingsWaveGet( ref generalSettings );
+            PlaybackControl.DisplayWaveformAnalyzer?.SettingsWaveGet( ref waveformSettings );
             PlaybackControl.DisplayWaveformAnalyzer?.SettingsScrollbarsGet( ref scrollbars );
             PlaybackControl.DisplayWaveformAnalyzer?.SettingsRulersGet( ref rulers, ref rulersFont );
 
             // Use mono-visualization on the preview monitor.
             // Using stereo-view by default can be very misleading, because showing stereo in mono-look.
-            generalSettings.nStereoVisualizationMode =
+            waveformSettings.nStereoVisualizationMode =
                 enumWaveformStereoModes.WANALYZER_WAVEFORM_ST_COMBINE;
             // Hide scrollbars 
             scrollbars.bVisibleBottom = false; // horizontal
@@ -348,7 +348,7 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
             rulers.bVisibleLeft = false; //pitch ruler
             rulers.bVisibleRight = false;
 
-            PlaybackControl.DisplayWaveformAnalyzer?.SettingsWaveSet( generalSettings );
+            PlaybackControl.DisplayWaveformAnalyzer?.SettingsWaveSet( waveformSettings );
             PlaybackControl.DisplayWaveformAnalyzer?.SettingsScrollbarsSet( scrollbars );
             PlaybackControl.DisplayWaveformAnalyzer?.SettingsRulersSet( rulers, rulersFont );
 
@@ -371,7 +371,7 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
             if ( RecorderControl != null ) {
                 // The handler only writes the default input device to debug output and changes
                 // nothing.
-                RecorderControl.Load += ( e, f ) =>
+                RecorderControl.Load += ( sender, args ) =>
                 {
                     var defaultLine = RecorderControl.GetInputDeviceDesc( 0 );
                     Debug.WriteLine( $"Default Input: {defaultLine}" );

@@ -23,7 +23,7 @@ namespace Trace.VoiceOnDemand.Windows.Forms
         {
             base.OnLoad(e);
             Timer timer = new Timer { Interval = 500, Enabled = true };
-            timer.Tick += (loginSender, args) =>
+            timer.Tick += (sender, args) =>
             {
                 // Cycles every half second up to "Loading...." and back to "Loading"; the designer
                 // text starts at three dots, so four dots come first.
