@@ -197,9 +197,9 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
             // first matching row is used. No row gives 0, which turns PCI mode off.
             var pciPauseTimeoutFlags = userProfile.UserAndTeamFlags.Where(
                 row => row.FlagName.Trim() == "TV-PauseTimeoutSeconds" ).ToList();
-            var hasPciTimeout = pciPauseTimeoutFlags.Any() ? Change.ToInt( pciPauseTimeoutFlags.First().Value_1 ) : 0;
+            var pciPauseTimeout = pciPauseTimeoutFlags.Any() ? Change.ToInt( pciPauseTimeoutFlags.First().Value_1 ) : 0;
 
-            PciPauseTimeoutTimer = hasPciTimeout;
+            PciPauseTimeoutTimer = pciPauseTimeout;
 
             var rememberPassphraseFlag = userProfile.UserAndTeamFlags.Any(
                 row =>

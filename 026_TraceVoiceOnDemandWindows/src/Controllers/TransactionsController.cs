@@ -116,8 +116,8 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                 {
                     // Removing "_data" from "123_4_data.enc" gives "123_4.enc", the encrypted
                     // audio.
-                    var wavFile = transactionFilename.Replace("_data", string.Empty);
-                    var success = await VoiceApi.Instance.SendFileToServerAsync(wavFile);
+                    var audioFile = transactionFilename.Replace("_data", string.Empty);
+                    var success = await VoiceApi.Instance.SendFileToServerAsync(audioFile);
                     if (!success)
                     {
                         // can't retry transaction because service failed to save audio

@@ -54,10 +54,10 @@ namespace Trace.VoiceOnDemand.Windows.Controls
         private void OnCancelPasswordChange()
         {
             // Copying the handler first means the null check and the call see the same delegate.
-            var h = this.CancelPasswordChange;
-            if (h != null)
+            var handler = this.CancelPasswordChange;
+            if (handler != null)
             {
-                h(this, EventArgs.Empty);
+                handler(this, EventArgs.Empty);
             }
         }
 
