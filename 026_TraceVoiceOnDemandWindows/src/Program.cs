@@ -153,14 +153,14 @@ namespace Trace.VoiceOnDemand.Windows
         {
             if (!isTraceUserLoggedIn || mainTraceVoiceWindow == null)
             {
-                var autologin = true;
+                var isLoginNeeded = true;
 
                 // If Auto-login is enabled then launch the main application
                 if (AutoLogin.IsAutoLoginEnabled())
                 {
-                    autologin = !AutoLogin.CheckUserStatus().Result;
+                    isLoginNeeded = !AutoLogin.CheckUserStatus().Result;
 
-                    if (!autologin)
+                    if (!isLoginNeeded)
                     {
                         // Load settings
                         // Catch exception for missing settings file
@@ -183,7 +183,7 @@ namespace Trace.VoiceOnDemand.Windows
                     }
                 }
 
-                if (autologin)
+                if (isLoginNeeded)
                 {
                     DialogResult result;
                     using (LoginWindow loginForm = new LoginWindow())
@@ -221,7 +221,7 @@ namespace Trace.VoiceOnDemand.Windows
                 {
                     splashReady.Set();
                 };
-                var t = new Thread(() =>
+                var splashThread = new Thread(() =>
                 {
                     try
                     {
@@ -232,8 +232,8 @@ namespace Trace.VoiceOnDemand.Windows
                         splashReady.Set();
                     }
                 });
-                t.SetApartmentState(ApartmentState.STA);
-                t.Start();
+                splashThread.SetApartmentState(ApartmentState.STA);
+                splashThread.Start();
 
                 // Wait until the splash screen handle exists so it can be closed on its own thread
                 splashReady.WaitOne();
