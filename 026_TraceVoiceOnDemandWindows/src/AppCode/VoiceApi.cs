@@ -127,12 +127,12 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
         {
             try
             {
-                var f = new FileInfo(fileToSend);
-                if (!f.Exists)
+                var file = new FileInfo(fileToSend);
+                if (!file.Exists)
                 {
                     fileToSend = fileToSend.Replace("wma", "enc");
-                    f = new FileInfo(fileToSend);
-                    if (!f.Exists)
+                    file = new FileInfo(fileToSend);
+                    if (!file.Exists)
                     {
                         return false;
                     }
@@ -140,14 +140,14 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
 
                 HttpContent fileStreamContent = new MultipartFormDataContent
                 {
-                    new StreamContent(f.OpenRead())
+                    new StreamContent(file.OpenRead())
                     {
                         Headers =
                         {
                             ContentDisposition = new ContentDispositionHeaderValue("attachment")
                             {
                                 Name = "\"file\"",
-                                FileName = "\"" + f.Name + "\""
+                                FileName = "\"" + file.Name + "\""
                             }
                         }
                     }
@@ -217,11 +217,11 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
         public async Task BlackoutStartAsync(string userId, int trackingNumber, DateTime time)
         {
             var user = HttpUtility.UrlEncode(Encryption.EncryptString(userId));
-            var tN = HttpUtility.UrlEncode(Encryption.EncryptString(trackingNumber.ToString()));
-            var t = HttpUtility.UrlEncode(Encryption.EncryptString(time.ToString("o")));
+            var encodedTrackingNumber = HttpUtility.UrlEncode(Encryption.EncryptString(trackingNumber.ToString()));
+            var encodedTime = HttpUtility.UrlEncode(Encryption.EncryptString(time.ToString("o")));
             var response =
                 await tvodRestService
-                    .GetAsync("BlackoutStart?userId=" + user + "&trackingNumber=" + tN + "&time=" + t + "");
+                    .GetAsync("BlackoutStart?userId=" + user + "&trackingNumber=" + encodedTrackingNumber + "&time=" + encodedTime + "");
             if (!response.IsSuccessStatusCode)
             {
                 DiagnosticLog.AddToDiagnosticLog("BlackoutStartAsync", "Error", response.ReasonPhrase);
@@ -231,11 +231,11 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
         public async Task BlackoutStopAsync(string userId, int trackingNumber, DateTime time)
         {
             var user = HttpUtility.UrlEncode(Encryption.EncryptString(userId));
-            var tN = HttpUtility.UrlEncode(Encryption.EncryptString(trackingNumber.ToString()));
-            var t = HttpUtility.UrlEncode(Encryption.EncryptString(time.ToString("o")));
+            var encodedTrackingNumber = HttpUtility.UrlEncode(Encryption.EncryptString(trackingNumber.ToString()));
+            var encodedTime = HttpUtility.UrlEncode(Encryption.EncryptString(time.ToString("o")));
             var response =
                 await tvodRestService
-                    .GetAsync("BlackoutStop?userId=" + user + "&trackingNumber=" + tN + "&time=" + t + "");
+                    .GetAsync("BlackoutStop?userId=" + user + "&trackingNumber=" + encodedTrackingNumber + "&time=" + encodedTime + "");
             if (!response.IsSuccessStatusCode)
             {
                 DiagnosticLog.AddToDiagnosticLog("BlackoutStopAsync", "Error", response.ReasonPhrase);
@@ -256,16 +256,16 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
             RecordingData recordingData)
         {
             var userName = Encryption.EncryptString(userId);
-            var tn = Encryption.EncryptString(trackingNumber);
+            var encryptedTrackingNumber = Encryption.EncryptString(trackingNumber);
             string data;
             using (var ms = new MemoryStream())
             {
 #pragma warning disable CS0618
-                var bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter
+                var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter
                 {
                     AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple
                 };
-                bf.Serialize(ms, recordingData);
+                formatter.Serialize(ms, recordingData);
                 var bytes = Encryption.EncryptBytes(ms.ToArray());
 #pragma warning restore CS0618
                 data = Convert.ToBase64String(bytes);
@@ -273,7 +273,7 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
 
             var listValues = new List<string>();
             listValues.Add($"userId={HttpUtility.UrlEncode(userName)}");
-            listValues.Add($"trackingNumber={HttpUtility.UrlEncode(tn)}");
+            listValues.Add($"trackingNumber={HttpUtility.UrlEncode(encryptedTrackingNumber)}");
             listValues.Add($"data={HttpUtility.UrlEncode(data)}");
             var content = new StringContent(
                 string.Join("&", listValues),
@@ -290,7 +290,7 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
             }
             if (message.StatusCode != HttpStatusCode.NotFound) return false;
             var httpData = HttpUtility.UrlEncode(data);
-            requestUri = $"InsertTransaction?userId={HttpUtility.UrlEncode(userName)}&trackingNumber={HttpUtility.UrlEncode(tn)}&data={httpData}";
+            requestUri = $"InsertTransaction?userId={HttpUtility.UrlEncode(userName)}&trackingNumber={HttpUtility.UrlEncode(encryptedTrackingNumber)}&data={httpData}";
             var result = await tvodRestService.GetAsync(requestUri);
             isSuccess = result.IsSuccessStatusCode;
             if (isSuccess)
