@@ -272,18 +272,18 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                     System.Threading.Thread.Sleep(1000);
 
                     // Both plain and encrypted copies of the two source recordings are removed;
-                    // the merged result is then exported back to appendedFile1's path, whose
+                    // the merged result is then exported back to appendDestinationFile's path, whose
                     // completion is handled by SoundExportDone.
-                    File.Delete(appendedFile1);
-                    File.Delete(appendedFile2);
+                    File.Delete(appendDestinationFile);
+                    File.Delete(appendingFile);
 
-                    File.Delete(appendedFile1.Replace(".wma", ".enc"));
-                    File.Delete(appendedFile2.Replace(".wma", ".enc"));
+                    File.Delete(appendDestinationFile.Replace(".wma", ".enc"));
+                    File.Delete(appendingFile.Replace(".wma", ".enc"));
 
                     // Frequency and channels are taken from the merged sound so the export keeps
                     // its format; the -1 end position together with 0 start exports the whole
                     // sound.
-                    AudioSoundSuite.Instance.PlaybackControl.ExportToFile(AudioSoundSuite.Instance.PlaybackControl.GetFrequency(), AudioSoundSuite.Instance.PlaybackControl.GetChannels(), 0, 0, -1, appendedFile1);
+                    AudioSoundSuite.Instance.PlaybackControl.ExportToFile(AudioSoundSuite.Instance.PlaybackControl.GetFrequency(), AudioSoundSuite.Instance.PlaybackControl.GetChannels(), 0, 0, -1, appendDestinationFile);
                 }
                 else
                 {
@@ -296,12 +296,12 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
             {
                 if (args.nResult == enumErrorCodes.Err_OK)
                 {
-                    // The exported file at appendedFile1 is still plain audio; the encrypted copy
+                    // The exported file at appendDestinationFile is still plain audio; the encrypted copy
                     // goes next to it with the ".enc" extension, which only works while the name
                     // ends in ".wma".
-                    var appendedAudioTransaction = appendedFile1.Replace(".wma", ".enc");
+                    var appendedAudioTransaction = appendDestinationFile.Replace(".wma", ".enc");
     
-                    Encryption.EncryptFile(appendedFile1, appendedAudioTransaction);
+                    Encryption.EncryptFile(appendDestinationFile, appendedAudioTransaction);
 
                     TransactionsController.AppendMode.AudioFileName = appendedAudioTransaction;
                     await TransactionsController.AppendMode.ProcessResults();
@@ -627,8 +627,8 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                 // file's path.
                 Encryption.DecryptFile(appendedTransaction.TransactionFilePath.Replace("_Append", string.Empty), destinationAudioFile.FullName);
 
-                appendedFile1 = destinationAudioFile.FullName;
-                appendedFile2 = appendingAudioFile.FullName;
+                appendDestinationFile = destinationAudioFile.FullName;
+                appendingFile = appendingAudioFile.FullName;
 
                 AudioSoundSuite.Instance.MergeAudioFiles(destinationAudioFile.FullName, appendingAudioFile.FullName);
 
@@ -671,8 +671,8 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
         private bool isRecordSilenceReminderDisplayed;
         private bool isWaveFormAnalysisActive;
         private string internalAudioFilename;
-        private string appendedFile1;
-        private string appendedFile2;
+        private string appendDestinationFile;
+        private string appendingFile;
 
         #endregion
     }
