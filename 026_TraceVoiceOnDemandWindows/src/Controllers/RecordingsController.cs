@@ -493,7 +493,7 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                 var files = UserManager5.GetUserWorkingEncryptedTransactionFiles(GlobalVar.Instance.CurrentTraceServer.ServerID);
                 // A file is selected when it is older than 30 days and its name does not contain
                 // the track number of any saved transaction.
-                foreach (var dataFile in files.Select(file => file).Where(file => file.CreationTime < DateTime.Today.AddDays(-30) && !savedTransactions.Any(row => file.Name.Contains(row.RecordingData.TrackNo))))
+                foreach (var dataFile in files.Where(file => file.CreationTime < DateTime.Today.AddDays(-30) && !savedTransactions.Any(row => file.Name.Contains(row.RecordingData.TrackNo))))
                 {
                     var archivePath = Path.Combine(UserManager5.GetUserArchiveFolder().FullName, dataFile.Name);
                     // If a file of the same name is already in the archive, the working copy is
