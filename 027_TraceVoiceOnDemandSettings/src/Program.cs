@@ -24,10 +24,10 @@ namespace Trace.VoiceOnDemand.Settings
                 Application.SetCompatibleTextRenderingDefault(false);
                 Application.Run(new TvodSettings());
             }
-            catch (Exception x)
+            catch (Exception ex)
             {
-                eventLog.WriteEntry("Trace Voice Settings Error:" + x.Message);
-                MessageBox.Show(x.Message);
+                eventLog.WriteEntry("Trace Voice Settings Error:" + ex.Message);
+                MessageBox.Show(ex.Message);
             }
         }
     }
