@@ -73,8 +73,7 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
             var loginCacheFile = UserManager5.GetUserLoginCacheFileName();
             if ( loginCacheFile.Exists ) {
                 var loginInfoText = File.ReadAllText( loginCacheFile.FullName );
-                var item = JsonConvert.DeserializeObject<AutoLoginItem>( loginInfoText );
-                return item;
+                return JsonConvert.DeserializeObject<AutoLoginItem>( loginInfoText );
             }
 
             return null;
@@ -120,8 +119,7 @@ namespace Trace.VoiceOnDemand.Windows.AppCode
                         loginCacheFile.Delete();
                     }
 
-                    var message = "Cannot log in as user. The cached credentials in the parameters.json file are likely out of date.";
-                    throw new InvalidOperationException( message );
+                    throw new InvalidOperationException( "Cannot log in as user. The cached credentials in the parameters.json file are likely out of date." );
                 }
             }
         }
