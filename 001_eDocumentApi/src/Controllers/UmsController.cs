@@ -70,7 +70,7 @@ namespace eDocument.Api.Controllers
                 var createResult = userManager.Create(user, password);
                 if (createResult.Succeeded)
                 {
-                    var okMsg = new ag<string>("user-successfully-created-ums");
+                    var okMsg = new JsonMessageResponse<string>("user-successfully-created-ums");
                     returnValue = Request.CreateResponse(HttpStatusCode.OK, okMsg, System.Net.Http.Formatting.JsonMediaTypeFormatter.DefaultMediaType);
                 }
                 else

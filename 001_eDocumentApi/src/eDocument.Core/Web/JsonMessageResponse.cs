@@ -1,9 +1,9 @@
 namespace eDocument.Core.Web
 {
     /// <summary>A message answered to the client as a JSON object ({"Message": ...}) rather than a bare value.</summary>
-    public class ag<T>
+    public class JsonMessageResponse<T>
     {
-        public ag(T message)
+        public JsonMessageResponse(T message)
         {
             Message = message;
         }
