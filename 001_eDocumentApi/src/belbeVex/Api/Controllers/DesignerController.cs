@@ -292,7 +292,7 @@ namespace eDocument.Api.Controllers
                     viewerId = viewerIdGuid;
                 }
 
-                var form = ((JToken) jsonForm).SelectToken("form")?.ToObject<JObject>();
+                var form = jsonForm.SelectToken("form")?.ToObject<JObject>();
                 if (form == null)
                 {
                     return Request.CreateResponse(HttpStatusCode.NoContent, @"Form finnes ikke i json");
@@ -319,7 +319,7 @@ namespace eDocument.Api.Controllers
                     CustomerId = customerId
                 });
 
-                var resources = ((JToken) jsonForm).SelectToken("resources")?.ToObject<JObject>();
+                var resources = jsonForm.SelectToken("resources")?.ToObject<JObject>();
                 if (resources == null)
                 {
                     return Request.CreateResponse(HttpStatusCode.NoContent, @"Resources finnes ikke i json");
@@ -1311,7 +1311,7 @@ namespace eDocument.Api.Controllers
                 return Request.CreateResponse(HttpStatusCode.BadRequest, result.Message);
             }
 
-            var form = ((JToken)jsonForm).SelectToken("form")?.ToObject<JObject>();
+            var form = jsonForm.SelectToken("form")?.ToObject<JObject>();
             if (form == null)
             {
                 return Request.CreateResponse(HttpStatusCode.BadRequest, "Form finnes ikke i JSON.");
@@ -1330,7 +1330,7 @@ namespace eDocument.Api.Controllers
                 return errorResponse2;
             }
 
-            var comment = ((JToken) jsonForm).SelectToken("comment")?.ToObject<string>();
+            var comment = jsonForm.SelectToken("comment")?.ToObject<string>();
             var setAsCurrentVersionResponse = SetAsCurrentVersion(templateVersionId, comment, customerId);
             if (setAsCurrentVersionResponse.IsSuccessStatusCode)
             {
@@ -1388,7 +1388,7 @@ namespace eDocument.Api.Controllers
             {
                 var comment = "";
                 if (jsonForm != null)
-                    comment = ((JToken) jsonForm).SelectToken("comment")?.ToObject<string>();
+                    comment = jsonForm.SelectToken("comment")?.ToObject<string>();
                 var setAsCurrentVersionResponse = SetAsCurrentVersion(templateVersionId, comment, customerId);
                 if (setAsCurrentVersionResponse.IsSuccessStatusCode)
                 {
@@ -1425,7 +1425,7 @@ namespace eDocument.Api.Controllers
                     if (draftVersion != null && ((template.IsLockedBySuperAdmin && apiUserInSuperGroup != null &&
                                                 apiUserInSuperGroup.IsSuperAdmin) || !template.IsLockedBySuperAdmin))
                     {
-                        var comment = ((JToken) jsonForm).SelectToken("comment")?.ToObject<string>();
+                        var comment = jsonForm.SelectToken("comment")?.ToObject<string>();
                         var setAsCurrentVersionResponse = SetAsCurrentVersion(templateVersionId, comment, customerId);
                         if (setAsCurrentVersionResponse.IsSuccessStatusCode)
                         {
@@ -1458,7 +1458,7 @@ namespace eDocument.Api.Controllers
             }
 
             if (jsonForm == null) return Request.CreateResponse(HttpStatusCode.NotFound, "Json mangler i body.");
-            var comment = ((JToken)jsonForm).SelectToken("comment")?.ToObject<string>();
+            var comment = jsonForm.SelectToken("comment")?.ToObject<string>();
             var setAsCurrentVersionResponse = SetAsCurrentVersion(templateVersionId, comment, customerId);
             if (setAsCurrentVersionResponse.IsSuccessStatusCode && status == STATUS_CHANGED)
             {
