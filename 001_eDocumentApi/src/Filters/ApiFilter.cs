@@ -45,7 +45,7 @@ namespace eDocument.Api.Filters
                     // A logged-out session gets its JWT cookie deleted but no error result and no
                     // principal, so the request proceeds unauthenticated. The cookie is marked
                     // secure only when the request came over HTTPS.
-                    JwtCookie.Remove(((IJwtConfigurationSettings)ServerConfigurationSettings.Instance).JwtCookieName, ((IJwtConfigurationSettings)ServerConfigurationSettings.Instance).JwtCookieDomain,
+                    JwtCookie.Remove(ServerConfigurationSettings.Instance.JwtCookieName, ServerConfigurationSettings.Instance.JwtCookieDomain,
                         context.Request.RequestUri.Scheme == Uri.UriSchemeHttps);
                     return Task.CompletedTask;
                 }
