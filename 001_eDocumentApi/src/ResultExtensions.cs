@@ -13,7 +13,7 @@ namespace eDocument.Api
     {
         public static HttpResponseMessage ToHttpResponseMessage(this Result result, HttpRequestMessage request)
         {
-            if ((object) result == null) throw new ArgumentNullException(nameof(result));
+            if (result == null) throw new ArgumentNullException(nameof(result));
             if (request == null) throw new ArgumentNullException(nameof(request));
 
             HttpResponseMessage response;
