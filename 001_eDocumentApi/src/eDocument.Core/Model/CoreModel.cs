@@ -329,8 +329,8 @@ namespace eDocument.Core.Model
         {
             eDocumentInstanceID = Guid.TryParse((string)state["instanceId"], out Guid instanceId) ? instanceId : Guid.Empty;
             SubmituserUsername = (string)state["submitUser"];
-            TaskId = Guid.TryParse((string)state["taskId"], out Guid taskId) ? taskId : (Guid?)null;
-            AutosaveId = Guid.TryParse((string)state["autosaveId"], out Guid autosaveId) ? autosaveId : (Guid?)null;
+            TaskId = Guid.TryParse((string)state["taskId"], out Guid taskId) ? taskId : null;
+            AutosaveId = Guid.TryParse((string)state["autosaveId"], out Guid autosaveId) ? autosaveId : null;
             IsReadOnly = (bool?)state["readOnly"] ?? false;
         }
 

@@ -76,7 +76,7 @@ namespace eDocument.Core.Model
             var document = new XmlDocument();
             document.LoadXml(xml);
             XmlElement root = document.DocumentElement;
-            Guid? Id(string name) => Guid.TryParse(root.GetAttribute(name), out Guid value) ? value : (Guid?)null;
+            Guid? Id(string name) => Guid.TryParse(root.GetAttribute(name), out Guid value) ? value : null;
 
             var model = new CoreModel
             {

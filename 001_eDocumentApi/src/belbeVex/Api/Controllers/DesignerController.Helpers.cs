@@ -278,7 +278,7 @@ namespace eDocument.Api.Controllers
             }
 
             var result = _templateVersionRepository.SetAsCurrentVersion(templateVersionId, comment,
-                Guid.TryParse(apiUser.AdminUserId, out var adminUserId) ? adminUserId : (Guid?)null);
+                Guid.TryParse(apiUser.AdminUserId, out var adminUserId) ? adminUserId : null);
             return result.IsSuccess ? Request.CreateResponse(HttpStatusCode.OK) : ToResponse(result);
         }
 
