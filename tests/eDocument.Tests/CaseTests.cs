@@ -136,7 +136,7 @@ namespace eDocument.Tests
                 File.WriteAllText(Path.Combine(folder, id.ToString()), $"<eDocument instanceId=\"{id}\"><fields><field id=\"name\">{id:N}</field></fields></eDocument>");
             string body = "{ 'formId': 'soknad', 'from': '2024-03-01', 'to': '2024-03-31' }";
 
-            JArray rows = (JArray)Json(_site.Client(CaseDb.Ann).PostAsync("kunde1/downloadFormData", Body(body)), a => a);
+            JArray rows = Json(_site.Client(CaseDb.Ann).PostAsync("kunde1/downloadFormData", Body(body)), a => a);
 
             JToken row = Assert.Single(rows);
             Assert.Equal(CaseDb.Submitted[0].ToString(), (string)row["instanceId"]);
