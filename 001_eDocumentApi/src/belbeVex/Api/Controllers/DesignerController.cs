@@ -70,8 +70,7 @@ namespace eDocument.Api.Controllers
         public Result<JObject> CanConvertBinaryToJson(string customerId, Guid templateId)
         {
             var user = ApiUser.FromPrincipal(User);
-            var result = _designerApi.ConvertBinaryToJson(user, templateId, canConvert: true);
-            return result;
+            return _designerApi.ConvertBinaryToJson(user, templateId, canConvert: true);
         }
 
         [HttpGet]
@@ -221,8 +220,7 @@ namespace eDocument.Api.Controllers
                 var o = JsonConvert.DeserializeObject(mod);
                 if (o != null)
                 {
-                    var result = JsonConvert.DeserializeObject<T>(o.ToString());
-                    return result;
+                    return JsonConvert.DeserializeObject<T>(o.ToString());
                 }
             }
             return default(T);
@@ -773,8 +771,7 @@ namespace eDocument.Api.Controllers
             var customerOptions = consumer.JsonProperties != null ? JObject.Parse(consumer.JsonProperties) : null;
             if (customerOptions == null) return null;
 
-            var standardValues = customerOptions["standardValues"];
-            return standardValues;
+            return customerOptions["standardValues"];
         }
 
         public JToken GetDefaultStandardValues()
@@ -920,8 +917,7 @@ namespace eDocument.Api.Controllers
                 standard = true
             };
             apiList.Add(noark);
-            var noarkList = JsonConvert.SerializeObject(apiList);
-            return noarkList;
+            return JsonConvert.SerializeObject(apiList);
         }
 
         [HttpPost]
@@ -2040,8 +2036,7 @@ namespace eDocument.Api.Controllers
         [TokenAuthenticationFilter(true)]
         public Result<JArray> GetListOfAllForms(string customerId, string filter = null)
         {
-            var result = _designerApi.GetAllTemplates(ApiUser.FromPrincipal(User), customerId, filter);
-            return result;
+            return _designerApi.GetAllTemplates(ApiUser.FromPrincipal(User), customerId, filter);
         }
 
         private bool CreateDraft(string status, bool hasDraft)
