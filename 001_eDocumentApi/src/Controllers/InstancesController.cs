@@ -229,8 +229,7 @@ namespace eDocument.Api.Controllers
                 }
 
                 await Request.Content.ReadAsMultipartAsync(provider).ConfigureAwait(false);
-                var filePath = _configurationSettings.AttachmentRepositoryFolder + "/" + provider.GetFileName();
-                return filePath;
+                return _configurationSettings.AttachmentRepositoryFolder + "/" + provider.GetFileName();
             });
 
             string encryptValue = null;

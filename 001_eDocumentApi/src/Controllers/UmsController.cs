@@ -283,8 +283,7 @@ namespace eDocument.Api.Controllers
             var isSecure = Request.RequestUri.Scheme == Uri.UriSchemeHttps;
             JwtCookie.Remove(_configurationSettings.JwtCookieName, _configurationSettings.JwtCookieDomain, isSecure);
             AddSessionInfoHeaders();
-            var returnValue = Request.CreateResponse(HttpStatusCode.OK);
-            return returnValue;
+            return Request.CreateResponse(HttpStatusCode.OK);
         }
 
         private static void AddSessionInfoHeaders()

@@ -166,8 +166,7 @@ namespace eDocument.Api.Controllers
 
             var bundle = _downloadBundleHandler.GetBundle(bundleToken, apiToken);
             
-            var response = Request.CreateResponse(HttpStatusCode.OK, bundle);
-            return response;
+            return Request.CreateResponse(HttpStatusCode.OK, bundle);
         }
 
         [AcceptVerbs("POST")]
@@ -179,8 +178,7 @@ namespace eDocument.Api.Controllers
 
             var attachmentList = _getAttachmentListHandler.GetAttachmentList(pendingProcessId, actionId, postData, apiToken);
 
-            var response = Request.CreateResponse(HttpStatusCode.OK, attachmentList);
-            return response;
+            return Request.CreateResponse(HttpStatusCode.OK, attachmentList);
         }
 
         [AcceptVerbs("GET")]
@@ -264,8 +262,7 @@ namespace eDocument.Api.Controllers
 
             var paramsObject =  _downloadXslParams.DownloadXslParams(pendingProcessId, actionId, xslParametersString, apiToken);
 
-            var response = Request.CreateResponse(HttpStatusCode.OK, paramsObject);
-            return response;
+            return Request.CreateResponse(HttpStatusCode.OK, paramsObject);
         }
 
         [AcceptVerbs("POST")]
