@@ -98,8 +98,7 @@ namespace eDocument.Api
 
         private RSACryptoServiceProvider CreateKey()
         {
-            var key = new RSACryptoServiceProvider();
-            return key;
+            return new RSACryptoServiceProvider();
         }
 
         private void SaveKey(RSACryptoServiceProvider key, IConfigurationSettings configurationSettings)
