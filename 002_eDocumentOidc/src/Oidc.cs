@@ -179,8 +179,7 @@ namespace eDocument.Oidc
         internal string GetIssuer()
         {
             JToken wellKnown = GetWellKnown();
-            string issuer = wellKnown.Value<string>("issuer");
-            return issuer;
+            return wellKnown.Value<string>("issuer");
         }
 
         private static X509Certificate2 GetCertificate(string certificateThumbprint)
@@ -202,8 +201,7 @@ namespace eDocument.Oidc
                 // ambiguous.
                 if (certCollection.Count >= 2) throw new Exception($"Multiple, {certCollection.Count}, cert with thumbprint found: '{certificateThumbprint}'");
                 if (certCollection[0] == null) throw new Exception("No cert with thumbprint found: '" + certificateThumbprint + "'");
-                var returnValue = certCollection[0];
-                return returnValue;
+                return certCollection[0];
             }
         }
 
