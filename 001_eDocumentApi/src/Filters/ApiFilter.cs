@@ -87,7 +87,6 @@ namespace eDocument.Api.Filters
                 var data = (Result) result.Value;
                 actionExecutedContext.Response = data.ToHttpResponseMessage(actionExecutedContext.Request);
             }
-            var apiUserPrincipal = actionExecutedContext.ActionContext.RequestContext.Principal as ApiUser.ApiUserPrincipal;
         }
     }
 }
