@@ -1,55 +1,37 @@
-namespace OutlookHelper {
-    public enum EMarkupMode {
-        wdBalloonRevisions = 0,
-        wdInLineRevisions = 1,
-        wdMixedRevisions = 2
-    }
+using System;
+using Microsoft.VisualBasic;
 
+namespace OutlookHelper
+{
     /// <summary>
-    /// PrinterDefault is -1, so the values are not a zero-based run. Code that uses a value as an
-    /// index or checks a range must allow for it.
+    /// Entry point. Loads the start-up instructions, then runs one job chosen by m_sHelperAction,
+    /// and hands its success flag to OLCloseHelperApp.
     /// </summary>
-    public enum EPageOrientation {
-        Portright = 0,
-        Landscape = 1,
-        PrinterDefault = -1
-    }
-
-    /// <summary>
-    /// Members are declared out of numeric order. Simple is 1, sitting between None at 0 and All at
-    /// 2.
-    /// </summary>
-    public enum ERevisionsMarkup {
-        wdRevisionsMarkupAll = 2,
-        wdRevisionsMarkupNone = 0,
-        wdRevisionsMarkupSimple = 1
-    }
-
-    public enum Position {
-        left = 0,
-        top = 1,
-        right = 2,
-        bottom = 3,
-        center = 4
-    }
-
-    public enum WdRevisionsView {
-
-        wdRevisionsViewFinal = 0,
-        wdRevisionsViewOriginal = 1
-
-    }
-
-  
-
-    public enum WordFileFormat {
-
-        Pdf = 0,
-
-        PdfA = 1,
-
-        Xps = 2,
-
-        Doc = 3
+    static class Module1
+    {
+        [STAThread]
+        public static void Main()
+        {
+            var _processor = new CMessageProcessor();
+            {
+                // If loading fails, the helper is closed with a failure result; OLCloseHelperApp ends
+                // the process, so the action switch below runs only after a successful load.
+                if ((_processor.MSGHelperLoadCMD() == false))
+                {
+                    _processor.OLCloseHelperApp(false);
+                }
+            }
+            switch (_processor.m_sHelperAction)
+            {
+                case "download":
+                    _processor.OLCloseHelperApp(_processor.DownloadMSGFiles());
+                    break;
+                // Any action other than "download", including an empty one, processes a single
+                // message file.
+                default:
+                    _processor.OLCloseHelperApp(_processor.ProcessMSGFile());
+                    break;
+            }
+        }
     }
 }
