@@ -293,7 +293,7 @@ namespace ABCHelper
         public string HtmlEncode(string s)
         {
             string result;
-            if (Microsoft.VisualBasic.Information.IsNothing((object)s))
+            if (Microsoft.VisualBasic.Information.IsNothing(s))
                 return null;
             // Reserves about 20% extra for entities plus a little room for the wrapper tags.
             StringBuilder builder = new StringBuilder(Convert.ToInt32(s.Length * 1.2 + 4.0));
@@ -330,7 +330,7 @@ namespace ABCHelper
                     default:
                         // Characters 160..255 are written as numeric entities, e.g. '©' (169)
                         // becomes "&#169;".
-                        if (((int)ch >= 160) & ((int)ch < 256))
+                        if ((ch >= 160) & (ch < 256))
                         {
                             builder.Append("&#");
                             builder.Append(Convert.ToInt16(ch).ToString(CultureInfo.InvariantCulture));

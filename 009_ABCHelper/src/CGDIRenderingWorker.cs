@@ -56,7 +56,7 @@ namespace ABCHelper
 			if (m_Data.m_cmdSet.m_nPrintAsImage > 1)
 				nDPI = Conversions.ToInteger(CMath.Minimum(m_Data.m_cmdSet.m_nPrintAsImage, nDPI));
 
-			abcItem.m_abcDoc.Rendering.DotsPerInch = (double)nDPI;
+			abcItem.m_abcDoc.Rendering.DotsPerInch = nDPI;
 			// Rotation is applied later through the GDI transform, so automatic rotation here
 			// would rotate the page twice.
 			abcItem.m_abcDoc.Rendering.AutoRotate = false;
@@ -67,7 +67,7 @@ namespace ABCHelper
 
 			// -1 means no colour space override; other values are passed through as
 			// ColorSpaceType.
-			if (-1 == (int)m_Data.m_cmdSet.m_nCS)
+			if (-1 == m_Data.m_cmdSet.m_nCS)
 				abcItem.m_abcDoc.Rendering.ColorSpace = ColorSpaceType.NotSet;
 			else
 				abcItem.m_abcDoc.Rendering.ColorSpace = (ColorSpaceType)m_Data.m_cmdSet.m_nCS;
@@ -85,7 +85,7 @@ namespace ABCHelper
 				FlattenTransparencyOperation flattenTransparencyOperation = new FlattenTransparencyOperation();
 				flattenTransparencyOperation.DotsPerInch = abcItem.m_abcDoc.Rendering.DotsPerInch;
 				
-				if (-1 == (int)m_Data.m_cmdSet.m_nCS)
+				if (-1 == m_Data.m_cmdSet.m_nCS)
 					flattenTransparencyOperation.ColorSpace = ColorSpaceType.NotSet;
 				else
 					flattenTransparencyOperation.ColorSpace = (ColorSpaceType)m_Data.m_cmdSet.m_nCS;

@@ -301,7 +301,7 @@ namespace ABCHelper
 			if (m_Data.m_cmdSet.m_nPrintAsImage > 1)
 				nDPI = Conversions.ToInteger(CMath.Minimum(m_Data.m_cmdSet.m_nPrintAsImage, nDPI));
 
-			m_abcItem.m_abcDoc.Rendering.DotsPerInch = (double)nDPI;
+			m_abcItem.m_abcDoc.Rendering.DotsPerInch = nDPI;
 			m_abcItem.m_abcDoc.Rendering.AutoRotate = false;
 
 			m_abcItem.m_abcDoc.SetInfo(0,
@@ -309,7 +309,7 @@ namespace ABCHelper
 				 m_Data.m_cmdSet.m_sPrinterName);
 
 
-			if (-1 == (int)m_Data.m_cmdSet.m_nCS)
+			if (-1 == m_Data.m_cmdSet.m_nCS)
 				m_abcItem.m_abcDoc.Rendering.ColorSpace = ColorSpaceType.NotSet;
 			else
 				m_abcItem.m_abcDoc.Rendering.ColorSpace = (ColorSpaceType)m_Data.m_cmdSet.m_nCS;
@@ -325,7 +325,7 @@ namespace ABCHelper
 				FlattenTransparencyOperation flattenTransparencyOperation = new FlattenTransparencyOperation();
 				flattenTransparencyOperation.DotsPerInch = m_abcItem.m_abcDoc.Rendering.DotsPerInch;
 
-				if (-1 == (int)m_Data.m_cmdSet.m_nCS)
+				if (-1 == m_Data.m_cmdSet.m_nCS)
 					flattenTransparencyOperation.ColorSpace = ColorSpaceType.NotSet;
 				else
 					flattenTransparencyOperation.ColorSpace = (ColorSpaceType)m_Data.m_cmdSet.m_nCS;
