@@ -56,7 +56,7 @@ namespace SEHelper
             CRange r;
             r = new CRange();
 
-            r.m_nFirst = (int)CMath.Maximum((object)(r2.m_nFirst), (object)m_nFirst);
+            r.m_nFirst = (int)CMath.Maximum(r2.m_nFirst, m_nFirst);
             int nR2Last = r2.m_nLast;
             if (nR2Last < 0)
             {
@@ -69,7 +69,7 @@ namespace SEHelper
                 // 1 - 3 = 8.
                 nThisLast = nR2Last - (nLAST - nThisLast);
             }
-            r.m_nLast = nR2Last < 0 ? nThisLast : (int)CMath.Minimum((object)nR2Last, (object)nThisLast);
+            r.m_nLast = nR2Last < 0 ? nThisLast : (int)CMath.Minimum(nR2Last, nThisLast);
             // Null means first exceeds a definite last, i.e. no shared item.
             if ((r.m_nLast >= 0 || nR2Last >= 0) && r.m_nFirst > r.m_nLast)
             {

@@ -167,7 +167,7 @@ namespace MCADHelper
             {
                 if (kvp.Key.ToString().ToLower() == "-spwd")
                 {
-                    sCmdLine += "'" + (object)kvp.Key + "' '";
+                    sCmdLine += "'" + kvp.Key + "' '";
                     for (int nPos = kvp.Value.ToString().Length; nPos > 0; nPos--)
                     {
                         sCmdLine += "*";
@@ -176,7 +176,7 @@ namespace MCADHelper
                 }
                 else
                 {
-                    sCmdLine += "'" + (object)kvp.Key + "' '" + (object)kvp.Value + "' ";
+                    sCmdLine += "'" + kvp.Key + "' '" + kvp.Value + "' ";
                 }
             }
             
@@ -196,11 +196,11 @@ namespace MCADHelper
             {
                 if (kvp.Key.ToString().ToLower() == "-spwd")
                 {
-                    sCmdLine += (object)kvp.Key + " '" + new string('*', kvp.Value.ToString().Length) + "'<br>" + "\r\n";
+                    sCmdLine += kvp.Key + " '" + new string('*', kvp.Value.ToString().Length) + "'<br>" + "\r\n";
                 }
                 else
                 {
-                    sCmdLine += (object)kvp.Key + " '" + (object)kvp.Value + "'<br>" + "\r\n";
+                    sCmdLine += kvp.Key + " '" + kvp.Value + "'<br>" + "\r\n";
                 }
             }
 
