@@ -241,7 +241,7 @@ namespace AcrobatHelper
                }
                // Open returning false is turned into an exception so that the cleanup path below
                // runs once for both kinds of failure.
-               if (Operators.ConditionalCompareObjectEqual(bOpened, (object) false, false))
+               if (Operators.ConditionalCompareObjectEqual(bOpened, false, false))
                {
                    throw (new Exception("AVDocument.Open('" + sFilePath + "') failed!"));
                };
@@ -606,7 +606,7 @@ namespace AcrobatHelper
                // Each moved file gets a unique name in the destination. Only files that moved are
                // added to the output list.
                string sTargetFileName = CreateUnicueFileName(ref sCondPath, false);
-               if (Conversions.ToBoolean(MoveFile(ref sFilePath, ref sTargetFileName)))
+               if (MoveFile(ref sFilePath, ref sTargetFileName))
                   m_saOutFilesList.Add(sTargetFileName);
             }
             
@@ -831,7 +831,7 @@ namespace AcrobatHelper
                     {
                         double fTimeSpent = -1.0;
                         if (!Information.IsNothing(m_HelperStartTime) == true)
-                            fTimeSpent = (double)(DateAndTime.Now.ToLocalTime() - m_HelperStartTime).TotalSeconds;
+                            fTimeSpent = (DateAndTime.Now.ToLocalTime() - m_HelperStartTime).TotalSeconds;
 
                         Clean();
 

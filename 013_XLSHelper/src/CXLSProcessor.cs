@@ -782,7 +782,7 @@ namespace XLSHelper
                 SpannedMsgToLog("  ExportExcelFile(): Document is exported to '" + sUnicueFileName + "'.");
                 // Success at the end depends on the move into the final path, not only on the
                 // export.
-                bRetVal = Conversions.ToBoolean(MoveFile(ref sUnicueFileName, ref sOutFile));
+                bRetVal = MoveFile(ref sUnicueFileName, ref sOutFile);
             }
             else
             {
