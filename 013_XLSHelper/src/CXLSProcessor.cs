@@ -304,7 +304,7 @@ namespace XLSHelper
                 NewLateBinding.LateSet(itfXLApp, null, "DisplayAlerts", new object[] { false }, null, null);
                 NewLateBinding.LateSet(itfXLApp, null, "EnableLargeOperationAlert", new object[] { false }, null, null);
                 NewLateBinding.LateSet(itfXLApp, null, "AlertBeforeOverwriting", new object[] { false }, null, null);
-                NewLateBinding.LateSet(itfXLApp, null, "FeatureInstall", new object[] { 0 }, null, null);
+                NewLateBinding.LateSet(itfXLApp, null, "FeatureInstall", new object[] { msoFeatureInstallNone }, null, null);
             }
             catch(Exception ex)
             {
@@ -314,8 +314,8 @@ namespace XLSHelper
             // Added for suppress "enable macros" dialog (Excel 2010 and more)
             if (GetExcelVersion(itfXLApp) >= 2010)
             {
-                NewLateBinding.LateSet(itfXLApp, null, "AutomationSecurity", new object[] { 3 }, null, null); // msoAutomationSecurityForceDisable =3 
-                NewLateBinding.LateSet(itfXLApp, null, "FileValidation", new object[] { 1 }, null, null);
+                NewLateBinding.LateSet(itfXLApp, null, "AutomationSecurity", new object[] { msoAutomationSecurityForceDisable }, null, null);
+                NewLateBinding.LateSet(itfXLApp, null, "FileValidation", new object[] { msoFileValidationSkip }, null, null);
             }
             //=========================================
             // Read active printer
@@ -756,7 +756,7 @@ namespace XLSHelper
                     case (int)XlFixedFormatType.xlTypeXPS:
                         SpannedMsgToLog(" ExportExcelFile(): try call ExportAsFixedFormat('" + sUnicueFileName + "', " + Conversions.ToString(nOutFMT) + ")");
                         //=======================================
-                        NewLateBinding.LateCall(itfXLBook, null, "ExportAsFixedFormat", new object[] { nOutFMT, sUnicueFileName ,0 ,true, false ,nStart,nEnd,false }, null, null, null, true);
+                        NewLateBinding.LateCall(itfXLBook, null, "ExportAsFixedFormat", new object[] { nOutFMT, sUnicueFileName ,xlQualityStandard ,true, false ,nStart,nEnd,false }, null, null, null, true);
                         bRetVal = true;
                         break;// end case xlTypePDF, xlTypeXPS:
                     case (int)XlFixedFormatType.xlTypeXLS:
