@@ -66,8 +66,7 @@ namespace ABCHelper
             double wInch = MM2Inch(zpl_width);
             double hInch = MM2Inch(zpl_height);
             byte[] byteArray = Encoding.UTF8.GetBytes(srcStr);
-            // 3072 = TLS 1.2, which has no named value in .NET Framework 4.0
-            ServicePointManager.SecurityProtocol |= (SecurityProtocolType)3072;
+            ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
             // The label service takes the label size in inches, formatted with the invariant culture
             // so the decimal separator is always '.', e.g. 100 x 150 mm becomes
             // "3.93700787401575x5.90551181102362". Its address is the LabelServiceUrl setting.
