@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Const;
 using Utils;
 using static FCTaskProc.ITaskProc;
 
@@ -261,7 +262,7 @@ namespace FCTaskProc
                 case EHelperID.HID_AdobeReader:
                     // -phandling: 1 none, 2 fit, 3 shrink; -prnasimg is both the switch and the dpi.
                     string sHandling = ps.nScaleMode == EScaleMode.FIT_TO_PAPER ? "2" : ps.nScaleMode == EScaleMode.SHRINK_TO_PAPER ? "3" : "1";
-                    args.AddRange(new[] { "-prnasimg", ps.bPrintAsImage ? (ps.nResolutionID > 0 ? ps.nResolutionID : 300).ToString() : "0",
+                    args.AddRange(new[] { "-prnasimg", ps.bPrintAsImage ? (ps.nResolutionID > 0 ? ps.nResolutionID : (int)StdRasterization.dpiRasterization).ToString() : "0",
                         "-phandling", sHandling,
                         "-traybysize", Bool(ps.nSourceTrayID == (int)SourceTrayId.SelectByPaperSize),
                         "-autorotate", Bool(ps.nAutoRotate == EAutoRotation.ENABLE_AUTO_ROTATE),
@@ -281,7 +282,7 @@ namespace FCTaskProc
                 case EHelperID.HID_ABCHelper:
                     // ABCHelper prints every page: it reads no page range.
                     args.AddRange(new[] { "-pageorient", sOrient,
-                        "-prnasimg", ps.bPrintAsImage ? (ps.nResolutionID > 0 ? ps.nResolutionID : 300).ToString() : "0",
+                        "-prnasimg", ps.bPrintAsImage ? (ps.nResolutionID > 0 ? ps.nResolutionID : (int)StdRasterization.dpiRasterization).ToString() : "0",
                         "-autorotate", Bool(ps.nAutoRotate == EAutoRotation.ENABLE_AUTO_ROTATE),
                         "-center", Bool(ps.nHorAlign == EHAlign.ALIGN_HCENTER || ps.nVerAlign == EVAlign.ALIGN_VCENTER) });
                     break;
