@@ -62,7 +62,6 @@ namespace ABCHelper
         }
         public bool LabelsPackToPDF(string srcStr, string sOurFile, int zpl_dpmm, double zpl_width, double zpl_height)
         {
-            bool result;
             double wInch = MM2Inch(zpl_width);
             double hInch = MM2Inch(zpl_height);
             byte[] byteArray = Encoding.UTF8.GetBytes(srcStr);
@@ -95,8 +94,7 @@ namespace ABCHelper
                 return false;
             }
 
-            result = true;
-            return result;
+            return true;
         }
         // " Метод конвертує файл у форматі ZPL на диску 
         // " і повертає список преобразованих файлів у форматі PDF
@@ -291,7 +289,6 @@ namespace ABCHelper
         }
         public string HtmlEncode(string s)
         {
-            string result;
             if (Microsoft.VisualBasic.Information.IsNothing(s))
                 return null;
             // Reserves about 20% extra for entities plus a little room for the wrapper tags.
@@ -348,8 +345,7 @@ namespace ABCHelper
                     nCntInSringAfterReturn = 0;
             }
             builder.Append("</pre></body></html>");
-            result = builder.ToString();
-            return result;
+            return builder.ToString();
         }
         public Doc LoadHTML(string sFile, int nEngineType)
         {
@@ -449,8 +445,7 @@ namespace ABCHelper
 
                 case ".zpl":
                     {
-                        List<string> destFiles = new List<string>();
-                        destFiles = ConvertZPL2PDF(sFile, m_Data.m_hlpVars.m_sHelperFolder, m_Data.m_cmdSet.zpl_dpmm, m_Data.m_cmdSet.zpl_width, m_Data.m_cmdSet.zpl_height);
+                        List<string> destFiles = ConvertZPL2PDF(sFile, m_Data.m_hlpVars.m_sHelperFolder, m_Data.m_cmdSet.zpl_dpmm, m_Data.m_cmdSet.zpl_width, m_Data.m_cmdSet.zpl_height);
                         docDest = LoadDocs(destFiles);
                         break;
                     }

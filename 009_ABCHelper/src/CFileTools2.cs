@@ -79,7 +79,6 @@ namespace ABCHelper
                 catch (Exception ex)
                 {
                     ProjectData.SetProjectError(ex);
-                    Exception ex1 = ex;
                     ProjectData.ClearProjectError();
                 }
             }
@@ -90,8 +89,7 @@ namespace ABCHelper
 
         public static long GetFileLength(ref string sFilePath)
         {
-            long functionReturnValue = FileSystem.FileLen(sFilePath);
-            return functionReturnValue;
+            return FileSystem.FileLen(sFilePath);
         }
 
 
@@ -144,7 +142,6 @@ namespace ABCHelper
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception ex1 = ex;
                 ProjectData.ClearProjectError();
             }
 
@@ -264,7 +261,6 @@ namespace ABCHelper
                 return true;
             }
 
-            bool bFileNameTooLong;
             int nMaxFileNameLen;
 
             string sDstDirectory = GetFileDirectory(ref sSrcPath) ?? "";
@@ -275,9 +271,7 @@ namespace ABCHelper
             // which is counted here as an empty string.
             nMaxFileNameLen = checked(m_nMaxPathLen - (sDstDirectory.Length + 1 + sFileExt.Length));
 
-            bFileNameTooLong = sFileName.Length > nMaxFileNameLen;
-
-            return bFileNameTooLong;
+            return sFileName.Length > nMaxFileNameLen;
         }
 
 
@@ -408,7 +402,6 @@ namespace ABCHelper
                 catch (SecurityException ex)
                 {
                     ProjectData.SetProjectError(ex);
-                    SecurityException ex1 = ex;
                     ProjectData.ClearProjectError();
                 }
 
@@ -418,7 +411,6 @@ namespace ABCHelper
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception ex1 = ex;
                 ProjectData.ClearProjectError();
             }
 
