@@ -42,9 +42,8 @@ namespace InventorHelper {
                     _Log("<span>" + msg + "</span>", w);
                 }
             }
-            catch (Exception exception1) {
-                ProjectData.SetProjectError(exception1);
-                Exception ex = exception1;
+            catch (Exception ex) {
+                ProjectData.SetProjectError(ex);
                 ProjectData.ClearProjectError();
             }
         }
@@ -141,9 +140,8 @@ namespace InventorHelper {
 
                 bret = true;
             }
-            catch (Exception exception1) {
-                ProjectData.SetProjectError(exception1);
-                Exception ex = exception1;
+            catch (Exception ex) {
+                ProjectData.SetProjectError(ex);
                 MsgToLog(ex.Message);
                 ProjectData.ClearProjectError();
             }
@@ -178,8 +176,8 @@ namespace InventorHelper {
                     bSelfManager = false;
 
                 }
-                catch (Exception exception1) {
-                    ProjectData.SetProjectError(exception1);
+                catch (Exception ex) {
+                    ProjectData.SetProjectError(ex);
                     MsgToLog("ProcessInventorFile() - 4");
                     MsgToLog("ProcessInventorFile() - 4-1");
                     // Reached only when no running instance is registered; this helper now owns
@@ -232,9 +230,8 @@ namespace InventorHelper {
 
                 MsgToLog("ProcessInventorFile() - 10");
             }
-            catch (Exception exception2) {
-                ProjectData.SetProjectError(exception2);
-                Exception ex = exception2;
+            catch (Exception ex) {
+                ProjectData.SetProjectError(ex);
                 MsgToLog(ex.Message);
                 ProjectData.ClearProjectError();
             }
