@@ -86,10 +86,9 @@ namespace MCADHelper
             // A comma is turned into a dot, so "1,5" parses as 1.5 under the invariant culture. If
             // TryParse fails, d is 0, not dDefault.
             sValue = GetFeatureValue(sFeature, dDefault.ToString()).Replace(',', '.');
-            CultureInfo info = CultureInfo.InvariantCulture;
 
             double d;
-            Double.TryParse(sValue, NumberStyles.Float, info, out d);
+            Double.TryParse(sValue, NumberStyles.Float, CultureInfo.InvariantCulture, out d);
 
             return d; 
         }

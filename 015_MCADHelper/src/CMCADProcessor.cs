@@ -235,9 +235,8 @@ namespace MCADHelper
             {
                 object doc = NewLateBinding.LateGet(oDoc, null, "Open", new object[] { m_sSrcFile }, null, null, null);
 
-                int num = m_nCopiesToPrint;
                 // PrintAll runs once per requested copy.
-                for (int i = 1; i <= num; i++)
+                for (int i = 1; i <= m_nCopiesToPrint; i++)
                 {
                     NewLateBinding.LateCall(doc, null, "PrintAll", null, null, null, null, true);
                 }
