@@ -75,15 +75,14 @@ namespace SEHelper
 		public int Str2Int(string s)
 		{
             int nResult = default;
-            var _with1 = default(char[]);
-            _with1 = new char[] {
+            char[] brackets = new char[] {
 				'[',
 				']',
 				'(',
 				')'
 
 			};
-            s = s.Trim(_with1);
+            s = s.Trim(brackets);
             int nPos = s.IndexOf("-");
             if (nPos < 0)
             {

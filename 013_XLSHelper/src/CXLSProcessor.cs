@@ -214,8 +214,8 @@ namespace XLSHelper
                 var xlHWND = new IntPtr(Conversions.ToInteger(Interaction.CallByName(ExcelApp, "Hwnd", CallType.Get)));
                 // Command 6 minimizes the window first, so that setting Visible to true afterwards
                 // starts Excel as a visible process while its window stays out of the user's way.
-                // The return value W is not checked.
-                int W = ShowWindow(xlHWND, 6);
+                // The return value is not checked.
+                ShowWindow(xlHWND, 6);
 
                 NewLateBinding.LateSet(ExcelApp, null, "Visible", new object[] { true }, null, null);
                 

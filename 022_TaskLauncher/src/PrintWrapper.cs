@@ -457,14 +457,13 @@ namespace TaskLauncher
                 }
 
                 log?.Info($"TL.Print \"{filepath}\" on \"{ini.GetString("Query", "PrinterName", "?")}\", Helper={hlpList[0]}\n");
-                var tpdata = new FCTaskProc.ITaskProc.Print_DataExchange
+                var pde = new FCTaskProc.ITaskProc.Print_DataExchange
                 {
                     sFile = filepath,
                     jobIniFile = null,
                     bStartNewPrintSession = ini.GetBool("Query", "StartPrintSession"),
                     PrintSettings = GetPrintSettingsFromIni(ini),
                 };
-                var pde = tpdata;
                 pde.saPassword.UnionWithCheckNull(ini.GetStringList("Query", "SrcPwd"));
                 string arch = ini.GetString("Query", "Archive", "");
                 pde.mw.srcFilepath = arch.IsNullOrEmpty() ? filepath : LongPath.Combine(arch, LongPath.GetFileName(filepath));
