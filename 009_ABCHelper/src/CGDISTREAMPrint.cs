@@ -185,7 +185,7 @@ namespace ABCHelper
 			double w = CUtilites.ABC2Point(m_CropBox.Width);
 			double h = CUtilites.ABC2Point(m_CropBox.Height);
 
-			double dXmm = m_renderingPageSettings.dHardMarginXLeft, dYmm = m_renderingPageSettings.dHardMarginYTop, dRmm = m_renderingPageSettings.dHardMarginXRight, dBmm = m_renderingPageSettings.dHardMarginYBottom;
+			double dMarginL = m_renderingPageSettings.dHardMarginXLeft, dMarginT = m_renderingPageSettings.dHardMarginYTop, dMarginR = m_renderingPageSettings.dHardMarginXRight, dMarginB = m_renderingPageSettings.dHardMarginYBottom;
 			double dH = m_renderingPageSettings.dHeight, dW = m_renderingPageSettings.dWidth;
 
 			// The stamp is measured first because its height enlarges the vertical offset reserved
@@ -210,30 +210,30 @@ namespace ABCHelper
 					break;
 			}
 
-			Object bHorVertMode = m_Data.m_cmdSet.m_bAutoRotate;
+			Object bAutoRotate = m_Data.m_cmdSet.m_bAutoRotate;
 
 			// Auto-rotate is switched off when reducing the area has changed its orientation
 			// relative to the paper, so the page is not rotated to fit a shape the paper lacks.
 			if (((m_renderingPageSettings.dHeight / m_renderingPageSettings.dWidth) > 1.0))
 			{
 				if (dH / dW < 1.0)
-					bHorVertMode = false;
+					bAutoRotate = false;
 			}
 			else
 			{
 				if (dH / dW > 1.0)
-					bHorVertMode = false;
+					bAutoRotate = false;
 			}
 
 			CPageMetrix PM = CUtilites.GetPrnPageMetrix(
 				w, h,
-				dXmm,
-				dYmm,
-				dRmm,
-				dBmm,
+				dMarginL,
+				dMarginT,
+				dMarginR,
+				dMarginB,
 				dW,
 				dH,
-				Convert.ToBoolean(bHorVertMode),
+				Convert.ToBoolean(bAutoRotate),
 				m_Data.m_cmdSet.m_nScaleMode,
 				Convert.ToBoolean(m_Data.m_cmdSet.m_bCenter),
 				PagePreprocessingMode.GDI,
@@ -333,13 +333,13 @@ namespace ABCHelper
 				flattenTransparencyOperation.Flatten(page);
 			}
 
-			Graphics g1 = ev.Graphics;
+			Graphics g = ev.Graphics;
 			// Display units are used so the point-based rectangles map to the paper as the page
 			// metrics assume.
-			g1.PageUnit = GraphicsUnit.Display;
+			g.PageUnit = GraphicsUnit.Display;
 
 			string sMsg;
-			CRenderedPageDataStream rpd = RenderPage2Stream(g1, m_Data.m_hlpVars.m_nPagesQty, m_Data.m_cmdSet.m_sSrcDocFile, m_Data.m_cmdSet.m_PageNumber);
+			CRenderedPageDataStream rpd = RenderPage2Stream(g, m_Data.m_hlpVars.m_nPagesQty, m_Data.m_cmdSet.m_sSrcDocFile, m_Data.m_cmdSet.m_PageNumber);
 			if (Information.IsNothing(rpd))
 			{
 				sMsg = "PrintPage() failed, because rpd = Nothing";
@@ -355,15 +355,15 @@ namespace ABCHelper
 			// affected by the rotation.
 			if (!Information.IsNothing(rpd.m_Transform))
 			{
-				savedTransform = g1.Transform;
-				g1.MultiplyTransform(rpd.m_Transform);
+				savedTransform = g.Transform;
+				g.MultiplyTransform(rpd.m_Transform);
 				rpd.m_Transform.Dispose();
 				rpd.m_Transform = null;
 			}
 
 			// Clipping keeps the page image within the output rectangle; it is reset before stamps
 			// are drawn so they can fall outside it.
-			g1.SetClip(rpd.m_outRect);
+			g.SetClip(rpd.m_outRect);
 
 			System.Object gdiPage = null;
 			try
@@ -390,7 +390,7 @@ namespace ABCHelper
 						Object gdiImage = NewLateBinding.LateGet(gdiPage, null, "GetImage", new object[] { }, null, null, null);
 						if (!Information.IsNothing(gdiImage))
 						{
-							g1.DrawImage((Image)gdiImage, rpd.m_outRect);
+							g.DrawImage((Image)gdiImage, rpd.m_outRect);
 							bRendered = true;
 						}
 					}
@@ -417,18 +417,18 @@ namespace ABCHelper
 				m_Data.ErrorMsgToLog(ref sMsg);
 			}
 
-			g1.ResetClip();
+			g.ResetClip();
 
 			if (bRendered)
 			{
 				try
 				{
 					if (m_Data.m_cmdSet.m_PageNumber.m_nFontSize > 0)
-						CGDIPrint.AddPageNumber(g1, m_sMultilinedTextStamp, m_Data.m_cmdSet.m_PageNumber, rpd.m_pageRect);
+						CGDIPrint.AddPageNumber(g, m_sMultilinedTextStamp, m_Data.m_cmdSet.m_PageNumber, rpd.m_pageRect);
 					if (Convert.ToBoolean(m_Data.m_cmdSet.m_bDisplayPrintArea))
-						g1.DrawRectangle(new Pen(Color.Red), rpd.m_outRect.X, rpd.m_outRect.Y, rpd.m_outRect.Width, rpd.m_outRect.Height);
+						g.DrawRectangle(new Pen(Color.Red), rpd.m_outRect.X, rpd.m_outRect.Y, rpd.m_outRect.Width, rpd.m_outRect.Height);
 					if (m_Data.m_cmdSet.m_bPrintCutMarks)
-						CGDIPrint.DrawCutMarks(g1, new Pen(Color.Black), rpd.m_outRect);
+						CGDIPrint.DrawCutMarks(g, new Pen(Color.Black), rpd.m_outRect);
 					// Each printed page counts once per copy, since copies are made by the
 					// printer.
 					m_nProcessedPagesCounter = checked(m_nProcessedPagesCounter + m_Data.m_cmdSet.m_nCopiesToPrint);
@@ -443,7 +443,7 @@ namespace ABCHelper
 			//Set transform matrix to the normal state
 			if (!Information.IsNothing(savedTransform))
 			{
-				g1.Transform = savedTransform;
+				g.Transform = savedTransform;
 				savedTransform.Dispose();
 				savedTransform = null;
 			}
