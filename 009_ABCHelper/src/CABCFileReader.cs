@@ -165,12 +165,12 @@ namespace ABCHelper
         }
         public Doc LoadDoc(string sFile, XReadOptions xr)
         {
-            Doc doc2 = new Doc();
+            Doc doc = new Doc();
             try
             {
-                doc2.Read(sFile, xr);
+                doc.Read(sFile, xr);
                 this.m_Data.m_hlpVars.m_nErrorCode = iRetcode.irc_Ok;
-                return doc2;
+                return doc;
             }
             catch (Exception e)
             {
@@ -190,10 +190,10 @@ namespace ABCHelper
                     xr.ExtraChecks = true;
                     try
                     {
-                        doc2.Read(sFile, xr);
+                        doc.Read(sFile, xr);
                         this.m_Data.m_hlpVars.m_nErrorCode = iRetcode.irc_Ok;
                         xr.ExtraChecks = false;
-                        return doc2;
+                        return doc;
                     }
                     catch (Exception e2)
                     {
@@ -206,7 +206,7 @@ namespace ABCHelper
             }
             // Every failed path disposes the Doc and returns null, so callers only need to check
             // for null.
-            doc2.Dispose();
+            doc.Dispose();
             return null;
         }
         // Typical BOMs: 
@@ -349,34 +349,34 @@ namespace ABCHelper
         }
         public Doc LoadHTML(string sFile, int nEngineType)
         {
-            Doc doc2 = new Doc();
+            Doc doc = new Doc();
             try
             {
                 // Makes the page 60 points taller before the rectangle is set, so each rendered
                 // HTML page covers more content.
-                doc2.MediaBox.Height += 60.0;
-                doc2.Rect.SetRect(doc2.MediaBox);
+                doc.MediaBox.Height += 60.0;
+                doc.Rect.SetRect(doc.MediaBox);
                 Uri uri = new Uri(sFile);
-                doc2.HtmlOptions.Engine = (EngineType)nEngineType;
-                int nID = doc2.AddImageUrl(uri.ToString());
+                doc.HtmlOptions.Engine = (EngineType)nEngineType;
+                int nID = doc.AddImageUrl(uri.ToString());
                 // Adds a page and continues the chain for as long as the rendered HTML has more
                 // content than fits on the current page.
                 do
                 {
-                    if (!doc2.Chainable(nID))
+                    if (!doc.Chainable(nID))
                         break;
-                    doc2.Page = doc2.AddPage();
-                    nID = doc2.AddImageToChain(nID);
+                    doc.Page = doc.AddPage();
+                    nID = doc.AddImageToChain(nID);
                 }
                 while (true);
-                return doc2;
+                return doc;
             }
             catch (Exception e)
             {
                 string sMsg = "LoadHTML() error in file '" + sFile + "'. " + "Exception message: " + e.Message;
                 this.m_Data.ErrorMsgToLog(ref sMsg);
             }
-            doc2.Dispose();
+            doc.Dispose();
             return null;
         }
         public Doc ReadFile(string sFile)
@@ -460,11 +460,11 @@ namespace ABCHelper
                 case ".h":
                 case ".java":
                     {
-                        Encoding encoding2;
-                        encoding2 = GetFileEncoding(sFile);
+                        Encoding encoding;
+                        encoding = GetFileEncoding(sFile);
                         string sDebugOutput, sOutputSpace;
                         string source;
-                        using (StreamReader sr = new StreamReader(sFile, encoding2))
+                        using (StreamReader sr = new StreamReader(sFile, encoding))
                         {
                             sDebugOutput = sr.ReadToEnd();
                             // An empty file is replaced by one space so that HTML rendering still
@@ -478,11 +478,11 @@ namespace ABCHelper
                             source = CFileTools2.CombinePath(this.m_Data.m_hlpVars.m_sHelperFolder, (CFileTools2.GetFileName(ref sTempName) + ".html"));
                         }
                         string dest = CFileTools2.CreateUnicueFileName(ref source, false);
-                        FileStream stream2 = new FileStream(dest, FileMode.Create);
-                        StreamWriter w = new StreamWriter(stream2);
+                        FileStream stream = new FileStream(dest, FileMode.Create);
+                        StreamWriter w = new StreamWriter(stream);
                         w.Write(sOutputSpace);
                         w.Close();
-                        stream2.Close();
+                        stream.Close();
                         docDest = LoadHTML(dest, 0);
                         break;
                     }
@@ -490,8 +490,8 @@ namespace ABCHelper
                 case ".ppt":
                 case ".pptx":
                     {
-                        XReadOptions xr2 = new XReadOptions();
-                        docDest = LoadDoc(sFile, xr2);
+                        XReadOptions xr = new XReadOptions();
+                        docDest = LoadDoc(sFile, xr);
                         break;
                     }
 
