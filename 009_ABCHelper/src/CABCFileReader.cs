@@ -60,7 +60,7 @@ namespace ABCHelper
         {
             return (mm / 25.4);
         }
-        public bool LabelsPackToPDF(string srcStr, string sOurFile, int zpl_dpmm, double zpl_width, double zpl_height)
+        public bool LabelsPackToPDF(string srcStr, string sOutFile, int zpl_dpmm, double zpl_width, double zpl_height)
         {
             double wInch = MM2Inch(zpl_width);
             double hInch = MM2Inch(zpl_height);
@@ -81,7 +81,7 @@ namespace ABCHelper
                 outputStream.Close();
                 Stream srcStream = (httpRequest.GetResponse() as HttpWebResponse).GetResponseStream();
 
-                Stream dstStream = File.Create(sOurFile);
+                Stream dstStream = File.Create(sOutFile);
 
                 srcStream.CopyTo(dstStream);
                 srcStream.Close();
@@ -130,8 +130,8 @@ namespace ABCHelper
                     }
 
                     // Сформувати унікальне ім'я файла
-                    string sOurFile = CFileTools2.CombinePath(sOutFolder, (CFileTools2.GetFileName(ref sZPLFile) + ".pdf"));
-                    string sUnicOurFile = CFileTools2.CreateUnicueFileName(ref sOurFile, false);
+                    string sOutFile = CFileTools2.CombinePath(sOutFolder, (CFileTools2.GetFileName(ref sZPLFile) + ".pdf"));
+                    string sUniqueOutFile = CFileTools2.CreateUnicueFileName(ref sOutFile, false);
                     // Keeps at least 250 ms between calls to the label service so a run of packs
                     // stays within its limit of five calls per second; the first pack skips the
                     // wait because dWorkingTime starts at 250.
@@ -139,8 +139,8 @@ namespace ABCHelper
                         Thread.Sleep(unchecked((int)Math.Round(250 - dWorkingTime)));
                     // A pack whose request fails is logged by LabelsPackToPDF and left out of the
                     // list, so the result can hold fewer files than there were packs.
-                    if (LabelsPackToPDF(srcLabelsPack, sUnicOurFile, zpl_dpmm, zpl_width, zpl_height))
-                        lstDestFiles.Add(sUnicOurFile);
+                    if (LabelsPackToPDF(srcLabelsPack, sUniqueOutFile, zpl_dpmm, zpl_width, zpl_height))
+                        lstDestFiles.Add(sUniqueOutFile);
                     dStartFormingPDF = DateTime.Now.ToLocalTime();
                     // The next pack starts right after the last "^XZ" of this one.
                     nSrcFilePos += srcLabelsPack.Length;
@@ -176,10 +176,10 @@ namespace ABCHelper
             {
                 string sMsg = "ReadDoc() error in file '" + sFile + "'. " + "Exception message: " + e.Message;
                 this.m_Data.ErrorMsgToLog(ref sMsg);
-                var seldExpr = e.Message.ToLower();
+                var sMessage = e.Message.ToLower();
                 // A wrong password is not retried with ExtraChecks, so the caller can go on to the
                 // next stored password.
-                if ((Operators.CompareString(seldExpr, "pdf password is incorrect.", false) == 0))
+                if ((Operators.CompareString(sMessage, "pdf password is incorrect.", false) == 0))
                 {
                     this.m_Data.m_hlpVars.m_nErrorCode = iRetcode.irc_IncorrectPassword;
                 }
@@ -462,16 +462,16 @@ namespace ABCHelper
                     {
                         Encoding encoding;
                         encoding = GetFileEncoding(sFile);
-                        string sDebugOutput, sOutputSpace;
+                        string sText, sHtml;
                         string source;
                         using (StreamReader sr = new StreamReader(sFile, encoding))
                         {
-                            sDebugOutput = sr.ReadToEnd();
+                            sText = sr.ReadToEnd();
                             // An empty file is replaced by one space so that HTML rendering still
                             // gets content and produces a page.
-                            if (sDebugOutput.Length == 0)
-                                sDebugOutput = " ";
-                            sOutputSpace = HtmlEncode(sDebugOutput);
+                            if (sText.Length == 0)
+                                sText = " ";
+                            sHtml = HtmlEncode(sText);
                             string sTempName = "temp";
                             // Plain text is written to a uniquely named temp HTML file in the
                             // helper folder and then rendered like a web page.
@@ -480,7 +480,7 @@ namespace ABCHelper
                         string dest = CFileTools2.CreateUnicueFileName(ref source, false);
                         FileStream stream = new FileStream(dest, FileMode.Create);
                         StreamWriter w = new StreamWriter(stream);
-                        w.Write(sOutputSpace);
+                        w.Write(sHtml);
                         w.Close();
                         stream.Close();
                         docDest = LoadHTML(dest, 0);
