@@ -487,10 +487,10 @@ namespace ABCHelper
             var ppeh = new PrintPageEventHandler(PrintPage);
             pd.PrintPage += ppeh;
 
-            CMTProcessing l = new CMTProcessing(ref m_Data, ref m_renderingPageSettings);
+            CMTProcessing mtProcessing = new CMTProcessing(ref m_Data, ref m_renderingPageSettings);
             // Renders every page before printing starts; an empty result skips printing and
             // reports zero pages.
-            m_listOfRenderedPages = l.CallMTProcessing<CGDIRenderingWorker>(ref abcItem, ref listOfPages);
+            m_listOfRenderedPages = mtProcessing.CallMTProcessing<CGDIRenderingWorker>(ref abcItem, ref listOfPages);
 
             if ( m_listOfRenderedPages.GetItemsCount() > 0 )
             {
