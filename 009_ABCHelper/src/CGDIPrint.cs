@@ -437,14 +437,12 @@ namespace ABCHelper
             pd.PrinterSettings.Copies = checked((short)m_Data.m_cmdSet.m_nCopiesToPrint);
             pd.PrinterSettings.Collate = m_Data.m_cmdSet.m_bCollatePrintedCopies;
 
-            PaperSize szPaper;
             // -1 keeps the printer's current paper size; an ID that matches no RawKind also leaves
             // it unchanged.
             if ( m_Data.m_cmdSet.m_nPaperSizeID != -1 )
             {
-                foreach ( PaperSize currentSzPaper in pd.PrinterSettings.PaperSizes )
+                foreach ( PaperSize szPaper in pd.PrinterSettings.PaperSizes )
                 {
-                    szPaper = currentSzPaper;
                     if ( szPaper.RawKind == m_Data.m_cmdSet.m_nPaperSizeID )
                     {
                         pd.DefaultPageSettings.PaperSize = szPaper;
