@@ -844,11 +844,11 @@ namespace AcrobatHelper
                             TextMsgToLog("<!--data-->");
                             TextMsgToLog("PageCount=" + Conversions.ToString(m_ProcessedPagesCounter));
                             TextMsgToLog("FilesCount=" + Conversions.ToString(m_saOutFilesList.Count));
-                            int rc1 = 1;
+                            int nFile = 1;
                             foreach(string sFilePath in m_saOutFilesList)
                             {
-                                TextMsgToLog("f" + Conversions.ToString(rc1) + "=\"" + sFilePath + "\"");
-                                rc1 += 1;
+                                TextMsgToLog("f" + Conversions.ToString(nFile) + "=\"" + sFilePath + "\"");
+                                nFile += 1;
                             }
 
                             TextMsgToLog("<!--/data-->");
