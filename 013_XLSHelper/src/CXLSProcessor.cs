@@ -642,39 +642,39 @@ namespace XLSHelper
         private bool ConvertExcelFile(ref object itfXLBook)
         {
             bool bRetVal=false;
-            int nWPstart;
-            int nWPend;
-            int nWPRQ;
+            int nStartPage;
+            int nEndPage;
+            int nPagesRangeQuantity;
 
             try
             {
 
-                nWPRQ = m_PagesRange.GetItemsQuantity();
-                if (nWPRQ > 0)
+                nPagesRangeQuantity = m_PagesRange.GetItemsQuantity();
+                if (nPagesRangeQuantity > 0)
                 {
                     // This uses the same 32767 bound as printing, with short widened to int for
                     // the comparisons.
                     var nUpperRangeLimit = short.MaxValue; // x'7FFF' = 32 767 The maximum size of a workbook file.
-                    for (int nWPIndex = 0; nWPIndex <= (nWPRQ - 1); nWPIndex++)
+                    for (int nRangeIndex = 0; nRangeIndex <= (nPagesRangeQuantity - 1); nRangeIndex++)
                     {
                         // take lower and upper limits from 'Port ranges' object
-                        nWPstart = Conversions.ToInteger(CMath.Maximum(1, m_PagesRange.GeItem(nWPIndex).m_nFirst));
-                        nWPend = m_PagesRange.GeItem(nWPIndex).m_nLast;
+                        nStartPage = Conversions.ToInteger(CMath.Maximum(1, m_PagesRange.GeItem(nRangeIndex).m_nFirst));
+                        nEndPage = m_PagesRange.GeItem(nRangeIndex).m_nLast;
 
-                        if (nWPstart > nUpperRangeLimit)
+                        if (nStartPage > nUpperRangeLimit)
                         {
-                            SpannedMsgToLog(" ConvertExcelFile(): Pages range '" + Conversions.ToString(nWPstart) + "-" + Conversions.ToString(nWPend) + "' is out of the document!");
+                            SpannedMsgToLog(" ConvertExcelFile(): Pages range '" + Conversions.ToString(nStartPage) + "-" + Conversions.ToString(nEndPage) + "' is out of the document!");
                             break; // stop processing ranges
                         }
 
-                        if (nWPend < 0 | nWPend > nUpperRangeLimit)
+                        if (nEndPage < 0 | nEndPage > nUpperRangeLimit)
                         {
-                            nWPend = nUpperRangeLimit;
+                            nEndPage = nUpperRangeLimit;
                         }
 
                         SpannedMsgToLog(" ConvertExcelFile(): try call ExportExcelFile()");
                         // call Export function
-                        if (ExportExcelFile(ref itfXLBook, nWPstart, nWPend))
+                        if (ExportExcelFile(ref itfXLBook, nStartPage, nEndPage))
                         {
                             bRetVal = true;
                             // The counter goes up once for each range that exported successfully.
