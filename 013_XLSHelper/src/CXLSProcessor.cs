@@ -236,19 +236,19 @@ namespace XLSHelper
             try
             {
                 SpannedMsgToLog(" ProcessExcelFile(): attempt to load list of available printers");
-                CPrinterInfo ptrICollection=new CPrinterInfo();
-                var colPrinters=ptrICollection.GetInstalledPrinters();
+                CPrinterInfo printerInfo=new CPrinterInfo();
+                var colPrinters=printerInfo.GetInstalledPrinters();
                 SpannedMsgToLog(" ProcessExcelFile(): List of available printers is loaded");
-                var sDefaultPrinterName = ptrICollection.GetDefaultPrinterName();
+                var sDefaultPrinterName = printerInfo.GetDefaultPrinterName();
                 SpannedMsgToLog("Default printer name is: '"+sDefaultPrinterName+"'");
                 //if could not detect default printer, set the first one from collection 'as default'
                 if (colPrinters.Count>0 & Information.IsNothing(sDefaultPrinterName))
                 {
                     SpannedMsgToLog("Try set as default printer: '" + colPrinters[0] + "'");
                     string sFirstPrinter = colPrinters[0];
-                    ptrICollection.SetDefaultPrinter(ref sFirstPrinter);
+                    printerInfo.SetDefaultPrinter(ref sFirstPrinter);
                     colPrinters[0] = sFirstPrinter;
-                    SpannedMsgToLog("Default printer name NOW is: '" + ptrICollection.GetDefaultPrinterName() + "'");
+                    SpannedMsgToLog("Default printer name NOW is: '" + printerInfo.GetDefaultPrinterName() + "'");
                 }
             }
             catch(Exception ex)
