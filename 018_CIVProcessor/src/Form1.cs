@@ -434,10 +434,10 @@ namespace CIVProcessor
                 // drawings
                 case DocumentTypeEnum.kDrawingDocumentObject:
                     ApprenticeServerDrawingDocument odrawing = (ApprenticeServerDrawingDocument)m_odocument;
-                    ApprenticeDrawingPrintManager odraigprtmanagers = (ApprenticeDrawingPrintManager)oprintmanager;
+                    ApprenticeDrawingPrintManager odrawingprintmanager = (ApprenticeDrawingPrintManager)oprintmanager;
 
                     // Set the printer.
-                    odraigprtmanagers.Printer = m_sPrinterName;
+                    odrawingprintmanager.Printer = m_sPrinterName;
 
                     // select auto orientation mode
                     if (m_bAutoOrientation)
@@ -445,31 +445,31 @@ namespace CIVProcessor
                         // Sheets is 1-based. Only the first sheet's shape decides the orientation,
                         // and that orientation applies to every sheet printed.
                         if (odrawing.Sheets[1].Width > odrawing.Sheets[1].Height)
-                            odraigprtmanagers.Orientation = PrintOrientationEnum.kLandscapeOrientation;
+                            odrawingprintmanager.Orientation = PrintOrientationEnum.kLandscapeOrientation;
                         else
-                            odraigprtmanagers.Orientation = PrintOrientationEnum.kPortraitOrientation;
+                            odrawingprintmanager.Orientation = PrintOrientationEnum.kPortraitOrientation;
                     }
 
                     // Set the scale mode to best fit.
-                    odraigprtmanagers.ScaleMode = PrintScaleModeEnum.kPrintBestFitScale;
+                    odrawingprintmanager.ScaleMode = PrintScaleModeEnum.kPrintBestFitScale;
 
                     // Print in color or grayscale.
-                    odraigprtmanagers.ColorMode = m_bGrayscaleMode ? PrintColorModeEnum.kPrintGrayScale : PrintColorModeEnum.kPrintColorPalette;
+                    odrawingprintmanager.ColorMode = m_bGrayscaleMode ? PrintColorModeEnum.kPrintGrayScale : PrintColorModeEnum.kPrintColorPalette;
 
                     // Set the number of copies.
-                    odraigprtmanagers.NumberOfCopies = m_nCopyesToPrint;
+                    odrawingprintmanager.NumberOfCopies = m_nCopyesToPrint;
 
                     // set sheets to print property
                     if (m_PagesRange.bPrintAll)
                     {
-                        odraigprtmanagers.PrintRange = PrintRangeEnum.kPrintAllSheets;
+                        odrawingprintmanager.PrintRange = PrintRangeEnum.kPrintAllSheets;
 
                         // Print
-                        odraigprtmanagers.SubmitPrint();
+                        odrawingprintmanager.SubmitPrint();
                     }
                     else
                     {
-                        odraigprtmanagers.PrintRange = PrintRangeEnum.kPrintSheetRange;
+                        odrawingprintmanager.PrintRange = PrintRangeEnum.kPrintSheetRange;
 
                         if (m_PagesRange.ranges.Count == 0)
                             CloseApp(0, "PagesRange.ranges.Count = 0");
@@ -478,10 +478,10 @@ namespace CIVProcessor
                         // example, "1-2,4" with 3 copies gives two jobs of 3 copies each.
                         for (int n = 0; n < m_PagesRange.ranges.Count; n++)
                         {
-                            odraigprtmanagers.SetSheetRange(m_PagesRange.ranges[n].nPageFirst, m_PagesRange.ranges[n].nPageLast);
+                            odrawingprintmanager.SetSheetRange(m_PagesRange.ranges[n].nPageFirst, m_PagesRange.ranges[n].nPageLast);
 
                             // Print
-                            odraigprtmanagers.SubmitPrint();
+                            odrawingprintmanager.SubmitPrint();
                         }
                     }
                     break;
