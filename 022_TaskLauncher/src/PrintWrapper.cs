@@ -225,7 +225,7 @@ namespace TaskLauncher
                         return rc;
                     if (!printServicePagesOnly)
                     {
-                        rc = PrintFile1(ini, stat, ref errorDetails);
+                        rc = PrintSingleFile(ini, stat, ref errorDetails);
                         if (rc != ERetcode.OK)
                             return rc;
                     }
@@ -243,7 +243,7 @@ namespace TaskLauncher
 
                 if (!printServicePagesOnly)
                 {
-                    rc = PrintFile1(ini, stat, ref errorDetails);
+                    rc = PrintSingleFile(ini, stat, ref errorDetails);
                     if (rc != ERetcode.OK)
                         return rc;
                 }
@@ -329,7 +329,7 @@ namespace TaskLauncher
                 }
                 ini.CopyEntryFrom(originalIni, "Query", "AdditionalPaperSize");
 
-                return PrintFile1(ini, stat, ref errorDetails);
+                return PrintSingleFile(ini, stat, ref errorDetails);
             }
             catch (Exception exc1)
             {
@@ -342,7 +342,7 @@ namespace TaskLauncher
                     DeleteFile(coverFilepath);
                 }
             }
-            // Reached only when an exception was caught; a normal run returns PrintFile1's result
+            // Reached only when an exception was caught; a normal run returns PrintSingleFile's result
             // from inside the try.
             return rc;
         }
@@ -390,7 +390,7 @@ namespace TaskLauncher
                                     if (rc != ERetcode.OK)
                                         return rc;
                                     ini.SetString("Query", "Filepath", entry.path);
-                                    rc = PrintFile1(ini, stat, ref errorDetails);
+                                    rc = PrintSingleFile(ini, stat, ref errorDetails);
                                     if (rc != ERetcode.OK)
                                         return rc;
                                 }
@@ -405,7 +405,7 @@ namespace TaskLauncher
                                         return rc;
                                 }
                                 ini.SetString("Query", "Filepath", entry.path);
-                                rc = PrintFile1(ini, stat, ref errorDetails);
+                                rc = PrintSingleFile(ini, stat, ref errorDetails);
                                 if (rc != ERetcode.OK)
                                     return rc;
                             }
@@ -428,7 +428,7 @@ namespace TaskLauncher
         }
 
 
-        private ERetcode PrintFile1(IniFile ini, List<Tuple3> stat, ref string errorDetails)
+        private ERetcode PrintSingleFile(IniFile ini, List<Tuple3> stat, ref string errorDetails)
         {
             DateTime startTime = DateTime.Now;
             ERetcode rc = ERetcode.UnknownError;
@@ -682,7 +682,7 @@ namespace TaskLauncher
             else
             {
                 // Without auto-selection the cached list itself is returned, not a copy, so later
-                // reordering by OrderByPriority or the XPS insertion in PrintFile1 changes the
+                // reordering by OrderByPriority or the XPS insertion in PrintSingleFile changes the
                 // FormatsAndHelpers cache for every later job.
                 result = FormatsAndHelpers[fileType];
                 log?.Info("Auto select helpers is disabled");
@@ -897,7 +897,7 @@ namespace TaskLauncher
                 log?.Warning("TL.Error: " + GetErrorCodeString(rc) + "\nTry another helper\n");
             }
             // pde.sFile was replaced by the converted file in DoRasterize; it is restored so the
-            // next helper in PrintFile1 gets the original document.
+            // next helper in PrintSingleFile gets the original document.
             pde.sFile = filepath;
             return rc;
         }
@@ -906,7 +906,7 @@ namespace TaskLauncher
         {
             ERetcode rc;
             string tmp_ExistingFileActions;
-            // The folder is registered in tempFolders before conversion, so PrintFile1's finally
+            // The folder is registered in tempFolders before conversion, so PrintSingleFile's finally
             // deletes it even when conversion fails.
             string whereToRasterize = GetUniqueFolder(mw.tempFolderPath, "prn", true);
             tempFolders.Add(whereToRasterize);
