@@ -331,9 +331,9 @@ namespace TaskLauncher
 
                 return PrintSingleFile(ini, stat, ref errorDetails);
             }
-            catch (Exception exc1)
+            catch (Exception ex)
             {
-                errorDetails += exc1.ToString() + "\n";
+                errorDetails += ex.ToString() + "\n";
             }
             finally
             {
@@ -413,9 +413,9 @@ namespace TaskLauncher
                     }
                 }
             }
-            catch (Exception exc1)
+            catch (Exception ex)
             {
-                log?.Error(exc1.ToString() + "\n");
+                log?.Error(ex.ToString() + "\n");
                 rc = ERetcode.PrintError;
             }
             finally
@@ -542,9 +542,9 @@ namespace TaskLauncher
                     log?.Warning("TL.Error: " + GetErrorCodeString(rc) + "\nTry another helper\n");
                 }
             }
-            catch (Exception exc1)
+            catch (Exception ex)
             {
-                errorDetails += "\n" + exc1.Message;
+                errorDetails += "\n" + ex.Message;
                 return ERetcode.UnhandledException;
             }
             finally
@@ -750,7 +750,7 @@ namespace TaskLauncher
         {
             ERetcode rc;
             var tmp_Apps = new HashSet<AppId>();
-            var dummy1 = new FCTaskProc.ITaskProc.CHelperInfo()
+            var helperInfo = new FCTaskProc.ITaskProc.CHelperInfo()
             {
                 procedureID = ETask.PROC_PrintFile,
                 checkInstalledApps = false,
@@ -765,10 +765,10 @@ namespace TaskLauncher
                 {
                     // The same info object is reused for every helper, so a helper that fills no
                     // app list may leave the previous helper's list in place.
-                    rc = mw.tpImpl.GetHelperInfo(hid, ref dummy1);
-                    if (rc == ERetcode.OK && dummy1.externalAppsIDs != null)
+                    rc = mw.tpImpl.GetHelperInfo(hid, ref helperInfo);
+                    if (rc == ERetcode.OK && helperInfo.externalAppsIDs != null)
                     {
-                        foreach (AppId app in dummy1.externalAppsIDs)
+                        foreach (AppId app in helperInfo.externalAppsIDs)
                         {
                             tmp_Apps.Add(app);
                         }
