@@ -912,35 +912,35 @@ namespace TaskLauncher
             tempFolders.Add(whereToRasterize);
             tmp_ExistingFileActions = "";
 
-            var ini2 = new IniFile();
-            ini2.SetString("Query", "Verb", "ConvertFile");
-            ini2.SetString("Query", "OutFolder", whereToRasterize);
-            ini2.SetFileType("Query", "OutFormat", mw.fileInfo, dstFileType);
-            ini2.SetInt("Query", "ExistingFileActions", 0);
-            ini2.CopyEntryFrom(ini, "Query", "RasterizationResolution");
-            ini2.CopyEntryFrom(ini, "Query", "SrcPwd");
-            ini2.CopyEntryFrom(ini, "Query", "ExtractIncludeMask");
-            ini2.CopyEntryFrom(ini, "Query", "ExtractExcludeMask");
-            ini2.SetString("Query", "Filepath", filepath);
-            ini2.SetBool("Query", "Grayscale", ini.GetInt("Query", "ColorMode", -1) == (int)FCTaskProc.ITaskProc.EPrinterColorMode.COLOR_MODE_GRAY);
+            var convertQuery = new IniFile();
+            convertQuery.SetString("Query", "Verb", "ConvertFile");
+            convertQuery.SetString("Query", "OutFolder", whereToRasterize);
+            convertQuery.SetFileType("Query", "OutFormat", mw.fileInfo, dstFileType);
+            convertQuery.SetInt("Query", "ExistingFileActions", 0);
+            convertQuery.CopyEntryFrom(ini, "Query", "RasterizationResolution");
+            convertQuery.CopyEntryFrom(ini, "Query", "SrcPwd");
+            convertQuery.CopyEntryFrom(ini, "Query", "ExtractIncludeMask");
+            convertQuery.CopyEntryFrom(ini, "Query", "ExtractExcludeMask");
+            convertQuery.SetString("Query", "Filepath", filepath);
+            convertQuery.SetBool("Query", "Grayscale", ini.GetInt("Query", "ColorMode", -1) == (int)FCTaskProc.ITaskProc.EPrinterColorMode.COLOR_MODE_GRAY);
             if (ini.GetBool("Query", "ThisIsAdditionalPage"))
             {
                 // Cover and other additional pages are made at an explicit page size:
                 // AdditionalPaperSize, or the regional default paper when that is unset or custom.
-                PD tmp = PD.FromIni(ini, "Query", "AdditionalPaperSize", "Default");
-                if ((int)tmp.format == (int)PaperFormatId.NotDefined_NotSelected_DontUse ||
-                    (int)tmp.format == (int)PaperFormatId.CustomPaperSize)
+                PD paper = PD.FromIni(ini, "Query", "AdditionalPaperSize", "Default");
+                if ((int)paper.format == (int)PaperFormatId.NotDefined_NotSelected_DontUse ||
+                    (int)paper.format == (int)PaperFormatId.CustomPaperSize)
                 {
-                    tmp = Paper.GetDefaultPaperForRegion().Clone();
+                    paper = Paper.GetDefaultPaperForRegion().Clone();
                 }
-                ini2.SetFloat("Query", "Pdf.PageCreationWidth", tmp.inchX);
-                ini2.SetFloat("Query", "Pdf.PageCreationHeight", tmp.inchY);
+                convertQuery.SetFloat("Query", "Pdf.PageCreationWidth", paper.inchX);
+                convertQuery.SetFloat("Query", "Pdf.PageCreationHeight", paper.inchY);
             }
-            ini2.Add(ini.Clone("EditOper_"), true);
+            convertQuery.Add(ini.Clone("EditOper_"), true);
             var outFiles = new List<string>();
             log?.Info("Print-Convert2" + dstFileType.ToString() + " \"" + filepath + "\", out folder: \"" + whereToRasterize + "\"\n");
             List<Entry> entriesIfArchiveExpanded;
-            rc = mw.ConvertFile(ini2, outFiles, ref tmp_ExistingFileActions, out entriesIfArchiveExpanded);
+            rc = mw.ConvertFile(convertQuery, outFiles, ref tmp_ExistingFileActions, out entriesIfArchiveExpanded);
             if (rc != ERetcode.OK)
                 return rc;
             if (outFiles.IsNullOrEmpty())
