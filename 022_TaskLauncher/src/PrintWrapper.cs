@@ -470,9 +470,9 @@ namespace TaskLauncher
                 pde.mw.customText = ini.GetString("Query", "CustomText", "");
                 pde.mw.copies = copies;
                 pde.mw.listItemNo = originalIni.GetInt("MacrosInfo", "ListItemNo", -1);
-                var tmp = ini.Get_StringIntPairsDict("Query", "TrayIdForPages", null);
-                if (!tmp.IsNullOrEmpty())
-                    pde.PrintSettings.TrayIDForPages = tmp;
+                var trayIdForPages = ini.Get_StringIntPairsDict("Query", "TrayIdForPages", null);
+                if (!trayIdForPages.IsNullOrEmpty())
+                    pde.PrintSettings.TrayIDForPages = trayIdForPages;
 
                 if (pde.PrintSettings.sPrinterName.IsNullOrEmpty())
                 {
