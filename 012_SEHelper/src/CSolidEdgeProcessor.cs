@@ -70,9 +70,9 @@ namespace SEHelper
             m_bOwervriteExistingFile = oCmdParser.GetBooleanFeatureValue("-overwrite", m_bOwervriteExistingFile);
             switch (m_sHelperAction)
             {
-                case var @case when @case == m_sPRINT:
-                case var case1 when case1 == m_sGETINFO:
-                case var case2 when case2 == m_sCONVERT:
+                case m_sPRINT:
+                case m_sGETINFO:
+                case m_sCONVERT:
                     {
                         SolidEdgeLoadCMD = true;
                         break;
@@ -162,12 +162,12 @@ namespace SEHelper
             bool bRes = false;
             switch (m_sHelperAction)
             {
-                case var case3 when case3 == m_sPRINT:
+                case m_sPRINT:
                     {
                         bRes = PrintSEFile(seDoc);
                         break;
                     }
-                case var case4 when case4 == m_sCONVERT:
+                case m_sCONVERT:
                     {
                         bRes = ConvertSEFile(seDoc);
                         break;
