@@ -369,13 +369,13 @@ namespace XLSHelper
                         // These are the Open arguments: third is UpdateLinks = true, seventh is
                         // IgnoreReadOnlyRecommended = true, and thirteenth is AddToMru = false.
                         // All other arguments stay at their defaults.
-                        object[] LateCallArgs1 = { sCorrectedFile, Type.Missing, true, Type.Missing, Type.Missing, Type.Missing, true,
+                        object[] openArgs = { sCorrectedFile, Type.Missing, true, Type.Missing, Type.Missing, Type.Missing, true,
                             Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, false };
-                        bool[] argsCopyBack1 = new bool[] { true, false, false, false, false, false, false, false, false, false, false, false, false };
-                        itfXLWB = NewLateBinding.LateGet(itfWBs, null, "Open", LateCallArgs1, null, null, argsCopyBack1);
-                        if (argsCopyBack1[0])
+                        bool[] openArgsCopyBack = new bool[] { true, false, false, false, false, false, false, false, false, false, false, false, false };
+                        itfXLWB = NewLateBinding.LateGet(itfWBs, null, "Open", openArgs, null, null, openArgsCopyBack);
+                        if (openArgsCopyBack[0])
                         {
-                            sCorrectedFile = (string)Conversions.ChangeType(LateCallArgs1[0], typeof(string));
+                            sCorrectedFile = (string)Conversions.ChangeType(openArgs[0], typeof(string));
                         }
                         break;
                 }
