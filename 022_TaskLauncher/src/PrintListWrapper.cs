@@ -175,7 +175,7 @@ namespace TaskLauncher
                     switch (keyword)
                     {
                         case "ColorMode":
-                            printSettings.nColorMode = (ITaskProc.EPrinterColorMode)ini.GetInt(section, keyword, -1);
+                            printSettings.nColorMode = (ITaskProc.EPrinterColorMode)ini.GetInt(section, keyword, (int)ITaskProc.EPrinterColorMode.COLOR_MODE_DEFAULT);
                             break;
                         case "PrintAsImage":
                             printSettings.bPrintAsImage = ini.GetBool(section, keyword, false);
@@ -184,37 +184,37 @@ namespace TaskLauncher
                             printSettings.bVectorizeText = ini.GetBool(section, keyword, false);
                             break;
                         case "ReverseOrder":
-                            printSettings.nReverseOrder = (ITaskProc.EPrintOrder)ini.GetInt(section, keyword, 0);
+                            printSettings.nReverseOrder = (ITaskProc.EPrintOrder)ini.GetInt(section, keyword, (int)ITaskProc.EPrintOrder.NORMAL_ORDER);
                             break;
                         case "Copies":
                             printSettings.nCopies = ini.GetInt(section, keyword, 1);
                             break;
                         case "PageOrientation":
-                            printSettings.nPageOrientation = (ITaskProc.EPageOrientation)ini.GetInt(section, keyword, 3);
+                            printSettings.nPageOrientation = (ITaskProc.EPageOrientation)ini.GetInt(section, keyword, (int)ITaskProc.EPageOrientation.PAGE_ORIENTATION_AUTO);
                             break;
                         case "DuplexMode":
-                            printSettings.nDuplexMode = (ITaskProc.EDuplexMode)ini.GetInt(section, keyword, -1);
+                            printSettings.nDuplexMode = (ITaskProc.EDuplexMode)ini.GetInt(section, keyword, (int)ITaskProc.EDuplexMode.UNKNOWN_DUPLEX_MODE);
                             break;
                         case "PaperSizeID":
                             printSettings.nPaperSizeID = ini.GetInt(section, keyword, -2);
                             break;
                         case "SourceTrayID":
-                            printSettings.nSourceTrayID = ini.GetInt(section, keyword, -2);
+                            printSettings.nSourceTrayID = ini.GetInt(section, keyword, (int)SourceTrayId.SelectByPaperSize);
                             break;
                         case "ResolutionID":
                             printSettings.nResolutionID = ini.GetInt(section, keyword, -999);
                             break;
                         case "AutoRotate":
-                            printSettings.nAutoRotate = (ITaskProc.EAutoRotation)ini.GetInt(section, keyword, 1);
+                            printSettings.nAutoRotate = (ITaskProc.EAutoRotation)ini.GetInt(section, keyword, (int)ITaskProc.EAutoRotation.ENABLE_AUTO_ROTATE);
                             break;
                         case "HorAlign":
-                            printSettings.nHorAlign = (ITaskProc.EHAlign)ini.GetInt(section, keyword, 0);
+                            printSettings.nHorAlign = (ITaskProc.EHAlign)ini.GetInt(section, keyword, (int)ITaskProc.EHAlign.ALIGN_LEFT);
                             break;
                         case "VerAlign":
-                            printSettings.nVerAlign = (ITaskProc.EVAlign)ini.GetInt(section, keyword, 0);
+                            printSettings.nVerAlign = (ITaskProc.EVAlign)ini.GetInt(section, keyword, (int)ITaskProc.EVAlign.ALIGN_TOP);
                             break;
                         case "ScaleMode":
-                            printSettings.nScaleMode = (ITaskProc.EScaleMode)ini.GetInt(section, keyword, 0);
+                            printSettings.nScaleMode = (ITaskProc.EScaleMode)ini.GetInt(section, keyword, (int)ITaskProc.EScaleMode.NO_SCALING);
                             break;
                         case "ZoomLevel":
                             printSettings.nZoomPercent = ini.GetInt(section, keyword, 100);  // in percent
