@@ -812,13 +812,13 @@ namespace TaskLauncher
             var printSettings = new FCTaskProc.ITaskProc.CPrintSettings()
             {
                 sPrinterName = ini.GetString("Query", "PrinterName", ""),
-                nColorMode = (FCTaskProc.ITaskProc.EPrinterColorMode)ini.GetInt("Query", "ColorMode", -1),
+                nColorMode = (FCTaskProc.ITaskProc.EPrinterColorMode)ini.GetInt("Query", "ColorMode", (int)FCTaskProc.ITaskProc.EPrinterColorMode.COLOR_MODE_DEFAULT),
                 bPrintAsImage = ini.GetBool("Query", "PrintAsImage", false),
                 bVectorizeText = ini.GetBool("Query", "VectorizeText", false),
                 sPageRange = ini.GetString("Query", "PageRange", "all"),
-                nPageRangeSelection = (FCTaskProc.ITaskProc.EPageRangeSelection)ini.GetInt("Query", "PageRangeSelection", 0),
-                nReverseOrder = (FCTaskProc.ITaskProc.EPrintOrder)ini.GetInt("Query", "ReverseOrder", 0),
-                nCollate = (FCTaskProc.ITaskProc.ECollationMode)ini.GetInt("Query", "Collate", 1),
+                nPageRangeSelection = (FCTaskProc.ITaskProc.EPageRangeSelection)ini.GetInt("Query", "PageRangeSelection", (int)FCTaskProc.ITaskProc.EPageRangeSelection.ALL_PAGES_OF_RANGE),
+                nReverseOrder = (FCTaskProc.ITaskProc.EPrintOrder)ini.GetInt("Query", "ReverseOrder", (int)FCTaskProc.ITaskProc.EPrintOrder.NORMAL_ORDER),
+                nCollate = (FCTaskProc.ITaskProc.ECollationMode)ini.GetInt("Query", "Collate", (int)FCTaskProc.ITaskProc.ECollationMode.eCollate),
                 nCopies = ini.GetInt("Query", "Copies", 1),
                 nPageOrientation = (FCTaskProc.ITaskProc.EPageOrientation)ini.GetInt("Query", "PageOrientation", (int)FCTaskProc.ITaskProc.EPageOrientation.PAGE_ORIENTATION_AUTO),
                 nDuplexMode = (FCTaskProc.ITaskProc.EDuplexMode)ini.GetInt("Query", "DuplexMode", (int)FCTaskProc.ITaskProc.EDuplexMode.UNKNOWN_DUPLEX_MODE),
