@@ -9,6 +9,7 @@ using Xunit;
 using CoreAes = LandaRen.Core.Encryption.AesEncryption;
 using UtilityAes = LandaRen.Core.Utilities.AesEncryption;
 using ClientEncryption = LandaRen.Core.Utilities.ClientEncryption;
+using PasswordHashing = LandaRen.Core.Encryption.PasswordHashing;
 
 namespace Trace.Tests
 {
@@ -29,6 +30,15 @@ namespace Trace.Tests
             var wrongKey = (byte[])key.Clone();
             wrongKey[0] ^= 0xFF;
             Assert.ThrowsAny<CryptographicException>(() => aes.Decrypt(cipher, wrongKey, iv));
+        }
+
+        [Fact]
+        public void SmartHashPassword_hands_back_the_salt_and_rounds_that_give_the_hash_again()
+        {
+            var password = Encoding.UTF8.GetBytes("Dictation-Pass-01");
+            var hash = PasswordHashing.SmartHashPassword(password, out var salt, out var numberOfRounds);
+
+            Assert.Equal(hash, PasswordHashing.HashPassword(password, salt, numberOfRounds));
         }
 
         [Fact]

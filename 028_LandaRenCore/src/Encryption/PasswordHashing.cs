@@ -43,13 +43,17 @@ namespace LandaRen.Core.Encryption
         /// <summary>
         /// Creates a random salt, and then hashes the array passed in so that it is not reversible.
         /// The number of rounds grows with the current year to make the hash slower so less chance of brute force attacks.
+        /// The salt and number of rounds are handed back to be stored with the hash; HashPassword with them gives the same hash.
         /// </summary>
         /// <param name="itemToHash"></param>
-        public static byte[] SmartHashPassword(byte[] itemToHash)
+        /// <param name="salt"></param>
+        /// <param name="numberOfRounds"></param>
+        public static byte[] SmartHashPassword(byte[] itemToHash, out byte[] salt, out int numberOfRounds)
         {
-            var salt = GenerateSalt();
+            salt = GenerateSalt();
             var smartCount = 10000;
             smartCount *= (DateTime.Now.Year - 2014) * 2;
+            numberOfRounds = smartCount;
             using (var rfc2898 = new Rfc2898DeriveBytes(itemToHash, salt, smartCount))
             {
                 return rfc2898.GetBytes(32);

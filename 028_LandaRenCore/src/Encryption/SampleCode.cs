@@ -13,9 +13,10 @@ namespace LandaRen.Core.Encryption
         /// </summary>
         public void SampleUsingPasswordHashing()
         {
-            var hashPass = PasswordHashing.SmartHashPassword(Encoding.UTF8.GetBytes(original));
+            var hashPass = PasswordHashing.SmartHashPassword(Encoding.UTF8.GetBytes(original), out var salt, out var numberOfRounds);
             Console.WriteLine("Original Password: {0}", original);
             Console.WriteLine("Hashed password: {0}", Convert.ToBase64String(hashPass));
+            Console.WriteLine("Salt: {0}, rounds: {1}", Convert.ToBase64String(salt), numberOfRounds);
         }
 
         /// <summary>
