@@ -112,8 +112,8 @@ namespace WebAlvetor.ABCpdf10.Internal.Gecko
                if (string_data != IntPtr.Zero)
                {
                   options = new byte[int_data];
+                  SafeUtils.Marshal_Copy(string_data, options, 0, int_data);
                }
-               SafeUtils.Marshal_Copy(string_data, options, 0, int_data);
 
                int double_offset = int_offset + Marshal.SizeOf(typeof(int));
                width = BitConverter.Int64BitsToDouble(SafeUtils.Marshal_ReadInt64(parameters, double_offset));
