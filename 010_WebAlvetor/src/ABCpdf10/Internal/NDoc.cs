@@ -736,10 +736,13 @@ namespace WebAlvetor.ABCpdf10.Internal {
          XTransform transform = null;
          ReincarnatedDoc doc = null;
          try {
-            // The document wrapper is created empty here and only bound to the native document
-            // further down. This lets the stream, dictionary, rect and transform wrappers be built
-            // against it first.
+            // The document wrapper is created empty here and bound to the native document before
+            // the stream, dictionary, rect and transform wrappers are built against it.
             if (pDoc != IntPtr.Zero) doc = new ReincarnatedDoc();
+            // Binding uses the non-owning constructor. The native document belongs to the engine
+            // that called in, so it gets no extra reference here, and disposing the wrapper later
+            // must not free it.
+            if (doc != null) doc.Reincarnate(new NDoc(false, pDoc));
             // A native object that does not turn out to be a stream leaves streamObject null. The
             // check below then reports that as invalid parameters rather than passing a null
             // stream on.
@@ -747,10 +750,6 @@ namespace WebAlvetor.ABCpdf10.Internal {
             if (pDictObj != IntPtr.Zero) dictObject = IndirectObjectFactory.Create(new NIndirectObject(pDictObj), doc.ObjectSoup);
             if (pRect != IntPtr.Zero) rect = new XRect(new NRect(false, pRect), null, doc);
             if (pTransform != IntPtr.Zero) transform = new XTransform(new NTransform(false, pTransform), doc);
-            // Binding happens after the wrappers are built, and it uses the non-owning
-            // constructor. The native document belongs to the engine that called in, so it gets no
-            // extra reference here, and disposing the wrapper later must not free it.
-            if (doc != null) doc.Reincarnate(new NDoc(false, pDoc));
             // A pointer was supplied but could not be wrapped as the expected type. This fails
             // early instead of calling the generator with a null object.
             if (streamObject == null && pStreamObj != IntPtr.Zero || dictObject == null && pDictObj != IntPtr.Zero) {

@@ -892,10 +892,12 @@ namespace WebAlvetor.ABCpdf7.Internal {
 			ReincarnatedDoc rDoc = null;
 			try
 			{
-				// The Doc is created with no handle here, and the native pointer is attached only
-				// after the object, rect and transform wrappers below have been built against it.
+				// The Doc is created with no handle here, and the native pointer is attached before
+				// the object, rect and transform wrappers below are built against it.
 				if (pDoc != IntPtr.Zero)
 					rDoc = new ReincarnatedDoc();
+				if (rDoc != null)
+					rDoc.Reincarnate(pDoc);
 				if (pStreamObj != IntPtr.Zero)
 					sObj = IndirectObjectFactory.Create(pStreamObj, rDoc.ObjectSoup) as StreamObject;
 				if (pDictObj != IntPtr.Zero)
@@ -905,10 +907,6 @@ namespace WebAlvetor.ABCpdf7.Internal {
 				if (pTransform != IntPtr.Zero)
 					trans = new XTransform(pTransform, rDoc);
 
-				// This runs after all wrappers exist and before any of them is used by the import
-				// code.
-				if (rDoc != null)
-					rDoc.Reincarnate(pDoc);
 				// A pointer that was supplied but could not be wrapped is treated as bad input. A
 				// pointer that was absent (zero) is allowed and leaves its wrapper null.
 				if ((sObj == null && pStreamObj != IntPtr.Zero) || (dict == null && pDictObj != IntPtr.Zero))

@@ -706,15 +706,15 @@ namespace WebAlvetor.ABCpdf8.Internal {
                 // stream, dictionary, rect and transform wrappers below all use reincarnatedDoc,
                 // so pDoc is expected to be non-zero whenever any of their pointers is.
                 if (pDoc != IntPtr.Zero) reincarnatedDoc = new ReincarnatedDoc();
-                // 'as' yields null when the created object is not a StreamObject. The check after
-                // Reincarnate turns that into an error instead of passing null on.
+                // The document is bound to the native handle once, before any wrapper is built
+                // against it.
+                if (reincarnatedDoc != null) reincarnatedDoc.Reincarnate (new NDoc (pDoc));
+                // 'as' yields null when the created object is not a StreamObject. The check below
+                // turns that into an error instead of passing null on.
                 if (pStreamObj != IntPtr.Zero) streamNewObj = IndirectObjectFactory.Create (new NIndirectObject (pStreamObj), reincarnatedDoc.ObjectSoup) as StreamObject;
                 if (pDictObj != IntPtr.Zero) dictNewObj = IndirectObjectFactory.Create (new NIndirectObject (pDictObj), reincarnatedDoc.ObjectSoup);
                 if (pRect != IntPtr.Zero) rect = new XRect (new NRect (pRect), null, reincarnatedDoc);
                 if (pTransform != IntPtr.Zero) xform = new XTransform (new NTransform (pTransform), reincarnatedDoc);
-                // The document is bound to the native handle once, after every wrapper has been
-                // built and before any list is copied.
-                if (reincarnatedDoc != null) reincarnatedDoc.Reincarnate (new NDoc (pDoc));
                 // A pointer that was supplied but produced no wrapper means the native object was
                 // not of the expected kind. Returning here still runs the finally block, so the
                 // wrappers already built are disposed.
