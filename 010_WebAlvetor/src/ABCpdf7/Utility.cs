@@ -320,9 +320,9 @@ namespace org.bouncycastle.math.ec
 			public override byte[] getEncoded() {
 				byte PC;
                 if (getY().toBigInteger().testBit(0)) {
-                    PC = (byte) 0x02;
-                } else {
                     PC = (byte) 0x03;
+                } else {
+                    PC = (byte) 0x02;
                 }
                 byte[] xBytes = getX().toBigInteger().toByteArray();
                 byte[] retval = new byte[xBytes.Length + 1];
