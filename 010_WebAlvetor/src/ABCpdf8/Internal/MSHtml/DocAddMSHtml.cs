@@ -190,8 +190,8 @@ namespace WebAlvetor.ABCpdf8.Internal.MSHtml
 				using (var tempFile = new FileStream(targetFile.Path, System.IO.FileMode.OpenOrCreate))
 				{
 					webClient.DownloadHtmlToFile(url, tempFile, filters);
-					return AddUrlImpl(doc, new Uri(targetFile.Path).AbsoluteUri, paged, width, disableCache, out err);
 				}
+				return AddUrlImpl(doc, new Uri(targetFile.Path).AbsoluteUri, paged, width, disableCache, out err);
 			}
 		}
 
