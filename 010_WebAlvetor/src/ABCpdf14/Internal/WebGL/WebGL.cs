@@ -41,8 +41,8 @@ namespace WebAlvetor.ABCpdf14.Internal.WebGL
         {
             /// <summary>
             /// This constructor sets the defaults: a 45 degree field of view, clip planes at 1 and
-            /// 10000, view distance 1200 and wheel step 50. A default-constructed struct skips them
-            /// and leaves the key strings null.
+            /// 10000, view distance 1200, wheel step 50 and a light grey grid. A default-constructed
+            /// struct skips them and leaves the key strings and the grid colour null.
             /// </summary>
             public Settings(in VertexColor backgroundColor)
             {
@@ -50,7 +50,7 @@ namespace WebAlvetor.ABCpdf14.Internal.WebGL
                 this.BackfaceCulling = false;
                 this.EnableDepthSorting = false;
                 this.AllowQWEASDRotation = false;
-                this.GridColor = null;
+                this.GridColor = new VertexColor(200.0 / 255.0, 200.0 / 255.0, 200.0 / 255.0, 1.0);
                 this.BackgroundColor = backgroundColor;
                 this.EnableTransparency = false;
                 this.OrthoView = false;
