@@ -271,14 +271,11 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                     // release them after the append completes.
                     System.Threading.Thread.Sleep(1000);
 
-                    // Both plain and encrypted copies of the two source recordings are removed;
-                    // the merged result is then exported back to appendDestinationFile's path, whose
-                    // completion is handled by SoundExportDone.
+                    // The plain copies of the two source recordings are removed; the merged result
+                    // is then exported back to appendDestinationFile's path, whose completion is
+                    // handled by SoundExportDone, which removes the encrypted copies once it succeeds.
                     File.Delete(appendDestinationFile);
                     File.Delete(appendingFile);
-
-                    File.Delete(appendDestinationFile.Replace(".wma", ".enc"));
-                    File.Delete(appendingFile.Replace(".wma", ".enc"));
 
                     // Frequency and channels are taken from the merged sound so the export keeps
                     // its format; the -1 end position together with 0 start exports the whole
@@ -300,6 +297,9 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                     // goes next to it with the ".enc" extension, which only works while the name
                     // ends in ".wma".
                     var appendedAudioTransaction = appendDestinationFile.Replace(".wma", ".enc");
+
+                    File.Delete(appendDestinationFile.Replace(".wma", ".enc"));
+                    File.Delete(appendingFile.Replace(".wma", ".enc"));
     
                     Encryption.EncryptFile(appendDestinationFile, appendedAudioTransaction);
 
@@ -310,8 +310,8 @@ namespace Trace.VoiceOnDemand.Windows.Controllers
                 {
                     DiagnosticLog.AddToDiagnosticLog(nameof(AudioController) + ':' + nameof(InitializeEventHandlers) + ':' + nameof(AudioSoundSuite.Instance.PlaybackControl.SoundExportDone), $"Failure Code {args.nResult} - {AudioSoundSuite.Instance.PlaybackControl.LastError}");
 
-                    // On export failure append mode is cleared, but the source files were already
-                    // deleted in AppendAutomationDone.
+                    // On export failure append mode is cleared; the encrypted source recordings
+                    // are kept, only their plain copies were deleted in AppendAutomationDone.
                     TransactionsController.AppendMode.Clear();
                     FormHelper.DisplayErrorMessageDialog("Error Occurred", $"Unable to save the appended file correctly. The audio file for the transaction will be unchanged.", $"Error Code: {args.nResult}; {AudioSoundSuite.Instance.PlaybackControl.LastError}");
                 }
