@@ -92,6 +92,7 @@ namespace Trace.Integration.Import.ImportPostProcessorDerivations
                                                   };
 
                         indexingService.CreateIndexedPatient(indexParameters);
+                        n++;
 
                         // Events are raised with the same patient number just indexed. If indexing
                         // throws, no event is raised for that patient.
@@ -101,8 +102,6 @@ namespace Trace.Integration.Import.ImportPostProcessorDerivations
                             patientNumber,
                             this.CurrentServer.AldavoDb,
                             2);
-
-                        n++;
                     }
                     catch (Exception exc)
                     {

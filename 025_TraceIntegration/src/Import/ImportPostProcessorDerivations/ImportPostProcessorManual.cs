@@ -37,8 +37,8 @@ namespace Trace.Integration.Import.ImportPostProcessorDerivations
             {
                 try
                 {
-                    // The number advances only after a success, so a failed patient's number is
-                    // reused by the next patient.
+                    // The number advances only after a successful index, so a patient that failed
+                    // to index has its number reused by the next patient.
                     var patientNumber = patientNo + 1;
 
                     // A new indexing service is created for each patient inside the try, so a
@@ -71,6 +71,7 @@ namespace Trace.Integration.Import.ImportPostProcessorDerivations
                                               };
 
                     indexingService.CreateIndexedPatient(indexParameters);
+                    patientNo++;
 
                     PatientEventHelper.ProcessPatientIndexEvents(
                         transactionObj.GetTransactionTranType(this.TrackingNumber), 
@@ -78,8 +79,6 @@ namespace Trace.Integration.Import.ImportPostProcessorDerivations
                         patientNumber,
                         this.CurrentServer.AldavoDb, 
                         2);
-                    
-                    patientNo++;
                 }
                 catch (Exception exc)
                 {
