@@ -111,16 +111,17 @@ namespace Trace.Integration.Export.ExportTools
                 // SelectActiveFrame is 0-based, so page 1 of the range selects frame 0.
                 masterTiffImage.SelectActiveFrame(FrameDimension.Page, PagesToCopy[i] - 1);
 
-                using (var tempMemoryStream = new MemoryStream())
-                {
-                    // The frame travels as PNG and is read from the start: libgdiplus (Mono) cannot
-                    // read back a TIFF it wrote to a stream, and reads from the current position.
-                    masterTiffImage.Save(tempMemoryStream, ImageFormat.Png);
-                    tempMemoryStream.Position = 0;
-                    pageImages[i] = Image.FromStream(tempMemoryStream);
-                    // PNG does not carry the frame's resolution back, so it is set from the frame.
-                    ((Bitmap)pageImages[i]).SetResolution(masterTiffImage.HorizontalResolution, masterTiffImage.VerticalResolution);
-                }
+                // The stream is not disposed here: GDI+ needs it open for the lifetime of the page
+                // image made from it, which is disposed after it is written.
+                var tempMemoryStream = new MemoryStream();
+
+                // The frame travels as PNG and is read from the start: libgdiplus (Mono) cannot
+                // read back a TIFF it wrote to a stream, and reads from the current position.
+                masterTiffImage.Save(tempMemoryStream, ImageFormat.Png);
+                tempMemoryStream.Position = 0;
+                pageImages[i] = Image.FromStream(tempMemoryStream);
+                // PNG does not carry the frame's resolution back, so it is set from the frame.
+                ((Bitmap)pageImages[i]).SetResolution(masterTiffImage.HorizontalResolution, masterTiffImage.VerticalResolution);
             }
         }
 
