@@ -1,4 +1,8 @@
 using System;
+using System.IO;
+using System.IO.Compression;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using Trace.Clients.Tracker.Records;
 using Trace.Clients.Tracker.Records.Models;
 using Xunit;
@@ -35,6 +39,27 @@ namespace Trace.Clients.Tracker.Tests
             Assert.Equal(StandardSearchFieldTypeEnum.SnoozeDateTime, loaded.Filters[0].Category);
             Assert.Equal(SearchRelativeTimeFrameEnum.LastTwoWeeks, loaded.Filters[0].ComparisonTimespanValue);
             Assert.Throws<ArgumentNullException>(() => Favorites.DecodeQuery(new byte[0]));
+        }
+
+        [Fact]
+        public void AStoredEntryLoadsOnlyTheTypesASearchHolds()
+        {
+            var query = new SearchQuery { UserID = "jdoe" };
+            query.Filters.AddFilter(new FilterOptionItem { CustomFieldType = Trace.Common.CustomFields.FieldTypeEnum.Text });
+            Assert.Single(query.Filters.FilterCollection);
+
+            var loaded = Favorites.DecodeQuery(Favorites.EncodeQuery(query));
+            Assert.Equal(Trace.Common.CustomFields.FieldTypeEnum.Text, loaded.Filters.FilterCollection[0].CustomFieldType);
+
+            // An entry holding anything but a search is refused before any object of it is made.
+            using (var ms = new MemoryStream())
+            {
+                using (var encoder = new DeflateStream(ms, CompressionMode.Compress, false))
+                {
+                    new BinaryFormatter().Serialize(encoder, new Version(1, 2));
+                }
+                Assert.Throws<SerializationException>(() => Favorites.DecodeQuery(ms.ToArray()));
+            }
         }
     }
 }
