@@ -45,6 +45,16 @@ namespace Trace.Common.Tests
         }
 
         [Fact]
+        public void AnUnmetTriggerLeavesAFieldRequiredOnItsOwnRequired()
+        {
+            var fields = Fields("", "");
+            fields[1] = new PatientField(11, "Surgeon", "", true);
+
+            fields = new RuleProcessor(RulesJson).ProcessRequirementRules(fields);
+            Assert.True(fields.Single(f => f.FieldId == 11).IsNowRequired);
+        }
+
+        [Fact]
         public void ValidationReportsMissingValuesAndAbsentFields()
         {
             var processor = new RuleProcessor(RulesJson);

@@ -91,8 +91,8 @@ namespace Trace.Common.Patients.Rules
             // equal a keyword exactly, case and spacing included.
             var matchesKeyword = triggerKeywords.Count == 0 || triggerKeywords.Contains(field.FieldValue);
 
-            // When the trigger no longer holds, required flags are cleared but filled values stay
-            // in place.
+            // When the trigger no longer holds, required flags go back to the fields' own but filled
+            // values stay in place.
             if (hasValue && matchesKeyword)
                 ApplyRuleActions(rule.actions, customFields);
             else
@@ -124,8 +124,8 @@ namespace Trace.Common.Patients.Rules
 
             foreach (var action in actions)
             {
-                // Passing null clears the flag on a present field and records nothing for an
-                // absent one.
+                // Passing null restores a present field's own required flag and records nothing
+                // for an absent one.
                 if (action.required == true)
                     SetRequiredFieldStatus(fields, action.id, null);
             }
@@ -222,7 +222,7 @@ namespace Trace.Common.Patients.Rules
                 if (field.FieldId.ToString() == fieldId)
                 {
                     // Only the first field with a matching id is updated.
-                    field.IsNowRequired = isRequired ?? false;
+                    field.IsNowRequired = isRequired ?? field.IsRequired;
                     fieldFound = true;
                     break;
                 }
