@@ -1,7 +1,12 @@
+using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Dapper;
 using Newtonsoft.Json;
 using Trace.Common.EventActions;
 using Trace.Common.Queues.Messages;
+using Trace.Common.Transactions.Queues.Models.Query;
 using Xunit;
 
 namespace Trace.Common.Tests
@@ -29,6 +34,22 @@ namespace Trace.Common.Tests
             Assert.Contains(@"""CustomFieldId"":""12""", json);
             Assert.Equal(EventTrigger.CustomFieldValueChanged, read.Trigger);
             Assert.Equal("Urgent", read.Properties[EventProperty.CurrentValue]);
+        }
+
+        [Fact]
+        public void QueueHistoryMadeByTheSystemHasNoUser()
+        {
+            // Rows as WorkflowTransactionQueueHistory_Retrieve returns them: a user's move and a system's.
+            var table = new DataTable();
+            table.Columns.Add("CreatedByTraceSystem", typeof(bool));
+            table.Columns.Add("CreatedByTraceUserId", typeof(int));
+            table.Rows.Add(false, 7);
+            table.Rows.Add(true, DBNull.Value);
+
+            var history = table.CreateDataReader().Parse<WorkflowTransactionHistoryQuery>().ToList();
+
+            Assert.Equal(7, history[0].CreatedByTraceUserId);
+            Assert.Null(history[1].CreatedByTraceUserId);
         }
 
         [Fact]

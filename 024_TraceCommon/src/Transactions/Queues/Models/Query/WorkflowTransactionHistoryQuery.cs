@@ -10,10 +10,9 @@ namespace Trace.Common.Transactions.Queues.Models.Query
         public string CreatedByName { get; set; }
         public bool CreatedByTraceSystem { get; set; }
         /// <summary>
-        /// Non-nullable here while nullable on the table item, so a null user id in a system-made
-        /// row cannot be read into it.
+        /// Null for a system-made row, as on the table item.
         /// </summary>
-        public int CreatedByTraceUserId { get; set; }
+        public int? CreatedByTraceUserId { get; set; }
         public DateTime CreatedDate { get; set; }
         public int? CreatedForHospitalId { get; set; }
         public string CreatedForHospitalName { get; set; }
