@@ -33,9 +33,12 @@ namespace Trace.Common.EventActions
             }
         }
 
-        public EventActionEngine(SqlTransaction transaction)
+        /// <summary>
+        /// connectionString is the one the transaction's connection was opened with, password included.
+        /// </summary>
+        public EventActionEngine(SqlTransaction transaction, string connectionString)
         {
-            _connectionString = transaction.Connection.ConnectionString;
+            _connectionString = connectionString;
 
             if (!_isEnabled.HasValue)
             {
@@ -121,7 +124,7 @@ namespace Trace.Common.EventActions
                 return;
             }
 
-            MessageQueue messageQueue = MessageQueue.GetMessageQueue("systemevents", transaction);
+            MessageQueue messageQueue = MessageQueue.GetMessageQueue("systemevents", transaction, _connectionString);
 
             if (messageQueue == null) { return; }
 

@@ -73,15 +73,16 @@ namespace Trace.Common.Queues
 			return queue;
 		}
 
-		public static MessageQueue GetMessageQueue(string queueName, SqlTransaction transaction)
+		public static MessageQueue GetMessageQueue(string queueName, SqlTransaction transaction, string connectionString)
 		{
 			var queue = MessagingDataAccess.GetMessageQueueByName(queueName, transaction);
 
 			if (queue != null)
 			{
-				// Takes the connection string from the transaction's connection, so later calls
-				// open their own connections outside the transaction.
-				queue.ConnectionString = transaction.Connection.ConnectionString;
+				// Takes the connection string the transaction's connection was opened with, so later
+				// calls open their own connections outside the transaction. The open connection's own
+				// string has lost its password.
+				queue.ConnectionString = connectionString;
 			}
 
 			return queue;

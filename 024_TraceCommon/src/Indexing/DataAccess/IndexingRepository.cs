@@ -848,7 +848,7 @@ namespace Trace.Common.Indexing.DataAccess
 
       // The engine is bound to the caller's transaction, so the actions it records commit or roll
       // back together with the field values.
-      var eventActionEngine = new EventActionEngine(transaction);
+      var eventActionEngine = new EventActionEngine(transaction, _connectionString);
 
       foreach (var customFieldEntry in info.CustomFieldEntries)
       {
