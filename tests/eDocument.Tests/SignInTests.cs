@@ -132,6 +132,20 @@ namespace eDocument.Tests
             Assert.Equal(HttpStatusCode.Unauthorized, Post("ums/umssendmail", ("Username", "nobody@example.org"), ("urlToRestore", "http://127.0.0.1:8080/reset")).StatusCode);
         }
 
+        [Fact]
+        public void UmsDelete_RemovesOnlyTheSignedInUsersOwnAccount()
+        {
+            string email = Register("Start#123");
+            string other = Register("Start#123");
+            string token = LogIn(email, "Start#123").Headers.GetValues("x-edoc-auth").Single();
+
+            Assert.Equal(HttpStatusCode.Unauthorized, Post("ums/delete", ("Email", other)).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, Post("ums/delete", token, ("Email", other)).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, Post("ums/delete", token, ("Email", email)).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, LogIn(other, "Start#123").StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, LogIn(email, "Start#123").StatusCode);
+        }
+
         private string Register(string password)
         {
             string email = "user-" + Guid.NewGuid().ToString("N") + "@example.org";
@@ -156,6 +170,13 @@ namespace eDocument.Tests
         {
             var form = new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
             return _client.PostAsync(path, form).Result;
+        }
+
+        private HttpResponseMessage Post(string path, string token, params (string, string)[] fields)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, path) { Content = new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2))) };
+            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            return _client.SendAsync(request).Result;
         }
     }
 }

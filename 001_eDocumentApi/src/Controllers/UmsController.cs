@@ -11,6 +11,7 @@ using Microsoft.AspNet.Identity.EntityFramework;
 using Microsoft.AspNet.Identity.Owin;
 using Microsoft.Owin.Security.DataProtection;
 using eDocument.Core.Web;
+using eDocument.Core.Web.Filters;
 using eDocument.Api.Common;
 using eDocument.Model;
 using eDocument.Server.Common;
@@ -88,13 +89,14 @@ namespace eDocument.Api.Controllers
             return returnValue;
         }
 
-        [AllowAnonymous]
+        [TokenAuthenticationFilter(true)]
         [AcceptVerbs("POST")]
         [Route("ums/delete")]
         public HttpResponseMessage Delete()
         {
             var email = HttpContext.Current.Request.Params["Email"];
             var user = userManager.FindByEmail(email);
+            if (user?.Id != ApiUser.FromPrincipal(User).Id) return Request.CreateErrorResponse(HttpStatusCode.Unauthorized, "no-existing-user-ums");
             var result = userManager.Delete(user);
 
             HttpResponseMessage returnValue;
