@@ -146,6 +146,21 @@ namespace eDocument.Tests
             Assert.Equal(HttpStatusCode.Unauthorized, LogIn(email, "Start#123").StatusCode);
         }
 
+        [Fact]
+        public void UmsUpdate_ChangesOnlyTheSignedInUsersOwnAccount()
+        {
+            string email = Register("Start#123");
+            string other = Register("Start#123");
+            string token = LogIn(email, "Start#123").Headers.GetValues("x-edoc-auth").Single();
+            string renamed = "renamed-" + email;
+
+            Assert.Equal(HttpStatusCode.Unauthorized, Post("ums/update", ("Email", other), ("NewEmail", renamed), ("NewUsername", renamed)).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, Post("ums/update", token, ("Email", other), ("NewEmail", renamed), ("NewUsername", renamed)).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, Post("ums/update", token, ("Email", email), ("NewEmail", renamed), ("NewUsername", renamed)).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, LogIn(other, "Start#123").StatusCode);
+            Assert.Equal(HttpStatusCode.OK, LogIn(renamed, "Start#123").StatusCode);
+        }
+
         private string Register(string password)
         {
             string email = "user-" + Guid.NewGuid().ToString("N") + "@example.org";

@@ -114,7 +114,7 @@ namespace eDocument.Api.Controllers
             return returnValue;
         }
 
-        [AllowAnonymous]
+        [TokenAuthenticationFilter(true)]
         [AcceptVerbs("POST")]
         [Route("ums/update")]
         public HttpResponseMessage Update()
@@ -123,6 +123,7 @@ namespace eDocument.Api.Controllers
             var email = HttpContext.Current.Request.Params["NewEmail"];
             var oldEmail = HttpContext.Current.Request.Params["Email"];
             var user = userManager.FindByEmail(oldEmail);
+            if (user?.Id != ApiUser.FromPrincipal(User).Id) return Request.CreateErrorResponse(HttpStatusCode.Unauthorized, "no-existing-user-ums");
             user.UserName = username; user.Email = email;
             userManager.UserValidator = new UserValidator<IdentityUser>(userManager)
             {
