@@ -12,6 +12,7 @@ using eDocument.Api.Hubs;
 using eDocument.Core.Template;
 using eDocument.Core.Types;
 using eDocument.Core.Web;
+using eDocument.Model;
 using Microsoft.AspNet.SignalR;
 using Microsoft.AspNet.SignalR.Hubs;
 using Moq;
@@ -35,7 +36,7 @@ namespace eDocument.Tests
             public NameValueCollection QueryString { get; } = new NameValueCollection();
         }
 
-        private ModelHub Hub(string connectionId, string userId)
+        private ModelHub Hub(string connectionId, string userId, TestDb db = null)
         {
             var settings = new Mock<IConfigurationSettings>();
             settings.Setup(s => s.JwtCookieName).Returns("edoc-auth");
@@ -43,7 +44,7 @@ namespace eDocument.Tests
             settings.Setup(s => s.CoreModelKeyPath).Returns(Path.Combine(_folder, "CoreModel.key"));
             settings.Setup(s => s.TemplateVersionFolder).Returns(_folder);
             var fileSystem = new System.IO.Abstractions.FileSystem();
-            var db = new TestDb();
+            db = db ?? new TestDb();
             var request = new Request();
             if (userId != null)
                 request.Cookies["edoc-auth"] = new Cookie("edoc-auth", new ApiUser(userId).ToToken(DateTime.Now.AddHours(1), Key));
@@ -79,6 +80,19 @@ namespace eDocument.Tests
             other.SetValue(autosaveId, "name", "Ola", "field");
             Assert.Equal(new[] { "needModel " }, Calls(other));
             Assert.Equal("Kari", (string)saved.Model["fields"]["name"]["value"]["v"]);
+        }
+
+        [Fact]
+        public void InitModel_LeavesTheAutosavedInstanceOfAnotherUser()
+        {
+            var db = new TestDb();
+            Guid autosaveId = Guid.NewGuid();
+            db.Table<Instance>().Add(new Instance { Id = Guid.NewGuid(), AutosaveId = autosaveId, IsCreatedByAutosave = true, SubmituserUsername = new ApiUser("10987654321").IdHashed });
+
+            Hub("connection-3", "12345678901", db).InitModel("kunde21", autosaveId.ToString(), "{'meta':{}}");
+
+            Assert.Single(db.Table<Instance>());
+            Assert.True(AutosaveStorage.Get(new ApiUser("12345678901").IdHashed, autosaveId).IsNew);
         }
 
         [Fact]

@@ -93,10 +93,10 @@ namespace eDocument.Api.Hubs
 			var json = (JObject)JsonConvert.DeserializeObject(jsonString, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
 			bool isNew = true;
 
-			// See if an instance with the autosaveId already exist (was partially persisted when timeout happened).
+			// See if an instance of the user with the autosaveId already exist (was partially persisted when timeout happened).
 			var autosaveGuid = new Guid(autosaveId);
 			using (var context = _dbFactory.CreateDbContext()) {
-				var existingInstance = context.Instances.FirstOrDefault(i => i.AutosaveId == autosaveGuid);
+				var existingInstance = context.Instances.FirstOrDefault(i => i.AutosaveId == autosaveGuid && i.SubmituserUsername == userId);
 
 				if (existingInstance != null)
 				{
