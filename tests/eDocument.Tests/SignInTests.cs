@@ -133,6 +133,17 @@ namespace eDocument.Tests
         }
 
         [Fact]
+        public void UmsResetMail_LinksOnlyToThisSiteOrAnAllowedOrigin()
+        {
+            string email = Register("Start#123");
+
+            HttpResponseMessage response = Post("ums/umssendmail", ("Username", email), ("urlToRestore", "http://reset.example.org/reset"));
+
+            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+            Assert.DoesNotContain(_fixture.Smtp.Messages, m => m.Item1 == email);
+        }
+
+        [Fact]
         public void UmsDelete_RemovesOnlyTheSignedInUsersOwnAccount()
         {
             string email = Register("Start#123");

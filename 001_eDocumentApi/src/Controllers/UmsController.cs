@@ -304,6 +304,13 @@ namespace eDocument.Api.Controllers
         {
             var username = HttpContext.Current.Request.Params["Username"];
             var urlToRestore = HttpContext.Current.Request.Params["urlToRestore"];
+            // The reset page is on this host or on an origin that may call the API (as for CORS).
+            if (!Uri.TryCreate(urlToRestore, UriKind.Absolute, out var restoreUri)
+                || (restoreUri.Scheme != Uri.UriSchemeHttp && restoreUri.Scheme != Uri.UriSchemeHttps)
+                || !(_configurationSettings.IsDebug
+                    || _configurationSettings.CorsOrigins.Split(',').Contains(restoreUri.GetLeftPart(UriPartial.Authority))
+                    || string.Equals(restoreUri.Host, Request.RequestUri.Host, StringComparison.OrdinalIgnoreCase)))
+                return Request.CreateErrorResponse(HttpStatusCode.BadRequest, "invalid-url-ums");
             
             var dataProtectionProvider = new DpapiDataProtectionProvider("UmsLogin");
             this.userManager.UserTokenProvider = new DataProtectorTokenProvider<IdentityUser>(dataProtectionProvider.Create("UmsToken"));
@@ -334,7 +341,7 @@ namespace eDocument.Api.Controllers
             mail.Subject = "Password reset - forms-portal.example";
             var tokenCode = HttpUtility.UrlEncode(token);
 
-            mail.Body = $"<a href='{urlToRestore}?token={tokenCode}&email={username}'>Klikk linken for å nullstille passord.</a>";
+            mail.Body = $"<a href='{HttpUtility.HtmlAttributeEncode(urlToRestore)}?token={tokenCode}&email={username}'>Klikk linken for å nullstille passord.</a>";
 
             new SmtpClient(host).Send(mail);
             return Request.CreateResponse(HttpStatusCode.OK, "email-sent-ums");
