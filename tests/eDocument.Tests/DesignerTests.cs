@@ -47,6 +47,7 @@ namespace eDocument.Tests
         public static readonly Guid RedaktorId = new Guid("2e6f8031-4b5c-4d7e-9fa0-b1c2d3e4f506");
         public static readonly Guid BinaryTemplateId = new Guid("3f708142-5c6d-4e8f-a0b1-c2d3e4f50617");
         public static readonly Guid BinaryVersionId = new Guid("40819253-6d7e-4f90-b1c2-d3e4f5061728");
+        public static readonly Guid OtherCustomersTemplateId = new Guid("51920364-7e8f-4a01-c2d3-e4f506172839");
 
         public static void Configuration(IAppBuilder app)
         {
@@ -63,6 +64,8 @@ namespace eDocument.Tests
             db.Table<AdminUserOnCustomer>().Add(new AdminUserOnCustomer { AdminUserId = RedaktorId, CustomerId = customerId, Roles = UserRoles.Redaktor });
             db.Table<Template>().Add(new Template { Id = BinaryTemplateId, CustomerId = customerId, FormId = "gammel", Name = "Gammel", CurrentVersionId = BinaryVersionId });
             db.Table<TemplateVersion>().Add(new TemplateVersion { Id = BinaryVersionId, TemplateId = BinaryTemplateId, Version = 1 });
+            db.Table<Template>().Add(new Template { Id = OtherCustomersTemplateId, CustomerId = Guid.NewGuid(), FormId = "annen", Name = "Annen" });
+            db.Table<TemplateVersion>().Add(new TemplateVersion { Id = Guid.NewGuid(), TemplateId = OtherCustomersTemplateId, Version = 1 });
             db.Table<Viewer>().Add(new Viewer { Id = Guid.NewGuid(), CustomerId = customerId, Name = "Portal", Url = "http://127.0.0.1:8080/viewer/" });
             MockingStartup.Configuration(app, db, null);
         }
@@ -221,6 +224,12 @@ namespace eDocument.Tests
             Assert.Equal(HttpStatusCode.Forbidden, Send(HttpMethod.Get, "viewers", user: DesignerStartup.RedaktorId).StatusCode);
             Assert.Equal(HttpStatusCode.Unauthorized, Send(HttpMethod.Get, "viewers", user: Guid.NewGuid()).StatusCode);
             Assert.Equal(HttpStatusCode.Forbidden, Send(HttpMethod.Get, "isredaktor").StatusCode);
+        }
+
+        [Fact]
+        public void Versions_OfAnotherCustomersTemplate_AreNotListed()
+        {
+            Assert.Equal(HttpStatusCode.BadRequest, Send(HttpMethod.Get, $"getversions?templateId={DesignerStartup.OtherCustomersTemplateId}").StatusCode);
         }
     }
 }

@@ -520,6 +520,11 @@ namespace eDocument.Api.Controllers
 
             using (var db = _dbFactory.CreateDbContext())
             {
+                var customer = db.Customers.SingleOrDefault(x => x.Username == customerId);
+                if (!db.Templates.Any(t => t.Id == templateId && t.CustomerId == customer.Id))
+                {
+                    return Request.CreateResponse(HttpStatusCode.BadRequest, string.Format("Kan ikke hente template {0}.", templateId));
+                }
                 templateVersionsFull =
                     db.TemplateVersions.AsNoTracking().Where(v => v.TemplateId == templateId).ToList();
             }
