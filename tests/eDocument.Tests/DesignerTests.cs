@@ -230,6 +230,7 @@ namespace eDocument.Tests
         public void Versions_OfAnotherCustomersTemplate_AreNotListed()
         {
             Assert.Equal(HttpStatusCode.BadRequest, Send(HttpMethod.Get, $"getversions?templateId={DesignerStartup.OtherCustomersTemplateId}").StatusCode);
+            Assert.Equal(HttpStatusCode.BadRequest, Send(HttpMethod.Get, $"getVersionNumberForDraft?templateId={DesignerStartup.OtherCustomersTemplateId}").StatusCode);
         }
     }
 }

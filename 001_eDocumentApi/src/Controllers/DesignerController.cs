@@ -580,6 +580,11 @@ namespace eDocument.Api.Controllers
             }
             using (var db = _dbFactory.CreateDbContext())
             {
+                var customer = db.Customers.SingleOrDefault(x => x.Username == customerId);
+                if (!db.Templates.Any(t => t.Id == templateId && t.CustomerId == customer.Id))
+                {
+                    return Request.CreateResponse(HttpStatusCode.BadRequest, string.Format("Kan ikke hente template {0}.", templateId));
+                }
                 if (status.ToLower() == STATUS_INPROGRESS.ToLower() || status.ToLower() == STATUS_CHANGED.ToLower())
                     templateVersion = db.TemplateVersions.SingleOrDefault(v => v.TemplateId == templateId && v.Version == 0);
                 if (status.ToLower() == STATUS_ACTIVE.ToLower() || status.ToLower() == STATUS_INACTIVE.ToLower())
@@ -1999,6 +2004,11 @@ namespace eDocument.Api.Controllers
 
             using (var db = _dbFactory.CreateDbContext())
             {
+                var customer = db.Customers.SingleOrDefault(x => x.Username == customerId);
+                if (!db.Templates.Any(t => t.Id == templateId && t.CustomerId == customer.Id))
+                {
+                    return Request.CreateResponse(HttpStatusCode.BadRequest, string.Format("Kan ikke hente template {0}.", templateId));
+                }
                 var templateDraftVersion = db.TemplateVersions.SingleOrDefault(v => v.TemplateId == templateId && v.IsDraft == true);
                 if (templateDraftVersion == null)
                 {
