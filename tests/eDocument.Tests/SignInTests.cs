@@ -194,14 +194,13 @@ namespace eDocument.Tests
 
         private HttpResponseMessage Post(string path, params (string, string)[] fields)
         {
-            var form = new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
-            return _client.PostAsync(path, form).Result;
+            return Post(path, null, fields);
         }
 
         private HttpResponseMessage Post(string path, string token, params (string, string)[] fields)
         {
             var request = new HttpRequestMessage(HttpMethod.Post, path) { Content = new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2))) };
-            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            if (token != null) request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
             return _client.SendAsync(request).Result;
         }
     }
