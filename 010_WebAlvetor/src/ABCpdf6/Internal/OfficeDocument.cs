@@ -372,31 +372,36 @@ namespace WebAlvetor.ABCpdf6.Internal
 				{
 					object document = OpenDocument(inUrl);
 
-					// FormsType is "PDF"→1, "HTML"→2, "XML"→3, and anything else, including null
-					// or different case, →0.
-					object[] conversionProperties = new object[]
-						{
-							CreateProperty("FilterName", "writer_pdf_Export"),
-							CreateProperty("Overwrite", true),
-							CreateProperty("UseLosslessCompression", mSettings.UseLosslessCompression),
-							CreateProperty("Quality", mSettings.Quality),
-							CreateProperty("ReduceImageResolution", mSettings.ReduceImageResolution),
-							CreateProperty("MaxImageResolution", mSettings.MaxImageResolution),
-							CreateProperty("UseTaggedPDF", mSettings.UseTaggedPDF),
-							CreateProperty("ExportNotes", mSettings.ExportNotes),
-							CreateProperty("ExportNotesPages", mSettings.ExportNotesPages),
-							CreateProperty("UseTransitionEffects", mSettings.UseTransitionEffects),
-							CreateProperty("FormsType", 
-								mSettings.FormsFormat == "PDF"  ? 1 : 
-								mSettings.FormsFormat == "HTML" ? 2 : 
-								mSettings.FormsFormat == "XML"  ? 3 : 0),
-						};
+					try
+					{
+						// FormsType is "PDF"→1, "HTML"→2, "XML"→3, and anything else, including null
+						// or different case, →0.
+						object[] conversionProperties = new object[]
+							{
+								CreateProperty("FilterName", "writer_pdf_Export"),
+								CreateProperty("Overwrite", true),
+								CreateProperty("UseLosslessCompression", mSettings.UseLosslessCompression),
+								CreateProperty("Quality", mSettings.Quality),
+								CreateProperty("ReduceImageResolution", mSettings.ReduceImageResolution),
+								CreateProperty("MaxImageResolution", mSettings.MaxImageResolution),
+								CreateProperty("UseTaggedPDF", mSettings.UseTaggedPDF),
+								CreateProperty("ExportNotes", mSettings.ExportNotes),
+								CreateProperty("ExportNotesPages", mSettings.ExportNotesPages),
+								CreateProperty("UseTransitionEffects", mSettings.UseTransitionEffects),
+								CreateProperty("FormsType", 
+									mSettings.FormsFormat == "PDF"  ? 1 : 
+									mSettings.FormsFormat == "HTML" ? 2 : 
+									mSettings.FormsFormat == "XML"  ? 3 : 0),
+							};
 
-					object[] args = new object[] { outUrl, conversionProperties};
+						object[] args = new object[] { outUrl, conversionProperties};
 
-					Invoke(document, "storeToUrl", BindingFlags.InvokeMethod, args);
-
-					CloseDocument(document);
+						Invoke(document, "storeToUrl", BindingFlags.InvokeMethod, args);
+					}
+					finally
+					{
+						CloseDocument(document);
+					}
 				} // use timer	
 			}
 			catch (System.Reflection.TargetInvocationException exception)
