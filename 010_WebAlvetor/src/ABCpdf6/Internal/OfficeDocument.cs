@@ -254,20 +254,24 @@ namespace WebAlvetor.ABCpdf6.Internal
 			{
 				object document = OpenDocument(inUrl);
 
-				object dInfo = Invoke(document, "getDocumentInfo", BindingFlags.InvokeMethod, null);
+				try
+				{
+					object dInfo = Invoke(document, "getDocumentInfo", BindingFlags.InvokeMethod, null);
 
-				info.Author = Invoke(dInfo, "Author", BindingFlags.GetProperty, null) as string;
-				info.CreationDate = OODateTime2DateTime(Invoke(dInfo, "CreationDate", BindingFlags.GetProperty, null));
-				info.Title = Invoke(dInfo, "Title", BindingFlags.GetProperty, null) as string;
-				info.Subject = Invoke(dInfo, "Subject", BindingFlags.GetProperty, null) as string;
-				info.Description = Invoke(dInfo, "Description", BindingFlags.GetProperty, null) as string;
-				info.Keywords = Invoke(dInfo, "Keywords", BindingFlags.GetProperty, null) as string;
-				info.MIMEType = Invoke(dInfo, "MIMEType", BindingFlags.GetProperty, null) as string;
-				info.ModifiedBy = Invoke(dInfo, "ModifiedBy", BindingFlags.GetProperty, null) as string;
-				info.ModifyDate = OODateTime2DateTime(Invoke(dInfo, "ModifyDate", BindingFlags.GetProperty, null));
-
-
-				CloseDocument(document);
+					info.Author = Invoke(dInfo, "Author", BindingFlags.GetProperty, null) as string;
+					info.CreationDate = OODateTime2DateTime(Invoke(dInfo, "CreationDate", BindingFlags.GetProperty, null));
+					info.Title = Invoke(dInfo, "Title", BindingFlags.GetProperty, null) as string;
+					info.Subject = Invoke(dInfo, "Subject", BindingFlags.GetProperty, null) as string;
+					info.Description = Invoke(dInfo, "Description", BindingFlags.GetProperty, null) as string;
+					info.Keywords = Invoke(dInfo, "Keywords", BindingFlags.GetProperty, null) as string;
+					info.MIMEType = Invoke(dInfo, "MIMEType", BindingFlags.GetProperty, null) as string;
+					info.ModifiedBy = Invoke(dInfo, "ModifiedBy", BindingFlags.GetProperty, null) as string;
+					info.ModifyDate = OODateTime2DateTime(Invoke(dInfo, "ModifyDate", BindingFlags.GetProperty, null));
+				}
+				finally
+				{
+					CloseDocument(document);
+				}
 			}
 			catch {}
 			timeout.Dispose();
