@@ -20,6 +20,7 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
         protected LengthAttribute mr = new LengthAttribute(1);
 
         private bool mMerging;
+        private bool mHasCX, mHasCY, mHasFX, mHasFY, mHasR;
 
         protected double mScaledCX = 0;
         protected double mScaledCY = 0;
@@ -75,20 +76,28 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
 
                 RadialGradient parentRadial = parentGradient as RadialGradient;
 
-                if (mcx == null)
-                    mcx = (parentRadial != null && parentRadial.mcx != null) ? parentRadial.mcx : new LengthAttribute(0);
+                // A value this gradient does not give is taken from a radial parent, else its own
+                // default stays. A focus that no gradient in the chain gives stays on the centre.
+                if (!mHasCX)
+                    mcx = (parentRadial != null && parentRadial.mcx != null) ? parentRadial.mcx : mcx;
 
-                if (mcy == null)
-                    mcy = (parentRadial != null && parentRadial.mcy != null) ? parentRadial.mcy : new LengthAttribute(0);
+                if (!mHasCY)
+                    mcy = (parentRadial != null && parentRadial.mcy != null) ? parentRadial.mcy : mcy;
 
-                if (mfx == null)
-                    mfx = (parentRadial != null && parentRadial.mfx != null) ? parentRadial.mfx : new LengthAttribute(1);
+                if (!mHasFX)
+                {
+                    mHasFX = (parentRadial != null && parentRadial.mHasFX);
+                    mfx = mHasFX ? parentRadial.mfx : mcx;
+                }
 
-                if (mfy == null)
-                    mfy = (parentRadial != null && parentRadial.mfy != null) ? parentRadial.mfy : new LengthAttribute(0);
+                if (!mHasFY)
+                {
+                    mHasFY = (parentRadial != null && parentRadial.mHasFY);
+                    mfy = mHasFY ? parentRadial.mfy : mcy;
+                }
 
-                if (mr == null)
-                    mr = (parentRadial != null && parentRadial.mr != null) ? parentRadial.mr : new LengthAttribute(0);
+                if (!mHasR)
+                    mr = (parentRadial != null && parentRadial.mr != null) ? parentRadial.mr : mr;
 
                 // Parent stops are used only when this gradient has none of its own. The same GradientStop
                 // instances are shared, not copied.
@@ -112,6 +121,7 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
         public override void Read()
         {
             string cx_attr = mReader.GetAttribute("cx");
+            mHasCX = (cx_attr != null);
             if (cx_attr != null)
             {
                 mcx = LengthAttribute.Parse(cx_attr);
@@ -122,6 +132,7 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
             }
 
             string cy_attr = mReader.GetAttribute("cy");
+            mHasCY = (cy_attr != null);
             if (cy_attr != null)
             {
                 mcy = LengthAttribute.Parse(cy_attr);
@@ -133,6 +144,7 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
 
 
             string fx_attr = mReader.GetAttribute("fx");
+            mHasFX = (fx_attr != null);
             if (fx_attr != null)
             {
                 mfx = LengthAttribute.Parse(fx_attr);
@@ -144,6 +156,7 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
             }
 
             string fy_attr = mReader.GetAttribute("fy");
+            mHasFY = (fy_attr != null);
             if (fy_attr != null)
             {
                 mfy = LengthAttribute.Parse(fy_attr);
@@ -154,6 +167,7 @@ namespace WebAlvetor.ABCpdf7.SVG.Elements
             }
 
             string r_attr = mReader.GetAttribute("r");
+            mHasR = (r_attr != null);
             if (r_attr != null)
             {
                 mr = LengthAttribute.Parse(r_attr);
