@@ -1479,13 +1479,13 @@ namespace WebAlvetor.ABCpdf11.Internal.Xps
                 }
                 else
                 {
-                    alpha = Math.Max(0d, Math.Min(1d, 1d - 2d * (colorLum + 1d)));
+                    alpha = Math.Max(0d, Math.Min(1d, 1d - 2d * (1d - colorLum)));
                     if (alpha > 0)
                     {
                         int offset = 1;
                         foreach (var channel in rgbChannels)
                         {
-                            double blended = -(alpha / 2d + alpha * channel + 2d * channel + 2d);
+                            double blended = alpha / 2d + channel - 0.5d;
                             blender[offset++] = (blended <= 0) ? 0 : blended /alpha;
                         }
                     }
