@@ -89,7 +89,7 @@ namespace WebAlvetor.ABCpdf10.Exporters.HTML {
 			mExternalTransform.Multiply(1, 0, 0, -1, 0, mPdfBox.Height);
 			if (inPage.DocPage.CropBox != null) {
 				// With a crop box present, the box's lower-left corner is moved to the origin.
-				mTransform.Translate(mPdfBox.Left, mPdfBox.Bottom);
+				mTransform.Translate(-mPdfBox.Left, mPdfBox.Bottom);
 			}
 			inPage.Dispose();
 		} // StartPage
