@@ -113,7 +113,7 @@ namespace WebAlvetor.ABCpdf10.Exporters.OBJ
 
 				if (inPage.DocPage.CropBox != null)
 				{
-					mPageData.Transform.Translate(mPageData.PdfBox.Left, mPageData.PdfBox.Bottom);
+					mPageData.Transform.Translate(-mPageData.PdfBox.Left, mPageData.PdfBox.Bottom);
 				}
 
 				mDocData.AddNewPageBox(mPageData.PdfBox);

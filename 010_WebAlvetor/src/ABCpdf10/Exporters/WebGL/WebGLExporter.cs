@@ -219,7 +219,7 @@ namespace WebAlvetor.ABCpdf10.Exporters.WebGL
                 {
                     // When there is a crop box, its lower-left corner is moved to the origin so
                     // content lines up with the page rectangle.
-                    mPageData.Transform.Translate(mPageData.PdfBox.Left, mPageData.PdfBox.Bottom);
+                    mPageData.Transform.Translate(-mPageData.PdfBox.Left, mPageData.PdfBox.Bottom);
                 }
 
                 //Update the total extents and current page offset and add a rectangle for the page

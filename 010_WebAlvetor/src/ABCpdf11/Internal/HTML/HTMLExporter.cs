@@ -162,7 +162,7 @@ namespace WebAlvetor.ABCpdf11.Internal.HTML
             // the other content.
             mExternalTransform.Multiply(1.0, 0.0, 0.0, -1.0, 0.0, mPdfBox.Height);
             if (inPage.Page.CropBox != null)
-                mTransform.Translate(mPdfBox.Left, mPdfBox.Bottom);
+                mTransform.Translate(-mPdfBox.Left, mPdfBox.Bottom);
 
             // The PageInfo is disposed here; it must not be used after StartPage returns.
             inPage.Dispose();

@@ -120,7 +120,7 @@ namespace WebAlvetor.ABCpdf11.Internal.WebGL
 		        {
 		            // Only pages with a crop box get this shift, which moves content by the page
 		            // box's left and bottom edges.
-		            this.mPageData.Transform.Translate(this.mPageData.PageBox.Left, this.mPageData.PageBox.Bottom);
+		            this.mPageData.Transform.Translate(-this.mPageData.PageBox.Left, this.mPageData.PageBox.Bottom);
 		        }
 		        this.mDocData.AddNewPageBox(this.mPageData.PageBox);
 		        // The page box handed to meshes starts at the origin with only the page's width
