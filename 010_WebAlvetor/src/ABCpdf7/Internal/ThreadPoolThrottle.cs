@@ -344,7 +344,7 @@ namespace WebAlvetor.ABCpdf7.Internal
                 {
                     if (acquiredLock == true)
                     {
-                        _throttle.Release();
+                        _throttle.AddOne();
                     }
                 }
 
