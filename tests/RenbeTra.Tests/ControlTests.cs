@@ -303,6 +303,13 @@ namespace RenbeTra.Tests
             Assert.Equal("25:03:07.050", pack.Text);
         }
 
+        [Fact]
+        public void TimeSpanFormatsWithoutADayFieldTakeAMaximumAndParseOnlyDigits()
+        {
+            var frames = new TimeSpanFieldPack("v25", TimeSpan.Zero, TimeSpan.FromHours(1));
+            Assert.Equal(TimeSpan.FromTicks(4800000), frames.Parse("12"));
+        }
+
         private class DerivedTimeSpanCell : TimeSpanEditorCell
         {
         }

@@ -281,7 +281,7 @@ namespace RenbeTra.SmartFieldPackEditor.Duration
                 {
                     this.fieldPrecision.MaxValue = (int)maxTime.Ticks;
                 }
-                else
+                else if (this.fieldDay != null)
                 {
                     this.fieldDay.MaxValue = (int)maxTime.TotalDays;
                     this.fieldDay.MaxChars = ((int)maxTime.TotalDays).ToString().Length;
