@@ -308,6 +308,9 @@ namespace RenbeTra.Tests
         {
             var frames = new TimeSpanFieldPack("v25", TimeSpan.Zero, TimeSpan.FromHours(1));
             Assert.Equal(TimeSpan.FromTicks(4800000), frames.Parse("12"));
+
+            var pack = new TimeSpanFieldPack("H:mm:ss.fff", TimeSpan.Zero, TimeSpan.FromHours(100));
+            Assert.Throws<FormatException>(() => pack.Parse("25:30:15.x250"));
         }
 
         private class DerivedTimeSpanCell : TimeSpanEditorCell

@@ -525,7 +525,7 @@ namespace RenbeTra.SmartFieldPackEditor.Duration
                     }
                     else if (field is NumericField)
                     {
-                        Regex regex = new Regex("\\d+");
+                        Regex regex = new Regex("^\\d+");
                         Match match = regex.Match(str);
                         if (!match.Success)
                             throw new FormatException("Wrong format");
