@@ -308,6 +308,10 @@ namespace RenbeTra.Tests
         {
             var frames = new TimeSpanFieldPack("v25", TimeSpan.Zero, TimeSpan.FromHours(1));
             Assert.Equal(TimeSpan.FromTicks(4800000), frames.Parse("12"));
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            var ntsc = new TimeSpanFieldPack("ss:V29.97", TimeSpan.Zero, TimeSpan.FromHours(1));
+            ntsc.Value = TimeSpan.FromSeconds(1.5);
+            Assert.Equal("0001:15", ntsc.Text);
 
             var pack = new TimeSpanFieldPack("H:mm:ss.fff", TimeSpan.Zero, TimeSpan.FromHours(100));
             Assert.Throws<FormatException>(() => pack.Parse("25:30:15.x250"));

@@ -242,9 +242,9 @@ namespace RenbeTra.SmartFieldPackEditor.Duration
                         else if (match.Value[0] == 'V' || match.Value[0] == 'v')
                         {
                             // The digits after the letter give the frame rate. For example, "V25"
-                            // gives 25 fps. The text is parsed with the current culture, and a
-                            // missing number makes this throw.
-                            double framesPerSecond = double.Parse(match.Value.Substring(1));
+                            // gives 25 fps. The pattern writes a fraction with '.', so the text is
+                            // parsed with the invariant culture.
+                            double framesPerSecond = double.Parse(match.Value.Substring(1), System.Globalization.CultureInfo.InvariantCulture);
                             this.fieldFrame = new TimeSpanFrameField(match.Value, framesPerSecond);
                             this.AddField(this.fieldFrame);
                             staticfieldName = TimeSpanFieldPack.StaticFieldNameFrames;
