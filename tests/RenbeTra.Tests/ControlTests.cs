@@ -308,6 +308,9 @@ namespace RenbeTra.Tests
         {
             var frames = new TimeSpanFieldPack("v25", TimeSpan.Zero, TimeSpan.FromHours(1));
             Assert.Equal(TimeSpan.FromTicks(4800000), frames.Parse("12"));
+            var minutes = new TimeSpanFieldPack("mm:ss", TimeSpan.Zero, TimeSpan.MaxValue);
+            minutes.Value = new TimeSpan(1, 2, 3);
+            Assert.Equal(new TimeSpan(1, 2, 3), minutes.Parse(minutes.Text));
             Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
             var ntsc = new TimeSpanFieldPack("ss:V29.97", TimeSpan.Zero, TimeSpan.FromHours(1));
             ntsc.Value = TimeSpan.FromSeconds(1.5);

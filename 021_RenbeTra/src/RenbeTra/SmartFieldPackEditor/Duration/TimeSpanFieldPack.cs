@@ -269,13 +269,13 @@ namespace RenbeTra.SmartFieldPackEditor.Duration
                 }
                 else if (this.MinuteIsMostSignificantField)
                 {
-                    this.fieldMinute.MaxValue = (int)maxTime.TotalMinutes;
-                    this.fieldMinute.MaxChars = ((int)maxTime.TotalMinutes).ToString().Length;
+                    this.fieldMinute.MaxValue = (int)Math.Min(maxTime.TotalMinutes, int.MaxValue);
+                    this.fieldMinute.MaxChars = ((int)Math.Min(maxTime.TotalMinutes, int.MaxValue)).ToString().Length;
                 }
                 else if (this.SecondIsMostSignificantField)
                 {
-                    this.fieldSecond.MaxValue = (int)maxTime.TotalSeconds;
-                    this.fieldSecond.MaxChars = ((int)maxTime.TotalSeconds).ToString().Length;
+                    this.fieldSecond.MaxValue = (int)Math.Min(maxTime.TotalSeconds, int.MaxValue);
+                    this.fieldSecond.MaxChars = ((int)Math.Min(maxTime.TotalSeconds, int.MaxValue)).ToString().Length;
                 }
                 else if (this.PrecisionIsMostSignificantField)
                 {
