@@ -4,7 +4,8 @@ namespace SEHelper
 {
 	/// <summary>
 	/// Inclusive item range. A negative m_nLast means open-ended (nLAST = -1), and values below -1
-	/// mean "last" minus an offset, e.g. "last-2" is -3.
+	/// mean "last" minus an offset, e.g. "last-2" is -3; a negative m_nFirst counts from the last
+	/// item the same way.
 	/// </summary>
 	public class CRange
 	{
@@ -56,12 +57,15 @@ namespace SEHelper
             CRange r;
             r = new CRange();
 
-            r.m_nFirst = (int)CMath.Maximum(r2.m_nFirst, m_nFirst);
             int nR2Last = r2.m_nLast;
             if (nR2Last < 0)
             {
                 nR2Last = nLAST;
             }
+            // A relative first is resolved as the end below: "last" (-1) with r2 ending at 10
+            // gives 10.
+            int nThisFirst = m_nFirst < 0 ? nR2Last - (nLAST - m_nFirst) : m_nFirst;
+            r.m_nFirst = (int)CMath.Maximum(r2.m_nFirst, nThisFirst);
             int nThisLast = m_nLast;
             if (nThisLast < 0)
             {

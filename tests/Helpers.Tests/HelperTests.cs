@@ -48,6 +48,19 @@ namespace Helpers.Tests
                 Assert.Equal("2", h.Data()["PageCount"]);
             }
         }
+
+        [Theory]
+        [InlineData("last", "1")]
+        public void GetInfoCountsARangeCountedFromTheLastPage(string sRange, string sPages)
+        {
+            using (HelperRun h = new HelperRun())
+            {
+                h.Run("AcrobatHelper", "-verb", "getinfo", "-src", h.MakePdf("doc.pdf", 5), "-prange", sRange);
+
+                Assert.Equal(0, h.ExitCode);
+                Assert.Equal(sPages, h.Data()["PageCount"]);
+            }
+        }
     }
 
     public class SEHelperTests
