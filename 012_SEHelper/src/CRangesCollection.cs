@@ -128,9 +128,13 @@ namespace SEHelper
                 }
                 else
                 {
-                    // Splits at the first dash only, so "2-last-1" becomes (2, -2), and "[1-3]"
-                    // becomes (1, 3) once Str2Int strips the brackets.
+                    // Splits at the first dash, so "2-last-1" becomes (2, -2), and "[1-3]"
+                    // becomes (1, 3) once Str2Int strips the brackets. A dash right after a
+                    // leading "last" is its offset, so "last-1" alone is (-2, -2) and
+                    // "last-2-last" is (-3, -1).
                     int nPos = s.IndexOf("-");
+                    if (nPos >= 0 && s.Substring(0, nPos).TrimStart('[', '(') == CRange.sLAST)
+                        nPos = s.IndexOf("-", nPos + 1);
                     if (nPos < 0)
                     {
                         int nItm = Str2Int(s);

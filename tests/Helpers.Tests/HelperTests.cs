@@ -51,6 +51,7 @@ namespace Helpers.Tests
 
         [Theory]
         [InlineData("last", "1")]
+        [InlineData("last-2-last-1", "2")]
         public void GetInfoCountsARangeCountedFromTheLastPage(string sRange, string sPages)
         {
             using (HelperRun h = new HelperRun())
