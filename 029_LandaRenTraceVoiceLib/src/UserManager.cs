@@ -7,8 +7,9 @@ namespace LandaRen.TraceVoice.Lib
 {
     /// <summary>
     /// Machine-wide, per-user-ID layout:
-    /// CommonApplicationData\TraceVoice\Users\&lt;userID&gt;\{Archive,Working}. Every accessor
-    /// creates missing folders, so even path lookups touch the disk.
+    /// CommonApplicationData\TraceVoice\Users\&lt;userID&gt;\{Archive,Working}; only the login
+    /// cache lies in the Windows account's own folder. Every accessor creates missing folders, so
+    /// even path lookups touch the disk.
     /// </summary>
     public static class UserManager
     {
@@ -120,8 +121,10 @@ namespace LandaRen.TraceVoice.Lib
 
         public static FileInfo GetUserLoginCacheFileName(string userID)
         {
-            // userID is not used, so all users share one login.enc in the Users folder.
-            return new FileInfo(Path.Combine(UserDirectory.FullName, "login.enc"));
+            // userID is not used. The file lies in the Users folder of this Windows account
+            // (UserManager5.UserDirectory, under LocalApplicationData), not in the machine-wide one,
+            // so other accounts on the machine neither read nor overwrite it.
+            return new FileInfo(Path.Combine(UserManager5.UserDirectory.FullName, "login.enc"));
         }
 
         public static FileInfo GetUserServerCacheFileName(string userID)

@@ -81,5 +81,14 @@ namespace Trace.Tests
             Assert.Equal(new[] { "1042_3_data.enc" }, UserManager5.GetUserWorkingEncryptedDataFiles(3).Select(fi => fi.Name));
             Assert.Equal(new[] { "1042_3_data.enc" }, UserManager5.GetUserWorkingEncryptedDataFiles(3, 5).Select(fi => fi.Name));
         }
+
+        [Fact]
+        public void Login_cache_lies_in_the_folder_of_this_account()
+        {
+            var cache = UserManager.GetUserLoginCacheFileName("jdoe");
+
+            Assert.Equal("login.enc", cache.Name);
+            Assert.StartsWith(home, cache.FullName);
+        }
     }
 }
