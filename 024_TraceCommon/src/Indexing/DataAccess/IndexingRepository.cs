@@ -92,6 +92,7 @@ namespace Trace.Common.Indexing.DataAccess
                            "Unable to copy indexing", info.SourceTrackingNumber, catEx);
 
           transaction.Rollback();
+          throw;
         }
       }
     }
