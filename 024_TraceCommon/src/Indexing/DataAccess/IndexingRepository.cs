@@ -409,6 +409,7 @@ namespace Trace.Common.Indexing.DataAccess
           Log.LogException(ApplicationEnum.DotNetPortalGateway, "IndexingRepository.RemovePatientIndexing",
                            "Unable to remove patient and save auditing", pciEx);
           transaction.Rollback();
+          throw;
         }
       }
     }
@@ -530,6 +531,7 @@ namespace Trace.Common.Indexing.DataAccess
           Log.LogException(ApplicationEnum.DotNetPortalGateway, "IndexingRepository.UpdatePatientData",
                            "Unable to update patient and save auditing", pciEx);
           transaction.Rollback();
+          throw;
         }
       }
     }
