@@ -337,12 +337,13 @@ namespace Trace.Common.Indexing.DataAccess
           Log.LogException(ApplicationEnum.DotNetPortalGateway, "IndexingRepository.ReconcilePatient",
                            $"Unable to reconcile patient: {info.TrackingNumber}-#{info.PatientNumber}", info.TrackingNumber, pciEx);
           transaction.Rollback();
+          throw;
         }
       }
 
       // The history row goes to a separate database on its own connection, after the transaction
-      // above has finished. It is written whether the reconcile committed or rolled back, and its
-      // own failure is only logged.
+      // above has committed. A rolled-back reconcile throws above and writes no row; the row's own
+      // failure is only logged.
       try
       {
         using (var cn = new SqlConnection(info.AppPerformanceConnectionString))
