@@ -764,12 +764,16 @@ namespace AcrobatHelper
                 {
                     for (int rc = 0; rc <= (n - 1); rc++)
                     {
-                        // Pages are 1-based here. A first page below 1 is raised to 1, and a last
-                        // page that is negative or beyond the document is cut down to the page
-                        // count. For example, a range of 0..-1 on a 12-page file prints pages
-                        // 1..12.
-                        nFirstPage = Conversions.ToInteger(CMath.Maximum(1, m_PagesRange.GeItem(rc).m_nFirst));
+                        // Pages are 1-based here. A negative page counts from the last one (-1 is
+                        // the last page, -2 the one before it). Then a first page below 1 is raised
+                        // to 1, and a last page still negative or beyond the document is cut down
+                        // to the page count. For example, a range of 0..-1 on a 12-page file prints
+                        // pages 1..12, and -2..-2 prints page 11.
+                        nFirstPage = m_PagesRange.GeItem(rc).m_nFirst;
+                        nFirstPage = Conversions.ToInteger(CMath.Maximum(1, nFirstPage < 0 ? nPDFPages + 1 + nFirstPage : nFirstPage));
                         nLastPage = m_PagesRange.GeItem(rc).m_nLast;
+                        if (nLastPage < 0)
+                            nLastPage = nPDFPages + 1 + nLastPage;
 
                         // This stops the loop for this range and for every range after it. Pages
                         // already printed from earlier ranges stay counted, and retVal stays true

@@ -23,6 +23,19 @@ namespace Helpers.Tests
         }
 
         [Fact]
+        public void PrintsThePageCountedFromTheLastPage()
+        {
+            using (HelperRun h = new HelperRun())
+            {
+                h.Run("AcrobatHelper", "-verb", "print", "-src", h.MakePdf("doc.pdf", 5), "-prn", "P1", "-prange", "last-1");
+
+                Assert.Equal(0, h.ExitCode);
+                Assert.Equal("1", h.Data()["PageCount"]);
+                Assert.Equal(1, HelperRun.Pages(h.Printed("P1").Single()));
+            }
+        }
+
+        [Fact]
         public void ConvertsToPdfAndListsTheFile()
         {
             using (HelperRun h = new HelperRun())
